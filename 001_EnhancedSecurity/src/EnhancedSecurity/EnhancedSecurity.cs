@@ -1,0 +1,9 @@
+using SELNERIO.HA.DeviceController.Common;
+using SELNERIO.HA.DeviceController.Common.Device;
+
+namespace EnhancedSecurity
+{
+    public class EnhancedSecurity
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EnhancedSecurityFree
+{
+    public class FreeEditionMarker
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace SELNERIO.Common
+{
+    public static class BitHelper
+    {
+        /// <summary>
+        /// Returns the decimal value of a binary string, such as "1000100101010001". Only works for binary values,
+        /// while other strings like hex, etc. will have incorrect results. 
+        /// </summary>
+        /// <param name="binary">The binary string, in the form of 1s and 0s.</param>
+        /// <returns>The decimal equivalent of the binary string.</returns>
+        public static int getBitValueOfBinaryString(string binary)
+        {
+            // Parses as a 16-bit signed value and widens it, so more than 16 digits overflow and
+            // sixteen digits with a leading 1 come out negative, e.g. "1000000000000000" gives
+            // -32768.
+            return Convert.ToInt16(binary, 2);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace SELNERIO.Common
+{
+    class Enums
+    {
+        /// <summary>
+        /// Empty class with no members.
+        /// </summary>
+        public Enums()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SELNERIO.Common
+{
+    public class HttpUtil
+    {
+        /// <summary>
+        /// Empty class with no members.
+        /// </summary>
+        public HttpUtil()
+        {
+        }
+    }
+}

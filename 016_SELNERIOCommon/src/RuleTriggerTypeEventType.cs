@@ -1,0 +1,15 @@
+namespace SELNERIO.Common
+{
+    /// <summary>
+    /// Starts at 1; a default zero matches no event type.
+    /// </summary>
+    public enum RuleTriggerTypeEventType
+    {
+        SpecificDate = 1,
+        Randomly = 2,
+        AtSunset = 3,
+        AtSunrise = 4,
+        AtScheduledIntervals = 5, 
+        OnDeviceChange = 6
+    }
+}

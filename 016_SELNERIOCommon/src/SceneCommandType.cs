@@ -1,0 +1,15 @@
+namespace SELNERIO.Common
+{
+    /// <summary>
+    /// Starts at 1; zero is not a valid scene command type.
+    /// </summary>
+    public enum SceneCommandType
+    {
+        Device = 1, 
+        Pause = 2, 
+        PowerToggle = 3,
+        HttpCommand = 4,
+        NotificationCommand = 5,
+        SendEmailCommand = 6
+    }
+}

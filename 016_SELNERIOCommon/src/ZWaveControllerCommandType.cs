@@ -1,0 +1,14 @@
+namespace SELNERIO.Common
+{
+    /// <summary>
+    /// Implicit ordinals from zero; adding members anywhere but the end renumbers later commands.
+    /// </summary>
+    public enum ZWaveControllerCommandType
+    {
+        StartAddDevice,
+        StartRemoveDevice,
+        StartReceiveNetwork,
+        StartSendNetwork,
+        StartResetController
+    }
+}

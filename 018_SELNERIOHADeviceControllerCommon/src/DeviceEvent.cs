@@ -1,0 +1,19 @@
+using SELNERIO.HA.DeviceController.Common.Device;
+
+namespace SELNERIO.HA.DeviceController.Common
+{
+    public enum DeviceEventTypes
+    {
+        Motion,
+        OpenedClosed,
+        Powered,
+        LevelChanged,
+        SceneActivated,
+        WokeUp,
+        LockedUnlocked
+    }
+    /// <summary>
+    /// Handler signature for device events carrying a DeviceEventArgs.
+    /// </summary>
+    public delegate void DeviceEventHandler(DeviceEventArgs eventArgs);
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace SELNERIO.HA.DeviceController.Common
+{
+    /// <summary>
+    /// Explicit values keep stored condition types stable.
+    /// </summary>
+    public enum SceneConditionType
+    {
+        AfterTime = 0,
+        BeforeTime = 1,
+        BetweenTime = 2,
+        DeviceLevel = 3,
+        DeviceLevelForTime = 4,
+        DayOfWeek = 5
+    }
+}

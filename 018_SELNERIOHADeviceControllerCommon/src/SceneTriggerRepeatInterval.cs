@@ -1,0 +1,15 @@
+namespace SELNERIO.HA.DeviceController.Common
+{
+    /// <summary>
+    /// How often a time trigger repeats.
+    /// </summary>
+    public enum SceneTriggerRepeatInterval
+    {
+        Never,
+        Daily,
+        Hourly,
+        Minutely,
+        Secondly,
+        Monthly
+    }
+}

@@ -1,0 +1,11 @@
+namespace SELNERIO.HA.DeviceController.Common
+{
+    /// <summary>
+    /// Selects which stored temperature Thermostat reports.
+    /// </summary>
+    public enum TemperaturePreferance
+    {
+        Celsius = 1,
+        Farenheit = 2
+    }
+}

@@ -1,0 +1,16 @@
+namespace SELNERIO.InControl.Gui
+{
+    /// <summary>
+    /// Wizard pages; the declared order need not match the order shown.
+    /// </summary>
+    internal enum Pages
+    {
+        UsbStickSelection,
+        ComPortEntry,
+        UsbStickTest,
+        DeviceScan,
+        Finish,
+        FunctionChoices,
+        Welcome
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using SELNERIO.Common;
+using SELNERIO.InControl.Gui.Rules.ConditionEdits;
+using SELNERIO.InControl.Gui.HaProxy;
+
+namespace SELNERIO.InControl.Gui.Rules
+{
+    /// <summary>
+    /// Interaction logic for EditCondition.xaml
+    /// </summary>
+    public partial class EditCondition : Window
+    {
+        /// <summary>
+        /// The condition text serves as both the DataContext and the object whose fields are
+        /// edited. A null conditionId is passed for a condition that has not been saved yet.
+        /// </summary>
+        public EditCondition(ConditionText conditionText, Guid ruleId, Guid? conditionId)
+        {            
+            InitializeComponent();
+            this.DataContext = conditionText;
+            this.conditionText = conditionText;
+            this.ruleId = ruleId;
+            this.conditionId = conditionId;
+        }
+        public Guid ruleId { get; set; }
+        public Guid? conditionId { get; set; }
+        public ConditionText conditionText{ get; set; }
+
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+            Close();
+        }
+        /// <summary>
+        /// Only device fields are edited here. The other edit types fall through with no change.
+        /// </summary>
+        private void ConditionalTextDisplayControl_onEditStart(string dataKey, ConditionText conditionText)
+        {
+            var textData = conditionText.getFieldForKey(dataKey);
+            switch (textData.editType)
+            {
+                case RuleConditionTextEditType.DropdownSelect:
+                    break;
+                case RuleConditionTextEditType.TimeSelect:
+                    break;
+                case RuleConditionTextEditType.DeviceSelect:
+                    Guid deviceId;
+                    // If the stored value is not a Guid, deviceId is Guid.Empty and the selection
+                    // dialog opens with no current device.
+                    Guid.TryParse(textData.replaceValue, out deviceId);
+                    var D = new DeviceSelection(deviceId);
+                    D.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                    D.ShowInTaskbar = false;
+                    D.Owner = this;
+                    // The new id is written to the field only when the dialog is confirmed, so a
+                    // cancel keeps the old value.
+                    if (D.ShowDialog()==true)
+                        textData.replaceValue = D.selectedDeviceId.ToString();
+                    break;
+                case RuleConditionTextEditType.IntegerValue:
+                    break;
+                default:
+                    break;
+            }
+            
+        }
+    }
+}

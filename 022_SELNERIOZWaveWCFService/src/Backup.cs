@@ -1,0 +1,24 @@
+namespace SELNERIO.ZWave.WCFService
+{
+    using SELNERIO.ZWave.BusinessObjects;
+    using SELNERIO.ZWave.Data;
+    using Newtonsoft.Json;
+
+    public class Backup
+    {
+        /// <summary>
+        /// Loads devices, settings, device metadata and scenes from storage, in that order.
+        /// fileName names the backup.
+        /// </summary>
+        internal static void createBackup(string fileName)
+        {
+            var devices = DbHaDevice.getDevices();
+
+            var dbSettings = DBSettings.getSettings();
+
+            var metadata = DeviceMetaData.getAllDeviceMetaData();
+
+            var scenes = Scene.getScenes();
+        }
+    }
+}

@@ -1,0 +1,474 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using InControl.SocketServer;
+using SELNERIO.Common;
+using SELNERIO.HA.DeviceController.Common;
+using SELNERIO.HA.DeviceController.Common.Device;
+using SELNERIO.ZWave.BusinessObjects;
+using SELNERIO.ZWave.Common;
+using SELNERIO.ZWave.Data;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SocketIOClient;
+using SocketIOClient.Messages;
+
+namespace SELNERIO.ZWave.WCFService {
+    public class InControlSocketClient : MobileClientCommunicator, ICommandProcessedCallback {
+        Client socketIo;
+        object syncSocketIoLockObject = new object();
+        private ZWaveSVC service;
+        private string channelId;
+        private bool isRunning;
+        private String serverPassword;
+        public InControlSocketClient( String channelId, String serverPassword, ZWaveSVC service )
+        {
+            this.channelId = channelId;
+            this.serverPassword = serverPassword;
+            this.service = service;
+            isRunning = true;
+            kickWatcher();
+        }
+
+        void dm_onDeviceLevelChange( Guid deviceId, HaControllerInterface.ChangeStateType changeType, double oldLevel, double newLevel ) {
+          
+        }
+
+        string socketError;
+        DateTime lastSocketError;
+        DateTime lastConnectionAttempt;
+
+        void kickWatcher() {
+            Task.Factory.StartNew( () => {
+                watchService();
+            } );
+        }
+        void watchService() {
+            try {
+                WebRequest.DefaultWebProxy = null;
+                startSocketClient( "http://cloud.homehub.example:443" );
+            } catch ( Exception ex ) {
+                Logger.writeLog( "socket: WatchService crash", ex );
+            }
+            Thread.Sleep( 20000 );
+            kickWatcher();
+        }
+        void startSocketClient( string serverAddress ) {
+
+            lock ( syncSocketIoLockObject ) {
+                if ( ( DateTime.Now - lastConnectionAttempt ).TotalSeconds <= 20 ) {
+                    return;
+                }
+                lastConnectionAttempt = DateTime.Now;
+                try {
+                    if ( socketIo == null ) {
+                        socketIo = new Client( serverAddress );
+                        socketIo.Opened += socketIo_Opened;
+                        socketIo.Message += socketIo_Message;
+                        socketIo.SocketConnectionClosed += socketIo_SocketConnectionClosed;
+                        socketIo.Error += socketIo_Error;
+                        socketIo.On( "connect", ( fn ) => {
+                            processConnection( socketIo );
+                        } );
+                        socketIo.On( "message", ( IMessage data ) => {
+                            try {
+                                processCommands( data, socketIo );
+                            } catch ( Exception ex ) { }
+                        } );
+                        socketIo.On( "command", ( IMessage data ) => {
+                            processCommands( data, socketIo );
+                        } );
+                     
+                    }
+
+                    if ( !socketIo.IsConnected && !String.IsNullOrEmpty(channelId)) {
+                        try {
+                            Logger.writeLog( string.Format( "Cloud: Attempting to connect to cloud server over chanId: {0}...", ( channelId.Length > 5 ? channelId.Substring( 0, 5 ) : "none set" ) ) );
+                        } catch {}
+                        socketIo.Connect();
+                    }
+                } catch ( NullReferenceException nre ) {
+                    if ( socketIo != null ) {
+                        socketIo.Opened -= socketIo_Opened;
+                        socketIo.Message -= socketIo_Message;
+                        socketIo.SocketConnectionClosed -= socketIo_SocketConnectionClosed;
+                        socketIo.Error -= socketIo_Error;
+                        socketIo.Dispose();
+                    }
+                } catch ( Exception ex ) {
+                    Logger.writeLog( "Error with Cloud Connection: " + ex.Message + " " + ex.StackTrace );
+                }
+            }
+        }
+
+
+
+      
+        private void processConnection( Client socket ) {
+
+            Logger.writeLog( string.Format( "Cloud: Cloud connected!" ) );
+           
+            socket.Emit("join_channel", channelId);
+            Task.Factory.StartNew(() =>
+            {
+                Thread.Sleep(15000);
+                emitDeviceData(socket);
+                emitRoomData(socket);
+
+            });
+            DBSettings.isCloudOnline = true;
+        }
+
+        private void processCommands( IMessage data, Client socket )
+        {
+
+            ConsoleColor c = Console.ForegroundColor;
+            Console.ForegroundColor = ConsoleColor.Green;
+            Console.WriteLine("recv [socket].[command] event " + data.Json.ToJsonString());
+            Console.ForegroundColor = c;
+           
+            raiseMessageReceived(((JObject)data.Json.Args[0]).ToString(Formatting.None), socket, this);
+
+            JsonCommand jc = data.Json.GetFirstArgAs<JsonCommand>();
+
+            switch (jc.serviceCommand)
+            {
+                case "devices":
+                    emitDeviceData(socket);
+                break;
+                case "device":
+                    try
+                    {
+
+                        var jo = jc.extra as JObject;
+                        var d = jo.Property("device").Value;
+                        if (jo != null)
+                        {
+                            var device = (new JsonSerializer()).Deserialize(new JTokenReader(d), typeof(HaDevice)) as HaDevice;
+                            if (device!=null)
+                                service.updateDeviceLevel(serverPassword, device);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.writeLog("Unexpected data received from socket.io device", ex);
+                    }
+                    break;
+                case "levelPreset":
+                    try
+                    {
+
+                        var jo = jc.extra as JObject;
+                        long presetLocation = (long)jo.Property("presetLocation").Value;
+                        String nodeId = (String)jo.Property("nodeId").Value;
+                        long level = (long)jo.Property("level").Value;
+                        String deviceId = (String)jo.Property("deviceId").Value;
+                        service.setLevelPreset(serverPassword, nodeId, deviceId, (int)presetLocation, (int)level);
+                        Guid deviceGuid;
+                        if (Guid.TryParse(nodeId, out deviceGuid))
+                            emitDeviceData(socket, deviceGuid);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.writeLog("levelPreset", ex);
+                    }
+                    break;
+                case "renameDevice":
+                    try
+                    {
+                        var jo = jc.extra as JObject;
+                        var _id = (String)jo.Property("deviceId").Value;
+                        var newName = (String)jo.Property("deviceName").Value;
+                        Guid deviceId;
+                        if (Guid.TryParse(_id, out deviceId))
+                        {
+                            service.renameDevice(serverPassword, deviceId, newName);
+                            emitDeviceData(socket, deviceId);
+
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.writeLog("renameDevice", ex);
+                    }
+                    break;
+                case "setDeviceTimer":
+                    try
+                    {
+
+                        var jo = jc.extra as JObject;
+                        bool powered = (bool)jo.Property("powered").Value;
+                        int minutes = (int)jo.Property("minutes").Value;
+                        int seconds = (int)jo.Property("seconds").Value;
+                        int hours = (int)jo.Property("hours").Value;
+                        var _id = (String)jo.Property("deviceId").Value;
+                        Guid deviceId;
+                        if (Guid.TryParse(_id, out deviceId))
+                        {
+                            service.setDeviceTimer(serverPassword, powered, deviceId, null, hours, minutes, seconds);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.writeLog("renameDevice", ex);
+                    }
+                    break;
+                case "rooms":
+           
+                        try
+                        {
+                            emitRoomData(socket);
+                        }
+                        catch (Exception ex)
+                        {
+                    
+                        }
+            
+                       
+                    break;
+                case "getScenes":
+                    try
+                    {
+                        emitSceneData(socket, jc.deviceIdentifier);
+                    }
+                    catch ( Exception ex )
+                    {
+
+                    }
+                    break;
+                case "activateSceneByGuid":
+                    try
+                    {
+                         var jo = jc.extra as JObject;
+                        var _sceneId = (String)jo.Property("sceneId").Value;
+
+                        Guid sceneId;
+                        if ( Guid.TryParse( _sceneId, out sceneId ) ) {
+                            service.activateSceneByGuid( serverPassword, sceneId, true );              
+                        }
+                    }
+                    catch ( Exception ex )
+                    {
+                        Logger.writeLog( "renameDevice", ex );
+                    }
+                break;
+                case "thermoSetFanMode":
+                    var fmData = jc.extra as JObject;
+                    string nnodeId = "";
+                    string fanMode = "";
+                    if (fmData.GetType() == typeof(JObject) )
+                    {
+                        nnodeId = (String)fmData.Property("nodeId").Value;
+                        fanMode = fmData.Property("fanMode").Value.ToString();
+                    }
+                    else if ( fmData.GetType( ) == typeof( JContainer) ) {
+
+                        nnodeId = fmData["nodeId"].Value<string>();
+                        fanMode = fmData["fanMode"].Value<string>();
+
+                    }
+                    ThermoFanMode fmode;
+                    if (Enum.TryParse(fanMode, out fmode))
+                    {
+                        service.setThermoFanMode(serverPassword, nnodeId, fmode );
+                    }
+                    Guid did;
+                    if (Guid.TryParse(nnodeId, out did))
+                        emitDeviceData(socket, did);
+                break;
+                case "thermoSetSystemMode":
+                    var smData = jc.extra as JObject;
+                    String nId = (String)smData.Property("nodeId").Value;
+                    var _syMode = smData.Property("systemMode").Value.ToString();
+                    ThermoSystemMode sMode;
+                    if (Enum.TryParse(_syMode, out sMode))
+                    {
+                        service.setThermoSystemMode(serverPassword, nId, sMode);
+
+                    }
+                    Guid dId;
+                    if (Guid.TryParse(nId, out dId))
+                        emitDeviceData(socket, dId);
+                break;
+                case "thermoSetPoint":
+                    var spData = jc.extra as JObject;
+                    String snodeId = (String)spData.Property("nodeId").Value;
+                    String sname = (String)spData.Property("setPointName").Value;
+                    decimal tempVal = (decimal) spData.Property("temperatureValue").Value;
+                    
+                    service.setThermoSetpoint(serverPassword, snodeId, sname, tempVal);
+                    Guid sdId;
+                    if (Guid.TryParse(snodeId, out sdId))
+                        emitDeviceData(socket, sdId);
+                break;
+                case "getRules":
+                        socket.Emit("message", new JsonCommand(){ commandType="rules", commandData = service.getRules(serverPassword)});
+                        
+                break;
+                case "ruleEnabled":
+                    var jObject = jc.extra as JObject;
+                    Guid ruleId;
+                    var ruleIdStr = (string)jObject.Property("ruleId").Value;
+                    var enabled = (bool)jObject.Property("isEnabled").Value;
+                    Guid.TryParse(ruleIdStr, out ruleId);
+                    var rule = Rules.getRule(ruleId);
+                    if(rule == null) break;
+                    service.saveRule(serverPassword, ruleId, rule.ruleName, rule.description, 
+                        enabled, rule.enableLogging, rule.scriptName, rule.ruleTriggerId);
+
+                break;
+                  case "getCameraSnapshot":
+                    try
+                    {
+                        Guid deviceId;
+                        var jObject2 = jc.extra as JObject;
+                        Guid.TryParse((string)jObject2.Property("deviceId").Value, out deviceId);
+                        var image = service.getCameraSnapshot(serverPassword, deviceId);
+                        socket.Emit("message", 
+                            new JsonCommand { 
+                                commandType = "ipCameraImage",
+                                commandData = new {
+                                    deviceId,
+                                    snapshot = image,
+                                }
+                            });
+                    }
+                    catch ( Exception ex ) {
+                        Logger.writeLog("Error getting camera snapshot", ex);
+                    }
+                break;
+                default:
+				break;
+                
+            }
+        }
+
+        #region implemented abstract members of MobileSocketServer
+
+        public void sendResponseBack( object oSession, string jsonMessage ) {
+            socketIo.Emit("message", jsonMessage);
+        }
+       
+
+        private void emitRoomData(Client socket) {
+            socket.Emit("message", new JsonCommand { commandType = "rooms", commandData = service.getRooms(serverPassword) });
+            Console.WriteLine("Emitting deviceData"); 
+        }
+
+        void emitDeviceData( Client socket ) {
+            var devices = service.devices(serverPassword).Where(d => !d.mobileHidden);
+            socket.Emit("message", new JsonCommand { commandType = "device", commandData = devices });
+            Console.WriteLine("Emitting deviceData"); 
+        }
+        void emitDeviceData(Client socket, Guid deviceId)
+        {
+            try
+            {
+                var haDevice = service.getDevice(serverPassword, deviceId.ToString());
+                if(!haDevice.mobileHidden)
+                {
+                    socket.Emit("message", new JsonCommand { commandType = "device", commandData = new List<HaDevice>{haDevice}});
+                    Console.WriteLine("Emitting deviceData");   
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+        public void emitDeviceData( Guid deviceId ) {
+            try
+            {
+                var haDevice = service.getDevice(serverPassword, deviceId.ToString());
+                if(!haDevice.mobileHidden)
+                {
+                    socketIo.Emit("message", new JsonCommand { commandType = "device", commandData = new List<HaDevice>{haDevice}});
+                    Console.WriteLine("Emitting deviceData");   
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        void emitSceneData( Client socket, string deviceIdentifier ) {
+            List<String> paidApps = new List<string>() { "com.ElraRio.InControl" };
+            List<String> iphoneApps = new List<string>();
+            iphoneApps.Add("com.ElraRio.InControlPaid");
+            iphoneApps.Add("com.Selnerio.InControl");
+            if (service.license.productType == InControlLicenseTypeE.iPhoneFree
+                && (deviceIdentifier == null || paidApps.Contains(deviceIdentifier)))
+            {
+                socket.Emit("message", new JsonCommand() { commandType = "scenes", commandData = service.getScenes(serverPassword).Take(2) });
+            }
+            else
+            {
+                try {
+                    socket.Emit("message", new JsonCommand() { commandType = "scenes", commandData = service.getScenes(serverPassword) });
+                } catch {}
+            }
+            Console.WriteLine("Emitting deviceData");
+        }
+        void socketIo_Error( object sender, SocketIOClient.ErrorEventArgs e ) {
+            try {
+                Logger.writeLog( 
+                    string.Format(
+                        "Cloud: SocketIo_Error (msg) " + e.Message + " :-: " + ( e.Exception != null ? e.Exception.Message : "" ) ),
+                        e.Exception );
+                if ( e.Exception != null && e.Exception.InnerException != null ) {
+                    Logger.writeLog(
+                        string.Format( "Cloud: SocketIo_Error (inner)" ),
+                        e.Exception.InnerException );
+                }
+                if ( socketError != e.Message ) {
+                    if ( ( DateTime.Now - lastSocketError ).TotalHours > 24 ) {
+                        socketError = e.Message;
+                        Alert.createAlert( string.Format( "Your connection to the cloud server has been lost: {0}", socketError ), Alert.AlertType.Warn );
+                        lastSocketError = DateTime.Now;
+                    }
+                }
+                DBSettings.isCloudOnline = false;
+            } catch {}
+        }
+
+        void socketIo_SocketConnectionClosed( object sender, EventArgs e ) {
+            try {
+                lock ( syncSocketIoLockObject ) {
+                    var s = sender as SocketIOClient.Client;
+                    try {
+                        Logger.writeLog( string.Format( "socket: Cloud: SocketConnectionClosed Error Message = " + s.LastErrorMessage ) );
+                    } catch ( Exception ex ) { Logger.writeLog( "socket: error in socketConClosed", ex ); }
+                    socketIo.Opened -= socketIo_Opened;
+                    socketIo.Message -= socketIo_Message;
+                    socketIo.SocketConnectionClosed -= socketIo_SocketConnectionClosed;
+                    socketIo.Error -= socketIo_Error;
+                    socketIo.Close();
+                    socketIo.Dispose();
+                    socketIo = null;
+                    DBSettings.isCloudOnline = false;
+                }
+            } catch ( Exception ex ) { }
+        }
+        private void socketIo_Message( object sender, MessageEventArgs e ) {
+            
+        }
+
+        void socketIo_Opened( object sender, EventArgs e ) {
+            
+            Logger.writeLog( "socket: Opened!" );
+        }
+
+        #endregion
+    }
+    public class JsonCommandProcessor
+    {
+        public JsonCommandProcessor( )
+        {
+            
+        }
+    }
+}

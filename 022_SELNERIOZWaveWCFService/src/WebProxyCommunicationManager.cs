@@ -1,0 +1,45 @@
+using System;
+using System.Text;
+using System.Net;
+using System.IO;
+using SELNERIO.HA.DeviceController.Common;
+using SELNERIO.ZWave.BusinessObjects;
+using SELNERIO.Common;
+using System.Net.Sockets;
+using InControl.SocketServer;
+
+namespace SELNERIO.ZWave.WCFService {
+    public class WebProxyCommunicationManager : MobileClientCommunicator, ICommandProcessedCallback
+    {
+        public WebProxyCommunicationManager() { }
+
+        String getContent(HttpListenerRequest request)
+        {
+            string resBody;
+            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
+            {
+                resBody = reader.ReadToEnd();
+            }
+            return resBody;
+        }
+
+        public void sendMessage(HttpListenerContext context)
+        {
+            var s = getContent(context.Request);
+            raiseMessageReceived(s, context, this);
+        }
+
+        #region implement webproxy callback
+        public void sendResponseBack(object session, string jsonMessage)
+        {
+            var context = session as HttpListenerContext;
+            if (context != null)
+            {
+                var bytes = Encoding.UTF8.GetBytes(jsonMessage);
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+        }
+        #endregion
+    }
+}
