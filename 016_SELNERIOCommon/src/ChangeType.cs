@@ -11,6 +11,16 @@ namespace SELNERIO.Common
         User,
         Controller,
         Error,
-        Warning
+        Warning,
+        ChangeSourceTypeAutomation,
+        ChangeSourceTypeDeviceMeasurement,
+        ChangeSourceTypeManual,
+        ChangeSourceTypeScene,
+        ChangeSourceTypeUnknown,
+        ChangeTypeFailure,
+        DELAYED,
+        PhysicalSwitch,
+        RemoteControl,
+        Script
     }
 }

@@ -12,6 +12,11 @@ namespace SELNERIO.Common
         ProductId, 
         ProductType,
         SupportedSecureCommandClasses,
-        MarkAsOfflineWhenFailPoll
+        MarkAsOfflineWhenFailPoll,
+        DeviceNeverUseSecureComms,
+        DeviceQueueCommandsUntilWake,
+        DeviceShouldOfflineOnFailedPoll,
+        DisableRoomManagerUse,
+        isSecuredDevice
     }
 }

@@ -7,6 +7,9 @@ namespace SELNERIO.Common
     {
         BackgroundImage,
         DeviceImageOn,
-        DeviceImageOff
+        DeviceImageOff,
+        Background = BackgroundImage,
+        StateOn = DeviceImageOn,
+        StateOff = DeviceImageOff
     }
 }

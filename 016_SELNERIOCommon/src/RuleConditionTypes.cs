@@ -11,6 +11,12 @@ namespace SELNERIO.Common
         TimeOfDay = 2,
         StateOfDevice = 3, 
         BetweenTimeOfDay = 4,
-        DayOfWeek = 5
+        DayOfWeek = 5,
+        BetweenTimes = BetweenTimeOfDay,
+        conditionTimeBetween = TimeOfDay,
+        conditionTimeBetweenStrict = BetweenTimeOfDay,
+        conditionDeviceLevel = StateOfDevice,
+        conditionDeviceLevelTimeout = TimeAtState,
+        conditionDayOfWeek = DayOfWeek
     }
 }

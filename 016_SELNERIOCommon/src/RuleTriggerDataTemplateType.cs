@@ -21,6 +21,13 @@ namespace SELNERIO.Common
         OnToOff = 10,
         AnyLevelChange = 11,
         MinuteOffset = 12,
-        TargetLevelChange = 13
+        TargetLevelChange = 13,
+        TargetDate = Date_Specific_TargetDate,
+        DaysOfWeek = DayOfWeek,
+        MinMinutes = Date_Random_MinMinutes,
+        MaxMinutes = Date_Random_MaxMinutes,
+        Interval = Inteval,
+        Node = NodeIdList,
+        TargetLevelValueForChange = TargetLevelChange
     }
 }

@@ -10,6 +10,12 @@ namespace SELNERIO.Common
         AtSunset = 3,
         AtSunrise = 4,
         AtScheduledIntervals = 5, 
-        OnDeviceChange = 6
+        OnDeviceChange = 6,
+        SpecificDatetime = SpecificDate,
+        RandomDaysofWeek = Randomly,
+        Sunset = AtSunset,
+        Sunrise = AtSunrise,
+        ScheduledDaysofWeek = AtScheduledIntervals,
+        DeviceChanged = OnDeviceChange
     }
 }

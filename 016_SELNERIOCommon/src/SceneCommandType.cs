@@ -10,6 +10,11 @@ namespace SELNERIO.Common
         PowerToggle = 3,
         HttpCommand = 4,
         NotificationCommand = 5,
-        SendEmailCommand = 6
+        SendEmailCommand = 6,
+        Delay = Pause,
+        toggle = PowerToggle,
+        httpcommand = HttpCommand,
+        notificationCommand = NotificationCommand,
+        sendEmailCommand = SendEmailCommand
     }
 }

@@ -9,6 +9,10 @@ namespace SELNERIO.Common
         StartRemoveDevice,
         StartReceiveNetwork,
         StartSendNetwork,
-        StartResetController
+        StartResetController,
+        StartAdd = StartAddDevice,
+        StartRemove = StartRemoveDevice,
+        StartReceiveNetworkUpdates = StartReceiveNetwork,
+        ResetUsbStick = StartResetController
     }
 }
