@@ -10,7 +10,13 @@ namespace SELNERIO.HA.DeviceController.Common
         LevelChanged,
         SceneActivated,
         WokeUp,
-        LockedUnlocked
+        LockedUnlocked,
+        ButtonPress,
+        StatusChanged,
+        BinarySensor = OpenedClosed,
+        CentralSceneActivated = SceneActivated,
+        DoorLockChanged = LockedUnlocked,
+        WakeUpNotification = WokeUp
     }
     /// <summary>
     /// Handler signature for device events carrying a DeviceEventArgs.

@@ -14,6 +14,20 @@ namespace SELNERIO.HA.DeviceController.Common
         CustomSensor = 7,
         PluginDevice = 50,
         RecoveryController = 8,
-        PresenceController = 9
+        PresenceController = 9,
+        X10PLM = 10,
+        localZwave = 11,
+        ZWAVE = ZWave,
+        ZWaveProvider = ZWave,
+        ZenWave = ZWave,
+        openzwave = ZWave,
+        HASonos = Sonos,
+        XiaomiSensor = CustomSensor,
+        CustomSensorController = CustomSensor,
+        plugin = PluginDevice,
+        ControllerInternal = PluginDevice,
+        Recovery = RecoveryController,
+        Presence = PresenceController,
+        PhonePresence = PresenceController
     }
 }

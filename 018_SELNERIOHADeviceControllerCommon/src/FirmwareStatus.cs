@@ -7,6 +7,10 @@ namespace SELNERIO.HA.DeviceController.Common
     {
         Error,
         Complete,
-        OnGoing
+        OnGoing,
+        Firmware_Error = Error,
+        Firmware_Success = Complete,
+        FirmwareStatus_Updating = OnGoing,
+        InProgress = OnGoing
     }
 }

@@ -6,6 +6,7 @@ namespace SELNERIO.HA.DeviceController.Common
     public enum InclusionStatus
     {
         Started,
-        Done
+        Done,
+        WaitingOnNode
     }
 }

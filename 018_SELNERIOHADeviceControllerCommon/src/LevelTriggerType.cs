@@ -8,6 +8,14 @@ namespace SELNERIO.HA.DeviceController.Common
         LevelChange,
         OnToOff,
         OffToOn,
-        AnyChange
+        AnyChange,
+        ChangeToValue,
+        BatteryLevelChanged,
+        LevelChanged = LevelChange,
+        AllStateChanged = AnyChange,
+        OnOff = OnToOff,
+        OnOn = OffToOn,
+        OnChange = AnyChange,
+        SpecificLevel = ChangeToValue
     }
 }

@@ -6,6 +6,11 @@ namespace SELNERIO.HA.DeviceController.Common
     public enum QueuePriority
     {
         Primary,
-        Secondary
+        Secondary,
+        // Names the controllers use; the queue has two levels.
+        High = Primary,
+        Critical = Primary,
+        Normal = Secondary,
+        Low = Secondary
     }
 }

@@ -12,6 +12,13 @@ namespace SELNERIO.HA.DeviceController.Common
         BetweenTime = 2,
         DeviceLevel = 3,
         DeviceLevelForTime = 4,
-        DayOfWeek = 5
+        DayOfWeek = 5,
+        DeviceState = 6,
+        TimeAfter = AfterTime,
+        TimeBefore = BeforeTime,
+        TimeBetween = BetweenTime,
+        CurrentTargetLevel = DeviceLevel,
+        CurrentTargetLevelForTime = DeviceLevelForTime,
+        DaysofWeek = DayOfWeek
     }
 }

@@ -10,6 +10,11 @@ namespace SELNERIO.HA.DeviceController.Common
         Hourly,
         Minutely,
         Secondly,
-        Monthly
+        Monthly,
+        WeekDays,
+        None = Never,
+        JustInTime = Never,
+        Minutes = Minutely,
+        Seconds = Secondly
     }
 }

@@ -7,6 +7,10 @@ namespace SELNERIO.HA.DeviceController.Common
     {
         Sunset,
         Sunrise,
-        Time
+        Time,
+        SunSet = Sunset,
+        SunRise = Sunrise,
+        SpecifiedTime = Time,
+        ActualTime = Time
     }
 }

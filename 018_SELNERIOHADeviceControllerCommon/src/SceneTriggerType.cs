@@ -6,6 +6,8 @@ namespace SELNERIO.HA.DeviceController.Common
     public enum SceneTriggerType
     {
         DeviceTrigger,
-        TimeTrigger
+        TimeTrigger,
+        Device = DeviceTrigger,
+        DeviceChangeTrigger = DeviceTrigger
     }
 }

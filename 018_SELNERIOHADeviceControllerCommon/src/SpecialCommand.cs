@@ -9,6 +9,12 @@ namespace SELNERIO.HA.DeviceController.Common
         PriorTrack,
         SetDeviceXYColor,
         SetHomeAwayMode,
-        SetPlayList
+        SetPlayList,
+        SetRGBWColor,
+        Buzzer,
+        setPOOL_CLEAN_END,
+        next = NextTrack,
+        previous = PriorTrack,
+        PlaySonosPlaylist = SetPlayList
     }
 }

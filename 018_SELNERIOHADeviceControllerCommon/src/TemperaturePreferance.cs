@@ -6,6 +6,10 @@ namespace SELNERIO.HA.DeviceController.Common
     public enum TemperaturePreferance
     {
         Celsius = 1,
-        Farenheit = 2
+        Farenheit = 2,
+        Sensor = 3,
+        Celcius = Celsius,
+        celsius = Celsius,
+        Fahrenheit = Farenheit
     }
 }

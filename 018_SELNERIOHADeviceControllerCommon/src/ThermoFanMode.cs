@@ -6,6 +6,7 @@ namespace SELNERIO.HA.DeviceController.Common
     public enum ThermoFanMode
     {
         Auto = 0,
-        On = 1
+        On = 1,
+        Off = Auto
     }
 }

@@ -6,6 +6,8 @@ namespace SELNERIO.HA.DeviceController.Common
     public enum ThermoFanState
     {
         Idle = 0,
-        On = 1
+        On = 1,
+        Off = Idle,
+        Running = On
     }
 }

@@ -35,6 +35,10 @@ namespace SELNERIO.HA.DeviceController.Common
         [Description("Energy Saving Cool")]
         EnergySaveCool = 12,
         [Description("Away")]
-        Away = 13
+        Away = 13,
+        aux = 14,
+        aux_only = 15,
+        Heating = Heat,
+        Cooling = Cool
     }
 }

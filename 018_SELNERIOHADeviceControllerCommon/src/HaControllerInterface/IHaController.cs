@@ -12,7 +12,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         OnToOff,
         OffToOn,
         LevelChange,
-        Other
+        Other,
+        Web,
+        levelChanged = LevelChange,
+        powerOn = OffToOn,
+        powerOff = OnToOff
     }
 
     /// <summary>

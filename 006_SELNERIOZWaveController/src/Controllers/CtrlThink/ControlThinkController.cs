@@ -9,6 +9,8 @@ using ControlThink;
 using ControlThink.ZWave.Devices.Specific;
 using SELNERIO.Common;
 using SELNERIO.HA.DeviceController.Common;
+// SELNERIO.Common also holds a Temperature (conversion helpers); here it is the SDK's value.
+using Temperature = ControlThink.ZWave.Devices.Temperature;
 
 #endregion
 
