@@ -10,9 +10,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [System.SerializableAttribute()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="EntryCodes")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="EntryCodes")]
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class EntryCodes : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class EntryCodes : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
         /// <summary>
@@ -38,7 +38,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid entryCodeId
         {
@@ -52,7 +52,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnentryCodeIdChanging(value);
                     ReportPropertyChanging("entryCodeId");
-                    _entryCodeId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _entryCodeId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("entryCodeId");
                     OnentryCodeIdChanged();
                 }
@@ -65,7 +65,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid deviceId
         {
@@ -77,7 +77,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OndeviceIdChanging(value);
                 ReportPropertyChanging("deviceId");
-                _deviceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _deviceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("deviceId");
                 OndeviceIdChanged();
             }
@@ -89,7 +89,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Byte codeNumber
         {
@@ -101,7 +101,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OncodeNumberChanging(value);
                 ReportPropertyChanging("codeNumber");
-                _codeNumber = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _codeNumber = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("codeNumber");
                 OncodeNumberChanged();
             }
@@ -113,7 +113,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String userCode
         {
@@ -125,7 +125,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnuserCodeChanging(value);
                 ReportPropertyChanging("userCode");
-                _userCode = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _userCode = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("userCode");
                 OnuserCodeChanged();
             }
@@ -142,9 +142,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [System.SerializableAttribute()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="EventDataTemplate")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="EventDataTemplate")]
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class EventDataTemplate : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class EventDataTemplate : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
         /// <summary>
@@ -168,7 +168,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 eventDataTemplateId
         {
@@ -182,7 +182,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OneventDataTemplateIdChanging(value);
                     ReportPropertyChanging("eventDataTemplateId");
-                    _eventDataTemplateId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _eventDataTemplateId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("eventDataTemplateId");
                     OneventDataTemplateIdChanged();
                 }
@@ -195,7 +195,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 ruleTriggerTypeEventId
         {
@@ -207,7 +207,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnruleTriggerTypeEventIdChanging(value);
                 ReportPropertyChanging("ruleTriggerTypeEventId");
-                _ruleTriggerTypeEventId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _ruleTriggerTypeEventId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("ruleTriggerTypeEventId");
                 OnruleTriggerTypeEventIdChanged();
             }
@@ -219,7 +219,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 triggerTypeDataTemplateId
         {
@@ -231,7 +231,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OntriggerTypeDataTemplateIdChanging(value);
                 ReportPropertyChanging("triggerTypeDataTemplateId");
-                _triggerTypeDataTemplateId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _triggerTypeDataTemplateId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("triggerTypeDataTemplateId");
                 OntriggerTypeDataTemplateIdChanged();
             }
@@ -250,16 +250,16 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate")]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate")]
         public RuleTriggerDataTemplate RuleTriggerDataTemplate
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate").Value;
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate").Value;
             }
             set
             {
-                ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate").Value = value;
+                ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate").Value = value;
             }
         }
         /// <summary>
@@ -267,17 +267,17 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public global::System.Data.Objects.DataClasses.EntityReference<RuleTriggerDataTemplate> RuleTriggerDataTemplateReference
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityReference<RuleTriggerDataTemplate> RuleTriggerDataTemplateReference
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<RuleTriggerDataTemplate>("zwaveModel.FK_RuleTriggerDataTemplate_RT_EventDataTemplates", "RuleTriggerDataTemplate", value);
                 }
             }
         }
@@ -287,16 +287,16 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents")]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents")]
         public RuleTriggerTypeEvents RuleTriggerTypeEvents
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents").Value;
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents").Value;
             }
             set
             {
-                ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents").Value = value;
+                ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents").Value = value;
             }
         }
         /// <summary>
@@ -304,17 +304,17 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public global::System.Data.Objects.DataClasses.EntityReference<RuleTriggerTypeEvents> RuleTriggerTypeEventsReference
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityReference<RuleTriggerTypeEvents> RuleTriggerTypeEventsReference
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTriggerTypeEvents_RT_EventDataTemplates", "RuleTriggerTypeEvents", value);
                 }
             }
         }
@@ -327,9 +327,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [System.SerializableAttribute()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="FloorPlanDevice")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="FloorPlanDevice")]
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class FloorPlanDevice : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class FloorPlanDevice : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
         /// <summary>
@@ -359,7 +359,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid planDeviceId
         {
@@ -373,7 +373,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnplanDeviceIdChanging(value);
                     ReportPropertyChanging("planDeviceId");
-                    _planDeviceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _planDeviceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("planDeviceId");
                     OnplanDeviceIdChanged();
                 }
@@ -386,7 +386,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 nodeId
         {
@@ -398,7 +398,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnnodeIdChanging(value);
                 ReportPropertyChanging("nodeId");
-                _nodeId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _nodeId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("nodeId");
                 OnnodeIdChanged();
             }
@@ -410,7 +410,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid planId
         {
@@ -422,7 +422,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnplanIdChanging(value);
                 ReportPropertyChanging("planId");
-                _planId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _planId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("planId");
                 OnplanIdChanged();
             }
@@ -434,7 +434,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 x
         {
@@ -446,7 +446,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnxChanging(value);
                 ReportPropertyChanging("x");
-                _x = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _x = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("x");
                 OnxChanged();
             }
@@ -458,7 +458,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 y
         {
@@ -470,7 +470,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnyChanging(value);
                 ReportPropertyChanging("y");
-                _y = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _y = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("y");
                 OnyChanged();
             }
@@ -482,7 +482,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Double scale
         {
@@ -494,7 +494,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnscaleChanging(value);
                 ReportPropertyChanging("scale");
-                _scale = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _scale = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("scale");
                 OnscaleChanged();
             }
@@ -506,7 +506,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public Nullable<global::System.Guid> stateOnImageId
         {
@@ -518,7 +518,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnstateOnImageIdChanging(value);
                 ReportPropertyChanging("stateOnImageId");
-                _stateOnImageId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _stateOnImageId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("stateOnImageId");
                 OnstateOnImageIdChanged();
             }
@@ -530,7 +530,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public Nullable<global::System.Guid> stateOffImageId
         {
@@ -542,7 +542,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnstateOffImageIdChanging(value);
                 ReportPropertyChanging("stateOffImageId");
-                _stateOffImageId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _stateOffImageId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("stateOffImageId");
                 OnstateOffImageIdChanged();
             }
@@ -554,7 +554,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public Nullable<global::System.Guid> deviceId
         {
@@ -566,7 +566,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OndeviceIdChanging(value);
                 ReportPropertyChanging("deviceId");
-                _deviceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _deviceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("deviceId");
                 OndeviceIdChanged();
             }
@@ -635,9 +635,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [System.SerializableAttribute()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="Geofence")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="Geofence")]
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class Geofence : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class Geofence : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
         /// <summary>
@@ -663,7 +663,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 geoFenceId
         {
@@ -677,7 +677,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OngeoFenceIdChanging(value);
                     ReportPropertyChanging("geoFenceId");
-                    _geoFenceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _geoFenceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("geoFenceId");
                     OngeoFenceIdChanged();
                 }
@@ -690,7 +690,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String phoneLocationId
         {
@@ -702,7 +702,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnphoneLocationIdChanging(value);
                 ReportPropertyChanging("phoneLocationId");
-                _phoneLocationId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _phoneLocationId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("phoneLocationId");
                 OnphoneLocationIdChanged();
             }
@@ -714,7 +714,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String locationName
         {
@@ -726,7 +726,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnlocationNameChanging(value);
                 ReportPropertyChanging("locationName");
-                _locationName = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _locationName = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("locationName");
                 OnlocationNameChanged();
             }
@@ -738,7 +738,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String deviceId
         {
@@ -750,7 +750,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OndeviceIdChanging(value);
                 ReportPropertyChanging("deviceId");
-                _deviceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _deviceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("deviceId");
                 OndeviceIdChanged();
             }
@@ -767,9 +767,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [System.SerializableAttribute()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="History")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="History")]
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class History : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class History : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
         /// <summary>
@@ -801,7 +801,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid historyId
         {
@@ -815,7 +815,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnhistoryIdChanging(value);
                     ReportPropertyChanging("historyId");
-                    _historyId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _historyId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("historyId");
                     OnhistoryIdChanged();
                 }
@@ -828,7 +828,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid deviceId
         {
@@ -840,7 +840,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OndeviceIdChanging(value);
                 ReportPropertyChanging("deviceId");
-                _deviceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _deviceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("deviceId");
                 OndeviceIdChanged();
             }
@@ -852,7 +852,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String changeType
         {
@@ -864,7 +864,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnchangeTypeChanging(value);
                 ReportPropertyChanging("changeType");
-                _changeType = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _changeType = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("changeType");
                 OnchangeTypeChanged();
             }
@@ -876,7 +876,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String changeName
         {
@@ -888,7 +888,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnchangeNameChanging(value);
                 ReportPropertyChanging("changeName");
-                _changeName = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _changeName = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("changeName");
                 OnchangeNameChanged();
             }
@@ -900,7 +900,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 oldLevel
         {
@@ -912,7 +912,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnoldLevelChanging(value);
                 ReportPropertyChanging("oldLevel");
-                _oldLevel = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _oldLevel = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("oldLevel");
                 OnoldLevelChanged();
             }
@@ -924,7 +924,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 newLevel
         {
@@ -936,7 +936,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnnewLevelChanging(value);
                 ReportPropertyChanging("newLevel");
-                _newLevel = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _newLevel = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("newLevel");
                 OnnewLevelChanged();
             }
@@ -948,7 +948,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.DateTime historyDate
         {
@@ -960,7 +960,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnhistoryDateChanging(value);
                 ReportPropertyChanging("historyDate");
-                _historyDate = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _historyDate = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("historyDate");
                 OnhistoryDateChanged();
             }

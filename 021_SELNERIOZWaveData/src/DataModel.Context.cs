@@ -2,8 +2,8 @@
 
 namespace SELNERIO.ZWave.Data
 {
-    using System.Data.Objects;
-    using System.Data.EntityClient;
+    using System.Data.Entity.Core.Objects;
+    using System.Data.Entity.Core.EntityClient;
     using SELNERIO.Common;
     
     /// <summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.ZWave.Data;
-using System.Data.Objects.DataClasses;
+using System.Data.Entity.Core.Objects.DataClasses;
 using SELNERIO.Common;
 
 
@@ -646,6 +646,53 @@ namespace SELNERIO.ZWave.Data
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// Reads the devices with their room, presets and mirror targets; the extra queries run
+        /// on the caller's context, so it must still be open.
+        /// </summary>
+        private static List<HaDeviceDto> toList(IQueryable<ZWaveDevice> data, zwaveEntities context)
+        {
+            List<HaDeviceDto> list = new List<HaDeviceDto>();
+            foreach (ZWaveDevice d in data.ToList())
+            {
+                Guid deviceId = d.deviceId;
+                list.Add(new HaDeviceDto()
+                {
+                    nodeId = d.nodeId,
+                    deviceId = d.deviceId,
+                    roomId = context.RoomDevices.Where(r => r.deviceId == deviceId).Select(r => (Guid?)r.roomId).FirstOrDefault(),
+                    uniqueName = d.uniqueName,
+                    deviceProviderRaw = d.deviceProvider,
+                    deviceName = d.deviceName,
+                    autoToggleOff = d.autoToggleOff,
+                    autoToggleSeconds = d.autoToggleSeconds,
+                    deviceType = d.deviceType,
+                    deviceTypeOverridden = d.deviceTypeOverridden,
+                    disablePolling = d.disablePolling,
+                    displayOrder = d.displayOrder,
+                    visible = d.visible,
+                    levelPresets = context.DevicePresets.Where(p => p.deviceId == deviceId).Select(p => new LevelPreset()
+                    {
+                        phoneId = p.phoneId,
+                        level = p.level,
+                        presetLocation = p.presetLocation
+                    }).ToList(),
+                    mirroredDeviceIds = context.DeviceMirrors.Where(m => m.deviceId == deviceId).Select(m => m.mirrorToDeviceId).ToList(),
+                    pollDelaySeconds = d.pollDelaySeconds,
+                    smartRoutePolling = d.smartRoutePolling,
+                    deviceProviderName = d.deviceProviderName,
+                    enableReporting = d.enableReporting,
+                    shortId = d.shortId,
+                    mobileHidden = d.mobileHidden,
+                    pushUpdates = d.pushUpdates,
+                    batteryLevel = d.batteryLevel,
+                    isOldRecoveryDevice = d.recoveryOldDevice,
+                    isNewRecoveryDevice = d.recoveryNewDevice
+                });
+            }
+            return list;
         }
     }
 }

@@ -87,5 +87,28 @@ namespace SELNERIO.ZWave.Data
 
             }
         }
+
+        /// <summary>
+        /// One entry per data template of the event type, with the rule's stored value when it has
+        /// one (dataId stays null otherwise).
+        /// </summary>
+        private static List<RuleUserDataDTO> toList(IQueryable<EventDataTemplate> data, Guid ruleId, zwaveEntities context)
+        {
+            List<RuleUserDataDTO> list = new List<RuleUserDataDTO>();
+            foreach (EventDataTemplate template in data.ToList())
+            {
+                int templateId = template.triggerTypeDataTemplateId;
+                RuleTriggerDataTemplate dataTemplate = context.RuleTriggerDataTemplates.Where(t => t.triggerTypeDataTemplateId == templateId).FirstOrDefault();
+                RuleTriggerUserData userData = context.RuleTriggerUserData.Where(u => u.ruleId == ruleId && u.triggerTypeDataTemplateId == templateId).FirstOrDefault();
+                list.Add(new RuleUserDataDTO()
+                {
+                    dataId = userData == null ? (Guid?)null : userData.ruleTriggerDataId,
+                    triggerTypeDataTemplateId = templateId,
+                    dataName = dataTemplate == null ? null : dataTemplate.dataName,
+                    dataValue = userData == null ? null : userData.triggerData
+                });
+            }
+            return list;
+        }
     }
 }

@@ -11,10 +11,10 @@ namespace SELNERIO.ZWave.Data
     /// <summary>
     /// No Metadata Documentation available.
     /// </summary>
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="Rules")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="Rules")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [global::System.Serializable()]
-    public partial class Rules : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class Rules : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         /// <summary>
         /// Create a new Rules object.
@@ -39,7 +39,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid ruleId
         {
@@ -53,7 +53,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     ruleIdChanging(value);
                     ReportPropertyChanging("ruleId");
-                    _ruleId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _ruleId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("ruleId");
                     ruleIdChanged();
                 }
@@ -66,7 +66,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String ruleName
         {
@@ -78,7 +78,7 @@ namespace SELNERIO.ZWave.Data
             {
                 ruleNameChanging(value);
                 ReportPropertyChanging("ruleName");
-                _ruleName = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _ruleName = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("ruleName");
                 ruleNameChanged();
             }
@@ -90,7 +90,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean active
         {
@@ -102,7 +102,7 @@ namespace SELNERIO.ZWave.Data
             {
                 activeChanging(value);
                 ReportPropertyChanging("active");
-                _active = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _active = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("active");
                 activeChanged();
             }
@@ -114,7 +114,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String scriptName
         {
@@ -126,7 +126,7 @@ namespace SELNERIO.ZWave.Data
             {
                 scriptNameChanging(value);
                 ReportPropertyChanging("scriptName");
-                _scriptName = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _scriptName = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("scriptName");
                 scriptNameChanged();
             }
@@ -138,7 +138,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean enableLogging
         {
@@ -150,7 +150,7 @@ namespace SELNERIO.ZWave.Data
             {
                 enableLoggingChanging(value);
                 ReportPropertyChanging("enableLogging");
-                _enableLogging = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _enableLogging = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("enableLogging");
                 enableLoggingChanged();
             }
@@ -162,7 +162,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String description
         {
@@ -174,7 +174,7 @@ namespace SELNERIO.ZWave.Data
             {
                 descriptionChanging(value);
                 ReportPropertyChanging("description");
-                _description = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, true);
+                _description = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, true);
                 ReportPropertyChanged("description");
                 descriptionChanged();
             }
@@ -193,18 +193,18 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTrigger_Rules", "RuleTrigger")]
-        public global::System.Data.Objects.DataClasses.EntityCollection<RuleTrigger> RuleTrigger
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTrigger_Rules", "RuleTrigger")]
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityCollection<RuleTrigger> RuleTrigger
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleTrigger>("zwaveModel.FK_RuleTrigger_Rules", "RuleTrigger");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleTrigger>("zwaveModel.FK_RuleTrigger_Rules", "RuleTrigger");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleTrigger>("zwaveModel.FK_RuleTrigger_Rules", "RuleTrigger", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleTrigger>("zwaveModel.FK_RuleTrigger_Rules", "RuleTrigger", value);
                 }
             }
         }
@@ -214,18 +214,18 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerUserData_Rules", "RuleTriggerUserData")]
-        public global::System.Data.Objects.DataClasses.EntityCollection<RuleTriggerUserData> RuleTriggerUserData
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerUserData_Rules", "RuleTriggerUserData")]
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityCollection<RuleTriggerUserData> RuleTriggerUserData
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_Rules", "RuleTriggerUserData");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_Rules", "RuleTriggerUserData");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_Rules", "RuleTriggerUserData", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_Rules", "RuleTriggerUserData", value);
                 }
             }
         }
@@ -235,18 +235,18 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleEvents_Rules", "RuleEventLogs")]
-        public global::System.Data.Objects.DataClasses.EntityCollection<RuleEventLog> RuleEventLogs
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleEvents_Rules", "RuleEventLogs")]
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityCollection<RuleEventLog> RuleEventLogs
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleEventLog>("zwaveModel.FK_RuleEvents_Rules", "RuleEventLogs");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleEventLog>("zwaveModel.FK_RuleEvents_Rules", "RuleEventLogs");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleEventLog>("zwaveModel.FK_RuleEvents_Rules", "RuleEventLogs", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleEventLog>("zwaveModel.FK_RuleEvents_Rules", "RuleEventLogs", value);
                 }
             }
         }
@@ -256,18 +256,18 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleCondition_Rules", "RuleCondition")]
-        public global::System.Data.Objects.DataClasses.EntityCollection<RuleCondition> RuleCondition
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleCondition_Rules", "RuleCondition")]
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityCollection<RuleCondition> RuleCondition
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleCondition>("zwaveModel.FK_RuleCondition_Rules", "RuleCondition");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleCondition>("zwaveModel.FK_RuleCondition_Rules", "RuleCondition");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleCondition>("zwaveModel.FK_RuleCondition_Rules", "RuleCondition", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleCondition>("zwaveModel.FK_RuleCondition_Rules", "RuleCondition", value);
                 }
             }
         }
@@ -286,7 +286,7 @@ namespace SELNERIO.ZWave.Data
         public static List<SELNERIO.Common.RulesDTO> getSceneRules(Guid sceneId)
         {
             var scene = Scene.getScene(sceneId);
-            return getRules(false).Where(r => r.userData.ToList().Any(d => d.triggerTypeDataTemplateId == (int)SELNERIO.Common.DataTemplates.ZWAVE_SCENE && d.triggerData == scene.sceneName)).ToList();
+            return getRules(false).Where(r => r.userData.ToList().Any(d => d.triggerTypeDataTemplateId == (int)SELNERIO.Common.RuleTriggerDataTemplateType.SceneName && d.triggerData == scene.sceneName)).ToList();
         }
 
         public static List<SELNERIO.Common.RulesDTO> getRules(bool includeInactive)
@@ -463,15 +463,52 @@ namespace SELNERIO.ZWave.Data
                 c.SaveChanges();
             }
         }
+
+        /// <summary>
+        /// Reads each rule with its triggers and their data; ruleTriggerId is the event type of the
+        /// first trigger, and conditions stay null so the rule reads them when it runs.
+        /// </summary>
+        private static List<SELNERIO.Common.RulesDTO> toList(IQueryable<Rules> data)
+        {
+            List<SELNERIO.Common.RulesDTO> list = new List<SELNERIO.Common.RulesDTO>();
+            foreach (Rules rule in data.ToList())
+            {
+                rule.RuleTrigger.Load();
+                rule.RuleTriggerUserData.Load();
+                list.Add(new SELNERIO.Common.RulesDTO()
+                {
+                    ruleId = rule.ruleId,
+                    ruleName = rule.ruleName,
+                    description = rule.description,
+                    active = rule.active,
+                    enableLogging = rule.enableLogging,
+                    scriptName = rule.scriptName,
+                    ruleTriggerId = rule.RuleTrigger.Select(t => t.ruleTriggerTypeEventId).FirstOrDefault(),
+                    triggers = rule.RuleTrigger.Select(t => new SELNERIO.Common.RuleTriggerDTO()
+                    {
+                        ruleId = t.ruleId,
+                        triggerId = t.triggerId,
+                        triggerTypeEventId = t.ruleTriggerTypeEventId
+                    }).ToList(),
+                    userData = rule.RuleTriggerUserData.Select(u => new SELNERIO.Common.RuleTriggerUserDataDTO()
+                    {
+                        triggerData = u.triggerData,
+                        triggerId = u.triggerId,
+                        triggerTypeDataTemplateId = u.triggerTypeDataTemplateId
+                    }).ToList()
+                });
+            }
+            return list;
+        }
     }
     
     /// <summary>
     /// No Metadata Documentation available.
     /// </summary>
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="RuleTrigger")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="RuleTrigger")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [global::System.Serializable()]
-    public partial class RuleTrigger : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class RuleTrigger : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         /// <summary>
         /// Create a new RuleTrigger object.
@@ -492,7 +529,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid triggerId
         {
@@ -506,7 +543,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     triggerIdChanging(value);
                     ReportPropertyChanging("triggerId");
-                    _triggerId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _triggerId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("triggerId");
                     triggerIdChanged();
                 }
@@ -519,7 +556,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid ruleId
         {
@@ -531,7 +568,7 @@ namespace SELNERIO.ZWave.Data
             {
                 ruleIdChanging(value);
                 ReportPropertyChanging("ruleId");
-                _ruleId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _ruleId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("ruleId");
                 ruleIdChanged();
             }
@@ -543,7 +580,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Int32 ruleTriggerTypeEventId
         {
@@ -555,7 +592,7 @@ namespace SELNERIO.ZWave.Data
             {
                 ruleTriggerTypeEventIdChanging(value);
                 ReportPropertyChanging("ruleTriggerTypeEventId");
-                _ruleTriggerTypeEventId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _ruleTriggerTypeEventId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("ruleTriggerTypeEventId");
                 ruleTriggerTypeEventIdChanged();
             }
@@ -574,16 +611,16 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTrigger_Rules", "Rules")]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTrigger_Rules", "Rules")]
         public Rules Rules
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules").Value;
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules").Value;
             }
             set
             {
-                ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules").Value = value;
+                ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules").Value = value;
             }
         }
         /// <summary>
@@ -591,17 +628,17 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public global::System.Data.Objects.DataClasses.EntityReference<Rules> RulesReference
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityReference<Rules> RulesReference
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Rules>("zwaveModel.FK_RuleTrigger_Rules", "Rules", value);
                 }
             }
         }
@@ -611,18 +648,18 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerUserData_RuleTrigger", "RuleTriggerUserData")]
-        public global::System.Data.Objects.DataClasses.EntityCollection<RuleTriggerUserData> RuleTriggerUserData
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTriggerUserData_RuleTrigger", "RuleTriggerUserData")]
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityCollection<RuleTriggerUserData> RuleTriggerUserData
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_RuleTrigger", "RuleTriggerUserData");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_RuleTrigger", "RuleTriggerUserData");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_RuleTrigger", "RuleTriggerUserData", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedCollection<RuleTriggerUserData>("zwaveModel.FK_RuleTriggerUserData_RuleTrigger", "RuleTriggerUserData", value);
                 }
             }
         }
@@ -632,16 +669,16 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents")]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents")]
         public RuleTriggerTypeEvents RuleTriggerTypeEvents
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents").Value;
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents").Value;
             }
             set
             {
-                ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents").Value = value;
+                ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents").Value = value;
             }
         }
         /// <summary>
@@ -649,17 +686,17 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public global::System.Data.Objects.DataClasses.EntityReference<RuleTriggerTypeEvents> RuleTriggerTypeEventsReference
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityReference<RuleTriggerTypeEvents> RuleTriggerTypeEventsReference
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<RuleTriggerTypeEvents>("zwaveModel.FK_RuleTrigger_RuleTriggerTypesEvent", "RuleTriggerTypeEvents", value);
                 }
             }
         }

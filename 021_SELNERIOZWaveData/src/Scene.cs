@@ -11,7 +11,7 @@ namespace SELNERIO.ZWave.Data
 {
     using System;
     using System.Collections.Generic;
-    using System.Data.Objects.DataClasses;
+    using System.Data.Entity.Core.Objects.DataClasses;
     using System.Linq;
     using System.Runtime.Serialization;
     using System.Xml.Serialization;

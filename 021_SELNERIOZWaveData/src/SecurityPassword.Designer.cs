@@ -6,9 +6,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [global::System.Serializable()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="SecurityPassword")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="SecurityPassword")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class SecurityPassword : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class SecurityPassword : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
     
@@ -41,7 +41,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid passwordId
         {
@@ -55,7 +55,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnpasswordIdChanging(value);
                     ReportPropertyChanging("passwordId");
-                    _passwordId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _passwordId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("passwordId");
                     OnpasswordIdChanged();
                 }
@@ -68,7 +68,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String passwordName
         {
@@ -80,7 +80,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnpasswordNameChanging(value);
                 ReportPropertyChanging("passwordName");
-                _passwordName = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _passwordName = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("passwordName");
                 OnpasswordNameChanged();
             }
@@ -92,7 +92,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String password
         {
@@ -104,7 +104,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnpasswordChanging(value);
                 ReportPropertyChanging("password");
-                _password = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _password = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("password");
                 OnpasswordChanged();
             }
@@ -116,7 +116,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean viewAllDevices
         {
@@ -128,7 +128,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnviewAllDevicesChanging(value);
                 ReportPropertyChanging("viewAllDevices");
-                _viewAllDevices = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _viewAllDevices = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("viewAllDevices");
                 OnviewAllDevicesChanged();
             }
@@ -140,7 +140,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean interactAllDevices
         {
@@ -152,7 +152,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OninteractAllDevicesChanging(value);
                 ReportPropertyChanging("interactAllDevices");
-                _interactAllDevices = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _interactAllDevices = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("interactAllDevices");
                 OninteractAllDevicesChanged();
             }
@@ -164,7 +164,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean viewAllScenes
         {
@@ -176,7 +176,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnviewAllScenesChanging(value);
                 ReportPropertyChanging("viewAllScenes");
-                _viewAllScenes = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _viewAllScenes = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("viewAllScenes");
                 OnviewAllScenesChanged();
             }
@@ -188,7 +188,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean active
         {
@@ -200,7 +200,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnactiveChanging(value);
                 ReportPropertyChanging("active");
-                _active = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _active = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("active");
                 OnactiveChanged();
             }

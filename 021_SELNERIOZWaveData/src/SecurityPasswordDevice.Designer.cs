@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
-using System.Data.EntityClient;
-using System.Data.Objects;
-using System.Data.Objects.DataClasses;
+using System.Data.Entity.Core.EntityClient;
+using System.Data.Entity.Core.Objects;
+using System.Data.Entity.Core.Objects.DataClasses;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 namespace SELNERIO.ZWave.Data
@@ -13,9 +13,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [global::System.Serializable()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="SecurityPasswordDevice")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="SecurityPasswordDevice")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class SecurityPasswordDevice : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class SecurityPasswordDevice : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
     
@@ -44,7 +44,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid id
         {
@@ -58,7 +58,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnidChanging(value);
                     ReportPropertyChanging("id");
-                    _id = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _id = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("id");
                     OnidChanged();
                 }
@@ -71,7 +71,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid passwordId
         {
@@ -83,7 +83,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnpasswordIdChanging(value);
                 ReportPropertyChanging("passwordId");
-                _passwordId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _passwordId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("passwordId");
                 OnpasswordIdChanged();
             }
@@ -95,7 +95,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid deviceId
         {
@@ -107,7 +107,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OndeviceIdChanging(value);
                 ReportPropertyChanging("deviceId");
-                _deviceId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _deviceId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("deviceId");
                 OndeviceIdChanged();
             }
@@ -119,7 +119,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean view
         {
@@ -131,7 +131,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnviewChanging(value);
                 ReportPropertyChanging("view");
-                _view = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _view = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("view");
                 OnviewChanged();
             }
@@ -143,7 +143,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean interact
         {
@@ -155,7 +155,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OninteractChanging(value);
                 ReportPropertyChanging("interact");
-                _interact = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _interact = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("interact");
                 OninteractChanged();
             }
@@ -175,16 +175,16 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_SecurityPasswordDevices_Scene", "ZWaveDevice")]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_SecurityPasswordDevices_Scene", "ZWaveDevice")]
         public global::SELNERIO.ZWave.Data.ZWaveDevice ZWaveDevice
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice").Value;
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice").Value;
             }
             set
             {
-                ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice").Value = value;
+                ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice").Value = value;
             }
         }
         /// <summary>
@@ -192,17 +192,17 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public global::System.Data.Objects.DataClasses.EntityReference<global::SELNERIO.ZWave.Data.ZWaveDevice> ZWaveDeviceReference
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityReference<global::SELNERIO.ZWave.Data.ZWaveDevice> ZWaveDeviceReference
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<global::SELNERIO.ZWave.Data.ZWaveDevice>("zwaveModel.FK_SecurityPasswordDevices_Scene", "ZWaveDevice", value);
                 }
             }
         }

@@ -6,9 +6,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [global::System.Serializable()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="SecurityPasswordScene")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="SecurityPasswordScene")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class SecurityPasswordScene : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class SecurityPasswordScene : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
     
@@ -35,7 +35,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid id
         {
@@ -49,7 +49,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnidChanging(value);
                     ReportPropertyChanging("id");
-                    _id = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                    _id = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                     ReportPropertyChanged("id");
                     OnidChanged();
                 }
@@ -62,7 +62,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid passwordId
         {
@@ -74,7 +74,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnpasswordIdChanging(value);
                 ReportPropertyChanging("passwordId");
-                _passwordId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _passwordId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("passwordId");
                 OnpasswordIdChanged();
             }
@@ -86,7 +86,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Guid sceneId
         {
@@ -98,7 +98,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnsceneIdChanging(value);
                 ReportPropertyChanging("sceneId");
-                _sceneId = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _sceneId = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("sceneId");
                 OnsceneIdChanged();
             }
@@ -110,7 +110,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.Boolean view
         {
@@ -122,7 +122,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnviewChanging(value);
                 ReportPropertyChanging("view");
-                _view = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value);
+                _view = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value);
                 ReportPropertyChanged("view");
                 OnviewChanged();
             }
@@ -142,16 +142,16 @@ namespace SELNERIO.ZWave.Data
         [global::System.Xml.Serialization.XmlIgnoreAttribute()]
         [global::System.Xml.Serialization.SoapIgnoreAttribute()]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        [global::System.Data.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_SecurityPasswordScenes_Scene", "Scene")]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipNavigationPropertyAttribute("zwaveModel", "FK_SecurityPasswordScenes_Scene", "Scene")]
         public global::SELNERIO.ZWave.Data.Scene Scene
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene").Value;
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene").Value;
             }
             set
             {
-                ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene").Value = value;
+                ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene").Value = value;
             }
         }
         /// <summary>
@@ -159,17 +159,17 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public global::System.Data.Objects.DataClasses.EntityReference<global::SELNERIO.ZWave.Data.Scene> SceneReference
+        public global::System.Data.Entity.Core.Objects.DataClasses.EntityReference<global::SELNERIO.ZWave.Data.Scene> SceneReference
         {
             get
             {
-                return ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene");
+                return ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene");
             }
             set
             {
                 if ((value != null))
                 {
-                    ((global::System.Data.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene", value);
+                    ((global::System.Data.Entity.Core.Objects.DataClasses.IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<global::SELNERIO.ZWave.Data.Scene>("zwaveModel.FK_SecurityPasswordScenes_Scene", "Scene", value);
                 }
             }
         }

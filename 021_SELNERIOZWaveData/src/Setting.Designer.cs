@@ -6,9 +6,9 @@ namespace SELNERIO.ZWave.Data
     /// No Metadata Documentation available.
     /// </summary>
     [global::System.Serializable()]
-    [global::System.Data.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="Setting")]
+    [global::System.Data.Entity.Core.Objects.DataClasses.EdmEntityTypeAttribute(NamespaceName="zwaveModel", Name="Setting")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
-    public partial class Setting : global::System.Data.Objects.DataClasses.EntityObject
+    public partial class Setting : global::System.Data.Entity.Core.Objects.DataClasses.EntityObject
     {
         #region Factory Method
     
@@ -31,7 +31,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String settingName
         {
@@ -45,7 +45,7 @@ namespace SELNERIO.ZWave.Data
                 {
                     OnsettingNameChanging(value);
                     ReportPropertyChanging("settingName");
-                    _settingName = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                    _settingName = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                     ReportPropertyChanged("settingName");
                     OnsettingNameChanged();
                 }
@@ -58,7 +58,7 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [global::System.Data.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [global::System.Data.Entity.Core.Objects.DataClasses.EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public global::System.String settingValue
         {
@@ -70,7 +70,7 @@ namespace SELNERIO.ZWave.Data
             {
                 OnsettingValueChanging(value);
                 ReportPropertyChanging("settingValue");
-                _settingValue = global::System.Data.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
+                _settingValue = global::System.Data.Entity.Core.Objects.DataClasses.StructuralObject.SetValidValue(value, false);
                 ReportPropertyChanged("settingValue");
                 OnsettingValueChanged();
             }

@@ -78,7 +78,7 @@ namespace SELNERIO.ZWave.BusinessObjects
                         // run for it.
                         return;
                     }
-                    catch (System.Data.EntityException exception)
+                    catch (System.Data.Entity.Core.EntityException exception)
                     {
                         Logger.writeLog("Unable to open the database. Please make sure you run this program as an administrator. The error message will follow and program will terminate.");
                         Logger.writeLog(exception.Message);
@@ -160,7 +160,7 @@ namespace SELNERIO.ZWave.BusinessObjects
                             setDbVersion(version);
                         }
                     }
-                    catch (System.Data.EntityException exception)
+                    catch (System.Data.Entity.Core.EntityException exception)
                     {
                         Logger.writeLog("Unable to open the database. Please make sure you run this program as an administrator. The error message will follow and program will terminate.");
                         Logger.writeLog(exception.Message);

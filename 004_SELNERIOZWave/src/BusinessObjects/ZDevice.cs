@@ -10,6 +10,7 @@ using SELNERIO.ZWave.Controller;
 using SELNERIO.ZWave.Data;
 using SELNERIO.Common;
 using SELNERIO.ZWave.Controller.Controllers;
+using ZWaveDevice = SELNERIO.ZWave.Data.ZWaveDevice;
 
 namespace SELNERIO.ZWave.BusinessObjects
 {
@@ -447,6 +448,47 @@ namespace SELNERIO.ZWave.BusinessObjects
                     z.SaveChanges();
                 }
             }
+        }
+
+        /// <summary>
+        /// Builds a ZDevice per row; the type is the overridden one when set, and an unknown type
+        /// name gives the enum's default. A quick list leaves out the room and the presets, which
+        /// cost a query per device.
+        /// </summary>
+        private static List<ZDevice> toZDeviceList(IQueryable<ZWaveDevice> data, zwaveEntities context, bool quickList)
+        {
+            List<ZDevice> list = new List<ZDevice>();
+            foreach (ZWaveDevice d in data.ToList())
+            {
+                DeviceType deviceType;
+                Enum.TryParse<DeviceType>(d.deviceTypeOverridden ?? d.deviceType, out deviceType);
+                ZDevice device = new ZDevice()
+                {
+                    nodeId = d.nodeId,
+                    name = d.deviceName,
+                    deviceType = deviceType,
+                    displayOrder = d.displayOrder ?? 0,
+                    autoToggleOff = d.autoToggleOff,
+                    toggleOffSeconds = d.autoToggleSeconds,
+                    disablePolling = d.disablePolling,
+                    nextEventTime = d.nextEventTime,
+                    nextEventPowerOn = d.nextEventPoweredOn,
+                    nextEventPowerLevel = d.nextEventPowerLevel
+                };
+                if (!quickList)
+                {
+                    Guid deviceId = d.deviceId;
+                    device.roomId = context.RoomDevices.Where(r => r.deviceId == deviceId).Select(r => (Guid?)r.roomId).FirstOrDefault();
+                    device.levelPresets = context.DevicePresets.Where(p => p.deviceId == deviceId).Select(p => new LevelPreset()
+                    {
+                        phoneId = p.phoneId,
+                        level = p.level,
+                        presetLocation = p.presetLocation
+                    }).ToList();
+                }
+                list.Add(device);
+            }
+            return list;
         }
 
         public override string ToString()
