@@ -208,8 +208,9 @@ namespace Pridevex.ZWave.SerialPortFrame
                 retVal |= (byte)Z_WaveStatusCodes.WAVE_WRITE;
 
                 // Without an ack the frame is sent up to 3 times: once at the start, again after
-                // 1000 ms, and again after a further 2000 ms. No wait follows the third send.
-                if (!ackSignal.WaitOne(ACK_TIME1))
+                // 1000 ms, and again after a further 2000 ms. No wait follows the third send. The
+                // remote serial API has no acknowledge, so its frames are sent once.
+                if (!IsRemoteSerialApi && !ackSignal.WaitOne(ACK_TIME1))
                 {
                     retVal |= (byte)Z_WaveStatusCodes.WAVE_RETRIES;
                     AddLogPacket(frame, true, null);
@@ -258,7 +259,7 @@ namespace Pridevex.ZWave.SerialPortFrame
 
         private void AddLogPacket(IDataFrame frame, bool isPut, string comment)
         {
-            mLogDataSource.Invoke(new LogPacket(frame.GetPayload(), isPut, frame.Type == FrameTypes.REQUEST, Tools.CurrentDateTime, frame.Command, typeof(CommandTypes)));
+            mLogDataSource.Invoke(new LogPacket(frame.GetPayload(), isPut, frame.Type == FrameTypes.Request, Tools.CurrentDateTime, frame.Command, typeof(CommandTypes)));
         }
         
 
@@ -375,7 +376,7 @@ namespace Pridevex.ZWave.SerialPortFrame
                     break;
                 case FrameReceiveState.FRS_TYPE:
                     mCurrentDataFrame.Type = (FrameTypes)buffer;
-                    if ((mCurrentDataFrame.Type == FrameTypes.REQUEST) || (mCurrentDataFrame.Type == FrameTypes.RESPONSE))
+                    if ((mCurrentDataFrame.Type == FrameTypes.Request) || (mCurrentDataFrame.Type == FrameTypes.Response))
                     {
                         mParserState = FrameReceiveState.FRS_COMMAND;
                     }

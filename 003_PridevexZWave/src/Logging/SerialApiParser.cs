@@ -990,11 +990,11 @@ namespace Pridevex.ZWave.Logging
                 HeaderTypes value = (HeaderTypes)applicationByte;
                 switch (value)
                 {
-                    case HeaderTypes.Acknowledge:
+                    case HeaderTypes.ACK:
                         return "06-Ack";
-                    case HeaderTypes.NotAcknowledged:
+                    case HeaderTypes.NAK:
                         return "15-Nak";
-                    case HeaderTypes.Can:
+                    case HeaderTypes.CAN:
                         return "18-Can";
                     default:
                         return value.ToString();
