@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Globalization;
 using System.Windows.Markup;
-using SELNERIO.ZWave.BusinessObjects.Schema;
 
 using SELNERIO.ZWave.BusinessObjects;
 using SELNERIO.Common;

@@ -143,7 +143,7 @@ namespace SELNERIO.InControl.Gui
             int comPort = 1;
             if (int.TryParse(txtComPort.Text, out comPort))
             {
-                DBSettings.usbStickType = UsbStickType.COM;
+                DBSettings.usbStickType = UsbStickType.Serial;
                 DBSettings.openZWaveComPort = comPort;
             }
 
@@ -183,7 +183,7 @@ namespace SELNERIO.InControl.Gui
                     if (detectedPort > 0)
                     {
                         Logger.writeLog("ControllerGuide: detected port");
-                        DBSettings.usbStickType = UsbStickType.COM;
+                        DBSettings.usbStickType = UsbStickType.Serial;
                         DBSettings.openZWaveComPort = detectedPort;
                         DBSettings.usePridevexZWave = true;
 
@@ -267,7 +267,7 @@ namespace SELNERIO.InControl.Gui
                                 // 2; for example, count 3 probes COM1 and count 22 probes COM20.
                                 int newPort = (count - 2);
                                 showZWaveControllerStatusMessage(String.Format("Looking for a USB stick on COM port {0}...", newPort));
-                                DBSettings.usbStickType = UsbStickType.COM;
+                                DBSettings.usbStickType = UsbStickType.Serial;
                                 DBSettings.openZWaveComPort = newPort;
                             }
                         }

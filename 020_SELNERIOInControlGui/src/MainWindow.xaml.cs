@@ -87,7 +87,7 @@ namespace SELNERIO.InControl.Gui
 
 		private void btnNewScene_Click(object sender, RoutedEventArgs e)
 		{
-			EditScene winNewScene = new EditScene();
+			EditScene winNewScene = new EditScene(null);
 			winNewScene.Owner = this;
 			winNewScene.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
@@ -298,7 +298,7 @@ namespace SELNERIO.InControl.Gui
 
 		private void mnuTransfer_click(object sender, RoutedEventArgs e)
 		{
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				try
 				{
@@ -329,7 +329,7 @@ namespace SELNERIO.InControl.Gui
 
 		private void mnuAddDevice_Click(object sender, RoutedEventArgs e)
 		{
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				try
 				{
@@ -355,7 +355,7 @@ namespace SELNERIO.InControl.Gui
 			}
 			else
 			{
-				new ZWaveCommands(ZWaveControllerCommandType.Add)
+				new ZWaveCommands(ZWaveControllerCommandType.StartAddDevice)
 				{
 					Owner = this,
 					WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -364,7 +364,7 @@ namespace SELNERIO.InControl.Gui
 		}
 		private void mnuAddNWDevice_Click(object sender, RoutedEventArgs e)
 		{
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				try
 				{
@@ -390,7 +390,7 @@ namespace SELNERIO.InControl.Gui
 			}
 			else
 			{
-				new ZWaveCommands(ZWaveControllerCommandType.Add)
+				new ZWaveCommands(ZWaveControllerCommandType.StartAddDevice)
 				{
 					Owner = this,
 					WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -399,7 +399,7 @@ namespace SELNERIO.InControl.Gui
 		}
 		private void mnuHealNetwork_Click(object s, RoutedEventArgs e)
 		{
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				if (MessageBox.Show("Do you want to heal your network? This process could take a long time depending on the size of your network.", "Heal Network", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 				{
@@ -432,7 +432,7 @@ namespace SELNERIO.InControl.Gui
 
 		private void mnuRemoveDevice_Click(object sender, RoutedEventArgs e)
 		{
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				try
 				{
@@ -457,7 +457,7 @@ namespace SELNERIO.InControl.Gui
 			}
 			else
 			{
-				new ZWaveCommands(ZWaveControllerCommandType.Remove)
+				new ZWaveCommands(ZWaveControllerCommandType.StartRemoveDevice)
 				{
 					Owner = this,
 					WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -476,7 +476,7 @@ namespace SELNERIO.InControl.Gui
 		}
 		private void resetZwaveUsbStick()
 		{
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				try
 				{
@@ -501,7 +501,7 @@ namespace SELNERIO.InControl.Gui
 			}
 			else
 			{
-				new ZWaveCommands(ZWaveControllerCommandType.Reset)
+				new ZWaveCommands(ZWaveControllerCommandType.StartResetController)
 				{
 					Owner = this,
 					WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -511,7 +511,7 @@ namespace SELNERIO.InControl.Gui
 		}
 		private void mnuSendNetworkUpdates_Click(object sender, RoutedEventArgs e)
 		{
-			new ZWaveCommands(ZWaveControllerCommandType.Replace)
+			new ZWaveCommands(ZWaveControllerCommandType.StartSendNetwork)
 			{
 				Owner = this,
 				WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -522,7 +522,7 @@ namespace SELNERIO.InControl.Gui
 		private void mnuReceiveNetworkUpdates_Click(object sender, RoutedEventArgs e)
 		{
 
-			if (DBSettings.usbStickType == UsbStickType.ZWaveController)
+			if (DBSettings.usbStickType == UsbStickType.Serial)
 			{
 				try
 				{
@@ -537,7 +537,7 @@ namespace SELNERIO.InControl.Gui
 			}
 			else
 			{
-				new ZWaveCommands(ZWaveControllerCommandType.SmartStart)
+				new ZWaveCommands(ZWaveControllerCommandType.StartReceiveNetwork)
 				{
 					Owner = this,
 					WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -813,7 +813,7 @@ namespace SELNERIO.InControl.Gui
 
 			try
 			{
-				if (lic != null && lic.productType != ProductLicenseType.ControllerNoInstall)
+				if (lic != null && lic.productType != LicenseType.ControllerNoInstall)
 				{
 					if (lic.orderGuid == default(Guid))
 					{

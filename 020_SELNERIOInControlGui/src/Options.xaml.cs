@@ -8,7 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using SELNERIO.Common;
 using SELNERIO.InControl.Gui.HaProxy;
-using HASocketController;
+using SELNERIO.HA.DeviceController.Common;
 using System.Net.Mail;
 using SELNERIO.InControl.Gui.Scenes;
 using System.ComponentModel;
@@ -63,8 +63,8 @@ namespace SELNERIO.InControl.Gui
         /// </summary>
         public string selectedLocalIp
         {
-            get { return DBSettings.getSetting(SettingType.serverBindIp); }
-            set { DBSettings.setSetting(SettingType.serverBindIp, value); }
+            get { return DBSettings.getSetting(SettingType.ServerBindAddress); }
+            set { DBSettings.setSetting(SettingType.ServerBindAddress, value); }
         }
 
         /// <summary>
@@ -316,10 +316,10 @@ namespace SELNERIO.InControl.Gui
         /// </summary>
         public bool isZWaveCom
         {
-            get { return DBSettings.usbStickType == UsbStickType.zwaveCom; }
+            get { return DBSettings.usbStickType == UsbStickType.Serial; }
             set
             {
-                DBSettings.usbStickType = UsbStickType.zwaveCom;
+                DBSettings.usbStickType = UsbStickType.Serial;
                 DBSettings.usePridevexZWave = true;
                 onPropertyChanged("isZWaveCom");
                 onPropertyChanged("isZWaveThinkStick");
@@ -333,10 +333,10 @@ namespace SELNERIO.InControl.Gui
         /// </summary>
         public bool isZWaveThinkStick
         {
-            get { return DBSettings.usbStickType == UsbStickType.zwaveThinkStick; }
+            get { return DBSettings.usbStickType == UsbStickType.ControlThink; }
             set
             {
-                DBSettings.usbStickType = UsbStickType.zwaveThinkStick;
+                DBSettings.usbStickType = UsbStickType.ControlThink;
                 DBSettings.usePridevexZWave = false;
                 onPropertyChanged("isZWaveCom");
                 onPropertyChanged("isZWaveThinkStick");
@@ -351,10 +351,10 @@ namespace SELNERIO.InControl.Gui
         /// </summary>
         public bool isZWaveGateway
         {
-            get { return DBSettings.usbStickType == UsbStickType.zwaveGateway; }
+            get { return DBSettings.usbStickType == UsbStickType.OpenZwaveHttpGateway; }
             set
             {
-                DBSettings.usbStickType = UsbStickType.zwaveGateway;
+                DBSettings.usbStickType = UsbStickType.OpenZwaveHttpGateway;
                 onPropertyChanged("isZWaveCom");
                 onPropertyChanged("isZWaveThinkStick");
                 onPropertyChanged("isZWaveGateway");

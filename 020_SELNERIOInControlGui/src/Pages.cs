@@ -1,5 +1,7 @@
 namespace SELNERIO.InControl.Gui
 {
+    public partial class Setup
+    {
     /// <summary>
     /// Wizard pages; the declared order need not match the order shown.
     /// </summary>
@@ -12,5 +14,6 @@ namespace SELNERIO.InControl.Gui
         Finish,
         FunctionChoices,
         Welcome
+    }
     }
 }

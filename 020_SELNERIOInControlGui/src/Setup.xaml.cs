@@ -16,7 +16,7 @@ using SELNERIO.HA.DeviceController.Common;
 
 namespace SELNERIO.InControl.Gui
 {
-	public partial class Setup : System.Windows.Window, System.Windows.Markup.IComponentConnector
+	public partial class Setup : System.Windows.Window
 	{
 		/// <summary>
 		/// Drives which canvas initStep shows; every transition goes through setNextPage,
@@ -35,68 +35,6 @@ namespace SELNERIO.InControl.Gui
 		/// without success.
 		/// </summary>
 		private bool tryAutoDetect;
-
-		internal System.Windows.Controls.Label lblTitle;
-
-		internal System.Windows.Controls.Canvas pageWelcome;
-
-		internal System.Windows.Controls.TextBlock lblWelcomeMessage;
-
-		internal System.Windows.Controls.Button btnSetupWizard;
-
-		internal System.Windows.Controls.Button btnExtraFunctions;
-
-		internal System.Windows.Controls.Canvas page1;
-
-		internal System.Windows.Controls.RadioButton rdoControlThink;
-
-		internal System.Windows.Controls.RadioButton rdoOtherUsbStick;
-
-		internal System.Windows.Controls.TextBlock textBlock1;
-
-		internal System.Windows.Controls.Canvas page1_com;
-
-		internal System.Windows.Controls.TextBox txtComPort;
-
-		internal System.Windows.Controls.Button btnAutoDetectCom;
-
-		internal System.Windows.Controls.Canvas pageUsbTest;
-
-		internal System.Windows.Controls.TextBlock lblUsbTestResult;
-
-		internal System.Windows.Controls.ProgressBar pbStickTest;
-
-		internal System.Windows.Controls.Button btnRetryTest;
-
-		internal System.Windows.Controls.Canvas pageComAutoDetect;
-
-		internal System.Windows.Controls.TextBlock lblAutoDetectStatus;
-
-		internal System.Windows.Controls.ProgressBar pbAutoDetect;
-
-		internal System.Windows.Controls.Canvas pageDeviceScan;
-
-		internal System.Windows.Controls.TextBlock lblDeviceScan;
-
-		internal System.Windows.Controls.ProgressBar pbScanDevices;
-
-		internal System.Windows.Controls.TextBlock lblDeviceScanCount;
-
-		internal System.Windows.Controls.Canvas pageFunctionChoices;
-
-		internal System.Windows.Controls.Button btnLaunchInControl;
-
-		internal System.Windows.Controls.Button btnAddDevices;
-
-		internal System.Windows.Controls.Button btnRemoveDevice;
-
-		internal System.Windows.Controls.Button btnScanDevice;
-
-		internal System.Windows.Controls.Button btnBack;
-
-		internal System.Windows.Controls.Button btnNext;
-
-		private bool _contentLoaded;
 
 		public Setup()
 		{
@@ -125,8 +63,8 @@ namespace SELNERIO.InControl.Gui
 				{
 					// The radio buttons and COM port are restored only when a stick was confirmed
 					// before; otherwise the XAML defaults stay.
-					this.rdoControlThink.IsChecked = new bool?(DBSettings.usbStickType == UsbStickType.Built_In_UsbStick);
-					this.rdoOtherUsbStick.IsChecked = new bool?(DBSettings.usbStickType == UsbStickType.COM_Port_Device);
+					this.rdoControlThink.IsChecked = new bool?(DBSettings.usbStickType == UsbStickType.ControlThink);
+					this.rdoOtherUsbStick.IsChecked = new bool?(DBSettings.usbStickType == UsbStickType.Serial);
 					this.txtComPort.Text = DBSettings.openZWaveComPort.ToString();
 				}
 			}
@@ -239,16 +177,16 @@ namespace SELNERIO.InControl.Gui
 						this.lblUsbTestResult.Text = "Success! Your USB Stick has been found and is ready to use with InControl.";
 						// Overwritten by the port check below; the final stick type depends only
 						// on port.
-						DBSettings.usbStickType = UsbStickType.Built_In_UsbStick;
+						DBSettings.usbStickType = UsbStickType.ControlThink;
 						DBSettings.usbStickConfirmedFound = true;
 						if (port > 0)
 						{
-							DBSettings.usbStickType = UsbStickType.COM_Port_Device;
+							DBSettings.usbStickType = UsbStickType.Serial;
 							DBSettings.openZWaveComPort = port;
 						}
 						else
 						{
-							DBSettings.usbStickType = UsbStickType.Built_In_UsbStick;
+							DBSettings.usbStickType = UsbStickType.ControlThink;
 							DBSettings.openZWaveComPort = 0;
 						}
 					}
@@ -561,134 +499,6 @@ namespace SELNERIO.InControl.Gui
 		{
 			this.setPriorPage();
 			this.initStep();
-		}
-
-		[System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			System.Uri resourceLocater = new System.Uri("/SELNERIO.InControl.Gui;component/setup.xaml", System.UriKind.Relative);
-			System.Windows.Application.LoadComponent(this, resourceLocater);
-		}
-
-		[System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0"), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((SELNERIO.InControl.Gui.Setup)target).Loaded += new System.Windows.RoutedEventHandler(this.Window_Loaded);
-				return;
-			case 2:
-				this.lblTitle = (System.Windows.Controls.Label)target;
-				return;
-			case 3:
-				this.pageWelcome = (System.Windows.Controls.Canvas)target;
-				return;
-			case 4:
-				this.lblWelcomeMessage = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 5:
-				this.btnSetupWizard = (System.Windows.Controls.Button)target;
-				this.btnSetupWizard.Click += new System.Windows.RoutedEventHandler(this.btnSetupWizard_Click);
-				return;
-			case 6:
-				this.btnExtraFunctions = (System.Windows.Controls.Button)target;
-				this.btnExtraFunctions.Click += new System.Windows.RoutedEventHandler(this.btnExtraFunctions_Click);
-				return;
-			case 7:
-				this.page1 = (System.Windows.Controls.Canvas)target;
-				return;
-			case 8:
-				this.rdoControlThink = (System.Windows.Controls.RadioButton)target;
-				return;
-			case 9:
-				this.rdoOtherUsbStick = (System.Windows.Controls.RadioButton)target;
-				return;
-			case 10:
-				this.textBlock1 = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 11:
-				this.page1_com = (System.Windows.Controls.Canvas)target;
-				return;
-			case 12:
-				this.txtComPort = (System.Windows.Controls.TextBox)target;
-				return;
-			case 13:
-				((System.Windows.Documents.Hyperlink)target).Click += new System.Windows.RoutedEventHandler(this.deviceManager_Click);
-				return;
-			case 14:
-				this.btnAutoDetectCom = (System.Windows.Controls.Button)target;
-				this.btnAutoDetectCom.Click += new System.Windows.RoutedEventHandler(this.btnAutoDetectComClick);
-				return;
-			case 15:
-				this.pageUsbTest = (System.Windows.Controls.Canvas)target;
-				return;
-			case 16:
-				this.lblUsbTestResult = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 17:
-				this.pbStickTest = (System.Windows.Controls.ProgressBar)target;
-				return;
-			case 18:
-				this.btnRetryTest = (System.Windows.Controls.Button)target;
-				this.btnRetryTest.Click += new System.Windows.RoutedEventHandler(this.Button_Click);
-				return;
-			case 19:
-				this.pageComAutoDetect = (System.Windows.Controls.Canvas)target;
-				return;
-			case 20:
-				this.lblAutoDetectStatus = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 21:
-				this.pbAutoDetect = (System.Windows.Controls.ProgressBar)target;
-				return;
-			case 22:
-				this.pageDeviceScan = (System.Windows.Controls.Canvas)target;
-				return;
-			case 23:
-				this.lblDeviceScan = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 24:
-				this.pbScanDevices = (System.Windows.Controls.ProgressBar)target;
-				return;
-			case 25:
-				this.lblDeviceScanCount = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 26:
-				this.pageFunctionChoices = (System.Windows.Controls.Canvas)target;
-				return;
-			case 27:
-				this.btnLaunchInControl = (System.Windows.Controls.Button)target;
-				this.btnLaunchInControl.Click += new System.Windows.RoutedEventHandler(this.btnLaunchInControl_Click);
-				return;
-			case 28:
-				this.btnAddDevices = (System.Windows.Controls.Button)target;
-				this.btnAddDevices.Click += new System.Windows.RoutedEventHandler(this.btnAddDevices_Click);
-				return;
-			case 29:
-				this.btnRemoveDevice = (System.Windows.Controls.Button)target;
-				this.btnRemoveDevice.Click += new System.Windows.RoutedEventHandler(this.btnRemoveDevice_Click);
-				return;
-			case 30:
-				this.btnScanDevice = (System.Windows.Controls.Button)target;
-				this.btnScanDevice.Click += new System.Windows.RoutedEventHandler(this.btScanDevices_click);
-				return;
-			case 31:
-				this.btnBack = (System.Windows.Controls.Button)target;
-				this.btnBack.Click += new System.Windows.RoutedEventHandler(this.btnBack_Click);
-				return;
-			case 32:
-				this.btnNext = (System.Windows.Controls.Button)target;
-				this.btnNext.Click += new System.Windows.RoutedEventHandler(this.btnNext_Click);
-				return;
-			}
-			// Any unknown connection id is treated as the end of wiring.
-			this._contentLoaded = true;
 		}
 	}
 }

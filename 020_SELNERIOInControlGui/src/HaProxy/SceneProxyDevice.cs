@@ -1,5 +1,4 @@
 using SELNERIO.Common;
-using SELNERIO.InControl.Gui.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -60,7 +59,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
             get
             {
                 // Node and camera steps show a placeholder until proxyDevice is assigned.
-                if (commandType == SceneCommandType.Node)
+                if (commandType == SceneCommandType.Device)
                 {
                     return proxyDevice != null ? proxyDevice.deviceName : "Please Wait...";
                 }
@@ -120,7 +119,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
             {
                 firstAction.endValue = value;
 
-                if (commandType == SceneCommandType.Node)
+                if (commandType == SceneCommandType.Device)
                 {
                     WebServiceProxy.saveSceneDevice(sceneId, sceneDeviceId, proxyDevice.haDevice.deviceId, commandOrder, value, uri, metaData);
                 }
@@ -663,16 +662,16 @@ namespace SELNERIO.InControl.Gui.HaProxy
             {
                 if (commandValues != null)
                 {
-                    if (commandValues.ContainsKey(SELNERIO.Common.SendEmailCommandData.EmailAddress.ToString()))
+                    if (commandValues.ContainsKey(SELNERIO.Common.SendEmailCommandData.ToEmail.ToString()))
                     {
-                        return commandValues[SELNERIO.Common.SendEmailCommandData.EmailAddress.ToString()] as String;
+                        return commandValues[SELNERIO.Common.SendEmailCommandData.ToEmail.ToString()] as String;
                     }
                 }
                 return "";
             }
             set
             {
-                commandValues[SELNERIO.Common.SendEmailCommandData.EmailAddress.ToString()] = value;
+                commandValues[SELNERIO.Common.SendEmailCommandData.ToEmail.ToString()] = value;
             }
         }
 
@@ -683,16 +682,16 @@ namespace SELNERIO.InControl.Gui.HaProxy
             {
                 if (commandValues != null)
                 {
-                    if (commandValues.ContainsKey(SELNERIO.Common.HttpCommandData.ServerUrl.ToString()))
+                    if (commandValues.ContainsKey(SELNERIO.Common.HttpCommandData.Url.ToString()))
                     {
-                        return commandValues[SELNERIO.Common.HttpCommandData.ServerUrl.ToString()] as String;
+                        return commandValues[SELNERIO.Common.HttpCommandData.Url.ToString()] as String;
                     }
                 }
                 return "";
             }
             set
             {
-                commandValues[SELNERIO.Common.HttpCommandData.ServerUrl.ToString()] = value;
+                commandValues[SELNERIO.Common.HttpCommandData.Url.ToString()] = value;
             }
         }
 

@@ -32,7 +32,7 @@ namespace SELNERIO.InControl.Gui.Main
             SELNERIO.ZWave.BusinessObjects.DBSettings.cloudUserName = userName;
             try
             {
-                if (!SELNERIO.InControl.Gui.Main.PhoneHome.authenticateCloudLogin(SELNERIO.ZWave.BusinessObjects.DBSettings.cloudUserName, SELNERIO.ZWave.BusinessObjects.DBSettings.cloudPassword))
+                if (!SELNERIO.InControl.Gui.PhoneHome.authenticateCloudLogin(SELNERIO.ZWave.BusinessObjects.DBSettings.cloudUserName, SELNERIO.ZWave.BusinessObjects.DBSettings.cloudPassword))
                 {
                     MessageBox.Show("Your username or password is incorrect. ", "Invalid homecloud.example Account", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return;

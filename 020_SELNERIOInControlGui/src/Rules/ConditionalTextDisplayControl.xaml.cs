@@ -78,7 +78,7 @@ namespace SELNERIO.InControl.Gui.Rules
                         // For device fields the stored value is a device id. It is shown by name
                         // only when it parses as a Guid and the proxy returns a device; otherwise
                         // the raw text stays.
-                        if (conditionText.getFieldForKey(key).editType == RuleConditionTextEditType.DeviceSelect)
+                        if (conditionText.getFieldForKey(key).editType == RuleConditionTextEditType.DeviceSelection)
                             if (Guid.TryParse(l.Text, out newDeviceId))
                             {
                                 HaProxyDevice de = HaProxy.WebServiceProxy.getHaServiceProxy().getDevice(newDeviceId);

@@ -41,11 +41,11 @@ namespace SELNERIO.InControl.Gui.Rules
             var textData = conditionText.getFieldForKey(dataKey);
             switch (textData.editType)
             {
-                case RuleConditionTextEditType.DropdownSelect:
+                case RuleConditionTextEditType.SelectList:
                     break;
-                case RuleConditionTextEditType.TimeSelect:
+                case RuleConditionTextEditType.FreeFormTimeSelectionWithSunsetSunrise:
                     break;
-                case RuleConditionTextEditType.DeviceSelect:
+                case RuleConditionTextEditType.DeviceSelection:
                     Guid deviceId;
                     // If the stored value is not a Guid, deviceId is Guid.Empty and the selection
                     // dialog opens with no current device.
@@ -59,7 +59,7 @@ namespace SELNERIO.InControl.Gui.Rules
                     if (D.ShowDialog()==true)
                         textData.replaceValue = D.selectedDeviceId.ToString();
                     break;
-                case RuleConditionTextEditType.IntegerValue:
+                case RuleConditionTextEditType.PositiveIntegerSelection:
                     break;
                 default:
                     break;

@@ -25,7 +25,7 @@ namespace SELNERIO.InControl.Gui.Rules
         {
             // Editions where deviceAssociations is 0 cannot edit conditions. The window closes on
             // either answer, so loadRuleConditions is never reached for them.
-            LicenseKey lic = License.readKey();
+            License lic = License.readKey();
             if (lic.deviceAssociations==0) // basic does not support this
             {
                 if (MessageBox.Show("This feature is only available in InControl Standard and Pro editions. Would you like to see upgrade information?", "Not Supported", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
@@ -107,11 +107,11 @@ namespace SELNERIO.InControl.Gui.Rules
         {
             // The clicked condition is found from the mouse position over the list, because the
             // event carries only the display control and its ConditionText.
-            RuleConditionDto selCon = lstConditions.getObjectAtPoint<ListBoxItem>(e.GetPosition(this)) as RuleConditionDto;
+            RuleConditionDto selCon = lstConditions.getObjectAtPoint<ListBoxItem>(e.GetPosition(lstConditions)) as RuleConditionDto;
             var textData = conditionText.getFieldForKey(dataKey);
             switch (textData.editType)
             {
-                case RuleConditionTextEditType.DeviceSelect:
+                case RuleConditionTextEditType.DeviceSelection:
                     Guid currentDataDevice;
                     // If the stored value is not a Guid, the dialog starts with Guid.Empty.
                     Guid.TryParse(textData.replaceValue, out currentDataDevice);
@@ -126,7 +126,7 @@ namespace SELNERIO.InControl.Gui.Rules
                         selCon.setData(dataKey, D.selectedDeviceId.ToString());
                     }                    
                     break;
-                case RuleConditionTextEditType.TimeSelect:
+                case RuleConditionTextEditType.FreeFormTimeSelectionWithSunsetSunrise:
                     var T = new TimeEntry(textData.replaceValue);
                     T.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     T.ShowInTaskbar = false;
@@ -158,7 +158,7 @@ namespace SELNERIO.InControl.Gui.Rules
                         selCon.setData(dataKey, dispTime);
                     }
                     break;
-                case RuleConditionTextEditType.IntegerValue:
+                case RuleConditionTextEditType.PositiveIntegerSelection:
                     int iVal = 0;
                     // If the stored value does not parse, the entry dialog starts at 0.
                     int.TryParse(textData.replaceValue, out iVal);
@@ -173,7 +173,7 @@ namespace SELNERIO.InControl.Gui.Rules
                         selCon.setData(dataKey, I.numericValue.ToString());
                     }
                     break;
-                case RuleConditionTextEditType.DropdownSelect:
+                case RuleConditionTextEditType.SelectList:
                     var ddS = new DropDownSelection(textData.editSelectionValues, textData.replaceValue);
                     ddS.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     ddS.ShowInTaskbar = false;

@@ -120,7 +120,7 @@ namespace SELNERIO.InControl.Gui.Rules
         {
             // Days are stored as a comma-separated list of numbers in the Day entry; e.g. "1,3,5"
             // makes days 1, 3 and 5 checked and all others unchecked.
-            RuleUserDataDTO ruleTemplate = getRuleType(RuleTriggerDataTemplateType.Day);
+            RuleUserDataDTO ruleTemplate = getRuleType(RuleTriggerDataTemplateType.DayOfWeek);
             // With no Day entry or a null value, every day reads as unchecked.
             return
                 ruleTemplate != null &&
@@ -136,7 +136,7 @@ namespace SELNERIO.InControl.Gui.Rules
         {
                 // Without a Day entry in the DataContext the change is dropped and nothing is
                 // stored.
-                RuleUserDataDTO ruleTemplate = getRuleType(RuleTriggerDataTemplateType.Day);
+                RuleUserDataDTO ruleTemplate = getRuleType(RuleTriggerDataTemplateType.DayOfWeek);
                 if (ruleTemplate != null)
                 {
                     // Splitting an empty string gives one empty item, so clearing every day leaves
@@ -213,7 +213,7 @@ namespace SELNERIO.InControl.Gui.Rules
                 {
                     // Only the first NodeList entry is updated, the same one selectedNodes reads
                     // from.
-                    if (data.triggerTypeDataTemplateId == (int)RuleTriggerDataTemplateType.NodeList)
+                    if (data.triggerTypeDataTemplateId == (int)RuleTriggerDataTemplateType.NodeIdList)
                     {
                         dataTemplate = data;
                         break;
@@ -251,7 +251,7 @@ namespace SELNERIO.InControl.Gui.Rules
                         string nodeList = "";
                         foreach (var userData in userDataCollection)
                         {
-                            if (userData.triggerTypeDataTemplateId == (int) RuleTriggerDataTemplateType.NodeList)
+                            if (userData.triggerTypeDataTemplateId == (int) RuleTriggerDataTemplateType.NodeIdList)
                             {
                                 nodeList = userData.dataValue;
                                 break;

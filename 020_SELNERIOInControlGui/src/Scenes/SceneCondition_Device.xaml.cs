@@ -108,7 +108,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                 // empty op is shown as "=".
                 ruleCondition = new RuleConditionDto()
                 {
-                    conditionType = RuleConditionTypes.DeviceLevel,
+                    conditionType = RuleConditionTypes.StateOfDevice,
                     data1 = this.deviceId == Guid.Empty ? "a device" : this.deviceId.ToString(),
                     data2 = op == "" ? "=" : op,
                     data3 = deviceTargetLevel.ToString(),
@@ -120,7 +120,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                 // (data5).
                 ruleCondition = new RuleConditionDto()
                 {
-                    conditionType = RuleConditionTypes.DeviceLevelForTime,
+                    conditionType = RuleConditionTypes.TimeAtState,
                     data1 = this.deviceId == Guid.Empty ? "a device" : this.deviceId.ToString(),
                     data2 = op == "" ? "=" : op,
                     data3 = deviceTargetLevel.ToString(),
@@ -233,7 +233,7 @@ namespace SELNERIO.InControl.Gui.Scenes
 
             switch (fld.editType)
             {
-                case RuleConditionTextEditType.select_device:
+                case RuleConditionTextEditType.DeviceSelection:
                     Guid sourceId;
                     // An unparseable current value leaves sourceId as Guid.Empty.
                     Guid.TryParse(fld.replaceValue, out sourceId);
@@ -250,7 +250,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                         ruleCondition.setData(dataKey, ((SELNERIO.InControl.Gui.Rules.ConditionEdits.DeviceSelection)wnd).selectedDeviceId.ToString());
                     }
                     break;
-                case RuleConditionTextEditType.select_time:
+                case RuleConditionTextEditType.FreeFormTimeSelectionWithSunsetSunrise:
                     wnd = new ConditionEdits.TimeEntry(fld.replaceValue);
                     wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     wnd.ShowInTaskbar = false;
@@ -275,7 +275,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                         ruleCondition.setData(dataKey, x);
                     }
                     break;
-                case RuleConditionTextEditType.enter_integer:
+                case RuleConditionTextEditType.PositiveIntegerSelection:
 
                     // A non-numeric current value starts the editor at 0.
                     int val = 0; Int32.TryParse(fld.replaceValue, out val);
@@ -292,7 +292,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                         ruleCondition.setData(dataKey, ((ConditionEdits.IntegerEntry)wnd).numericValue.ToString());
                     }
                     break;
-                case RuleConditionTextEditType.select_value:
+                case RuleConditionTextEditType.SelectList:
                     wnd = new ConditionEdits.DropDownSelection(fld.editSelectionValues, fld.replaceValue);
                     wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     wnd.ShowInTaskbar = false;

@@ -93,7 +93,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                 if (device != null)
                 {
                     string url = "";
-                    String wshost = DBSettings.getSetting(SettingType.WEBSERVICES_HOST);
+                    String wshost = DBSettings.getSetting(SettingType.ServerBindAddress);
                     if (!String.IsNullOrEmpty(wshost))
                         url = String.Format("http://{0}:{1}/zwave/file/{2}", wshost, Settings.wcfPort, fileName);
                     else
