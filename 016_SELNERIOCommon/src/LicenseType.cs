@@ -10,6 +10,8 @@ namespace SELNERIO.Common
         Lite = 2,
         iPhoneFree = 3,
         RPiMCLog = 4,
-        ControllerNoInstall = 5
+        ControllerNoInstall = 5,
+        InControl = 6,
+        InControlPPUBypass = 7
     }
 }

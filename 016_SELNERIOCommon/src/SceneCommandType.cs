@@ -15,6 +15,7 @@ namespace SELNERIO.Common
         toggle = PowerToggle,
         httpcommand = HttpCommand,
         notificationCommand = NotificationCommand,
-        sendEmailCommand = SendEmailCommand
+        sendEmailCommand = SendEmailCommand,
+        IpCamrea = 7
     }
 }

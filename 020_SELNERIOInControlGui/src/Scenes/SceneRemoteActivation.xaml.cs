@@ -40,8 +40,8 @@ namespace SELNERIO.InControl.Gui.Scenes
             // notice and a hidden spinner, and no proxy is created.
             switch (lic.productType)
             {
-                case NopProductTypes.InControl:
-                case NopProductTypes.InControlPPUBypass:
+                case LicenseType.InControl:
+                case LicenseType.InControlPPUBypass:
                     proxy = WebServiceProxy.getHaServiceProxy();
                     proxy.onSceneActivationButtonPressed += proxy_onSceneActivationButtonPressed;
                     break;
