@@ -24,5 +24,11 @@ namespace Pridevex.ZWave
         {
             return new SerialController();
         }
+
+        /// <summary>
+        /// Whether the command class store is kept in the host's memory rather than the stick's;
+        /// this core keeps it in the stick's (false).
+        /// </summary>
+        public bool UseExternalCommandClassesStorage { get; set; }
     }
 }

@@ -1,10 +1,7 @@
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Actions;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.Utility;
-using Pridevex.ZWave.Serial.SerialAPI;
 using Pridevex.ZWave.ZWaveXml.Generated;
-using Pridevex.ZWave.CommandClasses;
 using Pridevex.Framework;
 using System.Windows.Forms;
 using Pridevex.ZWave.Enums;

@@ -17,9 +17,9 @@ namespace Pridevex.ZWave.SecurityCustomHAL
     {
         #region Consts
 
-        protected const TransmitOptions TX_OPTIONS = TransmitOptions.TransmitOptionAck |
-                                                     TransmitOptions.TransmitOptionAutoRoute |
-                                                     TransmitOptions.TransmitOptionExplore;
+        protected const TransmitOptions TX_OPTIONS = TransmitOptions.ACK |
+                                                     TransmitOptions.AutoRoute |
+                                                     TransmitOptions.Explore;
         #endregion
 
         #region Members

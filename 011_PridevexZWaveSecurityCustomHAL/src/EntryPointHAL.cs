@@ -1,17 +1,12 @@
 using System;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.SecurityCustomHAL.Tasks;
-using Pridevex.ZWave.TaskInterface;
-using Pridevex.ZWave.CommandClasses;
-using Pridevex.ZWave.Serial.SerialAPI;
 using System.Windows.Forms;
 using Pridevex.Framework;
 using WeifenLuo.WinFormsUI.Docking;
 using Pridevex.ZWave.SecurityCustomHAL.UI;
 using Pridevex.ZWave.SecurityCustomHAL.Properties;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.Serial;
-using Pridevex.ZWave.CommandClassesXmlDescription;
 using Pridevex.ZWave.Actions;
 using Pridevex.ZWave.Application;
 

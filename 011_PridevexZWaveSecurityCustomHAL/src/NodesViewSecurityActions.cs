@@ -221,7 +221,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
         protected override TransmitStatuses SendDataMulti(IController controller, IList<IDeviceInfo> selectedNodes, byte[] data)
         {
-            TransmitStatuses sendStatus = TransmitStatuses.TransmitRouteFailed;
+            TransmitStatuses sendStatus = TransmitStatuses.Fail;
             bool sendFrameWithoutEncapsulation = true;
             foreach (IDeviceInfo x in selectedNodes)
             {

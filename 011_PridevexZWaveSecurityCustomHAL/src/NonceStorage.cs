@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pridevex.Framework;
 using Pridevex.ZWave;
-using Pridevex.ZWave.Layers;
 
 namespace Pridevex.ZWave.SecurityCustomHAL
 {

@@ -1,8 +1,6 @@
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Actions;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.Utility;
-using Pridevex.ZWave.Serial.SerialAPI;
 using Pridevex.ZWave.ZWaveXml.Generated;
 using System.Windows.Forms;
 using Pridevex.Framework;

@@ -11,9 +11,7 @@ using Pridevex.ZWave.SecurityCustomHAL.Properties;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Operations;
 using Pridevex.ZWave.Events;
-using Pridevex.ZWave.ZWaveHAL.Wrappers;
 using Pridevex.ZWave.Actions;
-using Pridevex.ZWave.CommandClasses;
 using Pridevex.ZWave.ZWaveXml.Generated;
 
 namespace Pridevex.ZWave.SecurityCustomHAL
@@ -667,7 +665,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             ActionResult result = CustomLoader.Instance.Execute(getNonce);
 
 
-            if (result.State == ActionStates.Successful)
+            if (result.State == ActionStates.OK)
             {
                 COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT report = (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)result.ResponseData;
                 byte[] dataToSend;
@@ -716,7 +714,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                     request.TimeoutMs = 20000;
                     result = CustomLoader.Instance.Execute(request);
 
-                    if (result.State == ActionStates.Successful)
+                    if (result.State == ActionStates.OK)
                     {
                         COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT report1 = (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)result.ResponseData;
                         // Each frame needs a new internal nonce and the peer's latest external
@@ -746,14 +744,14 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
             // Only an explicit Failed raises the communication failure. The return value below
             // still maps every state other than Successful to NoAck.
-            if (result.State == ActionStates.Failed)
+            if (result.State == ActionStates.ERROR)
             {
                 controller.raiesComFailed(deviceId, GetCmdName(data));
             }
 
             mLogManager.LogMessage(string.Format("[S]{0}: {1:000} - {2}", result.State, deviceId, GetCmdName(data)));
 
-            return result.State == ActionStates.Successful ? TransmitStatuses.Ok : TransmitStatuses.NoAck;
+            return result.State == ActionStates.OK ? TransmitStatuses.CompleteOk : TransmitStatuses.NoAck;
         }
 
         internal ActionResult RequestData(IController controller, byte deviceId, byte[] data, byte[] expectData, TransmitOptions txOptions, int timeout)
@@ -766,7 +764,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             getNonce.TimeoutMs = SecurityManager.INCLUSION_TIMEOUT;
             ActionResult result = CustomLoader.Instance.Execute(getNonce);
 
-            if (result.State == ActionStates.Successful)
+            if (result.State == ActionStates.OK)
             {
                 COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT report = (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)result.ResponseData;
 

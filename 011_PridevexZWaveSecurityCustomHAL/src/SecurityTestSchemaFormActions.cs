@@ -97,9 +97,8 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             if (Settings.Default.UsePermanentNK && Settings.Default.PermanentNKValue != null && Settings.Default.PermanentNKValue.Length == 16)
             {
                 mSecurityManager.NetworkKey = Settings.Default.PermanentNKValue;
-                // CurrentController is cast to IDevice to get the serial port the key is stored
-                // under. A controller that is not an IDevice makes this cast throw.
-                Settings.Default.NetworkKey = StoragePerPort.StoreData(Settings.Default.NetworkKey, ((IDevice)mSecurityManager.CurrentController).SerialPort, mSecurityManager.NetworkKey);
+                // The key is stored under CurrentController's serial port.
+                Settings.Default.NetworkKey = StoragePerPort.StoreData(Settings.Default.NetworkKey, ((IController)mSecurityManager.CurrentController).SerialPort, mSecurityManager.NetworkKey);
                 Settings.Default.Save();
                 mSecurityManager.LoadKeys();
             }
@@ -125,7 +124,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                 // The network key setting holds one key per serial port. StoreData merges this
                 // port's entry into the existing value, so keys already stored for other ports are
                 // passed in with it rather than replaced.
-                Settings.Default.NetworkKey = StoragePerPort.StoreData(Settings.Default.NetworkKey, ((IDevice)mSecurityManager.CurrentController).SerialPort, mSecurityManager.NetworkKey);
+                Settings.Default.NetworkKey = StoragePerPort.StoreData(Settings.Default.NetworkKey, ((IController)mSecurityManager.CurrentController).SerialPort, mSecurityManager.NetworkKey);
                 // Settings are saved at once here, unlike the other handlers, which only change
                 // the in-memory settings.
                 Settings.Default.Save();

@@ -1,21 +1,14 @@
 using System.Windows.Forms;
 using Pridevex.ZWave;
 using Pridevex.ZWave.Actions;
-using Pridevex.ZWave.SerialAPI;
-using Pridevex.ZWave.Library;
 using Pridevex.ZWave.Application;
 using Pridevex.ZWave.ZWaveHAL.Operations;
-using Pridevex.ZWave.ZWaveHAL.States;
 using Pridevex.ZWave.ZWaveHAL.Tasks;
-using Pridevex.ZWave.ZWaveHAL.TaskArgs;
 using Pridevex.ZWave.ZWaveHAL.Threading;
 using Pridevex.ZWave.Events;
 using Pridevex.ZWave.Logging;
-using Pridevex.ZWave.Commands;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.Commands.ApplicationNodeInformationArgumentTypes;
 
-using Pridevex.ZWave.Messages;
 using Pridevex.ZWave.ZWaveXml.Generated;
 using WeifenLuo.WinFormsUI.Docking;
 

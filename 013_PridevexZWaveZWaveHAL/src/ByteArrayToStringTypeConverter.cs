@@ -5,7 +5,6 @@ using System.Globalization;
 
 using Pridevex.ZWave.Application;
 using Pridevex.ZWave.Logging;
-using Pridevex.ZWave.Library;
 using Pridevex.Framework;
 
 namespace Pridevex.ZWave.ZWaveHAL

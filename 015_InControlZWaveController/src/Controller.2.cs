@@ -9,7 +9,6 @@ using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.Enums;
 using Pridevex.PCController.Controllers;
 using Pridevex.ZWave.Events;
-using Pridevex.ZWave.Threading;
 using SELNERIO.Common;
 using Pridevex.ZWave.ZWaveHAL.Actions;
 
@@ -162,7 +161,7 @@ namespace InControlZWaveController
         {
             // Only the INCLUDE_WAIT status of an inclusion response is forwarded; every other
             // status is ignored.
-            if (args.CommandType == CommandTypes.INCLUSION_RESPONSE)
+            if (args.CommandType == CommandTypes.CmdZWaveAddNodeToNetwork)
             {
                 switch (args.Status)
                 {
@@ -277,7 +276,7 @@ namespace InControlZWaveController
             return sendCommand(nativeDevice, commandBytes, null, priority);
         }
 
-        public bool sendMultiLevelSet(byte nodeId, byte level, QueuePriority priority)
+        public bool sendMultiLevelSet(byte nodeId, byte level, QueuePriority priority = QueuePriority.High)
         {
             IDeviceInfo nativeDevice = getNativeDevice(nodeId);
             string cmdClass = "COMMAND_CLASS_SWITCH_MULTILEVEL";
@@ -352,7 +351,7 @@ namespace InControlZWaveController
         /// <param name="red">The red level.</param>
         /// <param name="green">The green level.</param>
         /// <param name="blue">The blue level.</param>
-        public void sendColorColorSwitchSet(byte nodeId, int? brightness, int white, int red, int green, int blue, QueuePriority priority)
+        public void sendColorColorSwitchSet(byte nodeId, int? brightness, int white, int red, int green, int blue, QueuePriority priority = QueuePriority.High)
         {
             // A null brightness skips the level command, and only the colour command is sent.
             if (brightness != null)
@@ -497,7 +496,7 @@ namespace InControlZWaveController
             sendCommand(nativeDevice, byteArray, null, priority);
         }
 
-        public void sendMcEndPointPower(byte nodeId, byte epNumber, QueuePriority priority, bool powered, bool useBinarySet)
+        public void sendMcEndPointPower(byte nodeId, byte epNumber, QueuePriority priority, bool powered, bool useBinarySet = false)
         {
             IDeviceInfo nativeDevice = getNativeDevice(nodeId);
 
@@ -534,7 +533,7 @@ namespace InControlZWaveController
         }
 
         private void sendMcEndPointCommand(byte nodeId, byte epNumber, QueuePriority priority,
-            byte commandClassId, byte commandId, byte commandParameter)
+            byte commandClassId, byte commandId, byte commandParameter = 0)
         {
             IDeviceInfo nativeDevice = getNativeDevice(nodeId);
 

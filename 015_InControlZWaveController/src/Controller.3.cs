@@ -418,11 +418,11 @@ namespace InControlZWaveController
                     #region APPLICATION_BUSY
                     case "APPLICATION_BUSY":
                         {
-                            ZNode zNode = getNode(sourceNodeId);
+                            ZNode busyNode = getNode(sourceNodeId);
                             // A busy reply is counted as an error for the node.
-                            zNode.errorCount = zNode.errorCount + 1;
-                            zNode.consequtiveErrorCount = zNode.consequtiveErrorCount + 1;
-                            zNode.appBusyError = zNode.appBusyError + 1;
+                            busyNode.errorCount = busyNode.errorCount + 1;
+                            busyNode.consequtiveErrorCount = busyNode.consequtiveErrorCount + 1;
+                            busyNode.appBusyError = busyNode.appBusyError + 1;
                         }
                         break;
                     #endregion

@@ -6,16 +6,10 @@ using System.Threading.Tasks;
 using Pridevex.ZWave.Application;
 using Pridevex.ZWave.Devices;
 using Pridevex.PCController.Controllers;
-using IHAZWaveController;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.Common;
 using Pridevex.Framework;
 using Pridevex.ZWave;
-using Pridevex.ZWaveHAL;
-using Pridevex.ZWave.PCController;
-using Pridevex.ZWaveHAL.SerialAPI;
-using Pridevex.ZWave.CommandClasses;
-using Pridevex.ZWave.Library;
 using System.Threading;
 
 namespace InControlZWaveController
@@ -52,7 +46,7 @@ namespace InControlZWaveController
             }
         }
 
-        public byte? pollDevice(byte nodeId, QueuePriority queuePriority)
+        public byte? pollDevice(byte nodeId, QueuePriority queuePriority = QueuePriority.High)
         {
             Pridevex.ZWave.Devices.IDeviceInfo deviceInfo = getNode(nodeId).deviceInfo;
 
@@ -637,7 +631,7 @@ namespace InControlZWaveController
             return sendCommand(d, buffer, commandQueueItem, queuePriority);
         }
 
-        public bool sendBarrierOperation(byte nodeId, bool opened, CommandQueueItem commandQueueItem, QueuePriority queuePriority)
+        public bool sendBarrierOperation(byte nodeId, bool opened, CommandQueueItem commandQueueItem = null, QueuePriority queuePriority = QueuePriority.High)
         {
             IDeviceInfo d = getNativeDevice(nodeId);
             // 0xFF requests open and 0x00 requests close.

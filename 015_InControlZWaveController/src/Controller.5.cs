@@ -3,14 +3,8 @@ namespace InControlZWaveController
     using System.Threading;
     using Pridevex.ZWave;
     using Pridevex.ZWave.Devices;
-    using Pridevex.ZWave.CommandClasses;
-    using Pridevex.ZWave.Firmware;
-    using Pridevex.ZWave.Graphing;
-    using Pridevex.ZWave.Library.Basis;
-    using Pridevex.ZWave.Library.Configuration;
     using SELNERIO.HA.DeviceController.Common;
     using SELNERIO.Common;
-    using Pridevex.ZWave.RoutingTableCore;
     using System.Security.Cryptography;
 
     public partial class Controller

@@ -13,34 +13,20 @@ using Pridevex.ZWave.Devices;
 using Pridevex.ZWave.Enums;
 using Pridevex.ZWave;
 using Pridevex.Framework;
-using Pridevex.PCController.Models.Firmware;
-using Pridevex.Framework.Xml;
 
 //HALs
 using Pridevex.ZWave.ZWaveHAL.Actions;
-using Pridevex.ZWave.ZWaveHAL.EventHandlers;
-using Pridevex.ZWave.DSK.Models.Controller;
-using Pridevex.ZWave.HAL;
-using Pridevex.ZWave.CommandClasses;
 
 using SELNERIO.Common;
-using Pridevex.ZWave.DSK.Models.Association;
 using SELNERIO.HA.DeviceController.Common;
 
 //CC Reports
-using CommandClassReports = Pridevex.ZWave.CommandClasses;
 
 #endregion
-using Pridevex.ZWave.CommandClasses.Events;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
-using Pridevex.ZWave.CommandClasses.Reports;
 using Pridevex.PCController;
 using System.Diagnostics;
-using SELNERIO.Driver.Entity;
-using Pridevex.Framework.Timers;
-using CommandClasses;
-using CommandClasses.Events;
 
 namespace InControlZWaveController
 {
@@ -49,13 +35,10 @@ namespace InControlZWaveController
         public CommandClassViewActions CommandClassHAL;
         NodesViewActions NodesHAL;
 
-        public delegate void NodeDelayedEventHandler(ZNode node, DeviceEvent deviceEvent,CommandResult result);
         public event NodeDelayedEventHandler onNodeDelayed;
 
-        public delegate void NodeCommsFailed(byte deviceId);
         public event NodeCommsFailed nodeCommunicationFailed;
 
-        public delegate void ControllerErrorEventHandler(string errorMessage);
         public event ControllerErrorEventHandler onControllerError;
 
         private DateTime controllerConnectionStarted;
@@ -704,11 +687,11 @@ namespace InControlZWaveController
 
                         case 0x60:
                             // These three writes are not read back, so failures go unreported.
-                            setConfigurationValue(node.nodeId, 101, bitMaskSize:4, setValue:14); //temp only
+                            setConfigurationValue(node.nodeId, 101, size:4, value:14); //temp only
                             Thread.Sleep(100);
-                            setConfigurationValue(node.nodeId, 90, bitMaskSize: 1, setValue: 1); //energy and power enable
+                            setConfigurationValue(node.nodeId, 90, size: 1, value: 1); //energy and power enable
                             Thread.Sleep(100);
-                            setConfigurationValue(node.nodeId, 111, bitMaskSize: 4, setValue: 90); //report interval
+                            setConfigurationValue(node.nodeId, 111, size: 4, value: 90); //report interval
                             Thread.Sleep(100);
                             break;
 
@@ -854,7 +837,7 @@ namespace InControlZWaveController
         #endregion
 
         #region Connection Operations
-        public void connect(bool retryConnection,string networkKey) {
+        public void connect(bool enableTracking,string networkKey) {
             this.networkKey = networkKey;
 
             try

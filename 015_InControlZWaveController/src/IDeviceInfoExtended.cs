@@ -1,7 +1,6 @@
 namespace InControlZWaveController
 {
     using System.Security.Cryptography;
-    using Pridevex.ZWave.CommandClasses;
     using Pridevex.ZWave.Devices;
     
     /// <summary>

@@ -3,7 +3,6 @@ namespace InControlZWaveController
     using System.Collections.Generic;
     using Pridevex.ZWave.Devices;
     using SELNERIO.Common;
-    using Pridevex.ZWave.RoutingTableCore;
 
 
     public class ThermostatZNode : ZNode
@@ -141,7 +140,9 @@ namespace InControlZWaveController
         FanOnly = 3,
         PendingHeat = 4,
         PendingCool = 5,
-        Vent = 6
+        Vent = 6,
+        Heating2 = 8,
+        Cooling2 = 9
     }
 
     public enum ThermostatZNodeSetPointTypes : int

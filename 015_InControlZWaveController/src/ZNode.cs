@@ -4,7 +4,6 @@ namespace InControlZWaveController
     using System.Collections.Generic;
     using System.Linq;
     using Pridevex.ZWave.Devices;
-    using Pridevex.ZWave.Library;
     using SELNERIO.HA.DeviceController.Common;
 
     /// <summary>

@@ -1,8 +1,5 @@
 namespace InControlZWaveController
 {
-    using Pridevex.ZWave.Library;
-    using Pridevex.ZWave.Library.Basis;
-    using Pridevex.ZWave.Library.Configuration; 
 
 
     public class ZWaveCommandCreator

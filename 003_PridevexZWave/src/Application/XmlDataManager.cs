@@ -83,6 +83,8 @@ namespace Pridevex.ZWave
                             command.Param.Add(param);
                         }
                     }
+                    foreach (Param param in command.Param)
+                        param.ParentCmd = command;
                     commandClass.Command.Add(command);
                 }
                 mCommandClasses.Add(commandClass);
@@ -123,7 +125,7 @@ namespace Pridevex.ZWave
         /// The class of that name and version, else its newest version; version 0 asks for the
         /// newest.
         /// </summary>
-        private CommandClass FindCommandClass(string name, int version)
+        public CommandClass FindCommandClass(string name, int version)
         {
             CommandClass found = null;
             foreach (CommandClass c in mCommandClasses)
@@ -244,6 +246,7 @@ namespace Pridevex.ZWave
             {
                 Param param = command.Param[i];
                 ParamValue paramValue = ParamValue.CreateParamValue(param);
+                paramValue.ByteValueList.Clear();
                 if (param.IsField)
                 {
                     byte field = (byte)((data[pos] & param.Mask) >> param.Shift);

@@ -11,7 +11,7 @@ namespace Pridevex.ZWave.Devices
     /// </summary>
     public interface IController : IDisposable
     {
-        byte Id { get; }
+        byte Id { get; set; }
         byte[] HomeId { get; }
         string SerialPort { get; }
         ConnectionStatuses ConnectionStatus { get; }
@@ -63,6 +63,27 @@ namespace Pridevex.ZWave.Devices
         bool DeleteReturnRoute(byte nodeId);
         bool EnableSUC(bool enable, byte capabilities);
         bool RequestNetworkUpdate();
+        RequestNeighborUpdateStatuses RequestNodeNeighborUpdate(byte nodeId);
+        byte ChipType { get; }
+        byte ChipRevision { get; }
+
+        /// <summary>
+        /// The command classes the stick advertises (the last SetNodeInformation).
+        /// </summary>
+        byte[] SupportedCommandClasses { get; }
+        /// <summary>
+        /// Sees each frame the stick sends before anything else does, and may hand back one that
+        /// replaces it (e.g. the decrypted form of a security-encapsulated command).
+        /// </summary>
+        SubstituteReceivedDelegate SubstituteReceived { get; set; }
+
+        event LearnModeStatusChangedEventHandler LearnModeStatusChanged;
+        LearnMode SetLearnMode(bool enable);
+        IDeviceInfo ControllerChange(ControllerChangeMode mode);
+        IDeviceInfo CreateNewPrimaryCtrl(CreateNewPrimaryControllerMode mode);
+        IDeviceInfo ReplaceFailedNode(byte nodeId);
+        SetSucReturnValue SetSUCNodeID(byte nodeId, bool sucState, TransmitOptions txOptions, byte capabilities);
+        SetSucReturnValue SetSelfAsSUC(bool sucState, byte capabilities);
     }
 
     /// <summary>

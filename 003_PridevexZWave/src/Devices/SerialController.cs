@@ -19,7 +19,7 @@ namespace Pridevex.ZWave.Devices
     /// Drives a Z-Wave stick through the Serial API over the frame layer: sends requests, matches
     /// their responses and callbacks, and raises the stick's unsolicited frames as events.
     /// </summary>
-    public class SerialController : IController
+    public partial class SerialController : IController
     {
         private const string SOCKET_PREFIX = "socket:///";
         private const int RESPONSE_TIMEOUT = 2000;
@@ -103,7 +103,7 @@ namespace Pridevex.ZWave.Devices
         }
 
         #region Properties
-        public byte Id { get { return mId; } }
+        public byte Id { get { return mId; } set { mId = value; } }
         public byte[] HomeId { get { return mHomeId; } }
         public string SerialPort { get { return mSerialPort; } }
         public ConnectionStatuses ConnectionStatus { get { return mConnectionStatus; } }
@@ -241,6 +241,7 @@ namespace Pridevex.ZWave.Devices
             payload[3] = (byte)nodeParameters.Length;
             nodeParameters.CopyTo(payload, 4);
             Send(CommandTypes.CmdSerialApiApplNodeInformation, payload);
+            mSupportedCommandClasses = nodeParameters;
         }
 
         public void ReplicationReceiveComplete()
@@ -291,6 +292,11 @@ namespace Pridevex.ZWave.Devices
             byte[] bytes = new byte[response[2]];
             Array.Copy(response, 3, bytes, 0, bytes.Length);
             mask.Store(bytes);
+            if (response.Length >= 5 + bytes.Length)
+            {
+                mChipType = response[3 + bytes.Length];
+                mChipRevision = response[4 + bytes.Length];
+            }
             List<byte> ids = new List<byte>();
             for (int id = 1; id <= bytes.Length * 8; id++)
             {
@@ -734,6 +740,8 @@ namespace Pridevex.ZWave.Devices
         private void OnFrameReceived(FrameReceivedEventArgs args)
         {
             FrameTypes type = (FrameTypes)args.FrameBuffer[mIsRemoteSerialApi ? 1 : 2];
+            if (type == FrameTypes.Request)
+                args = Substitute(args);
             byte[] payload = args.Data ?? new byte[0];
 
             byte[] frame = new byte[payload.Length + 1];
@@ -790,7 +798,7 @@ namespace Pridevex.ZWave.Devices
                     }
                     try
                     {
-                        OnRequestReceived(args.CommandType, args.Data ?? new byte[0]);
+                        OnRequestReceived(args.CommandType, args.Data ?? new byte[0], args.IsSubstituted);
                     }
                     catch (Exception e)
                     {
@@ -820,7 +828,7 @@ namespace Pridevex.ZWave.Devices
             }
         }
 
-        private void OnRequestReceived(byte command, byte[] payload)
+        private void OnRequestReceived(byte command, byte[] payload, bool isSubstituted)
         {
             switch ((CommandTypes)command)
             {
@@ -830,7 +838,9 @@ namespace Pridevex.ZWave.Devices
                     {
                         byte[] cmd = new byte[Math.Min(payload[2], payload.Length - 3)];
                         Array.Copy(payload, 3, cmd, 0, cmd.Length);
-                        ApplicationCommandHandlerEvent(new DeviceAppCommandHandlerEventArgs(payload[1], cmd, (payload[0] & RECEIVE_STATUS_TYPE_BROAD) != 0));
+                        DeviceAppCommandHandlerEventArgs received = new DeviceAppCommandHandlerEventArgs(payload[1], cmd, (payload[0] & RECEIVE_STATUS_TYPE_BROAD) != 0);
+                        received.IsSubstituted = isSubstituted;
+                        ApplicationCommandHandlerEvent(received);
                     }
                     break;
                 case CommandTypes.CmdApplicationControllerUpdate:

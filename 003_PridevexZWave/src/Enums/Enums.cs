@@ -251,3 +251,16 @@ namespace Pridevex.ZWave.Enums
         Red
     }
 }
+
+namespace Pridevex.ZWave.Enums
+{
+    /// <summary>
+    /// Callback status of RequestNodeNeighborUpdate.
+    /// </summary>
+    public enum RequestNeighborUpdateStatuses : byte
+    {
+        Started = 0x21,
+        Done = 0x22,
+        Failed = 0x23
+    }
+}

@@ -10,6 +10,7 @@ namespace Pridevex.ZWave.Events
     public delegate void CommunicationFailedEventHandler(byte nodeId, string command);
     public delegate void FrameReceivedEventHandler(FrameReceivedEventArgs args);
     public delegate void ExceptionReceivedEventHandler(ExceptionReceivedEventArgs args);
+    public delegate FrameReceivedEventArgs SubstituteReceivedDelegate(FrameReceivedEventArgs args);
 
     /// <summary>
     /// An application command a node sent: its class, command and the bytes after them.

@@ -47,6 +47,19 @@ namespace Pridevex.ZWave.ZWaveXml.Generated
         }
 
         /// <summary>
+        /// A whole command ([class ID][command ID][parameters]) as its generated class, e.g.
+        /// (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)responseData; null when none is defined.
+        /// </summary>
+        public static explicit operator GeneratedCommand(byte[] data)
+        {
+            if (data == null || data.Length < 2)
+                return null;
+            byte[] parameters = new byte[data.Length - 2];
+            Array.Copy(data, 2, parameters, 0, parameters.Length);
+            return (GeneratedCommand)Parse(data[0], data[1], parameters);
+        }
+
+        /// <summary>
         /// The command of these keys filled from its parameter bytes; null when none is defined.
         /// Where versions share the keys, the newest (which derives from the older) is made.
         /// </summary>
@@ -327,6 +340,47 @@ namespace Pridevex.ZWave.ZWaveXml.Generated
     {
         public const byte ID = 0x98;
 
+        public class SECURITY_COMMANDS_SUPPORTED_GET : GeneratedCommand
+        {
+            public const byte ID = 0x02;
+        }
+
+        public class SECURITY_COMMANDS_SUPPORTED_REPORT : GeneratedCommand
+        {
+            public const byte ID = 0x03;
+            public byte reportsToFollow;
+            public List<byte> commandClassSupport = new List<byte>();
+        }
+
+        public class SECURITY_SCHEME_GET : GeneratedCommand
+        {
+            public const byte ID = 0x04;
+            public byte supportedSecuritySchemes;
+        }
+
+        public class SECURITY_SCHEME_REPORT : GeneratedCommand
+        {
+            public const byte ID = 0x05;
+            public byte supportedSecuritySchemes;
+        }
+
+        public class NETWORK_KEY_SET : GeneratedCommand
+        {
+            public const byte ID = 0x06;
+            public List<byte> networkKeyByte = new List<byte>();
+        }
+
+        public class NETWORK_KEY_VERIFY : GeneratedCommand
+        {
+            public const byte ID = 0x07;
+        }
+
+        public class SECURITY_SCHEME_INHERIT : GeneratedCommand
+        {
+            public const byte ID = 0x08;
+            public byte supportedSecuritySchemes;
+        }
+
         public class SECURITY_NONCE_GET : GeneratedCommand
         {
             public const byte ID = 0x40;
@@ -335,7 +389,52 @@ namespace Pridevex.ZWave.ZWaveXml.Generated
         public class SECURITY_NONCE_REPORT : GeneratedCommand
         {
             public const byte ID = 0x80;
-            public byte[] nonceByte = new byte[8];
+            public List<byte> nonceByte = new List<byte>();
+        }
+
+        public class SECURITY_MESSAGE_ENCAPSULATION : GeneratedCommand
+        {
+            public const byte ID = 0x81;
+            public byte[] initializationVectorByte = new byte[8];
+            public List<byte> encryptedPayload = new List<byte>();
+            public byte receiversNonceIdentifier;
+            public byte[] messageAuthenticationCodeByte = new byte[8];
+
+            /// <summary>
+            /// The first (encrypted) payload byte: sequence counter, sequenced, second frame.
+            /// </summary>
+            public class Tproperties1 : GeneratedByte
+            {
+                public byte sequenceCounter
+                {
+                    get { return (byte)(value & 0x0F); }
+                    set { this.value = (byte)((this.value & 0xF0) | (value & 0x0F)); }
+                }
+
+                public byte sequenced
+                {
+                    get { return (byte)((value >> 4) & 0x01); }
+                    set { this.value = (byte)((this.value & 0xEF) | ((value & 0x01) << 4)); }
+                }
+
+                public byte secondFrame
+                {
+                    get { return (byte)((value >> 5) & 0x01); }
+                    set { this.value = (byte)((this.value & 0xDF) | ((value & 0x01) << 5)); }
+                }
+
+                public static explicit operator Tproperties1(byte value)
+                {
+                    Tproperties1 result = new Tproperties1();
+                    result.value = value;
+                    return result;
+                }
+            }
+        }
+
+        public class SECURITY_MESSAGE_ENCAPSULATION_NONCE_GET : SECURITY_MESSAGE_ENCAPSULATION
+        {
+            public new const byte ID = 0xC1;
         }
     }
 

@@ -129,7 +129,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 {
                     TransmitStatuses Status = SendCommand(controller, device.Id, data, substituteMode);
                     
-                    result = Status == TransmitStatuses.OK ? true : false;
+                    result = Status == TransmitStatuses.CompleteOk ? true : false;
                     return result;
                 }
             }
@@ -253,7 +253,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             TransmitStatuses ret = TransmitStatuses.QueueFull;
             ret = controller.SendDataMeta(device.Id, data, TX_OPTIONS);
 
-            if (ret != TransmitStatuses.OK)
+            if (ret != TransmitStatuses.CompleteOk)
             {
                 mLogManager.LogMessage(String.Format("Failed: {0:000} - {1}", device.Id, GetCmdName(data)));
             }

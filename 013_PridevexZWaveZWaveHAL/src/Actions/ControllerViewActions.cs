@@ -5,13 +5,9 @@ using System.Collections.Generic;
 using System.Threading;
 using Pridevex.ZWave;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.FrameLayers;
 using Pridevex.ZWave.Enums;
 using Pridevex.ZWave.Events;
 using Pridevex.ZWave.Exceptions;
-using Pridevex.ZWave.Association;
-using Pridevex.ZWave.CommandClassParameters;
-using Pridevex.ZWave.HAL.Network;
 using Pridevex.ZWave.ZWaveXml.Generated;
 
 #endregion
@@ -517,7 +513,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // The port is reopened when closed, because the stores read straight from the
                 // controller. Failures are registered, not rethrown, so the caller cannot tell
                 // whether the load succeeded.
-                if (controller.ConnectionStatus == ConnectionStatuses.Closed)
+                if (controller.ConnectionStatus == ConnectionStatuses.Disconnected)
                     controller.Open(controller.SerialPort);
                 // Command classes are loaded before role types.
                 controller.CommandClassesStore.LoadAllFromDeviceMemory();
@@ -538,7 +534,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             {
                 // The port is reopened if it is closed. Exceptions are registered and swallowed,
                 // so a partial save can go unnoticed.
-                if (controller.ConnectionStatus == ConnectionStatuses.Closed)
+                if (controller.ConnectionStatus == ConnectionStatuses.Disconnected)
                     controller.Open(controller.SerialPort);
                 controller.CommandClassesStore.StoreAllToDeviceMemory();
                 controller.RoleTypesStore.StoreAllToDeviceMemory();
@@ -555,7 +551,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             {
                 // The port is reopened if it is closed. Any failure is registered rather than
                 // passed to the caller.
-                if (controller.ConnectionStatus == ConnectionStatuses.Closed)
+                if (controller.ConnectionStatus == ConnectionStatuses.Disconnected)
                     controller.Open(controller.SerialPort);
 
                 controller.SetSelfAsSUC(sucState, select_SUC_or_SIS);
@@ -570,20 +566,20 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         {
             try
             {
-                if (controller.ConnectionStatus == ConnectionStatuses.Closed)
+                if (controller.ConnectionStatus == ConnectionStatuses.Disconnected)
                     controller.Open(controller.SerialPort);
 
                 // The static role enables node id server mode and the basic role enables basic
                 // mode. Default disables the function. Any other role sends nothing.
                 switch (controllerRole)
                 {
-                    case ControllerRoles.StaticUpdateController:                        
+                    case ControllerRoles.RoleSis:                        
                         controller.EnableSUC(true, ZW_SUC_FUNC_NODEID_SERVER);                        
                         break;
-                    case ControllerRoles.BasicUpdateController:
+                    case ControllerRoles.RoleSuc:
                         controller.EnableSUC(true, ZW_SUC_FUNC_BASIC_SUC);
                         break;
-                    case ControllerRoles.Default:
+                    case ControllerRoles.RoleNone:
                         controller.EnableSUC(false, 0);
                         break;
                 }

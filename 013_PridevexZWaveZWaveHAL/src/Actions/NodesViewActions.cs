@@ -4,7 +4,6 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
     using System.Text;
     using System.Threading;
     using System.Collections.Generic;
-    using Pridevex.ZWave.Xml;
     using Pridevex.ZWave.Enums;
     using Pridevex.ZWave.Events;
     using Pridevex.ZWave.Actions;
@@ -547,7 +546,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         public void AddNodeGetRoleType(IController controller, IDeviceInfo node)
         {
             // This line is ok, Listening devices and reserved values must be ignored.
-            node.RoleType = RoleTypes.Reserved;
+            node.RoleType = RoleTypes.RoleTypeUnknown;
 
             // RoleType stays Reserved when the store is null, the node lacks Z-Wave Plus Info, or
             // the request fails or returns fewer than 5 bytes. ZWavePlusSetup is only reached on
@@ -560,7 +559,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                         mLogManager,
                         node.Id,
                         new COMMAND_CLASS_ZWAVEPLUS_INFO.ZWAVEPLUS_INFO_GET(),
-                        TransmitOptions.TransmitOptionAutoRoute | TransmitOptions.TransmitOptionExplore | TransmitOptions.TransmitOptionAcknowledge,
+                        TransmitOptions.AutoRoute | TransmitOptions.Explore | TransmitOptions.ACK,
                         new COMMAND_CLASS_ZWAVEPLUS_INFO.ZWAVEPLUS_INFO_REPORT()
                         );
                     // 10 seconds for the Z-Wave Plus Info report to arrive.
@@ -568,7 +567,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                     ActionResult result = mEntryPointHAL.Execute(operation);
                     // The length check of at least 5 bytes keeps index 3 in range. That byte is
                     // kept both on the node and in the role type store.
-                    if ((result.State == ActionStates.Completed) && (result.ResponseData != null) && (result.ResponseData.Length >= 5))
+                    if ((result.State == ActionStates.OK) && (result.ResponseData != null) && (result.ResponseData.Length >= 5))
                     {
                         node.RoleType = (RoleTypes)result.ResponseData[3];
                         controller.RoleTypesStore.Store(node.Id, result.ResponseData[3]);
@@ -588,7 +587,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         public void ZWavePlusSetup(IController controller, IDeviceInfo node)
         {
             // Reserved means the role type is unknown, so no association or wake-up setup is sent.
-            if (node.RoleType != RoleTypes.Reserved)
+            if (node.RoleType != RoleTypes.RoleTypeUnknown)
             {
                 // Setup management group
                 AssociativeGroup grp = new AssociativeGroup(null);
@@ -598,7 +597,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // a routing slave can reach it.
                 CreateAssociation(controller, node, grp.GroupId, new byte[] { controller.Id }, true);
 
-                if (node.RoleType == RoleTypes.SlaveAlwaysOn)
+                if (node.RoleType == RoleTypes.RoleTypeAlwaysOnSlave)
                 {
                     // ZWAVEPLUS_WAKE_UP_INTERVAL is in minutes, so 5 is sent as 300 seconds.
                     SetWakeUpInterval(ZWAVEPLUS_WAKE_UP_INTERVAL, controller, node);
@@ -1032,7 +1031,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                         {
                             controller.Open(controller.SerialPort);
                         }
-                        returnValue = controller.SetSUCNodeID(device.Id, true, TransmitOptions.TransmitOptionAutoRoute | TransmitOptions.TransmitOptionExplore | TransmitOptions.TransmitOptionAcknowledge, capability);
+                        returnValue = controller.SetSUCNodeID(device.Id, true, TransmitOptions.AutoRoute | TransmitOptions.Explore | TransmitOptions.ACK, capability);
 
                     }
                     catch (Exception ex)
@@ -1256,7 +1255,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
 
             // Multi-destination frames always use auto route, explore and acknowledge. The result
             // only selects the log text and is returned unchanged.
-            TransmitStatuses result = this.SendDataMultiInternal(controller, nodeList, data, TransmitOptions.TransmitOptionAutoRoute | TransmitOptions.TransmitOptionExplore | TransmitOptions.TransmitOptionAcknowledge);
+            TransmitStatuses result = this.SendDataMultiInternal(controller, nodeList, data, TransmitOptions.AutoRoute | TransmitOptions.Explore | TransmitOptions.ACK);
             if (result != TransmitStatuses.CompleteOk)
             {
                 this.mLogManager.LogMessage(string.Format("Failed: {0} - {1}", sb.ToString(), this.GetCmdName(data)));

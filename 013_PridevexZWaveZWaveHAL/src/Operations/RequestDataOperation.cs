@@ -4,7 +4,6 @@ using Pridevex.ZWave;
 using Pridevex.ZWave.Actions;
 using Pridevex.ZWave.Enums;
 
-using Pridevex.ZWave.Frames;
 using Pridevex.Framework;
 
 namespace Pridevex.ZWave.ZWaveHAL.Operations
@@ -102,7 +101,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Operations
 		{
 			ActionHandlerResult result = base.Start();
 
-			result = this.SetHandled(FrameTypes.Request, CommandTypes.SEND_DATA_ABORT, null);
+			result = this.SetHandled(FrameTypes.Request, CommandTypes.CmdZWaveSendDataAbort, null);
 			
 			this.SetCompleted();
 			

@@ -120,12 +120,12 @@ namespace Pridevex.ZWave.ZWaveHAL.Operations {
 			requestData[3+dataLength] = seqNo;
 
 			// Now use the request data for the operation
-			result = SetHandled (FrameTypes.Request, CommandTypes.SEND_DATA, requestData);
+			result = SetHandled (FrameTypes.Request, CommandTypes.CmdZWaveSendData, requestData);
 
 			// Set up abort handler
 			Handlers.Add(new ActionHandler(
 				new ByteIndex[] {
-					new ByteIndex((byte)CommandTypes.SEND_DATA), // first byte index
+					new ByteIndex((byte)CommandTypes.CmdZWaveSendData), // first byte index
 					new ByteIndex((byte)0x00) // second byte index
 				},
 				delegate(byte[] responseData)
@@ -141,7 +141,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Operations {
 			// Set up callback
 			Handlers.Add(new ActionHandler (
 				new ByteIndex[] {
-					new ByteIndex((byte)CommandTypes.SEND_DATA),
+					new ByteIndex((byte)CommandTypes.CmdZWaveSendData),
 					new ByteIndex(seqNo)
 				},
 				delegate(byte[] responseData)

@@ -6,8 +6,6 @@ using Pridevex.ZWave;
 using Pridevex.Framework;
 using Pridevex.ZWave.Events;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.Definitions;
-using Pridevex.ZWave.CommandClasses;
 using Pridevex.ZWave.Application;
 using Pridevex.ZWave.Actions;
 using Pridevex.ZWave.Enums;

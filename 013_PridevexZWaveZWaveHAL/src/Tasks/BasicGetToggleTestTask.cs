@@ -169,7 +169,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Tasks
 
             var result = CustomLoader.Instance.Execute(op);
 
-            return result.State == Pridevex.ZWave.Actions.ActionStates.Success;
+            return result.State == Pridevex.ZWave.Actions.ActionStates.OK;
         }
 
         /// <summary>

@@ -12,10 +12,8 @@ using Pridevex.ZWave.Enums;
 using Pridevex.PCController.Controllers;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Actions;
-using Pridevex.ZWave.CommandClasses;
 
 using Pridevex.PCController.Classes;
-using Pridevex.PCController.Forms;
 
 using Pridevex.PCController.Properties;
 

@@ -12,16 +12,12 @@ using Pridevex.ZWave;
 using Pridevex.PCController.Controllers;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Actions;
-using Pridevex.ZWave.CommandClasses;
 using Pridevex.ZWave.Application;
-using Pridevex.ZWave.Requests;
 using Pridevex.ZWave.Enums;
 using Pridevex.ZWave.Events;
-using Pridevex.ZWave.Frames;
 using Pridevex.ZWave.Devices;
 
 using Pridevex.PCController.Classes;
-using Pridevex.PCController.Forms;
 
 using Pridevex.PCController.Properties;
 

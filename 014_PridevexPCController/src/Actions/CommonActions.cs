@@ -185,7 +185,9 @@ namespace Pridevex.PCController.Actions
             // resumes only after that, so queued async events see a fully built model.
             FillDataSources();
             // The ERTT view is told about the controller after the device lists are rebuilt.
+#if FORMS
             ControllerManager.Actions.ErttFormActions.OnControllerChanged();
+#endif
 
             // Resume processing queue of Async callbacks - events
             CustomLoader.Instance.ResumeProcessACH();

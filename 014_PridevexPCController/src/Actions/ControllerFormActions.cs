@@ -26,6 +26,8 @@ namespace Pridevex.PCController.Actions
 
         public ControllerViewActions ControllerHAL;
 
+        private ControllerManager controllerManager { get { return ControllerManager; } }
+
         private ControllerRoles enabledRole = ControllerRoles.RoleNone;
 
         public ControllerFormActions(ControllerManager controller)
@@ -95,30 +97,30 @@ namespace Pridevex.PCController.Actions
                     // Role assignment is allowed on a slave library or when the network holds only
                     // this controller (one device).
                     ControllerManager.ControllerForm.vcCmdAssign.Enabled =
-                                                        ControllerManager.DocumentModel.Controller.Version.Library == Libraries.Slave 
+                                                        ControllerManager.DocumentModel.Controller.Version.Library == Libraries.SlaveLib 
                                                         || ControllerManager.DocumentModel.Devices.Count == 1;
                                                        
                     // None cannot be chosen while the controller already holds the SUC role.
                     ControllerManager.ControllerForm.controllerViewControl.vcNoneRadioButton.Enabled =
                                                         (
-                                                            ControllerManager.DocumentModel.Controller.Version.Library == Libraries.Slave 
+                                                            ControllerManager.DocumentModel.Controller.Version.Library == Libraries.SlaveLib 
                                                             || ControllerManager.DocumentModel.Devices.Count == 1
                                                         ) 
                                                         && (role & ControllerRoles.RoleSuc) == 0;
                                                       
 
                     ControllerManager.ControllerForm.controllerViewControl.vcSucRadioButton.Enabled =
-                                                        ControllerManager.DocumentModel.Controller.Version.Library == Libraries.Slave 
+                                                        ControllerManager.DocumentModel.Controller.Version.Library == Libraries.SlaveLib 
                                                         || ControllerManager.DocumentModel.Devices.Count == 1;
 
                     ControllerManager.ControllerForm.controllerViewControl.vcSisRadioButton.Enabled =
-                                                        ControllerManager.DocumentModel.Controller.Version.Library == Libraries.Slave 
+                                                        ControllerManager.DocumentModel.Controller.Version.Library == Libraries.SlaveLib 
                                                         || ControllerManager.DocumentModel.Devices.Count == 1;
 
                     // Shift needs a controller that is not SUC and has the slave bit set.
                     ControllerManager.ControllerForm.vcShiftToolStripButton.Enabled =
                                                         (role & ControllerRoles.RoleSuc) == 0 &&
-                                                        (role & ControllerRoles.RoleSlave) != 0;
+                                                        (role & ControllerRoles.RoleSecondary) != 0;
 
                     ControllerManager.ControllerForm.vcStartLearnModeToolStripButton.Enabled = true;
 
@@ -185,7 +187,7 @@ namespace Pridevex.PCController.Actions
                                 controllerManager.DocumentModel.Controller.ChipType.ToString("00"),
                                 controllerManager.DocumentModel.Controller.ChipRevision.ToString("00")), 1, 1);
             node.Nodes.Add("Z-Wave device firmware", String.Format("Z-Wave device firmware: {0}",
-                                controllerManager.DocumentModel.Controller.Version.Version), 1, 1);
+                                controllerManager.DocumentModel.Controller.Version.Text), 1, 1);
 
 
             var subNode = new TreeNode("Libraries", 1, 1);
@@ -194,9 +196,9 @@ namespace Pridevex.PCController.Actions
             subNode.Nodes.Add("HAL", String.Format("High Application Layer library: {0}", GetAssemblyVersionString(ControllerHAL)), 2, 2);
             
             subNode.Nodes.Add("HAL", String.Format("Application Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager.ApplicationLayer)), 2, 2);
-            subNode.Nodes.Add("HAL", String.Format("Session Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager.SessionLayer)), 2, 2);
-            subNode.Nodes.Add("HAL", String.Format("Frame Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager.FrameLayer)), 2, 2);
-            subNode.Nodes.Add("HAL", String.Format("Transport Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager.TransportLayer)), 2, 2);
+            subNode.Nodes.Add("HAL", String.Format("Session Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager)), 2, 2);
+            subNode.Nodes.Add("HAL", String.Format("Frame Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager)), 2, 2);
+            subNode.Nodes.Add("HAL", String.Format("Transport Layer library: {0}", GetAssemblyVersionString(controllerManager.ZWaveManager)), 2, 2);
 
             node.Nodes.Add(subNode);
             
@@ -222,7 +224,7 @@ namespace Pridevex.PCController.Actions
         public void OnShiftControllerClick(object sender, EventArgs e)
         {
             ControllerManager.DoAction(new FunctionCaller<IDeviceInfo, IController>(
-                    controllerManager.Actions.NodeFormActions.ActionsHAL.ShiftControllerAction),
+                    CustomLoader.NodesViewActions.ShiftControllerAction),
                     new Object[] { controllerManager.DocumentModel.Controller }, Resources.MsgShiftController, true);
 
             // Short pause before reloading so the controller can settle after shifting its role.
@@ -233,7 +235,7 @@ namespace Pridevex.PCController.Actions
         public void OnResetControllerClick(object sender, EventArgs e)
         {
             ControllerManager.DoAction(new ProcedureCaller<IController>(
-                controllerManager.Actions.NodeFormActions.ActionsHAL.ResetControllerAction),
+                CustomLoader.NodesViewActions.ResetControllerAction),
                 new Object[] { controllerManager.DocumentModel.Controller }, Resources.MsgResetController, true);
             // Workaround for Projects were RoleTypeAllNonSis may be set
             EnableSucSis(ControllerRoles.RoleSis);
@@ -251,8 +253,8 @@ namespace Pridevex.PCController.Actions
                 (LearnMode)
                 ControllerManager.DoAction(
                     new FunctionCaller<LearnMode, IController>(
-                        controllerManager.Actions.NodeFormActions.ActionsHAL.SetLearnModeAction),
-                    new Object[] { controllerManager.DocumentModel.Controller }, Resources.MsgStartLearnMode, true, ControllerConstants.NODE_LIFELINE_TIMEOUT);
+                        CustomLoader.NodesViewActions.SetLearnModeAction),
+                    new Object[] { controllerManager.DocumentModel.Controller }, Resources.MsgStartLearnMode, true, (byte)CommandTypes.CmdZWaveSetLearnMode);
                  
 
             if (learnMode != LearnMode.RoutingSelf)
@@ -265,7 +267,7 @@ namespace Pridevex.PCController.Actions
         public void OnRequestNetworkUpdateClick(object sender, EventArgs e)
         {
             ControllerManager.DoAction(new ProcedureCaller<IController>(
-                controllerManager.Actions.NodeFormActions.ActionsHAL.RequestNetworkUpdateAction),
+                CustomLoader.NodesViewActions.RequestNetworkUpdateAction),
                 new Object[] { controllerManager.DocumentModel.Controller }, Resources.MsgRequestNetworkUpdate, true);
             ControllerManager.Actions.CommonActions.SetUpController();
         }
@@ -273,7 +275,7 @@ namespace Pridevex.PCController.Actions
         public void OnCreateNewPrimaryClick(object sender, EventArgs e)
         {
             ControllerManager.DoAction(new FunctionCaller<IDeviceInfo, IController>(
-                controllerManager.Actions.NodeFormActions.ActionsHAL.CreateNewPrimaryAction),
+                CustomLoader.NodesViewActions.CreateNewPrimaryAction),
                 new Object[] { controllerManager.DocumentModel.Controller }, Resources.MsgCreateNewPrimary, true);
             ControllerManager.Actions.CommonActions.SetUpController();
         }
@@ -396,20 +398,20 @@ namespace Pridevex.PCController.Actions
                         }
                     }
 
-                    ControllerManager.Actions.NodeFormActions.AddControllerNode(node);
+                    ControllerManager.DocumentModel.AddDevice(node);
                 }
-                else if (changedStatus == ApplicationControllerUpdateStatuses.NodeDeleted)
+                else if (changedStatus == ApplicationControllerUpdateStatuses.DeleteDone)
                 {
-                    ControllerManager.Actions.NodeFormActions.RemoveControllerNode(node.Id);
+                    ControllerManager.DocumentModel.RemoveDevice(node.Id);
                 }
-                else if (changedStatus == ApplicationControllerUpdateStatuses.SucIdChanged)
+                else if (changedStatus == ApplicationControllerUpdateStatuses.SucId)
                 {
                 }
 
             }
             else
             {
-                if (changedStatus == ApplicationControllerUpdateStatuses.SucIdChanged)
+                if (changedStatus == ApplicationControllerUpdateStatuses.SucId)
                 {
                     // Get new Controller Role
                     controllerManager.DocumentModel.Controller.GetControllerCapabilities();

@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using Pridevex.PCController.Classes;
 using Pridevex.PCController.Controllers;
 using Pridevex.PCController.Properties;
-using Pridevex.PCController.UI;
 
 namespace Pridevex.PCController.Actions
 {

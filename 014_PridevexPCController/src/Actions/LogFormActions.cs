@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 using Pridevex.PCController.Classes;
 using Pridevex.PCController.Controllers;
-using Pridevex.PCController.UI;
 using Pridevex.ZWave.Logging;
 
 namespace Pridevex.PCController.Actions

@@ -6,18 +6,15 @@ using System.IO;
 using WeifenLuo.WinFormsUI.Docking;
 
 using Pridevex.Framework;
-using Pridevex.Framework.Log;
 using Pridevex.ZWave.SerialPortTransport;
 using Pridevex.ZWave.Devices;
 using Pridevex.ZWave.Enums;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Polling;
-using Pridevex.ZWave.ZWaveHAL.ControllerCommands;
 
 using Pridevex.PCController.Controllers;
 using Pridevex.PCController.Classes;
 using Pridevex.PCController.Layout;
-using Pridevex.PCController.UI;
 using Pridevex.PCController.Properties;
 using System.Data;
 using System.Threading;

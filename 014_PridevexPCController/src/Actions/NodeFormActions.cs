@@ -6,15 +6,12 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Pridevex.Framework;
-using Pridevex.Framework.Collections;
 using Pridevex.ZWave.Enums;
 using Pridevex.PCController.Classes;
-using Pridevex.PCController.Converters;
 using Pridevex.ZWave.Events;
 using Pridevex.PCController.Properties;
 using Pridevex.PCController.Controllers;
 using PrefetchedObject = Pridevex.Framework.UI.Controls.PrefetchedObject;
-using Pridevex.ZWave.Interfaces;
 using Pridevex.ZWave.Devices;
 using Pridevex.Framework.UI.Controls;
 using Pridevex.ZWave.ZWaveHAL;
@@ -171,7 +168,7 @@ namespace Pridevex.PCController.Actions
 
             ControllerManager.NodeForm.vcNodeInfoTreeView.ImageList = ControllerManager.NodeForm.nodeGridViewControl.Images;
             ControllerManager.NodeForm.vcNodeInfoTreeView.DataSource = ControllerManager.DocumentModel.Devices;
-            ControllerManager.NodeForm.vcNodeInfoTreeView.CreatePrefetchedObject = CreatePrefetchedObject;
+            ControllerManager.NodeForm.vcNodeInfoTreeView.CreatePrefetchedObject = new Pridevex.Framework.UI.Controls.TreeInfoView.CreatePrefetchedObjectDelegate(CreatePrefetchedObject);
             // DevicesCurrencyManager must exist by now; it is dereferenced without a null check.
             ControllerManager.DocumentModel.DevicesCurrencyManager.CurrentChanged += DevicesCurrencyManager_CurrentChanged;
 
@@ -200,7 +197,9 @@ namespace Pridevex.PCController.Actions
         {
             // Devices captures the UI thread's context here, so this must run on the UI thread,
             // before the grid is bound.
+#if FORMS // ThreadedBindingList (013) takes the context of the thread that makes it.
             ControllerManager.DocumentModel.Devices.Ctx = SynchronizationContext.Current;
+#endif
             ControllerManager.NodeForm.nodeGridViewControl.nodesGridView.DataSource = ControllerManager.DocumentModel.Devices;
         }
 
@@ -410,7 +409,7 @@ namespace Pridevex.PCController.Actions
                 {
                     // A connection in the Error state is reopened on the same serial port before
                     // the request.
-                    if (ControllerManager.DocumentModel.Controller.ConnectionStatus == ConnectionStatuses.Error)
+                    if (ControllerManager.DocumentModel.Controller.ConnectionStatus == ConnectionStatuses.Failed)
                     {
                         ControllerManager.DocumentModel.Controller.Open(ControllerManager.DocumentModel.Controller.SerialPort);
                     }
@@ -767,16 +766,16 @@ namespace Pridevex.PCController.Actions
                     // type derived from the generic device.
                     switch (addedNode.RoleType)
                     {
-                        case RoleTypes.BinarySwitch:
+                        case RoleTypes.RoleTypeAlwaysOnSlave:
                             addedNode.Type = "Switch ON/OFF (Z-Wave+, Role Type: AOS)";
                             break;
-                        case RoleTypes.MultilevelSensor:
+                        case RoleTypes.RoleTypeSleepingReportingSensor:
                             addedNode.Type = "Sensor PIR (Z-Wave+, Role Type: RSS)";
                             break;
-                        case RoleTypes.DoorLock:
+                        case RoleTypes.RoleTypeListeningDoorLockKeyPad:
                             addedNode.Type = "DoorLock KeyPad (Z-Wave+, Role Type: LSS)";
                             break;
-                        case RoleTypes.Reserved:
+                        case RoleTypes.RoleTypeUnknown:
                         default:
                             break;
                     }

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Pridevex.PCController.Controllers;
+using Pridevex.PCController.Classes;
 
 namespace Pridevex.PCController.Actions
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Pridevex.PCController.Controllers;
+using Pridevex.PCController.Classes;
 using Pridevex.ZWave.Devices;
 using Pridevex.PCController.Models;
 using Pridevex.ZWave.Enums;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Pridevex.PCController.Controllers;
+using Pridevex.PCController.Classes;
 using Pridevex.ZWave.Devices;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.PCController.Properties;
@@ -160,7 +161,7 @@ namespace Pridevex.PCController.Actions
         {
             try
             {
-                if (controller.ConnectionStatus == ConnectionStatuses.Closed)
+                if (controller.ConnectionStatus == ConnectionStatuses.Disconnected)
                     controller.Open(controller.SerialPort);
                 controller.DeleteReturnRoute(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id);
             }

@@ -5,6 +5,10 @@ namespace Pridevex.PCController.Classes
     /// <summary>
     /// The ActionCollection represents actions collection
     /// </summary>
+    /// <remarks>
+    /// The actions of the forms that are not in this build (014's forms are missing; README) stand
+    /// under FORMS, which is not defined.
+    /// </remarks>
     public class ActionCollection : BaseAction
     {
         #region Properties
@@ -12,6 +16,7 @@ namespace Pridevex.PCController.Classes
         /// The lazy check is not locked, so it should be read on a single thread. Otherwise two
         /// instances could be made.
         /// </summary>
+#if FORMS
         public Pridevex.PCController.Actions.RoutingTableFormActions RoutingTableFormActions
         {
             get
@@ -23,6 +28,8 @@ namespace Pridevex.PCController.Classes
                 return mRoutingTableFormActions;
             }
         }
+#endif
+#if FORMS
         public Pridevex.PCController.Actions.FirmwareUpdateFormActions FirmwareUpdateFormActions
         {
             get
@@ -34,6 +41,8 @@ namespace Pridevex.PCController.Classes
                 return mFirmwareUpdateFormActions;
             }
         }
+#endif
+#if FORMS
         /// <summary>
         /// Gets the ErttFormActions
         /// </summary>
@@ -48,6 +57,8 @@ namespace Pridevex.PCController.Classes
                 return mErttFormActions;
             }
         }
+#endif
+#if FORMS
         /// <summary>
         /// Gets the PollFormActions
         /// </summary>
@@ -62,6 +73,7 @@ namespace Pridevex.PCController.Classes
                 return mPollFormActions;
             }
         }
+#endif
         /// <summary>
         /// Gets the CommonActions
         /// </summary>
@@ -76,6 +88,7 @@ namespace Pridevex.PCController.Classes
                 return mCommonActions;
             }
         }
+#if FORMS
         /// <summary>
         /// Gets the AssociationsFormActions
         /// </summary>
@@ -90,6 +103,8 @@ namespace Pridevex.PCController.Classes
                 return mAssociationsFormActions;
             }
         }
+#endif
+#if FORMS
         /// <summary>
         /// Gets the CommandClassFormActions
         /// </summary>
@@ -104,6 +119,7 @@ namespace Pridevex.PCController.Classes
                 return mCommandClassFormActions;
             }
         }
+#endif
         /// <summary>
         /// Gets the ControllerFormActions
         /// </summary>
@@ -118,6 +134,7 @@ namespace Pridevex.PCController.Classes
                 return mControllerFormActions;
             }
         }
+#if FORMS
         /// <summary>
         /// Gets the LogFormActions
         /// </summary>
@@ -132,6 +149,8 @@ namespace Pridevex.PCController.Classes
                 return mLogFormActions;
             }
         }
+#endif
+#if FORMS
         /// <summary>
         /// Gets the MainFormActions
         /// </summary>
@@ -146,6 +165,7 @@ namespace Pridevex.PCController.Classes
                 return mMainFormActions;
             }
         }
+#endif
 
         /// <summary>
         /// Gets the NodeFormActions
@@ -195,19 +215,35 @@ namespace Pridevex.PCController.Classes
 
         #region Fields
 
+#if FORMS
         private Pridevex.PCController.Actions.AssociationsFormActions mAssociationsFormActions;
+#endif
+#if FORMS
         private Pridevex.PCController.Actions.CommandClassFormActions mCommandClassFormActions;
+#endif
         private Pridevex.PCController.Actions.ControllerFormActions mControllerFormActions;
+#if FORMS
         private Pridevex.PCController.Actions.LogFormActions mLogFormActions;
+#endif
+#if FORMS
         private Pridevex.PCController.Actions.MainFormActions mMainFormActions;
+#endif
         private Pridevex.PCController.Actions.NodeFormActions mNodeFormActions;
         private Pridevex.PCController.Actions.SetupRouteFormActions mSetupRouteFormActions;
         private Pridevex.PCController.Actions.QueueActionsFormActions mQueueActionsFormActions;
         private Pridevex.PCController.Actions.CommonActions mCommonActions;
+#if FORMS
         private Pridevex.PCController.Actions.ErttFormActions mErttFormActions;
+#endif
+#if FORMS
         private Pridevex.PCController.Actions.PollFormActions mPollFormActions;
+#endif
+#if FORMS
         private Pridevex.PCController.Actions.RoutingTableFormActions mRoutingTableFormActions;
+#endif
+#if FORMS
         private Pridevex.PCController.Actions.FirmwareUpdateFormActions mFirmwareUpdateFormActions;
+#endif
         #endregion Fields
 
         #region Constructors and Destructor

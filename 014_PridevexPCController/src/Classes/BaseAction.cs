@@ -9,13 +9,11 @@ using Pridevex.Framework.UI;
 using Pridevex.Framework.UI.Controls;
 using Pridevex.ZWave.Application;
 using Pridevex.ZWave.ZWaveHAL;
-using Pridevex.ZWave.CommandClasses;
 using Pridevex.ZWave.Devices;
 using Pridevex.ZWave.Enums;
 using Pridevex.ZWave.ZWaveHAL.Actions;
 
 using WeifenLuo.WinFormsUI.Docking;
-using Pridevex.PCController.Forms;
 
 #endregion
 
@@ -46,7 +44,7 @@ namespace Pridevex.PCController.Classes
         /// </summary>
         public bool IsControllerLibrary(Libraries library)
         {
-            return library == Libraries.STATIC_CONTROLLER || library == Libraries.PORTABLE_CONTROLLER;
+            return library == Libraries.ControllerStaticLib || library == Libraries.ControllerLib;
         }
 
         public ActionsHAL ActionsHAL

@@ -1,7 +1,6 @@
 using Pridevex.PCController.Interfaces;
 using Pridevex.PCController.Classes;
 using Pridevex.PCController.Models;
-using Pridevex.PCController.UI;
 using System;
 
 namespace Pridevex.PCController.Dispatchers

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Windows.Forms;
 using System.Linq;
 using Pridevex.Framework;
@@ -8,7 +9,6 @@ using Pridevex.ZWave;
 using Pridevex.ZWave.Logging;
 using Pridevex.ZWave.Events;
 using Pridevex.ZWave.Devices;
-using Pridevex.ZWave.CommandClasses;
 using Pridevex.ZWave.ZWaveHAL;
 using Pridevex.ZWave.ZWaveHAL.Polling;
 using Pridevex.PCController.Controllers;

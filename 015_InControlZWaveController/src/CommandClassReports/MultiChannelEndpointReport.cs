@@ -1,6 +1,5 @@
 namespace InControlZWaveController.CommandClassReports
 {
-    using Pridevex.ZWave.CommandClasses;
 
     public class MultiChannelEndpointReport: CommandClassReport
     {

@@ -117,6 +117,13 @@ namespace ZWaveStick
                         report.AddRange(value);
                         return report.ToArray();
                     }
+                    else if (cmd == 0x04) // supported get: bit n of the mask is setpoint type n
+                    {
+                        byte[] mask = new byte[2];
+                        foreach (byte type in Setpoints.Keys)
+                            mask[type >> 3] |= (byte)(1 << (type & 7));
+                        return new byte[] { cc, 0x05, mask[0], mask[1] };
+                    }
                     break;
                 case 0x31: // SENSOR_MULTILEVEL: temperature, precision 1, Celsius, 2 bytes
                     if (cmd == 0x04)

@@ -25,7 +25,7 @@ namespace ZWaveStick
         /// </summary>
         private static readonly byte[] SUPPORTED = {
             0x02, 0x03, 0x05, 0x07, 0x13, 0x14, 0x15, 0x16, 0x18, 0x20, 0x21, 0x22, 0x23, 0x24,
-            0x41, 0x42, 0x44, 0x46, 0x47, 0x4A, 0x4B, 0x52, 0x53, 0x56, 0x60, 0x61, 0x62, 0x80 };
+            0x41, 0x42, 0x44, 0x46, 0x47, 0x48, 0x4A, 0x4B, 0x52, 0x53, 0x56, 0x60, 0x61, 0x62, 0x80 };
 
         private readonly object mLocker = new object();
         private readonly SortedDictionary<byte, SimNode> mNodes = new SortedDictionary<byte, SimNode>();
@@ -33,6 +33,8 @@ namespace ZWaveStick
         private readonly byte[] mEeprom = new byte[0x800];
         private TcpListener mListener;
         private readonly List<TcpClient> mClients = new List<TcpClient>();
+        private readonly List<Link> mLinks = new List<Link>();
+        private readonly Dictionary<byte, S0Channel> mSecure = new Dictionary<byte, S0Channel>();
 
         public ZWaveStick()
         {
@@ -64,6 +66,41 @@ namespace ZWaveStick
             {
                 SimNode node;
                 return mNodes.TryGetValue(id, out node) ? node : null;
+            }
+        }
+
+        /// <summary>
+        /// Puts one more node in the network, e.g. a sleeping sensor (listening bit clear).
+        /// </summary>
+        public void Include(SimNode node)
+        {
+            lock (mLocker)
+                Add(node);
+        }
+
+        /// <summary>
+        /// The node wakes up: its WAKE_UP_NOTIFICATION reaches every connected host.
+        /// </summary>
+        public void WakeUp(byte nodeId)
+        {
+            List<Link> links;
+            lock (mLinks)
+                links = new List<Link>(mLinks);
+            foreach (Link link in links)
+                Send(link, REQUEST, 0x04, 0x00, nodeId, 0x02, 0x84, 0x07);
+        }
+
+        /// <summary>
+        /// Marks a node secure (S0) under the network key: security frames to it are answered,
+        /// encapsulated commands decrypted, and its reports to them sent back encapsulated.
+        /// </summary>
+        public S0Channel Secure(byte nodeId, byte[] networkKey)
+        {
+            lock (mLocker)
+            {
+                S0Channel channel = new S0Channel(networkKey, Slice(Node(nodeId).NodeInfo(), 5, Node(nodeId).NodeInfo().Length - 5));
+                mSecure[nodeId] = channel;
+                return channel;
             }
         }
 
@@ -129,9 +166,12 @@ namespace ZWaveStick
             try
             {
                 int first = link.Stream.ReadByte();
-                // The serial framing starts with SOF or a header byte; a remote frame with its
-                // length, which is never below 3.
-                link.IsRemote = first >= 3 && first != ACK && first != NAK && first != CAN;
+                // The serial framing starts with SOF (the stick has sent nothing the host could
+                // acknowledge yet); a remote frame with its length, which is never below 3 and
+                // may equal an ACK, NAK or CAN byte.
+                link.IsRemote = first >= 3;
+                lock (mLinks)
+                    mLinks.Add(link);
                 int b = first;
                 while (b >= 0)
                 {
@@ -169,6 +209,8 @@ namespace ZWaveStick
             }
             finally
             {
+                lock (mLinks)
+                    mLinks.Remove(link);
                 client.Close();
             }
         }
@@ -373,6 +415,13 @@ namespace ZWaveStick
                             Send(link, RESPONSE, function, (byte)(node != null && node.Unplugged ? 0x01 : 0x00));
                         }
                         break;
+                    case 0x48: // RequestNodeNeighborUpdate: node, funcID; started, then done (failed for a node that does not answer)
+                        {
+                            SimNode node = Node(p[0]);
+                            Send(link, REQUEST, function, p[1], 0x21);
+                            Send(link, REQUEST, function, p[1], (byte)(node == null || node.Unplugged ? 0x23 : 0x22));
+                        }
+                        break;
                     case 0x80: // GetRoutingTableLine: the node's neighbours are the other listening nodes
                         {
                             byte[] mask = new byte[29];
@@ -425,10 +474,14 @@ namespace ZWaveStick
                 Send(link, REQUEST, function, funcId, 0x01); // no acknowledge from the node
                 return;
             }
-            byte[] report = node.Receive(data);
+            S0Channel channel;
+            List<byte[]> replies = mSecure.TryGetValue(nodeId, out channel) ? channel.Receive(node, CONTROLLER_ID, data) : null;
+            byte[] report = replies == null ? node.Receive(data) : null;
             Send(link, REQUEST, function, funcId, 0x00);
             if (report != null)
                 Send(link, REQUEST, 0x04, Concat(new byte[] { 0x00, nodeId, (byte)report.Length }, report));
+            foreach (byte[] reply in replies ?? new List<byte[]>())
+                Send(link, REQUEST, 0x04, Concat(new byte[] { 0x00, nodeId, (byte)reply.Length }, reply));
         }
 
         /// <summary>
@@ -484,6 +537,14 @@ namespace ZWaveStick
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 4901;
             ZWaveStick stick = new ZWaveStick();
+            if (args.Length > 2)
+            {
+                // <port> <secure node id> <network key, 32 hex digits>
+                byte[] key = new byte[16];
+                for (int i = 0; i < key.Length; i++)
+                    key[i] = Convert.ToByte(args[2].Substring(i * 2, 2), 16);
+                stick.Secure(byte.Parse(args[1]), key);
+            }
             stick.Start(port);
             Console.WriteLine("Z-Wave stick stand-in listening on 127.0.0.1:{0} (open it as socket:///127.0.0.1:{0}); Ctrl+C stops it.", stick.Port);
             ManualResetEvent stop = new ManualResetEvent(false);

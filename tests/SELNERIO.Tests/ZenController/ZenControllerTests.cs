@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using InControlZWaveController;
+using SELNERIO.HA.DeviceController.Common;
+using Xunit;
+
+namespace SELNERIO.Tests.ZenController
+{
+    /// <summary>
+    /// Drives 015's Controller, as 017's HaZenZWaveController does, against the simulated stick
+    /// (stubs/ZWaveStick): 2 switch, 3 dimmer, 4 thermostat, 8 unplugged switch, and here 9, a
+    /// sleeping sensor.
+    /// </summary>
+    public class ZenControllerTests : IDisposable
+    {
+        private readonly ZWaveStick.ZWaveStick stick = new ZWaveStick.ZWaveStick();
+        private readonly Controller controller;
+
+        public ZenControllerTests()
+        {
+            stick.Include(new ZWaveStick.SimNode(9, 0x53, 0x9C, 0x04, 0x20, 0x01, new byte[] { 0x30, 0x84, 0x80, 0x86, 0x72 }));
+            stick.Start(0);
+            controller = new Controller("socket:///127.0.0.1:" + stick.Port);
+            controller.connect(false, null);
+        }
+
+        public void Dispose()
+        {
+            controller.disconnect();
+            stick.Stop();
+        }
+
+        private ZNode node(byte id)
+        {
+            return controller.devices.Single(n => n.nodeId == id);
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void connectsAndListsTheNodesAsZNodes()
+        {
+            Assert.True(controller.isConnected);
+            Assert.Equal(1, controller.id);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, controller.devices.Select(n => n.nodeId));
+            Assert.IsType<ThermostatZNode>(node(4));
+            Assert.False(node(9).IsListening);
+        }
+
+        [Fact]
+        public void connectingToAStickThatIsNotThereThrows()
+        {
+            Controller absent = new Controller("socket:///127.0.0.1:1");
+
+            Assert.ThrowsAny<Exception>(() => absent.connect(false, null));
+            Assert.False(absent.isConnected);
+        }
+
+        [Fact]
+        public void setLevelSwitchesTheNode()
+        {
+            Assert.True(controller.setLevel(2, 0xFF));
+
+            Assert.Equal(0xFF, stick.Node(2).Level);
+        }
+
+        [Fact]
+        public void sendMultiLevelSetDimsTheNode()
+        {
+            Assert.True(controller.sendMultiLevelSet(3, 40));
+
+            Assert.Equal(40, stick.Node(3).Level);
+        }
+
+        [Fact]
+        public void pollDeviceReadsTheLevelIntoTheZNode()
+        {
+            stick.Node(3).Level = 25;
+
+            Assert.Equal((byte)25, controller.pollDevice(3));
+            Assert.Equal(25, node(3).level);
+        }
+
+        [Fact]
+        public void setsAThermostatSetpointThatItsReportThenShows()
+        {
+            controller.setThermostatSetpoint(4, (byte)ThermostatZNodeSetPointTypes.Heating1, 22.5m, true);
+
+            Assert.Equal(new byte[] { 0x22, 0x00, 0xE1 }, stick.Node(4).Setpoints[1]);
+            controller.pollDevice(4); // learns the supported setpoints
+            controller.pollDevice(4); // reads them
+            PrecisionScaleValue setpoint = ((ThermostatZNode)node(4)).setpoints[ThermostatZNodeSetPointTypes.Heating1].precisionScaleValue;
+            Assert.Equal(225, setpoint.val);
+            Assert.Equal(1, setpoint.precision);
+        }
+
+        [Fact]
+        public void addNodeNetworkWideIncludesTheNewNode()
+        {
+            List<byte?> included = new List<byte?>();
+            controller.onDeviceIncludeStatusChange += (id, status) => { if (status == InclusionStatus.Done) included.Add(id); };
+
+            byte? added = controller.addNodeNetworkWide();
+
+            Assert.Equal((byte)10, added);
+            Assert.Equal(new byte?[] { 10 }, included);
+            Assert.Equal("Binary Switch", node(10).type);
+        }
+
+        [Fact]
+        public void removeNodeExcludesTheNode()
+        {
+            Assert.True(controller.removeNode());
+
+            Assert.Null(stick.Node(9));
+            Assert.DoesNotContain(controller.devices, n => n.nodeId == 9);
+        }
+
+        [Fact]
+        public void healNodeAsksTheNodeForItsNeighbours()
+        {
+            Assert.True(controller.healNode(2));
+            Assert.False(controller.healNode(8));
+        }
+
+        [Fact]
+        public void getTopologyGivesEachNodesNeighbours()
+        {
+            List<TopologyMapItem> topology = controller.getTopology();
+
+            TopologyMapItem dimmer = topology.Single(t => t.nodeId == 3);
+            Assert.True((dimmer.deviceRoutingInfo[0] & 0x02) != 0); // node 2 listens
+            Assert.True((dimmer.deviceRoutingInfo[0] & 0x10) == 0); // node 5 sleeps
+        }
+
+        [Fact]
+        public void aCommandToASleepingNodeWaitsForItsWakeUp()
+        {
+            Assert.False(controller.setLevel(9, 0xFF));
+            Assert.Equal(0, stick.Node(9).Level);
+            Assert.Equal(1, controller.getQueuedCommandCount(9));
+
+            stick.WakeUp(9);
+
+            waitFor(() => stick.Node(9).Level == 0xFF);
+            Assert.Equal(0, controller.getQueuedCommandCount(9));
+        }
+
+        [Fact]
+        public void aCommandThatTheNodeDoesNotAcknowledgeFails()
+        {
+            Assert.False(controller.setLevel(8, 0xFF));
+        }
+    }
+}
