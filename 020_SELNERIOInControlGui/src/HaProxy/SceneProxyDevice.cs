@@ -662,16 +662,16 @@ namespace SELNERIO.InControl.Gui.HaProxy
             {
                 if (commandValues != null)
                 {
-                    if (commandValues.ContainsKey(SELNERIO.Common.SendEmailCommandData.ToEmail.ToString()))
+                    if (commandValues.ContainsKey("EmailAddress"))
                     {
-                        return commandValues[SELNERIO.Common.SendEmailCommandData.ToEmail.ToString()] as String;
+                        return commandValues["EmailAddress"] as String;
                     }
                 }
                 return "";
             }
             set
             {
-                commandValues[SELNERIO.Common.SendEmailCommandData.ToEmail.ToString()] = value;
+                commandValues["EmailAddress"] = value;
             }
         }
 
@@ -682,16 +682,16 @@ namespace SELNERIO.InControl.Gui.HaProxy
             {
                 if (commandValues != null)
                 {
-                    if (commandValues.ContainsKey(SELNERIO.Common.HttpCommandData.Url.ToString()))
+                    if (commandValues.ContainsKey("ServerUrl"))
                     {
-                        return commandValues[SELNERIO.Common.HttpCommandData.Url.ToString()] as String;
+                        return commandValues["ServerUrl"] as String;
                     }
                 }
                 return "";
             }
             set
             {
-                commandValues[SELNERIO.Common.HttpCommandData.Url.ToString()] = value;
+                commandValues["ServerUrl"] = value;
             }
         }
 

@@ -1,0 +1,34 @@
+using System;
+using System.ServiceModel;
+using SELNERIO.InControl.Gui.InControlPhoneHomeService;
+
+namespace SELNERIO.InControl.Gui
+{
+    /// <summary>
+    /// Creates the phone-home client. There is no app.config, so its binding is built here; the
+    /// address is the phone-home server's, which the appSettings key phoneHomeUrl overrides.
+    /// </summary>
+    public static class InControlHomeService
+    {
+        public static string phoneHomeUrl = getConfig("phoneHomeUrl", "http://phonehome.homeautomation.example/InControl.svc");
+
+        public static InControlClient getInControlHomeService()
+        {
+            var binding = new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(30) };
+            return new InControlClient(binding, new EndpointAddress(phoneHomeUrl));
+        }
+
+        private static string getConfig(string key, string defaultValue)
+        {
+            try
+            {
+                string value = System.Configuration.ConfigurationManager.AppSettings[key];
+                return string.IsNullOrEmpty(value) ? defaultValue : value;
+            }
+            catch
+            {
+                return defaultValue;
+            }
+        }
+    }
+}
