@@ -46,6 +46,7 @@ namespace SELNERIO.HA.DeviceController.Common.Device.ZWave
         /// <summary>
         /// This constructor leaves thermostatSetPoints null.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public Thermostat(TemperaturePreferance tempPreference)
         {
             this.tempPreference = tempPreference;
