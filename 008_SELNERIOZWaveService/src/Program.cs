@@ -14,6 +14,7 @@ using SELNERIO.ZWave.BusinessObjects;
 using SELNERIO.ZWave.Service.Rules;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 using System.Configuration;
+using System.Configuration.Install;
 using SELNERIO.HA.DeviceController.Common.Device;
 using System.Security.AccessControl;
 using System.Runtime.InteropServices;
@@ -45,6 +46,7 @@ namespace SELNERIO.ZWave.Service
 
         public ZWaveService()
         {
+            InitializeComponent();
             processStartTime = DateTime.Now;
             try
             {
@@ -365,7 +367,7 @@ namespace SELNERIO.ZWave.Service
                         int dId = 0;
                         if (parts.Length > 1 && int.TryParse(parts[1], out dId))
                         {
-                            HaDevice d = wcfHost.zWaveServiceSingleton.getDevice(DBSettings.password, dId.ToString());
+                            HaDevice d = wcfHost.zWaveServiceSingleton.dm.getDevice((byte)dId);
                             if (d != null)
                             {
                                 Console.WriteLine("NodeID named {2} is of type {0} with class type of {1}. Current Level at {3}, last changed at {4:g}\r\n", d.deviceType , d.GetType(), d.deviceName, d.level, d.lastLevelUpdate);

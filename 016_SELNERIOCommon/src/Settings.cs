@@ -8,8 +8,9 @@ namespace SELNERIO.Common
 {
     /// <summary>
     /// Program-wide settings that do not live in the database. Folders default to the machine's
-    /// special folders; the appSettings keys dataDirectory, serviceDirectory, wcfPort and
-    /// remoteHost of the running program's config file override them.
+    /// special folders; the appSettings keys dataDirectory, serviceDirectory, wcfPort,
+    /// remoteHost, smtpHost, smtpPort and smtpSsl of the running program's config file override
+    /// them.
     /// </summary>
     public static class Settings
     {
@@ -26,6 +27,12 @@ namespace SELNERIO.Common
 
         public static int wcfPort = int.Parse(getConfig("wcfPort", "1178"));
         public static string remoteHost = getConfig("remoteHost", "localhost");
+        /// <summary>
+        /// The mail server that e-mail goes out through.
+        /// </summary>
+        public static string smtpHost = getConfig("smtpHost", "smtp.gmail.com");
+        public static int smtpPort = int.Parse(getConfig("smtpPort", "587"));
+        public static bool smtpSsl = bool.Parse(getConfig("smtpSsl", "true"));
 
         public static string ApplicationDataDirectory
         {

@@ -41,6 +41,16 @@ namespace SELNERIO.ZWave.Data
         /// <summary>
         /// Any failure here is swallowed, so a caller never learns whether the alert was stored.
         /// </summary>
+        public enum AlertType
+        {
+            Warn = 1
+        }
+
+        public static void createAlert(string message, AlertType alertType)
+        {
+            createAlert(message, (int)alertType);
+        }
+
         public static void createAlert(string message, int severity)
         {
             try

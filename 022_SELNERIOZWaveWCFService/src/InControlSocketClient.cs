@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SocketIOClient;
 using SocketIOClient.Messages;
+using HaControllerInterface = SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 
 namespace SELNERIO.ZWave.WCFService {
     public class InControlSocketClient : MobileClientCommunicator, ICommandProcessedCallback {
@@ -49,7 +50,7 @@ namespace SELNERIO.ZWave.WCFService {
         void watchService() {
             try {
                 WebRequest.DefaultWebProxy = null;
-                startSocketClient( "http://cloud.homehub.example:443" );
+                startSocketClient( InControlHaService.cloudServer );
             } catch ( Exception ex ) {
                 Logger.writeLog( "socket: WatchService crash", ex );
             }
@@ -400,7 +401,7 @@ namespace SELNERIO.ZWave.WCFService {
             List<String> iphoneApps = new List<string>();
             iphoneApps.Add("com.ElraRio.InControlPaid");
             iphoneApps.Add("com.Selnerio.InControl");
-            if (service.license.productType == InControlLicenseTypeE.iPhoneFree
+            if (service.license.productType == LicenseType.iPhoneFree
                 && (deviceIdentifier == null || paidApps.Contains(deviceIdentifier)))
             {
                 socket.Emit("message", new JsonCommand() { commandType = "scenes", commandData = service.getScenes(serverPassword).Take(2) });

@@ -17,6 +17,7 @@ using SELNERIO.HA.DeviceController.Common;
 using Newtonsoft.Json.Linq;
 using InControl.SocketServer;
 using SELNERIO.ZWave.WCFService;
+using HaControllerInterface = SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 
 namespace SELNERIO.ZWave.WCFService
 {

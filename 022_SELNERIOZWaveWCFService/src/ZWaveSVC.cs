@@ -9,7 +9,6 @@ using System.Threading;
 using SELNERIO.Common;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.Device;
-using SELNERIO.HA.DeviceController.Common.Device.CustomSensor;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers;
 using SELNERIO.ZWave.BusinessObjects;
@@ -2771,7 +2770,7 @@ namespace SELNERIO.ZWave.WCFService
             {
                 if (validAuth(password))
                 {
-                    Data.RegisteredPushDevice.saveRegisteredDevice(pushId, deviceName, PushDeviceType.IPhone);
+                    Data.RegisteredPushDevice.saveRegisteredDevice(pushId, deviceName, PushDeviceType.iOS);
                 }
             }
             catch (Exception ex)

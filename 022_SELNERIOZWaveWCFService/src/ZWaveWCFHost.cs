@@ -79,10 +79,10 @@ namespace SELNERIO.ZWave.WCFService
                 host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
 
                 // add the HTTP endpoints
-            ServiceEndpoint serviceEndpoint =  host.AddServiceEndpoint(typeof(IzWaveSVC), binding, "");
+            ServiceEndpoint serviceEndpoint =  host.AddServiceEndpoint(typeof(IzWaveSVC), EmptyBodyMessageEncodingBindingElement.wrap((WebHttpBinding)binding), "");
 
                 // turn on the WebHttpBehavior
-                WebHttpBehavior webBehavior = new WebHttpBehavior();
+                WebHttpBehavior webBehavior = new WrappedJsonWebHttpBehavior();
                 
                 serviceEndpoint.Behaviors.Add(webBehavior);
                 
@@ -93,6 +93,9 @@ namespace SELNERIO.ZWave.WCFService
                 ServiceMetadataBehavior smb = new ServiceMetadataBehavior();
                 smb.HttpGetEnabled = true;
                 host.Description.Behaviors.Add(smb);
+                // Mono's WebServiceHost puts the web behaviour on every endpoint, and the mex
+                // endpoint cannot take it, so there the metadata is only served over HTTP GET.
+                if (Type.GetType("Mono.Runtime") == null)
                 host.AddServiceEndpoint(typeof(IMetadataExchange),
                        MetadataExchangeBindings.CreateMexHttpBinding(),
                        endPoint.Uri.AbsoluteUri + "mex");

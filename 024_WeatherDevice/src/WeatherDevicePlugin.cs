@@ -81,6 +81,10 @@ namespace WeatherDevice
 
                 latitude = getDbSetting("Latitude");
                 longitude = getDbSetting("Longitude");
+                // The weather service is retired: its URL template ({lat}, {long}) comes from this setting when set.
+                var serviceUrl = getDbSetting("WeatherServiceUrl");
+                if (!String.IsNullOrEmpty(serviceUrl))
+                    apiUrl = serviceUrl;
                 
                 // The polling thread starts before a device is raised, so a device added by
                 // discovery is picked up on a later pass of the loop.

@@ -40,7 +40,7 @@ namespace System.Data.SqlServerCe
             set
             {
                 connectionString = value ?? "";
-                inner.ConnectionString = "Data Source=" + getFileName(connectionString) + ";Version=3;FailIfMissing=True";
+                inner.ConnectionString = "Data Source=" + getFileName(connectionString) + ";Version=3;FailIfMissing=True;Enlist=N";
             }
         }
 

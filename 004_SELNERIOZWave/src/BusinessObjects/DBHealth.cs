@@ -364,5 +364,19 @@ namespace SELNERIO.ZWave.BusinessObjects
                 return history.historyId;                
             }
         }
+
+        /// <summary>
+        /// One history record with its device's name; null when there is no such record.
+        /// </summary>
+        public static HistoryDto getHistory(Guid historyId)
+        {
+            using (var db = Context.getContext())
+            {
+                return (from h in db.Histories
+                        join d in db.ZWaveDevices on h.deviceId equals d.deviceId
+                        where h.historyId == historyId
+                        select new HistoryDto() { historyDate = h.historyDate, deviceName = d.deviceName, changeName = h.changeName, changeType = h.changeType }).FirstOrDefault();
+            }
+        }
     }
 }

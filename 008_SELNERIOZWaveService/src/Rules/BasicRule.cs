@@ -104,7 +104,7 @@ namespace SELNERIO.ZWave.Service.Rules
                                 break;
 
                             case RuleConditionTypes.DayOfWeek:
-                                check = new DayOfWeek(cond);
+                                check = new Conditions.DayOfWeek(cond);
                                 break;
 
                         }

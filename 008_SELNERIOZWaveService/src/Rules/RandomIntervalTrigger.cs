@@ -1,11 +1,7 @@
-using SELNERIO.Common.ConditionChecks;
 using SELNERIO.ZWave.BusinessObjects;
 using SELNERIO.Common;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.ZWave.Service;
-using SELNERIO.ZWave.Service.ConditionChecks;
-using SELNERIO.ZWave.Service.CustomActions;
-using SELNERIO.ZWave.Service.DeviceStateVariables;
 using SELNERIO.ZWave.Data;
 using SELNERIO.ZWave.BusinessObjects;
 using System;

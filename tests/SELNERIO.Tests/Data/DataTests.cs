@@ -9,6 +9,8 @@ using Xunit;
 
 namespace SELNERIO.Tests.Data
 {
+    using Rules = SELNERIO.ZWave.Data.Rules;
+
     /// <summary>
     /// The data jobs on a new database in a temporary data folder, through the SQL Server Compact
     /// stand-in.

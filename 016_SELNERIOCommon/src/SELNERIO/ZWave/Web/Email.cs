@@ -17,16 +17,16 @@ namespace SELNERIO.ZWave.Web
 
         public static void sendUserEmail(string subject, string body, string sendTo, string sentFromDisplayName, string sentFromEmailAddress, Stream attachment)
         {
-            // Sends mail through SMTP on port 587 with SSL enabled, always from the fixed account,
-            // and only the display name comes from the caller.
+            // Sends mail through the SMTP server of the settings (port 587 with SSL by default),
+            // always from the fixed account, and only the display name comes from the caller.
             var smtp = new SmtpClient()
             {
                 Credentials = new NetworkCredential("notifications@mailer.example", "SMTP_PASSWORD_PLACEHOLDER")
             };
 
-            smtp.EnableSsl = true;
-            smtp.Port = 587;
-            smtp.Host = "smtp.gmail.com";
+            smtp.EnableSsl = SELNERIO.Common.Settings.smtpSsl;
+            smtp.Port = SELNERIO.Common.Settings.smtpPort;
+            smtp.Host = SELNERIO.Common.Settings.smtpHost;
 
             var mail = new MailMessage();
             mail.To.Add(sendTo);

@@ -237,7 +237,7 @@ namespace SELNERIO.ZWave.Service.Rules
             sendEmail(DBSettings.smtpToAddress, subject, body, attachments);
         }
 
-        public void sendEmail(string toAddress, string subject, string body)
+        public static void sendEmail(string toAddress, string subject, string body)
         {
             sendEmail(toAddress, subject, body, null);
         }

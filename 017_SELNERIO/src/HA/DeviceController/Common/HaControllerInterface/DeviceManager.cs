@@ -13,10 +13,7 @@ using System.Net.Mail;
 using System.Net.Sockets;
 using SELNERIO.ZWave.Data;
 using SELNERIO.ZWave.Service.Rules;
-using SELNERIO.HA.DeviceController.Common.Device.MobileDevice;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers;
-using SELNERIO.HA.DeviceController.Common.Device.MCSDevice;
-using SELNERIO.HA.DeviceController.Common.Device.CustomSensorDevice;
 
 namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 {
@@ -325,7 +322,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             // subscribe here.
             roomManager.onRoomOccupancyChange += roomManager_onRoomOccupancyChange;
 
-            irrigationManager = new global::SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.IrrigationScheduleManager();
+            irrigationManager = new global::SELNERIO.HA.DeviceController.Common.HaControllerInterface.IrrigationScheduleManager();
 
             // Map from deviceId to the controller that owns it. It must exist before loading
             // starts, since addDevice writes to it and getDevice and getController read from it.
@@ -452,6 +449,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             registerDeviceEvents(HaControllerFactory.getController(DeviceProviderTypes.CustomSensorController) as HaController);
             registerDeviceEvents(HaControllerFactory.getController(DeviceProviderTypes.localZwave) as HaController);
             registerDeviceEvents(HaControllerFactory.getController(DeviceProviderTypes.Sonos) as HaController);
+            // The setup guide's C-Bus choice; the controller finds its groups itself.
+            if (DBSettings.useClipsalController)
+                registerDeviceEvents(HaControllerFactory.getController(DeviceProviderTypes.Clipsal) as HaController);
 
             // Plug-in controllers must load before loadDevices, or stored plug-in devices would
             // find no controller and be skipped by addDevice.
@@ -635,7 +635,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         {
             // Reads the cached license field directly, so this throws if the license has never
             // been read.
-            if (this.lic.productType != global::SELNERIO.Common.ProductType.Lite)
+            if (this.lic.productType != global::SELNERIO.Common.LicenseType.Lite)
             {
                 Task.Factory.StartNew(() => { roomManager.refresh(devices); });
             }
@@ -695,9 +695,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                 }
             }
 
-            // Reads the cached license field; the devices getter used before this point has
-            // already filled it.
-            if (this.lic.productType != global::SELNERIO.Common.ProductType.Lite)
+            // Reads the license through the property, as the devices getter may not have run yet.
+            if (this.license.productType != global::SELNERIO.Common.LicenseType.Lite)
                 roomManager.refresh(devices);
 
             irrigationManager.startSchedule();
@@ -1353,7 +1352,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         public CommandResult setDoorCode(Guid deviceId, byte userId, string doorCode )
         {
             // 1/14/2016 - IHUi does not allow door codes to be set
-            if (this.license.productType == global::SELNERIO.Common.ProductType.Lite)
+            if (this.license.productType == global::SELNERIO.Common.LicenseType.Lite)
                 return new CommandResult() { message = "This command requires the Standard or Pro edition of InControl", success = false };
 
             // 2/21/2016 - Changed this to return the result instead of boolean
@@ -1489,7 +1488,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                 Logger.writeLog("Requesting max door codes from device", true);
                 maxDoorCodes = dm.getMaxUserCodes(deviceId);
                 Logger.writeLog("Max door codes reported as: " + maxDoorCodes, true);
-                DeviceMetaData.setDeviceMetaData(deviceId, DeviceMetaData.MetaDataKeys.MaxDoorCodes, maxDoorCodes.ToString());
+                DeviceMetaData.setDeviceMetaData(deviceId, DeviceMetaData.MetaDataKeys.DeviceCodeMax, maxDoorCodes.ToString());
             }
             return maxDoorCodes ?? -1;
         }
@@ -2227,7 +2226,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             try
             {
                 // 6/21/2016 - parameter configuration not enabled
-                if (this.license.productType == global::SELNERIO.Common.ProductType.Lite)
+                if (this.license.productType == global::SELNERIO.Common.LicenseType.Lite)
                     return new CommandResult() { message = "This command requires the Standard or Pro edition of InControl", success = false };
 
                 var device = getDevice(deviceId);
@@ -2293,7 +2292,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         #region Only Manager Functions
 
         public RoomManager roomManager;
-        public global::SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.IrrigationScheduleManager irrigationManager;
+        public global::SELNERIO.HA.DeviceController.Common.HaControllerInterface.IrrigationScheduleManager irrigationManager;
 
         private Dictionary<Guid, DeviceProviderTypeInfo> deviceProvider;
         private Dictionary<Guid, DateTime> deviceChangedLog = new Dictionary<Guid, DateTime>();

@@ -2,6 +2,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 {
     using global::SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers;
     using global::SELNERIO.ZWave.BusinessObjects;
+    using global::SELNERIO.Common;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -152,14 +153,14 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                             }
                         case DeviceProviderTypes.Recovery:
                             {
-                                var newRecoveryController = new global::SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers.RecoveryController();
+                                var newRecoveryController = new global::SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers.RecoveryController();
                                 newRecoveryController.setLogWriterCallback(DeviceManager.getDeviceManager());
                                 newRecoveryController.PropertyChanged += haController_PropertyChanged;
                                 controllers.Add(DeviceProviderTypes.Recovery.ToString(), newRecoveryController);
                                 break;
                             }
                         case DeviceProviderTypes.Presence:
-                            var newPresenceController = new global::SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers.HaPhonePresenceController();
+                            var newPresenceController = new global::SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers.HaPhonePresenceController();
                             newPresenceController.setLogWriterCallback(DeviceManager.getDeviceManager());
                             newPresenceController.PropertyChanged += haController_PropertyChanged;
                             newPresenceController.onDiscoveredUnTrackedDevice += new DiscoveredUnTrackedDeviceHandler(addUnTrackedDevice);

@@ -2,6 +2,8 @@ using System;
 using ControlThink.ZWave;
 using ControlThink.ZWave.Devices;
 using ControlThink.ZWave.Devices.Specific;
+using ZWaveDevice = ControlThink.ZWave.Devices.ZWaveDevice;
+using Temperature = ControlThink.ZWave.Devices.Temperature;
 using SELNERIO.Common;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.Device;

@@ -60,6 +60,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
 		private int port;
 
+		private UsbStickType stickType;
+
 		private bool pausePolling;
 
 		private bool isFinishedTracking;
@@ -107,6 +109,14 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				Monitor.Exit(obj);
 			}
 			writeDebugConsole("nativeController unlocked in toggleConnection");
+		}
+
+		/// <summary>
+		/// A shown status message without progress.
+		/// </summary>
+		private void raiseStatusMessage(Guid? deviceId, string message)
+		{
+			raiseStatusMessage(deviceId, message, 0.0, false, true);
 		}
 
 		private Controller nativeController
@@ -165,6 +175,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				port = DBSettings.openZWaveComPort;
 			}
 			string text = "COM" + port;
+			// The network stick type reaches the stick's Serial API over TCP at the gateway address.
+			if (stickType == UsbStickType.OpenZwaveHttpGateway)
+				text = "socket:///" + DBSettings.zwaveGatewayIp + ":" + DBSettings.zwaveGatewayPort;
 			_nativeController = new Controller(text);
 			bool flag = false;
 			try
@@ -531,34 +544,34 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 						thermostat.thermostatSystemMode = ThermoSystemMode.Off;
 						break;
 					case ThermostatZNodeSystemMode.Heat:
-					case ThermostatZNodeSystemMode.AuxiliaryHeat:
+					case ThermostatZNodeSystemMode.Aux:
 						thermostat.thermostatSystemMode = ThermoSystemMode.Heating;
 						break;
 					case ThermostatZNodeSystemMode.Cool:
-					case ThermostatZNodeSystemMode.ResumeCool:
+					case ThermostatZNodeSystemMode.Resume:
 						thermostat.thermostatSystemMode = ThermoSystemMode.Cooling;
 						break;
 					}
 					switch (thermostatZNode.fanMode)
 					{
-					case ThermostatZNodeFanMode.FanAuto:
-					case ThermostatZNodeFanMode.FanAutoHigh:
-					case ThermostatZNodeFanMode.FanAutoMedium:
+					case ThermostatZNodeFanMode.AutoLow:
+					case ThermostatZNodeFanMode.AutoHigh:
+					case ThermostatZNodeFanMode.AutoMedium:
 						thermostat.thermostatFanMode = ThermoFanMode.Auto;
 						break;
-					case ThermostatZNodeFanMode.FanOn:
-					case ThermostatZNodeFanMode.FanHigh:
-					case ThermostatZNodeFanMode.FanMedium:
+					case ThermostatZNodeFanMode.OnLow:
+					case ThermostatZNodeFanMode.OnHigh:
+					case ThermostatZNodeFanMode.OnMedium:
 						thermostat.thermostatFanMode = ThermoFanMode.On;
 						break;
 					}
 					switch (thermostatZNode.fanState)
 					{
-					case TheremostatZNodeFanState.Off:
+					case TheremostatZNodeFanState.Idle:
 						thermostat.thermostatFanState = ThermoFanState.Off;
 						break;
-					case TheremostatZNodeFanState.OnHigh:
-					case TheremostatZNodeFanState.OnLow:
+					case TheremostatZNodeFanState.RunningHigh:
+					case TheremostatZNodeFanState.RunningLow:
 						thermostat.thermostatFanState = ThermoFanState.On;
 						break;
 					}
@@ -765,6 +778,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		{
 			setDbAccessCallback(callback);
 			this.port = port;
+			stickType = zwaveControllerType;
 			isOnline = true;
 			// The poll loop runs every 5 seconds while online. Errors inside one pass are logged
 			// and the loop continues.
@@ -1558,7 +1572,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				// with setFirst.
 				if (haDevice.manufactureId == 0 && haDevice.productId == 3)
 				{
-					nativeController.sendMcEndPointPower(nativeDevice.nodeId, endpointNumber, QueuePriority.Normal, powered, setFirst: true);
+					nativeController.sendMcEndPointPower(nativeDevice.nodeId, endpointNumber, QueuePriority.Normal, powered, useBinarySet: true);
 				}
 				nativeController.sendMcEndPointPower(nativeDevice.nodeId, endpointNumber, QueuePriority.Normal, powered);
 				if (nativeDevice.getCCReport(MultiChannelEndpointReport.getKey(endpointNumber)) is MultiChannelEndpointReport multiChannelEndpointReport)

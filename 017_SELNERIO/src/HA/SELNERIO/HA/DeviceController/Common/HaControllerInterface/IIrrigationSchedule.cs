@@ -1,4 +1,4 @@
-namespace SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface
+namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 {
     /// <summary>
     /// Receives the runner once its irrigation schedule has finished.

@@ -4,7 +4,7 @@ using System.Linq;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 
-namespace SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface
+namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 {
     /// <summary>
     /// Runs a schedule's active zones one after another, each on its own one-shot timer, with a

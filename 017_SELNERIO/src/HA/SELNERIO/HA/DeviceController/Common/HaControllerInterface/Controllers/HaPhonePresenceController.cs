@@ -6,11 +6,10 @@ using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 using SELNERIO.HA.DeviceController.Common.Device;
 using SELNERIO.ZWave.Data;
-using SELNERIO.ZWave.Data.Models;
 
 #endregion
 
-namespace SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
+namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 {
     /// <summary>
     /// Device source for phones that report which geofenced place they are in; the device level

@@ -5,7 +5,7 @@ using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.Device;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 
-namespace SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
+namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 {
     /// <summary>
     /// Device source for devices driven over web addresses; only tracking and lookup are

@@ -5,10 +5,9 @@ using System.Linq;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.HaControllerInterface;
 using SELNERIO.ZWave.Data;
-using SELNERIO.ZWave.Data.Models;
 using SELNERIO.HA.DeviceController.Common.Device;
 
-namespace SELNERIO.HA.SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
+namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 {
     /// <summary>
     /// Fallback source that keeps devices listed and answering when their real source is lost:

@@ -5,10 +5,10 @@ using System.Linq;
 using SELNERIO.Common;
 using Xunit;
 
-namespace SELNERIO.Tests.Tools
+namespace SELNERIO.Tests.Programs
 {
     [Collection("DataFolder")]
-    public class ToolsTests
+    public class ProgramsTests
     {
         [Fact]
         public void firewallUpdateReachesTheFirewallAndReportsItsFailure()

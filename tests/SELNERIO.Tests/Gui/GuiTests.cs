@@ -1,6 +1,7 @@
+extern alias gui;
 using System;
 using System.ComponentModel;
-using SELNERIO.InControl.Gui.Rules;
+using gui::SELNERIO.InControl.Gui.Rules;
 using Xunit;
 
 namespace SELNERIO.Tests.Gui

@@ -1,0 +1,96 @@
+namespace SELNERIO.ZWave.WCFService
+{
+    using InControl.SocketServer;
+    using SELNERIO.Common;
+    using SELNERIO.HA.DeviceController.Common;
+    using SELNERIO.HA.DeviceController.Common.Device;
+    using Newtonsoft.Json;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    public partial class ClientCommunicationManager
+    {
+        /// <summary>
+        /// The one handler of the direct-connect server, the cloud client and the web proxy. Each
+        /// message is an HaCommand; $type entries that a client sends are not used to build types.
+        /// A direct-connect session takes the password of its last command, for the device pushes
+        /// that follow. A command whose password is refused is answered with its own commandType,
+        /// no data and serverMessage "Invalid password". The commands:
+        ///   devices        - answered with "devices": the devices the password may view.
+        ///   setDeviceLevel - deviceId (or deviceName), powered, level (optional); the change goes
+        ///                    out as a "devices" push to every session that may view the device.
+        ///   setRoomLevel   - roomName, powered, level (optional) for each device of the matched room.
+        ///   topology       - answered with "topology": the Z-Wave routing table.
+        /// Direct-connect answers carry $type entries, so the client rebuilds derived devices;
+        /// answers to the cloud and the web proxy carry none.
+        /// </summary>
+        private void socketServer_messageReceived(String jsonMessage, Object session, ICommandProcessedCallback response)
+        {
+            HaCommand command;
+            try
+            {
+                command = JsonConvert.DeserializeObject<HaCommand>(jsonMessage);
+            }
+            catch (Exception ex)
+            {
+                Logger.writeLog("Unable to read a client command", ex);
+                return;
+            }
+            if (command == null || command.commandType == null)
+                return;
+
+            var socketSession = session as InControlSocketSession;
+            if (socketSession != null)
+                socketSession.password = command.password;
+            bool minimizeReturn = socketSession == null;
+
+            if (!checkPassword(command))
+            {
+                sendBackResponse(session, response, minimizeReturn, new HaCommand() { commandType = command.commandType, commandData = new Dictionary<string, object>(), serverMessage = "Invalid password" });
+                return;
+            }
+
+            try
+            {
+                var data = command.commandData ?? new Dictionary<string, object>();
+                switch (command.commandType)
+                {
+                    case "devices":
+                        var devices = dm.devices.Where(d => hasAccessToDevice(d.deviceId, DeviceAccessType.View, command.password)).ToList();
+                        sendBackResponse(session, response, minimizeReturn, new HaCommand() { commandType = "devices", commandData = new Dictionary<string, object>() { { "devices", devices } } });
+                        break;
+                    case "setDeviceLevel":
+                        HaDevice device = null;
+                        Guid deviceId;
+                        if (data.ContainsKey("deviceId") && data["deviceId"] != null && Guid.TryParse(data["deviceId"].ToString(), out deviceId))
+                            device = dm.getDevice(deviceId);
+                        else if (data.ContainsKey("deviceName") && data["deviceName"] != null)
+                            device = dm.getDevice(data["deviceName"].ToString());
+                        if (device != null)
+                            setDeviceLevel(command, command.password, device);
+                        break;
+                    case "setRoomLevel":
+                        var room = data.ContainsKey("roomName") && data["roomName"] != null ? getMatchedRoom(command.password, data["roomName"].ToString()) : null;
+                        if (room == null)
+                        {
+                            sendBackResponse(session, response, minimizeReturn, new HaCommand() { commandType = command.commandType, commandData = new Dictionary<string, object>(), serverMessage = "No room matched" });
+                            break;
+                        }
+                        foreach (var roomDevice in dm.devices.Where(d => d.roomId == room.roomId).ToList())
+                        {
+                            setDeviceLevel(command, command.password, roomDevice);
+                        }
+                        break;
+                    case "topology":
+                        sendBackResponse(session, response, minimizeReturn, new HaCommand() { commandType = "topology", commandData = new Dictionary<string, object>() { { "topology", dm.getZwaveTopology() } } });
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.writeLog("Error processing client command " + command.commandType, ex);
+            }
+        }
+    }
+}
