@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using SELNERIO.Common;
 
+// The tests share singletons, static settings and the simulated networks: one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SELNERIO.Tests
 {
     /// <summary>
