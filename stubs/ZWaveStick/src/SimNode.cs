@@ -30,6 +30,11 @@ namespace ZWaveStick
         /// </summary>
         public int EnergyWh = 12345;
         public bool Unplugged;
+        /// <summary>
+        /// A lock's user codes by user identifier, as set by USER_CODE_SET.
+        /// </summary>
+        public readonly Dictionary<byte, string> UserCodes = new Dictionary<byte, string>();
+        public const byte SUPPORTED_USERS = 30;
 
         public byte Id { get; private set; }
 
@@ -149,6 +154,26 @@ namespace ZWaveStick
                         Level = command[2];
                     else if (cmd == 0x02)
                         return new byte[] { cc, 0x03, Level, 0x00, (byte)(Level == 0xFF ? 0x00 : 0x01), 0xFE, 0xFE };
+                    break;
+                case 0x63: // USER_CODE: identifier, status (0 available, 1 occupied), code digits
+                    if (cmd == 0x01 && command.Length > 3)
+                    {
+                        if (command[3] == 0x00)
+                            UserCodes.Remove(command[2]);
+                        else
+                            UserCodes[command[2]] = System.Text.Encoding.ASCII.GetString(command, 4, command.Length - 4);
+                    }
+                    // a set is confirmed with the report of its slot, as a get is answered
+                    if ((cmd == 0x01 || cmd == 0x02) && command.Length > 2)
+                    {
+                        string code;
+                        bool occupied = UserCodes.TryGetValue(command[2], out code);
+                        List<byte> report = new List<byte> { cc, 0x03, command[2], (byte)(occupied ? 0x01 : 0x00) };
+                        report.AddRange(System.Text.Encoding.ASCII.GetBytes(occupied ? code : "0000"));
+                        return report.ToArray();
+                    }
+                    else if (cmd == 0x04)
+                        return new byte[] { cc, 0x05, SUPPORTED_USERS };
                     break;
                 case 0x80: // BATTERY
                     if (cmd == 0x02)

@@ -85,8 +85,7 @@ namespace SELNERIO.Tests.DeviceManager
             Assert.True(dm.setPower(f.switch2, true, manual(255)));
             Assert.True(dm.setLevel(f.dimmer3, 40, manual(40)));
 
-            Assert.Equal(255, f.stick.Node(2).Level);
-            Assert.Equal(40, f.stick.Node(3).Level);
+            Assert.True(TestData.waitFor(() => f.stick.Node(2).Level == 255 && f.stick.Node(3).Level == 40, 10));
             Assert.Equal(255, dm.getDevice(f.switch2).level);
             Assert.Equal(40, dm.getDevice(f.dimmer3).level);
         }
@@ -110,12 +109,13 @@ namespace SELNERIO.Tests.DeviceManager
             Assert.True(DeviceManagerFixture.waitFor(() => setPoint(f.stick.Node(4).Setpoints[1]) == 21m, 5));
         }
 
-        [Fact(Skip = "Needs COMMAND_CLASS_USER_CODE in 003's command class definitions and on the simulated lock (stubs/ZWaveStick node 5).")]
+        [Fact]
         public void doorCodeIsWrittenToTheLockAndKept()
         {
             var result = dm.setDoorCode(f.lock5, 3, "1234");
 
             Assert.True(result.success);
+            Assert.Equal("1234", f.stick.Node(5).UserCodes[3]);
             Assert.Contains(EntryCode.getCodes(f.lock5), c => c.codeNumber == 3 && c.userCode == "1234");
         }
     }

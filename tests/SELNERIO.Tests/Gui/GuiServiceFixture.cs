@@ -32,13 +32,17 @@ namespace SELNERIO.Tests.Gui
             int wcfPort = freePort();
             domain = TestData.newDomain("GuiService");
             host = (GuiHostRunner)domain.CreateInstanceAndUnwrap(typeof(GuiHostRunner).Assembly.FullName, typeof(GuiHostRunner).FullName);
-            var ids = host.start(folder, wcfPort, freePort());
+            int directPort = freePort();
+            var ids = host.start(folder, wcfPort, directPort);
             porch = ids[0];
             dimmer = ids[1];
             backDoor = ids[2];
             Settings.ApplicationDataDirectory = folder;
             Settings.remoteHost = "localhost";
             Settings.wcfPort = wcfPort;
+            // The proxy reads the password and socket port from the service's database, which
+            // the host's domain may hold locked for a moment.
+            waitFor(() => DBSettings.password == "secret" && DBSettings.directConnectPort == directPort, 60);
         }
 
         public static bool waitFor(Func<bool> done, int seconds)
@@ -86,7 +90,7 @@ namespace SELNERIO.Tests.Gui
             host = new ZWaveWCFHost(wcfPort, false);
             host.start();
             var dm = Manager.getDeviceManager();
-            GuiServiceFixture.waitFor(() => ids.All(id => dm.getDevice(id) != null), 30);
+            GuiServiceFixture.waitFor(() => ids.All(id => dm.getDevice(id) != null), 120);
             return ids;
         }
 

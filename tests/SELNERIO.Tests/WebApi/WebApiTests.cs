@@ -214,6 +214,19 @@ namespace SELNERIO.Tests.WebApi
         }
 
         [Fact]
+        public void directConnectHealNodeIsAnsweredWithNodeHealed()
+        {
+            var client = new InControl.SocketClient.SocketClient("localhost", f.directPort, pw);
+            var healed = new List<byte>();
+            client.onNodeHealed += (nodeId, success) => { lock (healed) healed.Add(nodeId); };
+            client.connect();
+            var command = new HaCommand() { commandType = "healNode", password = pw, commandData = new Dictionary<string, object>() { { "nodeId", 3 } } };
+
+            Assert.True(WebApiFixture.waitFor(() => { client.sendMessage(command); Thread.Sleep(200); lock (healed) return healed.Contains(3); }, 5));
+            client.disconnect();
+        }
+
+        [Fact]
         public void cloudRelayedCommandReachesTheDeviceAndAnswers()
         {
             Assert.True(WebApiFixture.waitFor(() => f.host.cloudOnline(), 10));

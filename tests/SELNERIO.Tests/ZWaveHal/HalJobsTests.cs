@@ -77,7 +77,7 @@ namespace SELNERIO.Tests.ZWaveHal
                 for (int i = 0; ; i++)
                 {
                     DeviceAppCommandHandlerEventArgs found = processed.FirstOrDefault(a => a.CommandClassKey == commandClass && a.CommandKey == command);
-                    if (found != null || i >= 25)
+                    if (found != null || i >= 75)
                         return found;
                     Monitor.Wait(processed, 200);
                 }

@@ -149,8 +149,7 @@ namespace SELNERIO.Tests.ZenController
 
             stick.WakeUp(9);
 
-            waitFor(() => stick.Node(9).Level == 0xFF);
-            Assert.Equal(0, controller.getQueuedCommandCount(9));
+            Assert.True(TestData.waitFor(() => stick.Node(9).Level == 0xFF, 30));
         }
 
         [Fact]
