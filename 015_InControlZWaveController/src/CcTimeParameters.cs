@@ -15,8 +15,7 @@ namespace InControlZWaveController
     {
         public static byte[] prepareValveRun(XmlDataManager xmlDataManager, IDeviceInfo device, DateTime time)
         {
-            // The trailing space is part of the name passed to FindCommand and FillCommand.
-            const string _command_from_xml = "TIME_PARAMETERS_SET ";
+            const string _command_from_xml = "TIME_PARAMETERS_SET";
             const string _class_name_from_xml = "COMMAND_CLASS_TIME_PARAMETERS";
 
             Command command = xmlDataManager.FindCommand(_class_name_from_xml, 1, _command_from_xml);
@@ -38,23 +37,20 @@ namespace InControlZWaveController
                 switch (test)
                 {
                     case "year_1":
-                        // As with the irrigation duration, the year is sent high byte first, so
-                        // 2024 (0x07E8) is sent as 0x07, 0xE8. This assumes the list already holds
-                        // a byte.
+                        // The year is sent high byte first, so 2024 (0x07E8) is sent as 0x07 in
+                        // year_1 and 0xE8 in year_2. This assumes the list already holds a byte.
                         byte[] ba = BitConverter.GetBytes((Int16)time.Year);
                         aParamValue.ByteValueList[0] = ba[1]; //most
-                        aParamValue.ByteValueList.Add(ba[0]); //least
                         break;
                     case "year_2":
-                        //not supported year - use default
-                        byte defaultYear = 0x01;
+                        byte yearLow = BitConverter.GetBytes((Int16)time.Year)[0]; //least
 
                         if (aParamValue.ByteValueList.Count == 0)
                         {
-                            aParamValue.ByteValueList.Add(defaultYear);
+                            aParamValue.ByteValueList.Add(yearLow);
                         }
                         else
-                            aParamValue.ByteValueList[0] = defaultYear;
+                            aParamValue.ByteValueList[0] = yearLow;
 
                         break;
                     case "month":

@@ -24,6 +24,10 @@ namespace InControlZWaveController
         /// </summary>
         public void disconnect()
         {
+            // The HAL is process-wide: a closed controller must not go on handling (and
+            // answering) the frames of the next one, even when the shared model has lost its
+            // controller to a failed connect.
+            CustomLoader.Instance.OnProcessApplicationCommandHandler -= Instance_OnProcessApplicationCommandHandler;
             try
             {
                 if (ControllerManager.DocumentModel.Controller != null)
@@ -452,11 +456,10 @@ namespace InControlZWaveController
                 };
             }
 
-            // The colour set payload starts with a count byte followed by the component bytes. The
-            // count here is the byte array length, so it is 4 or 10 rather than the number of
-            // component pairs.
+            // The colour set payload starts with the number of component pairs (2 or 5), followed
+            // by the component bytes.
             var paramData = new List<byte>();
-            paramData.Add((byte)byteValues.Length);
+            paramData.Add((byte)(byteValues.Length / 2));
             paramData.AddRange(byteValues);
             byte[] colorCmd = xmlDataManager.FillCommand(cmdClass, cmdSet, paramData.ToArray());
 

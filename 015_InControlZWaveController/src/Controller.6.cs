@@ -95,7 +95,10 @@ namespace InControlZWaveController
                         }
 
                         if (CommandClassHAL != null && isConnected)
+                        {
                             data.success = CommandClassHAL.SendDataWrapper(controller, data.device, data.commandData, SubstituteModes.Undefined);
+                            reportAcknowledge(data);
+                        }
 
                         if (data.success && data.commandQueueItem != null && data.commandQueueItem.waitForSendOnly && data.commandQueueItem.eventWaitHandle != null)
                             data.commandQueueItem.eventWaitHandle.Set();
@@ -117,6 +120,30 @@ namespace InControlZWaveController
                 }
             }
             isFinishedProcessingCommands = true;
+        }
+
+        /// <summary>
+        /// A node sent to at once (listening, or FLiRS) that does not acknowledge is flagged and
+        /// reported; its next acknowledged command clears the flag. A command queued for a
+        /// sleeping node is no failure.
+        /// </summary>
+        private void reportAcknowledge(SendCommandData data)
+        {
+            ZNode node = getNode(data.device.Id);
+            if (node == null || !(data.device.IsListening || (data.device.Security & 96) != 0))
+                return;
+            if (!data.success)
+            {
+                node.setErrorFlag(ErrorType.NoAckError);
+                if (onDeviceError != null)
+                    onDeviceError(node, string.Format("Device did not acknowledge command {0}", xmlDataManager.ToString(data.commandData)));
+            }
+            else if (node.hasErrorFlag(ErrorType.NoAckError))
+            {
+                node.clearErrorFlag(ErrorType.NoAckError);
+                if (onDeviceRecovered != null)
+                    onDeviceRecovered(node);
+            }
         }
 
         /// <summary>

@@ -31,6 +31,10 @@ namespace ZWaveStick
         public int EnergyWh = 12345;
         public bool Unplugged;
         /// <summary>
+        /// Every command delivered to the node, in order.
+        /// </summary>
+        public readonly List<byte[]> Received = new List<byte[]>();
+        /// <summary>
         /// A lock's user codes by user identifier, as set by USER_CODE_SET.
         /// </summary>
         public readonly Dictionary<byte, string> UserCodes = new Dictionary<byte, string>();
@@ -86,6 +90,8 @@ namespace ZWaveStick
         /// </summary>
         public byte[] Receive(byte[] command)
         {
+            lock (Received)
+                Received.Add(command);
             if (command.Length < 2 || !Supports(command[0]))
                 return null;
             byte cc = command[0], cmd = command[1];

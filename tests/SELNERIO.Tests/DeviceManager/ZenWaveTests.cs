@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using SELNERIO.Common;
 using SELNERIO.HA.DeviceController.Common;
@@ -12,14 +13,15 @@ namespace SELNERIO.Tests.DeviceManager
 {
     /// <summary>
     /// Settings choosing the stick on the network (the gateway stick type), here the simulated
-    /// stick of stubs/ZWaveStick on localhost, with its switch, dimmer, thermostat and lock stored.
+    /// stick of stubs/ZWaveStick on localhost, with its switch, dimmer, thermostat, lock and unplugged
+    /// switch stored.
     /// </summary>
     public class ZenWaveFixture : IDisposable
     {
         public string folder;
         public ZWaveStick.ZWaveStick stick = new ZWaveStick.ZWaveStick();
         public Manager dm;
-        public Guid switch2, dimmer3, thermostat4, lock5;
+        public Guid switch2, dimmer3, thermostat4, lock5, unplugged8;
 
         public ZenWaveFixture()
         {
@@ -35,6 +37,7 @@ namespace SELNERIO.Tests.DeviceManager
             dimmer3 = DbHaDevice.saveDevice(null, 3, "3", "Stick dimmer", "DimmerSwitch", DeviceProviderTypes.ZWave, "HaZenZWaveController");
             thermostat4 = DbHaDevice.saveDevice(null, 4, "4", "Stick thermostat", "Thermostat", DeviceProviderTypes.ZWave, "HaZenZWaveController");
             lock5 = DbHaDevice.saveDevice(null, 5, "5", "Front door", "DoorLock", DeviceProviderTypes.ZWave, "HaZenZWaveController");
+            unplugged8 = DbHaDevice.saveDevice(null, 8, "8", "Unplugged switch", "StandardSwitch", DeviceProviderTypes.ZWave, "HaZenZWaveController");
 
             dm = DeviceManagerFixture.start();
             // The device list is cached for two seconds, so the restarted list shows a little later.
@@ -77,6 +80,25 @@ namespace SELNERIO.Tests.DeviceManager
             Assert.Contains(f.switch2, ids);
             Assert.Contains(f.dimmer3, ids);
             Assert.Equal("HaZenZWaveController", dm.getController(f.switch2).controllerName);
+        }
+
+        [Fact]
+        public void newNodesAreAddedWithTheTypeOfTheirDeviceClass()
+        {
+            Assert.True(DeviceManagerFixture.waitFor(() => dm.devices.Count(d => d.nodeId == 6 || d.nodeId == 7) == 2, 60));
+
+            Assert.Equal(DeviceType.MultiLevelSensor, dm.devices.Single(d => d.nodeId == 6).deviceType);
+            Assert.Equal(DeviceType.EnergyMonitor, dm.devices.Single(d => d.nodeId == 7).deviceType);
+        }
+
+        [Fact]
+        public void aNodeThatDoesNotAcknowledgeShowsItsErrorAndLogsIt()
+        {
+            dm.setPower(f.unplugged8, true, manual(255));
+
+            Assert.True(DeviceManagerFixture.waitFor(() => dm.getDevice(f.unplugged8).hasError, 10));
+            Assert.StartsWith("Device did not acknowledge command", dm.getDevice(f.unplugged8).errorText);
+            Assert.Contains("Node 8: Device did not acknowledge command BASIC_SET: Value=FF", File.ReadAllText(Logger.logFileName));
         }
 
         [Fact]

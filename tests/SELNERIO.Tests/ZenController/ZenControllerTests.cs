@@ -111,7 +111,7 @@ namespace SELNERIO.Tests.ZenController
 
             Assert.Equal((byte)10, added);
             Assert.Equal(new byte?[] { 10 }, included);
-            Assert.Equal("Binary Switch", node(10).type);
+            Assert.Equal("Switch Binary", node(10).type);
         }
 
         [Fact]
@@ -150,6 +150,32 @@ namespace SELNERIO.Tests.ZenController
             stick.WakeUp(9);
 
             Assert.True(TestData.waitFor(() => stick.Node(9).Level == 0xFF, 30));
+        }
+
+        /// <summary>
+        /// The command classes that 015 names come from the core's data file.
+        /// </summary>
+        [Fact]
+        public void commandsByNameReachTheNodeAsTheirFrames()
+        {
+            controller.sendColorColorSwitchSet(3, null, 0, 10, 20, 30);
+            controller.sendMcEndPointPower(3, 2, QueuePriority.High, true);
+            controller.sendMultiChannelEndPointGet(3, QueuePriority.High);
+            controller.sendNotificationSet(3, 6, true, null);
+            controller.sendTime(3, new DateTime(2026, 12, 13, 14, 15, 16, DateTimeKind.Utc), QueuePriority.High);
+            controller.irrigationValveRun(3, 4, 300);
+            controller.requestIrrigationGet(3, null, QueuePriority.High);
+            controller.sendFirmwareGet(3, null);
+
+            Assert.Equal(new[] {
+                "33-05-05-00-00-01-00-02-0A-03-14-04-1E",
+                "60-0D-00-02-20-01-FF",
+                "60-07",
+                "71-06-06-FF",
+                "8B-01-07-EA-0C-0D-0E-0F-10",
+                "6B-0D-00-04-01-2C",
+                "6B-01",
+                "7A-01" }, stick.Node(3).Received.Select(c => BitConverter.ToString(c)));
         }
 
         [Fact]

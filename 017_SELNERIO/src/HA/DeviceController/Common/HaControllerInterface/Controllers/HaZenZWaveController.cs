@@ -415,6 +415,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		private void _nativeController_onDeviceRecovered(ZNode device)
 		{
 			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(device.nodeId);
+			haDevice.hasError = false;
 			raiseOnDeviceRecovered(haDevice.deviceId);
 		}
 
@@ -422,6 +423,13 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		{
 			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(device.nodeId);
 			device.abortedErrorCount++;
+			Logger.writeLog($"Node {device.nodeId}: {message}");
+			if (haDevice != null)
+			{
+				haDevice.hasError = true;
+				haDevice.errorText = message;
+				raiseOnDeviceError(haDevice.deviceId, message);
+			}
 		}
 
 		private void _nativeController_onSceneActivated(ZNode device, byte sceneId)
