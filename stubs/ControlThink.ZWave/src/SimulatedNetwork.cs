@@ -132,6 +132,10 @@ namespace ControlThink.ZWave
             for (byte g = 1; g <= groupCount; g++)
             {
                 node.groups[g] = new List<byte>();
+                if (values.TryGetValue("group" + g, out value))
+                {
+                    node.groups[g].AddRange(value.Split(',').Select(id => Byte.Parse(id.Trim())));
+                }
             }
 
             if (values.TryGetValue("temperature", out value))

@@ -12,11 +12,13 @@ namespace ControlThink.ZWave
     {
         private readonly Func<List<ZWaveDevice>> members;
         private readonly Action<ZWaveDevice> adder;
+        private readonly Action<ZWaveDevice> remover;
 
-        internal ZWaveDeviceCollection(Func<List<ZWaveDevice>> members, Action<ZWaveDevice> adder)
+        internal ZWaveDeviceCollection(Func<List<ZWaveDevice>> members, Action<ZWaveDevice> adder, Action<ZWaveDevice> remover = null)
         {
             this.members = members;
             this.adder = adder;
+            this.remover = remover;
         }
 
         public int Count
@@ -43,6 +45,18 @@ namespace ControlThink.ZWave
                 throw new NotSupportedException("Devices are added to the network with BeginAddDevice.");
             }
             adder(device);
+        }
+
+        /// <summary>
+        /// Removes a member from an association group.
+        /// </summary>
+        public void Remove(ZWaveDevice device)
+        {
+            if (remover == null)
+            {
+                throw new NotSupportedException("Devices are removed from the network with BeginRemoveDevice.");
+            }
+            remover(device);
         }
 
         public IEnumerator<ZWaveDevice> GetEnumerator()

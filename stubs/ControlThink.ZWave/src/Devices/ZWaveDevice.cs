@@ -153,7 +153,8 @@ namespace ControlThink.ZWave.Devices
                             n.groups[groupId].Add(member.NodeID);
                         }
                         return true;
-                    }));
+                    }),
+                    member => device.send(n => n.groups[groupId].Remove(member.NodeID)));
             }
         }
 
