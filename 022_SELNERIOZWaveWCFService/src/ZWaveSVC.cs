@@ -2346,7 +2346,7 @@ namespace SELNERIO.ZWave.WCFService
             {
                 if (validAuth(password))
                 {
-                    dm.setConfigurationParameter(deviceId, parameterNumber, size, parameterValue);
+                    return dm.setConfigurationParameter(deviceId, parameterNumber, size, parameterValue);
 
                 }
             }

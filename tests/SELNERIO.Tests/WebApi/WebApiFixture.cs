@@ -38,7 +38,15 @@ namespace SELNERIO.Tests.WebApi
         public Guid porch, dimmer, thermostat, backDoor;
         private AppDomain domain;
 
-        public WebApiFixture()
+        public WebApiFixture() : this(0)
+        {
+        }
+
+        /// <summary>
+        /// With a stick port, the host's Z-Wave stick is the one on the network (the gateway stick
+        /// type) at that port, stubs/ZWaveStick, in place of the ControlThink stand-in.
+        /// </summary>
+        internal WebApiFixture(int stickPort)
         {
             cloud = new CloudServer(freePort(), CloudUser, "cloudpw");
             cloud.start();
@@ -47,7 +55,7 @@ namespace SELNERIO.Tests.WebApi
             host = (HostRunner)domain.CreateInstanceAndUnwrap(typeof(HostRunner).Assembly.FullName, typeof(HostRunner).FullName);
             int wcfPort = freePort();
             directPort = freePort();
-            var ids = host.start(Path.Combine(Path.GetTempPath(), "selnerio-tests", "webapi-" + Guid.NewGuid().ToString("N")), wcfPort, directPort, "http://localhost:" + cloud.port);
+            var ids = host.start(Path.Combine(Path.GetTempPath(), "selnerio-tests", "webapi-" + Guid.NewGuid().ToString("N")), wcfPort, directPort, "http://localhost:" + cloud.port, stickPort);
             porch = ids[0];
             dimmer = ids[1];
             thermostat = ids[2];
@@ -136,18 +144,25 @@ namespace SELNERIO.Tests.WebApi
             return result;
         }
 
-        public Guid[] start(string folder, int wcfPort, int directPort, string cloudServer)
+        public Guid[] start(string folder, int wcfPort, int directPort, string cloudServer, int stickPort)
         {
-            return run(() => startHost(folder, wcfPort, directPort, cloudServer));
+            return run(() => startHost(folder, wcfPort, directPort, cloudServer, stickPort));
         }
 
-        private Guid[] startHost(string folder, int wcfPort, int directPort, string cloudServer)
+        private Guid[] startHost(string folder, int wcfPort, int directPort, string cloudServer, int stickPort)
         {
             Directory.CreateDirectory(folder);
             Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins"));
             Settings.ApplicationDataDirectory = folder;
             DBHealth.checkHealth();
-            DBSettings.usbStickType = UsbStickType.XSTICK;
+            DBSettings.usbStickType = stickPort == 0 ? UsbStickType.XSTICK : UsbStickType.OpenZwaveHttpGateway;
+            if (stickPort != 0)
+            {
+                DBSettings.openZWaveComPort = 1;
+                DBSettings.zwaveGatewayIp = "127.0.0.1";
+                DBSettings.zwaveGatewayPort = stickPort;
+            }
+            string controller = stickPort == 0 ? "haZWaveController" : "HaZenZWaveController";
             DBSettings.requiresPassword = true;
             DBSettings.password = WebApiFixture.Password;
             DBSettings.directConnectPort = directPort;
@@ -159,10 +174,10 @@ namespace SELNERIO.Tests.WebApi
             DBSettings.setSetting("WeatherServiceUrl", cloudServer + "/weather?q={lat},{long}");
             var ids = new Guid[]
             {
-                DbHaDevice.saveDevice(null, 2, "2", "Porch light", "StandardSwitch", DeviceProviderTypes.ZWave, "haZWaveController"),
-                DbHaDevice.saveDevice(null, 3, "3", "Living room dimmer", "DimmerSwitch", DeviceProviderTypes.ZWave, "haZWaveController"),
-                DbHaDevice.saveDevice(null, 4, "4", "Hall thermostat", "Thermostat", DeviceProviderTypes.ZWave, "haZWaveController"),
-                DbHaDevice.saveDevice(null, 5, "5", "Back door", "BinarySensor", DeviceProviderTypes.ZWave, "haZWaveController")
+                DbHaDevice.saveDevice(null, 2, "2", "Porch light", "StandardSwitch", DeviceProviderTypes.ZWave, controller),
+                DbHaDevice.saveDevice(null, 3, "3", "Living room dimmer", "DimmerSwitch", DeviceProviderTypes.ZWave, controller),
+                DbHaDevice.saveDevice(null, 4, "4", "Hall thermostat", "Thermostat", DeviceProviderTypes.ZWave, controller),
+                DbHaDevice.saveDevice(null, 5, "5", "Back door", "BinarySensor", DeviceProviderTypes.ZWave, controller)
             };
 
             host = new ZWaveWCFHost(wcfPort, false);
@@ -175,6 +190,11 @@ namespace SELNERIO.Tests.WebApi
         public byte nodeLevel(byte nodeId)
         {
             return node(nodeId).Level;
+        }
+
+        public byte[] groupMembers(byte nodeId, byte groupId)
+        {
+            return node(nodeId).Groups[groupId].Select(d => d.NodeID).ToArray();
         }
 
         public decimal setPoint(byte nodeId, string name)

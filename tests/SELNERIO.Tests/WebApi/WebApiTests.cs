@@ -122,6 +122,40 @@ namespace SELNERIO.Tests.WebApi
         }
 
         [Fact]
+        public void associatedDevicesAreThoseOfTheGroupAskedFor()
+        {
+            // The stand-in's porch light has the dimmer in its group 2 and its group 1 empty.
+            var result = f.put("getAssociatedDevices", new { password = pw, groupId = 2, deviceId = f.porch });
+
+            Assert.Equal(f.dimmer, (Guid)result["associatedIds"].Single());
+        }
+
+        [Fact]
+        public void associatedDeviceIsRemovedFromTheGroup()
+        {
+            // The stand-in's dimmer has the porch light in its group 1.
+            Assert.True((bool)f.put("removeAssociatedDevice", new { password = pw, groupId = 1, deviceId = f.porch, fromDeviceId = f.dimmer })["success"]);
+
+            Assert.DoesNotContain(f.porch, f.put("getAssociatedDevices", new { password = pw, groupId = 1, deviceId = f.dimmer })["associatedIds"].Select(t => (Guid)t));
+            Assert.DoesNotContain((byte)2, f.host.groupMembers(3, 1));
+        }
+
+        [Fact]
+        public void configurationParameterAnswersWithTheDeviceManagersResult()
+        {
+            // The ControlThink controller has no configuration; the stick on the network has.
+            var stick = new ZWaveStick.ZWaveStick();
+            stick.Start(0);
+            using (var zen = new WebApiFixture(stick.Port))
+            {
+                var result = zen.put("setConfigurationParameter", new { password = pw, deviceId = zen.dimmer, parameterNumber = 3, size = 1, parameterValue = 5 });
+
+                Assert.True((bool)result["success"]);
+            }
+            stick.Stop();
+        }
+
+        [Fact]
         public void doorCodeGoesToTheDevicesController()
         {
             var result = f.put("setDoorCode", new { password = pw, deviceId = f.backDoor, userId = 1, doorCode = "1234" });

@@ -638,8 +638,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         }
 
         /// <summary>
-        /// Collects the HA device ids of members of the first association group found. groupId is
-        /// not used for the lookup.
+        /// Collects the HA device ids of the members of association group groupId.
         /// </summary>
         public AssociationCommandResult getDeviceAssociates(byte groupId, object providerDeviceId)
         {
@@ -654,7 +653,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                     Logger.writeLog("Device is null in getDeviceAssociates");
                 if (device.Groups == null)
                     Logger.writeLog("Device.Groups is null in getDeviceAssociates");
-                ZWaveDeviceCollection assignedDevices = device.Groups.OfType<ZWaveDeviceCollection>().FirstOrDefault<ZWaveDeviceCollection>();
+                ZWaveDeviceCollection assignedDevices = device.Groups[groupId];
                 if (assignedDevices != null)
                 {
                     foreach (ZWaveDevice dev in assignedDevices)
@@ -691,7 +690,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         public AssociationCommandResult removeAssociatedDevice(byte groupId, object providerDeviceId, object fromProviderDeviceId)
         {
             ZWaveDevice device = nativeController.Devices.GetByNodeID((byte)fromProviderDeviceId);
-            return removeAssociatedDevice(groupId, device, (byte)fromProviderDeviceId);
+            return removeAssociatedDevice(groupId, device, (byte)providerDeviceId);
         }
         /// <summary>
         /// Adds associatedNodeId to the given group unless a member with that node id is already
@@ -724,7 +723,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
             }
         }
         /// <summary>
-        /// Finds the matching member, and returns success whether or not it was found.
+        /// Removes the matching member, and returns success whether or not it was found.
         /// </summary>
         public AssociationCommandResult removeAssociatedDevice(byte groupId, ZWaveDevice device, byte removingNodeId)
         {
@@ -734,6 +733,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                 {
                     if (dev.NodeID == removingNodeId)
                     {
+                        device.Groups[groupId].Remove(dev);
                         break;
                     }
                 }
