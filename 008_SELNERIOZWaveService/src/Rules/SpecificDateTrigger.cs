@@ -26,8 +26,9 @@ namespace SELNERIO.ZWave.Service.Rules
         private bool isRepeating = false;
 
         /// <summary>
-        /// Builds the six stored trigger values; the template ids pair each value with its field,
-        /// so DataParser must read the same ids. A null interval type becomes an empty string here.
+        /// Builds the stored trigger values; the template ids pair each value with its field, so
+        /// DataParser must read the same ids. A null interval type leaves the interval out, as in a
+        /// stored one-time rule, so the date runs once.
         /// </summary>
         public static List<RuleTriggerUserDataDTO> createData(DateTime targetDate, IntervalTypes? intervalType, int intervalNumber, List<int> daysOfWeek, int randomOffsetMin, int randomOffsetMax)
         {
@@ -39,7 +40,7 @@ namespace SELNERIO.ZWave.Service.Rules
                 new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 5, triggerData = intervalType.ToString()},
                 new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 3, triggerData = randomOffsetMin.ToString()},
                 new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 4, triggerData = randomOffsetMax.ToString()}
-            };
+            }.Where(d => intervalType != null || d.triggerTypeDataTemplateId != 5).ToList();
         }
 
         public DateTime targetDate { get; private set; }

@@ -85,6 +85,12 @@ namespace SELNERIO.Tests.Rules
         }
 
         [Fact]
+        public void oneTimeSceneTimerActivatesItsSceneAtItsTime()
+        {
+            Assert.Equal(50, ServiceDomain.create<SceneRuleRunner>().run(folder, true));
+        }
+
+        [Fact]
         public void scheduledIntervalRuleRunsItsScript()
         {
             everySecond(touchScript());
@@ -145,12 +151,13 @@ namespace SELNERIO.Tests.Rules
 
     /// <summary>
     /// In its own domain: the ControlThink stand-in's porch light and dimmer, a scene setting the
-    /// dimmer to 50 whenever the porch light changes, the device manager and the rules engine;
-    /// then the porch light is switched on and the dimmer's level is returned.
+    /// dimmer to 50 whenever the porch light changes, or atTime once 3 seconds on, the device
+    /// manager and the rules engine; then the porch light is switched on (unless atTime) and the
+    /// dimmer's level is returned.
     /// </summary>
     public class SceneRuleRunner : ServiceDomain
     {
-        public int run(string folder)
+        public int run(string folder, bool atTime = false)
         {
             Settings.ApplicationDataDirectory = folder;
             DBSettings.usbStickType = UsbStickType.XSTICK;
@@ -158,13 +165,15 @@ namespace SELNERIO.Tests.Rules
             Guid dimmer = DbHaDevice.saveDevice(null, 3, "3", "Living room dimmer", "DimmerSwitch", DeviceProviderTypes.ZWave, "haZWaveController");
             Guid sceneId = Scene.saveScene(null, "Porch welcome");
             Scene.setDeviceLevel(sceneId, dimmer, 50, "", "");
-            Scene.saveSceneTrigger(sceneId, new SceneDeviceTrigger() { triggerType = SceneTriggerType.DeviceChangeTrigger, deviceId = porch, levelTriggerType = LevelTriggerType.AllStateChanged });
             var dm = Manager.getDeviceManager();
             waitFor(() => dm.getDevice(porch) != null && dm.getDevice(dimmer) != null);
+            Scene.saveSceneTrigger(sceneId, atTime ? (SceneTrigger)new SceneTimeTrigger() { triggerType = SceneTriggerType.TimeTrigger, triggerTimeType = SceneTriggerTimeType.SpecifiedTime, repeatIntervalType = SceneTriggerRepeatInterval.Never, triggerTime = DateTime.Now.AddSeconds(3) }
+                : new SceneDeviceTrigger() { triggerType = SceneTriggerType.DeviceChangeTrigger, deviceId = porch, levelTriggerType = LevelTriggerType.AllStateChanged });
             var engine = new RulesEngine();
             waitFor(() => { lock (engine.syncRules) return engine.loadedRules.Count == 1; });
 
-            dm.setLevel(porch, 99, new DeviceChangeType() { changeType = ChangeType.ChangeSourceTypeManual, changeTypeName = "test", newLevel = 99 });
+            if (!atTime)
+                dm.setLevel(porch, 99, new DeviceChangeType() { changeType = ChangeType.ChangeSourceTypeManual, changeTypeName = "test", newLevel = 99 });
 
             waitFor(() => dm.getDevice(dimmer).level == 50);
             return (int)dm.getDevice(dimmer).level;
