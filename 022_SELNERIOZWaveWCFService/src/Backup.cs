@@ -7,8 +7,8 @@ namespace SELNERIO.ZWave.WCFService
     public class Backup
     {
         /// <summary>
-        /// Loads devices, settings, device metadata and scenes from storage, in that order.
-        /// fileName names the backup.
+        /// Loads devices, settings, device metadata and scenes from storage, in that order, and
+        /// writes them to the file fileName as one JSON object.
         /// </summary>
         internal static void createBackup(string fileName)
         {
@@ -19,6 +19,8 @@ namespace SELNERIO.ZWave.WCFService
             var metadata = DeviceMetaData.getAllDeviceMetaData();
 
             var scenes = Scene.getScenes();
+
+            System.IO.File.WriteAllText(fileName, JsonConvert.SerializeObject(new { devices, dbSettings, metadata, scenes }, Formatting.Indented));
         }
     }
 }

@@ -37,6 +37,7 @@ namespace SELNERIO.ZWave.WCFService
         ///   irrigationData {deviceId}, createIrrigationSchedule {deviceId, scheduleName} - answered
         ///                    with "irrigationData" {deviceId, irrigationData}, schedules included.
         ///   saveIrrigationData {deviceId, irrigationSchedule}.
+        ///   backupServer {path} - Backup.createBackup writes backup-(date and time).json in that folder.
         /// Direct-connect answers carry $type entries, so the client rebuilds derived devices;
         /// answers to the cloud and the web proxy carry none.
         /// </summary>
@@ -135,6 +136,9 @@ namespace SELNERIO.ZWave.WCFService
                         if (irrigation != null)
                             irrigation.irrigationSchedule = DbIrrigationSchedule.getIrrigationSchedule(irrigationDeviceId);
                         sendBackResponse(session, response, minimizeReturn, new HaCommand() { commandType = "irrigationData", commandData = new Dictionary<string, object>() { { "deviceId", irrigationDeviceId }, { "irrigationData", irrigation } } });
+                        break;
+                    case "backupServer":
+                        Backup.createBackup(System.IO.Path.Combine(data["path"].ToString(), "backup-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".json"));
                         break;
                 }
             }

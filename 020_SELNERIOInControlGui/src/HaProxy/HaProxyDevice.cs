@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using Newtonsoft.Json;
 using SELNERIO.HA.DeviceController.Common;
 using SELNERIO.HA.DeviceController.Common.Device;
 using SELNERIO.HA.DeviceController.Common.Device.Sonos;
@@ -7,9 +8,9 @@ using SELNERIO.HA.DeviceController.Common.Device.Sonos;
 namespace SELNERIO.InControl.Gui.HaProxy
 {
     /// <summary>
-    /// Binding wrapper over one of the service's devices. updateDevice replaces the wrapped
-    /// HaDevice when the service sends a newer copy and raises every property, so the bindings
-    /// read the new values.
+    /// Binding wrapper over one of the service's devices. updateDevice copies the values a pushed
+    /// copy carries (its JSON members) onto the wrapped HaDevice, which keeps its type and the
+    /// members JSON leaves out, and raises every property, so the bindings read the new values.
     /// </summary>
     public class HaProxyDevice : INotifyPropertyChanged
     {
@@ -36,7 +37,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
 
         public void updateDevice(HaDevice device)
         {
-            this.haDevice = device;
+            JsonConvert.PopulateObject(JsonConvert.SerializeObject(device), this.haDevice, new JsonSerializerSettings() { ObjectCreationHandling = ObjectCreationHandling.Replace });
             // An empty name raises every property.
             this.onPropertyChanged("");
         }

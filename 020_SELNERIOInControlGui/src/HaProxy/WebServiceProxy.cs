@@ -249,6 +249,8 @@ namespace SELNERIO.InControl.Gui.HaProxy
         {
             if (changedDevices == null)
                 return;
+            // Pushed copies lack the members JSON leaves out: a device not listed yet is taken from the web API's list.
+            var listed = changedDevices.Any(d => d != null && getDevice(d.deviceId) == null) ? call(c => c.devices(password)) : null;
             onUiThread(() =>
             {
                 foreach (var device in changedDevices.Where(d => d != null))
@@ -257,7 +259,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
                     if (existing != null)
                         existing.updateDevice(device);
                     else
-                        devices.Add(new HaProxyDevice(device));
+                        devices.Add(new HaProxyDevice((listed ?? new HaDevice[0]).FirstOrDefault(d => d.deviceId == device.deviceId) ?? device));
                 }
             });
         }

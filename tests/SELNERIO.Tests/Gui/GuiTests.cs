@@ -1,6 +1,9 @@
 extern alias gui;
 using System;
 using System.ComponentModel;
+using System.IO;
+using System.Reflection;
+using SELNERIO.HA.DeviceController.Common.Gui;
 using gui::SELNERIO.InControl.Gui.Rules;
 using Xunit;
 
@@ -23,6 +26,17 @@ namespace SELNERIO.Tests.Gui
             devices[0].isChecked = true;
 
             Assert.Equal(1, changes);
+        }
+
+        [Fact]
+        public void multiUserSecurityIsAmongThePluginsBesideTheGui()
+        {
+            // MainWindow.processPlugins loads plugins/*.dll beside the GUI exe, 020's build output. Its
+            // IPluginMenuItem is taken by name: Mono lacks the WPF base of the plugin's window.
+            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "020_SELNERIOInControlGui", "bin", "Debug", "plugins");
+            var menuItem = Assembly.LoadFrom(Path.Combine(plugins, "EnhancedSecurity.dll")).GetType("EnhancedSecurity.MenuItem");
+
+            Assert.Equal("Multi-User Security", ((IPluginMenuItem)Activator.CreateInstance(menuItem)).mainMenuName());
         }
     }
 }

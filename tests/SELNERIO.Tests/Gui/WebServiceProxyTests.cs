@@ -2,10 +2,13 @@ extern alias gui;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using SELNERIO.Common;
 using SELNERIO.HA.DeviceController.Common;
+using SELNERIO.HA.DeviceController.Common.Device.ZWave;
 using gui::SELNERIO.InControl.Gui.HaProxy;
 using Xunit;
 
@@ -68,6 +71,18 @@ namespace SELNERIO.Tests.Gui
         }
 
         [Fact]
+        public void pushedLevelKeepsWhatThePushDoesNotCarry()
+        {
+            WebServiceProxy.setDevicePower(f.dimmer, true, 30);
+
+            Assert.True(GuiServiceFixture.waitFor(() => proxy.getDevice(f.dimmer).currentLevel == 30, 10));
+            var dimmer = proxy.getDevice(f.dimmer).haDevice;
+            Assert.Equal(3, dimmer.nodeId);
+            Assert.True(dimmer.visible);
+            Assert.IsType<ZWaveHaDevice>(dimmer);
+        }
+
+        [Fact]
         public void statusMessageArrivesFromTheSocket()
         {
             string received = null;
@@ -94,6 +109,22 @@ namespace SELNERIO.Tests.Gui
             Assert.Equal(40, proxy.getSceneDevices(scene.sceneId).Single().level);
             WebServiceProxy.activateScene(scene.sceneId);
             Assert.True(GuiServiceFixture.waitFor(() => f.host.level(f.dimmer) == 40, 10));
+        }
+
+        [Fact]
+        public void backupIsWrittenIntoTheFolderGiven()
+        {
+            proxy.createScene("Backed up");
+            string folder = Path.Combine(Path.GetTempPath(), "selnerio-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+
+            proxy.backupServer(folder);
+
+            // The service writes the file from its own domain of this process: read once it is whole.
+            JObject backup = null;
+            Assert.True(GuiServiceFixture.waitFor(() => { try { backup = JObject.Parse(File.ReadAllText(Directory.GetFiles(folder, "backup-*.json").Single())); return true; } catch (Exception) { return false; } }, 10));
+            Assert.Contains(backup["devices"], d => (Guid)d["deviceId"] == f.dimmer);
+            Assert.Contains(backup["scenes"], s => (string)s["sceneName"] == "Backed up");
         }
 
         [Fact]
