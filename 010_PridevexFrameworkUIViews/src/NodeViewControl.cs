@@ -209,7 +209,7 @@ namespace Pridevex.Framework.UI.Views
 		/// </summary>
 		private void InitializeComponent()
 		{
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NodeViewControl));
+			System.ComponentModel.ComponentResourceManager resources = new Pridevex.Framework.UI.Properties.Resources.NodeViewImages();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.nodesListView = new Pridevex.Framework.UI.Controls.ListDataView();
 			this.colNodeId = new System.Windows.Forms.ColumnHeader();

@@ -104,8 +104,11 @@ namespace Pridevex.ZWave.ZWaveHAL
             lock (locker)
             {
                 Console.WriteLine(str);
-
-                
+                // Kept for Get; nothing may fetch it (the service), so the store keeps only its last
+                // MAX_MSG_LENGTH characters.
+                InnerStore.AppendLine(str);
+                if (InnerStore.Length > MAX_MSG_LENGTH)
+                    InnerStore.Remove(0, InnerStore.Length - MAX_MSG_LENGTH);
             }
         }
 

@@ -23,6 +23,15 @@ namespace Pridevex.Framework.UI.Properties
             }
         }
 
+        /// <summary>
+        /// The images that NodeViewControl's designer code reads from its own .resx (not in the first
+        /// commit either), by their resx names.
+        /// </summary>
+        internal class NodeViewImages : System.ComponentModel.ComponentResourceManager
+        {
+            public override object GetObject(string name) { return image(name); }
+        }
+
         internal static string captionLogView { get { return "Log"; } }
         internal static string menuLogView { get { return "Log"; } }
         internal static string msgLogViewClear { get { return "Clear all log items?"; } }

@@ -117,6 +117,15 @@ namespace SELNERIO.Tests.ZWaveHal
         }
 
         [Fact]
+        public void logKeepsTheHalMessagesForItsView()
+        {
+            log.Get();
+            // The unplugged node gives no node information.
+            CustomLoader.NodesViewActions.NodeInfoAction(controller, 8, new DeviceInfo(8));
+            Assert.Contains(": Request Node information from the network failed...", log.Get());
+        }
+
+        [Fact]
         public void securitySendReachesSecureNodeAndItsReplyIsDecrypted()
         {
             TransmitStatuses status = CustomLoader.NodesViewActions.SendCommand(controller, 5, new COMMAND_CLASS_DOOR_LOCK_V2.DOOR_LOCK_OPERATION_GET(), SubstituteModes.WithSecurity);
