@@ -94,6 +94,8 @@ namespace SELNERIO.Tests.DeviceManager
         [Fact]
         public void aNodeThatDoesNotAcknowledgeShowsItsErrorAndLogsIt()
         {
+            // No follow-up poll: its wait for the report that never comes would outlast the fixture.
+            dm.getDevice(f.unplugged8).pollDevice = false;
             dm.setPower(f.unplugged8, true, manual(255));
 
             Assert.True(DeviceManagerFixture.waitFor(() => dm.getDevice(f.unplugged8).hasError, 10));
