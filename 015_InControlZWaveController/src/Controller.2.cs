@@ -258,7 +258,8 @@ namespace InControlZWaveController
 
         void deviceLog(ZNode device, bool incomingMessage, string logMessage)
         {
-            return;
+            if (onDeviceLog != null && device != null)
+                onDeviceLog(device, incomingMessage, logMessage);
         }
 
         public bool sendMultiLevelGet(byte nodeId, QueuePriority priority)

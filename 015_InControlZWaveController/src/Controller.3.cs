@@ -74,7 +74,7 @@ namespace InControlZWaveController
                 try
                 {
                     // Log to the device log
-                    deviceLog(comSource, false, String.Format("Device sent command {0}", value.CommandValue.CommandDefinition.Name));
+                    deviceLog(comSource, true, String.Format("Device sent command {0}", value.CommandValue.CommandDefinition.Name));
                 }
                 catch (Exception)
                 {

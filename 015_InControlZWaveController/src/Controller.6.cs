@@ -62,6 +62,7 @@ namespace InControlZWaveController
                 if (!waitHandle.WaitOne(SEND_TIMEOUT))
                 {
                     data.waitHandle = null;
+                    deviceLogSend(device, commandData, "Sending command failed with a timeout: {1}", null);
                     return false;
                 }
                 return data.success;
@@ -96,6 +97,8 @@ namespace InControlZWaveController
 
                         if (CommandClassHAL != null && isConnected)
                         {
+                            if (data.device.isSecuredDevice)
+                                deviceLog(getNode(data.device.Id), false, "Sending secure command");
                             data.success = CommandClassHAL.SendDataWrapper(controller, data.device, data.commandData, SubstituteModes.Undefined);
                             reportAcknowledge(data);
                         }
@@ -123,15 +126,16 @@ namespace InControlZWaveController
         }
 
         /// <summary>
-        /// A node sent to at once (listening, or FLiRS) that does not acknowledge is flagged and
-        /// reported; its next acknowledged command clears the flag. A command queued for a
-        /// sleeping node is no failure.
+        /// A node sent to at once (listening, or FLiRS) logs the send's result; one that does not
+        /// acknowledge is flagged and reported, and its next acknowledged command clears the flag.
+        /// A command queued for a sleeping node is no failure.
         /// </summary>
         private void reportAcknowledge(SendCommandData data)
         {
             ZNode node = getNode(data.device.Id);
             if (node == null || !(data.device.IsListening || (data.device.Security & 96) != 0))
                 return;
+            deviceLogSend(data.device, data.commandData, "Sending command {1} result: {0}", data.success ? TransmitStatuses.CompleteOk : TransmitStatuses.NoAck);
             if (!data.success)
             {
                 node.setErrorFlag(ErrorType.NoAckError);
@@ -143,6 +147,26 @@ namespace InControlZWaveController
                 node.clearErrorFlag(ErrorType.NoAckError);
                 if (onDeviceRecovered != null)
                     onDeviceRecovered(node);
+            }
+        }
+
+        /// <summary>
+        /// Raises onDeviceLog for a command sent to the node: the text is format with the result as
+        /// {0} and the command's name as {1}. As in ZController (019), a failure to log is only
+        /// written to the log.
+        /// </summary>
+        private void deviceLogSend(IDeviceInfo device, byte[] commandData, string format, object result)
+        {
+            try
+            {
+                Pridevex.ZWave.Application.CommandClassValue[] values;
+                xmlDataManager.ParseApplicationObject(commandData, out values);
+                string name = values.Length == 0 ? BitConverter.ToString(commandData) : values[0].CommandValue.CommandDefinition.Name;
+                deviceLog(getNode(device.Id), false, string.Format(format, result, name));
+            }
+            catch (Exception ex)
+            {
+                Logger.writeLog("Error during logging operation", ex);
             }
         }
 

@@ -4,7 +4,8 @@ using SELNERIO.HA.DeviceController.Common;
 namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 {
     /// <summary>
-    /// Lets a controller read and write device metadata and database settings.
+    /// Lets a controller read and write device metadata and database settings, and store a
+    /// device's log entries.
     /// </summary>
     public interface DataAccessCallback
     {
@@ -13,5 +14,6 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         string getDbSetting(string settingName);
         void saveDeviceType(Guid deviceId, DeviceType deviceType);
         void setDbSetting(string dbSettingName, string settingValue);
+        void addDeviceLog(Guid deviceId, string logMessage, bool incomingMessage);
     }
 }

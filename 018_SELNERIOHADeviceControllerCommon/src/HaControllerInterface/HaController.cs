@@ -186,10 +186,15 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         }
 
         /// <summary>
-        /// Empty body; calls to this helper have no effect.
+        /// Stores an entry in the device's log (what getDeviceLogs reads) through the data access
+        /// callback; nothing is stored until setDbAccessCallback is called.
         /// </summary>
         protected void logMessage(Guid deviceId, string logMessage, bool incomingMessage)
         {
+            if (dbCallback != null)
+            {
+                dbCallback.addDeviceLog(deviceId, logMessage, incomingMessage);
+            }
         }
 
         /// <summary>

@@ -126,6 +126,15 @@ namespace SELNERIO.Tests.DeviceManager
         }
 
         [Fact]
+        public void aCommandAndTheNodesAnswerAreInTheDevicesLog()
+        {
+            dm.setLevel(f.dimmer3, 30, manual(30));
+
+            Assert.True(DeviceManagerFixture.waitFor(() => DeviceLog.getLogs(f.dimmer3).Any(l => l.incoming && l.logMessage.StartsWith("Device sent command")), 15));
+            Assert.Contains(DeviceLog.getLogs(f.dimmer3), l => !l.incoming && l.logMessage.StartsWith("Sending command") && l.logMessage.EndsWith("result: CompleteOk"));
+        }
+
+        [Fact]
         public void thermostatSetPointReachesTheStick()
         {
             dm.setZWaveThermostatSetPoint(f.thermostat4, "Heating1", 21m);

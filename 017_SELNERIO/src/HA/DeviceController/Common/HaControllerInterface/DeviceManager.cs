@@ -2184,6 +2184,18 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             catch { }
         }
 
+        public void addDeviceLog(Guid deviceId, string logMessage, bool incomingMessage)
+        {
+            try
+            {
+                global::SELNERIO.ZWave.Data.DeviceLog.addLog(deviceId, logMessage, incomingMessage);
+            }
+            catch (Exception ex)
+            {
+                Logger.writeLog("Error with device log add", ex);
+            }
+        }
+
         /// <summary>
         /// Passes a command to the device's controller when it supports IHaDeviceCommand.
         /// </summary>

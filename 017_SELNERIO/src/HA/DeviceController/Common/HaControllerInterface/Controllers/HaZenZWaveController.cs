@@ -449,9 +449,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		private void _nativeController_onDeviceLog(ZNode device, bool incomingMessage, string logMessage)
 		{
 			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(device.nodeId);
-			// Only node 7 has its traffic forwarded to the device log. Other nodes' log messages
-			// are dropped here.
-			if (haDevice != null && device.nodeId == 7)
+			if (haDevice != null)
 			{
 				base.logMessage(haDevice.deviceId, logMessage, incomingMessage);
 			}
