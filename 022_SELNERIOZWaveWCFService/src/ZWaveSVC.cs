@@ -2770,7 +2770,7 @@ namespace SELNERIO.ZWave.WCFService
             {
                 if (validAuth(password))
                 {
-                    Data.RegisteredPushDevice.saveRegisteredDevice(pushId, deviceName, PushDeviceType.iOS);
+                    Data.RegisteredPushDevice.saveRegisteredDevice(pushId, deviceName, (PushDeviceType)deviceType);
                 }
             }
             catch (Exception ex)
@@ -2796,6 +2796,17 @@ namespace SELNERIO.ZWave.WCFService
 
         public void setSceneHidden(string password, Guid sceneId, bool hidden)
         {
+            try
+            {
+                if (validAuth(password))
+                {
+                    ZWave.Data.Scene.setSceneMobileVisible(sceneId, !hidden);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.writeLog("setSceneHidden failed with an error", ex);
+            }
         }
 
         public void setSceneDeviceNoCommand(string password, Guid sceneId, Guid sceneDeviceId, bool noCommand)

@@ -20,6 +20,7 @@ namespace SELNERIO.ZWave.Service.Rules
         private Timer randomTimer = null;
         private Random random = null;
         private RulesDTO rule = null;
+        private volatile bool unloaded = false;
         private List<int> nodeIds = new List<int>();
         public List<int> daysOfWeek { get; set; }
         public bool isValid { get; set; }
@@ -51,6 +52,13 @@ namespace SELNERIO.ZWave.Service.Rules
 
         private void initRule()
         {
+            // A trigger that was unloaded is not scheduled again, even by a timer that had
+            // already fired.
+            if (unloaded)
+            {
+                return;
+            }
+
             // Equal minimum and maximum pass this check and give a fixed delay.
             if(minMinutes>maxMinutes)
             {
@@ -71,10 +79,8 @@ namespace SELNERIO.ZWave.Service.Rules
                     targetDate = targetDate.Date.AddDays(1).AddMinutes(timerInterval);
                     dayOfWeek = (int)targetDate.DayOfWeek; 
                 }
-                // The timer still waits the plain random delay; the date moved by the weekday loop
-                // above is used only for that loop. Minutes times 60000 overflows int past about
-                // 35791 minutes.
-                randomTimer = new Timer(timerFired, null, timerInterval * 1000 * 60, -1);
+                // The timer waits until the date that the weekday loop found.
+                randomTimer = new Timer(timerFired, null, Math.Max(0L, (long)(targetDate - DateTime.Now).TotalMilliseconds), -1L);
                 if (rule.enableLogging == true)
                 {
                     SELNERIO.ZWave.Data.Rules.writeLog(string.Format("Scheduled random timer for {0} minute(s).", timerInterval), rule, DBSettings.logSceneData);
@@ -91,6 +97,10 @@ namespace SELNERIO.ZWave.Service.Rules
 
         private void timerFired(object ignored)
         {
+            if (unloaded)
+            {
+                return;
+            }
             try
             {
                 if (rule.enableLogging == true)
@@ -121,6 +131,7 @@ namespace SELNERIO.ZWave.Service.Rules
 
         public override void unloadRule()
         {
+            unloaded = true;
             try
             {
                 // Exceptions are swallowed because the timer is null when the rule never

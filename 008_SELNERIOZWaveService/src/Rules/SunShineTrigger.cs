@@ -95,10 +95,10 @@ namespace SELNERIO.ZWave.Service.Rules
                         minutes = SunShineCalculator.calcSunriseSet(false, julian, DBSettings.latitude, DBSettings.longitude, timeZoneOffset, DateTime.Now.IsDaylightSavingTime());
                     }
                     minutes += (double)this.minuteOffset;
-                    // A positive range adds between randomMin and randomMax minus 1 minutes. A
-                    // range with a negative max draws from max up to min. Any other mix adds
-                    // nothing.
-                    if (this.randomMax > 0 && this.randomMin > 0)
+                    // A range from 0 or more up to a positive max adds between randomMin and
+                    // randomMax minus 1 minutes. A range with a negative max draws from max up to
+                    // min. Any other mix adds nothing.
+                    if (this.randomMax > 0 && this.randomMin >= 0)
                     {
                         int num = new Random(DateTime.Now.Millisecond).Next(this.randomMin, this.randomMax);
                         minutes += (double)num;

@@ -73,6 +73,18 @@ namespace SELNERIO.Tests.Rules
                 return c.RuleEventLogs.Where(l => l.ruleId == ruleId).Select(l => l.logMessage).ToList();
         }
 
+        /// <summary>
+        /// Sets the place to a longitude where the sun sets about three hours from now.
+        /// </summary>
+        private static double sunsetInThreeHours()
+        {
+            double longitude = (18 - DateTime.UtcNow.TimeOfDay.TotalHours - 3) * 15;
+            longitude = longitude < -180 ? longitude + 360 : longitude > 180 ? longitude - 360 : longitude;
+            DBSettings.latitude = 0;
+            DBSettings.longitude = longitude;
+            return longitude;
+        }
+
         private string touchScript()
         {
             return script("System.IO.File.WriteAllText(@\"" + Path.Combine(folder, "ran.txt") + "\", \"ran\");");
@@ -115,17 +127,65 @@ namespace SELNERIO.Tests.Rules
         [Fact]
         public void sunsetTriggerIsScheduledForTodaysSunsetAtTheSetLocation()
         {
-            // A longitude where the sun sets about three hours from now.
-            double longitude = (18 - DateTime.UtcNow.TimeOfDay.TotalHours - 3) * 15;
-            longitude = longitude < -180 ? longitude + 360 : longitude > 180 ? longitude - 360 : longitude;
-            DBSettings.latitude = 0;
-            DBSettings.longitude = longitude;
+            double longitude = sunsetInThreeHours();
             Guid ruleId = rule(touchScript(), RuleTriggerTypeEventType.Sunset);
 
             engine = new RulesEngine();
 
             string expected = string.Format("Scheduled Sunset timer for {0:f}.", SunShineCalculator.getSunsetToday(0, longitude));
             Assert.True(ServiceDomain.waitFor(() => log(ruleId).Contains(expected)), expected + " not in " + string.Join("; ", log(ruleId)));
+        }
+
+        [Fact]
+        public void sceneSunsetTriggerAddsItsRandomOffset()
+        {
+            double longitude = sunsetInThreeHours();
+            Guid sceneId = Scene.saveScene(null, "Dusk");
+            Scene.saveSceneTrigger(sceneId, new SceneTimeTrigger() { triggerType = SceneTriggerType.TimeTrigger, triggerTimeType = SceneTriggerTimeType.SunSet, offsetMinutes = 30, randomOffset = true });
+            Func<List<string>> scheduled = () => log(Guid.Empty).Where(m => m.StartsWith("Scheduled Sunset timer")).ToList();
+
+            // A scene's rules are logged without a rule id. Each load draws 0 to 29 random minutes.
+            engine = new RulesEngine();
+            for (int i = 1; i < 5; i++)
+            {
+                Assert.True(ServiceDomain.waitFor(() => scheduled().Count == i));
+                engine.reloadRules();
+            }
+
+            string withoutRandom = string.Format("Scheduled Sunset timer for {0:f}.", SunShineCalculator.getSunsetToday(0, longitude).AddMinutes(30));
+            Assert.Contains(scheduled(), m => m != withoutRandom);
+        }
+
+        [Fact]
+        public void unloadedRandomRuleDoesNotRunAgain()
+        {
+            // Saved with no data yet, as the rule editor first does: 0 to 0 minutes, so it runs
+            // again and again.
+            Guid ruleId = rule(script(""), RuleTriggerTypeEventType.RandomDaysofWeek);
+            Func<int> runs = () => log(ruleId).Count(m => m.StartsWith("Scheduled random event reached"));
+            engine = new RulesEngine();
+            Assert.True(ServiceDomain.waitFor(() => runs() > 2));
+
+            lock (engine.syncRules)
+                engine.loadedRules.ForEach(r => r.unloadRule());
+            System.Threading.Thread.Sleep(500);
+            int afterUnload = runs();
+            System.Threading.Thread.Sleep(1500);
+
+            Assert.Equal(afterUnload, runs());
+        }
+
+        [Fact]
+        public void randomRuleWaitsForAnAllowedWeekday()
+        {
+            string tomorrow = ((int)DateTime.Now.AddDays(1).DayOfWeek).ToString();
+            Guid ruleId = rule(script(""), RuleTriggerTypeEventType.RandomDaysofWeek, RuleTriggerDataTemplateType.DaysOfWeek, tomorrow);
+
+            engine = new RulesEngine();
+            Assert.True(ServiceDomain.waitFor(() => log(ruleId).Any(m => m.StartsWith("Scheduled random timer"))));
+            System.Threading.Thread.Sleep(1500);
+
+            Assert.DoesNotContain(log(ruleId), m => m.StartsWith("Scheduled random event reached"));
         }
 
         [Fact]

@@ -99,6 +99,15 @@ namespace SELNERIO.Tests.WebApi
         }
 
         [Fact]
+        public void sceneIsHiddenFromTheMobileList()
+        {
+            Guid sceneId = id(f.put("saveScene", new { password = pw, sceneId = (Guid?)null, sceneName = "Once" }));
+            f.put("setSceneHidden", new { password = pw, sceneId = sceneId, hidden = true });
+
+            Assert.False((bool)f.put("getScenes", new { password = pw }).Single(s => (Guid)s["sceneId"] == sceneId)["mobileVisible"]);
+        }
+
+        [Fact]
         public void sceneTriggerAndConditionAreSaved()
         {
             Guid sceneId = id(f.put("saveScene", new { password = pw, sceneId = (Guid?)null, sceneName = "Door opened" }));
@@ -195,6 +204,7 @@ namespace SELNERIO.Tests.WebApi
         {
             f.put("savePushDevice", new { password = pw, pushId = "push-1", deviceName = "Phone", deviceType = 0 });
             var registered = f.put("getRegisteredPushDevices", new { password = pw }).Single(d => (string)d["pushId"] == "push-1");
+            Assert.Equal(0, (int)registered["deviceType"]);
 
             f.put("deletePushDevice", new { password = pw, pushDeviceId = (Guid)registered["pushDeviceId"] });
 
