@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -14,7 +13,7 @@ namespace SELNERIO.Common
     /// </summary>
     public static class InControlHaService
     {
-        public static string cloudServer = getConfig("cloudServer", "http://cloud.homehub.example:443");
+        public static string cloudServer = Settings.getConfig("cloudServer", "http://cloud.homehub.example:443");
 
         /// <summary>
         /// Reports the running version and the device counts with the cloud account. Failures are
@@ -47,19 +46,6 @@ namespace SELNERIO.Common
                 web.Encoding = Encoding.UTF8;
                 string answer = web.UploadString(cloudServer.TrimEnd('/') + "/api/" + method, "POST", JsonConvert.SerializeObject(data));
                 return JObject.Parse(answer);
-            }
-        }
-
-        private static string getConfig(string key, string defaultValue)
-        {
-            try
-            {
-                string value = ConfigurationManager.AppSettings[key];
-                return string.IsNullOrEmpty(value) ? defaultValue : value;
-            }
-            catch
-            {
-                return defaultValue;
             }
         }
     }

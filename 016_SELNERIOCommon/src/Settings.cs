@@ -75,7 +75,11 @@ namespace SELNERIO.Common
             }
         }
 
-        private static string getConfig(string key, string defaultValue)
+        /// <summary>
+        /// The appSettings value of key in the running program's config file, or defaultValue when
+        /// it is missing or empty.
+        /// </summary>
+        public static string getConfig(string key, string defaultValue)
         {
             try
             {

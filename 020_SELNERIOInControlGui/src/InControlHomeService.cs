@@ -10,25 +10,12 @@ namespace SELNERIO.InControl.Gui
     /// </summary>
     public static class InControlHomeService
     {
-        public static string phoneHomeUrl = getConfig("phoneHomeUrl", "http://phonehome.homeautomation.example/InControl.svc");
+        public static string phoneHomeUrl = SELNERIO.Common.Settings.getConfig("phoneHomeUrl", "http://phonehome.homeautomation.example/InControl.svc");
 
         public static InControlClient getInControlHomeService()
         {
             var binding = new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(30) };
             return new InControlClient(binding, new EndpointAddress(phoneHomeUrl));
-        }
-
-        private static string getConfig(string key, string defaultValue)
-        {
-            try
-            {
-                string value = System.Configuration.ConfigurationManager.AppSettings[key];
-                return string.IsNullOrEmpty(value) ? defaultValue : value;
-            }
-            catch
-            {
-                return defaultValue;
-            }
         }
     }
 }
