@@ -1508,6 +1508,10 @@ namespace SELNERIO.ZWave.WCFService
                 if (validAuth(password))
                 {
                     ZWave.Data.Scene.deleteScene(sceneId);
+                    if (this.RulesChanged != null)
+                    {
+                        this.RulesChanged(this, null);
+                    }
                 }
             }
             catch (Exception ex)
@@ -1805,6 +1809,10 @@ namespace SELNERIO.ZWave.WCFService
                 if (validAuth(password))
                 {
                     ZWave.Data.Rules.deleteRule(ruleId);
+                    if (this.RulesChanged != null)
+                    {
+                        this.RulesChanged(this, null);
+                    }
                 }
             }
             catch (Exception ex)

@@ -118,6 +118,7 @@ namespace SELNERIO.Tests.WebApi
     public class HostRunner : MarshalByRefObject
     {
         private ZWaveWCFHost host;
+        private int rulesChanges;
 
         /// <summary>
         /// Runs work on a thread of its own that takes nothing from the calling context: under
@@ -181,6 +182,7 @@ namespace SELNERIO.Tests.WebApi
             };
 
             host = new ZWaveWCFHost(wcfPort, false);
+            host.zWaveServiceSingleton.RulesChanged += (sender, e) => Interlocked.Increment(ref rulesChanges);
             host.start();
             var dm = Manager.getDeviceManager();
             WebApiFixture.waitFor(() => ids.All(id => dm.getDevice(id) != null), 30);
@@ -208,6 +210,14 @@ namespace SELNERIO.Tests.WebApi
             var controller = new ControlThink.ZWave.ZWaveController();
             controller.Connect();
             return controller.Devices.GetByNodeID(nodeId);
+        }
+
+        /// <summary>
+        /// How often the web API raised RulesChanged, the event the service reloads its rules on.
+        /// </summary>
+        public int rulesChanged()
+        {
+            return rulesChanges;
         }
 
         public bool cloudOnline()

@@ -131,6 +131,19 @@ namespace SELNERIO.Tests.WebApi
         }
 
         [Fact]
+        public void deletedRuleAndSceneReloadTheRules()
+        {
+            Guid ruleId = id(f.put("saveRule", new { password = pw, ruleId = (Guid?)null, ruleName = "Sundays", description = "", enabled = true, enableLogging = false, scriptName = "activateScene.cs", triggerTypeId = 2 }));
+            Guid sceneId = id(f.put("saveScene", new { password = pw, sceneId = (Guid?)null, sceneName = "Soon" }));
+            int changes = f.host.rulesChanged();
+
+            f.put("deleteRule", new { password = pw, ruleId = ruleId });
+            Assert.Equal(changes + 1, f.host.rulesChanged());
+            f.put("deleteScene", new { password = pw, sceneId = sceneId });
+            Assert.Equal(changes + 2, f.host.rulesChanged());
+        }
+
+        [Fact]
         public void associatedDevicesAreThoseOfTheGroupAskedFor()
         {
             // The stand-in's porch light has the dimmer in its group 2 and its group 1 empty.
