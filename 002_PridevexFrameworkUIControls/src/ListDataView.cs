@@ -44,6 +44,8 @@ namespace Pridevex.Framework.UI.Controls
             {
                 if (value != null)
                 {
+                    if (mDataSource != null)
+                        mDataSource.ListChanged -= new ListChangedEventHandler(mDataSource_ListChanged);
                     mDataSource = value;
                     mDataSource.ListChanged += new ListChangedEventHandler(mDataSource_ListChanged);
                     mCurrencyManager = (CurrencyManager)BindingContext[value];
@@ -53,7 +55,10 @@ namespace Pridevex.Framework.UI.Controls
                 }
                 else
                 {
-                    // Setting null only clears the shown rows and stops position tracking.
+                    // Setting null clears the shown rows, detaches the old list and stops position tracking.
+                    if (mDataSource != null)
+                        mDataSource.ListChanged -= new ListChangedEventHandler(mDataSource_ListChanged);
+                    mDataSource = null;
                     mCurrencyManager = null;
                     Items.Clear();
                 }
@@ -91,12 +96,12 @@ namespace Pridevex.Framework.UI.Controls
 
         private void AddItem(IBindingList sender, ListChangedEventArgs e)
         {
-            // The list may change on another thread. The call is then posted to the UI thread and
-            // runs later.
+            // The list may change on another thread. The call then runs on the UI thread while
+            // the caller waits.
             if (this.InvokeRequired)
             {
                 AddItemDelegate d = new AddItemDelegate(AddItem);
-                this.BeginInvoke(d, new object[] { sender, e });
+                this.Invoke(d, new object[] { sender, e });
             }
             else
             {
@@ -124,8 +129,9 @@ namespace Pridevex.Framework.UI.Controls
                         }
 
                         // BeginUpdate here is matched by EndUpdate in the worker's completed
-                        // handler. Without AutoScrollItems, no update block is opened.
-                        if (AutoScrollItems) BeginUpdate();
+                        // handler. Without AutoScrollItems, or while the worker is busy, no update
+                        // block is opened.
+                        if (AutoScrollItems && !afterAddItemWorker.IsBusy) BeginUpdate();
                         Items.Add(newItem);
                         if (AutoScrollItems)
                         {
