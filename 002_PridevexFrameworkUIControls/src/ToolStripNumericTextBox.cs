@@ -251,6 +251,7 @@ namespace Pridevex.Framework.UI.Controls
 
         protected override void OnTextChanged(EventArgs e)
         {
+            base.OnTextChanged(e);
             int i = 0;
             bool atDecimal = false;
             // Every Text assignment below raises this method again. The flag makes those nested
@@ -298,6 +299,15 @@ namespace Pridevex.Framework.UI.Controls
             {
                 // Non-numeric text falls back to zero. The flag must be cleared before returning,
                 // or later edits would never be processed.
+                this.Text = "0";
+                idec_InternalValue = new decimal(0);
+                NumericValue = 0;
+                ib_NoChangeEvent = false;
+                return;
+            }
+            catch (OverflowException)
+            {
+                // Text too large for a decimal also falls back to zero.
                 this.Text = "0";
                 idec_InternalValue = new decimal(0);
                 NumericValue = 0;
