@@ -34,6 +34,11 @@ namespace Pridevex.Framework.UI.Controls
                 }
                 else
                 {
+                    if (mCurrencyManager != null)
+                    {
+                        mCurrencyManager.CurrentChanged -= new EventHandler(mCurrencyManager_CurrentChanged);
+                        mDataSource.ListChanged -= new ListChangedEventHandler(mDataSource_ListChanged);
+                    }
                     mCurrencyManager = null;
                     Nodes.Clear();
                 }
