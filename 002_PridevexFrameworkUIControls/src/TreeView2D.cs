@@ -78,6 +78,17 @@ namespace Pridevex.Framework.UI.Controls
                 }
                 else
                 { // Data source is null
+                    if (mDataSource != null)
+                    {
+                        mDataSource.ListChanged -= new ListChangedEventHandler(mDataSource_ListChanged);
+                        mDataSource = null;
+                    }
+                    foreach (IBindingList oldInnerDS in this.mInnerDataSources.Values)
+                    {
+                        oldInnerDS.ListChanged -= new ListChangedEventHandler(innerDS_ListChanged);
+                    }
+                    this.mInnerCurrencyManagers.Clear();
+                    this.mInnerDataSources.Clear();
                     mCurrencyManager = null;
                     this.Nodes.Clear();
                 }
