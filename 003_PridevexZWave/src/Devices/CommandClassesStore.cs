@@ -258,6 +258,7 @@ namespace Pridevex.ZWave.Devices
 
             // An all-zero table marks every slot free, so the next Load finds no stored classes.
             byte[] buff = new byte[EEP_MAX_CLASSES];
+            storedClasses = new byte[EEP_MAX_CLASSES];
 
             if (!UsingExternalStorage)
                 mController.Memory.PutBuffer(EEPROM_START, buff, EEP_MAX_CLASSES);
