@@ -5,6 +5,7 @@ using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using SELNERIO.Common;
 using SELNERIO.ZWave.Data;
 using System.Data;
@@ -109,6 +110,9 @@ namespace SELNERIO.ZWave.BusinessObjects
                             catch (Exception ex)
                             {
                                 Logger.writeLog("CreateDB: Error during Init.SQL: " + ex.Message);
+                                engine.Dispose();
+                                File.Delete(connection.Database);
+                                throw;
                             }
                             Logger.writeLog("CreateDB: Finished Init.SQL");
                         }
@@ -228,9 +232,9 @@ namespace SELNERIO.ZWave.BusinessObjects
                 using (var connection = new SqlCeConnection(Settings.connectionString))
                 {
                     connection.Open();
-                    // Splits on "go"/"GO" as substrings, not whole words, so any script text
-                    // containing those letters is also cut there.
-                    string[] commands = script.Split(new string[] { "go", "GO" }, StringSplitOptions.RemoveEmptyEntries);
+                    // Splits on "go"/"GO" as whole words only, so those letters inside other
+                    // words or identifiers are kept.
+                    string[] commands = Regex.Split(script, @"\bgo\b", RegexOptions.IgnoreCase);
                     // All commands in one script run in a single transaction, so a failing command
                     // undoes the whole script.
                     var transaction = connection.BeginTransaction();
