@@ -99,7 +99,7 @@ namespace SELNERIO.ZWave.Controller
         /// <param name="ignored"></param>
         public static void updateUsb(object ignored)
         {
-            controller.EndReceiveConfiguration(null);
+            controller.EndReceiveConfiguration((IAsyncResult)ignored);
         }
 
         #endregion
