@@ -52,6 +52,10 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
         /// the first calls back replaces the callback, and the first caller is never told.
         /// </summary>
         private AsyncCallback networkUpdateFinishedCallback;
+        /// <summary>
+        /// The shared controller this instance last hooked its events to.
+        /// </summary>
+        private ZWaveController hookedController;
 
         #endregion
 
@@ -104,12 +108,6 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                         {
                             _controller = new ZWaveController();
 
-                            // Events are hooked only on a controller made here, so each controller
-                            // gets exactly one handler per event.
-                            monitoredDevices = new Dictionary<byte, ZWaveDevice>();
-                            _controller.HailReceived += new ZWaveController.HailReceivedEventHandler(_controller_HailReceived);
-                            _controller.LevelChanged += new ZWaveController.LevelChangedEventHandler(_controller_LevelChanged);
-
                             // A comPort of 0 lets the SDK pick the port; otherwise the name is
                             // built from the number, e.g. 3 gives "com3".
                             if (comPort == 0)
@@ -121,6 +119,16 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                                 String valuePort = "com" + comPort;
                                 _controller.Connect(valuePort);
                             }
+                        }
+
+                        // Each instance hooks its events once on every new controller it sees,
+                        // so each controller gets exactly one handler per event per instance.
+                        if (hookedController != _controller)
+                        {
+                            hookedController = _controller;
+                            monitoredDevices = new Dictionary<byte, ZWaveDevice>();
+                            _controller.HailReceived += new ZWaveController.HailReceivedEventHandler(_controller_HailReceived);
+                            _controller.LevelChanged += new ZWaveController.LevelChangedEventHandler(_controller_LevelChanged);
                         }
 
                         // Reconnects an existing controller that dropped its link between
@@ -749,7 +757,12 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                 AsyncCallback wrapperCallback = new AsyncCallback(addDeviceFinished);
                 controller.BeginAddDevice(wrapperCallback, "AddDevice");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ControllerAsyncResult failedResult = new ControllerAsyncResult();
+                failedResult.message = ex.Message;
+                callback(failedResult);
+            }
         }
 
         public void addDeviceFinished(object rawAsyncResult)
@@ -803,7 +816,12 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                 AsyncCallback wrapperCallback = new AsyncCallback(addDeviceFinished);
                 controller.BeginRemoveDevice(wrapperCallback, "RemoveDevice");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ControllerAsyncResult failedResult = new ControllerAsyncResult();
+                failedResult.message = ex.Message;
+                callback(failedResult);
+            }
         }
 
         public void endNetworkUpdate()
