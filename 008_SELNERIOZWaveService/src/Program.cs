@@ -387,7 +387,11 @@ namespace SELNERIO.ZWave.Service
 
         protected override void OnStart(string[] args)
         {
-            System.Threading.Tasks.Task.Factory.StartNew(startHost);
+            System.Threading.Tasks.Task.Factory.StartNew(startHost).ContinueWith(t =>
+            {
+                Logger.writeLog("Service host failed to start", t.Exception);
+                Stop();
+            }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void startHost()
@@ -413,7 +417,7 @@ namespace SELNERIO.ZWave.Service
 
         protected override void OnStop()
         {
-            wcfHost.stop();
+            if (wcfHost != null) wcfHost.stop();
             stopServicePlugins();
         }
 
