@@ -25,6 +25,9 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
         {
             // Both ends are resolved once, at construction, against that day's date and sun times.
             this.firstTime = this.getTimeValue(condition.data1);
+            // A window that starts at dark starts at today's sunset.
+            if (this.firstTime == Condition.darkTime)
+                this.firstTime = this.getTimeValue("sunset");
             this.secondTime = this.getTimeValue(condition.data2);
 
             // An end earlier than the start means the window crosses midnight. Example: 22:00 to
