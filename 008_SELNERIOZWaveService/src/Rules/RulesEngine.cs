@@ -29,6 +29,11 @@ namespace SELNERIO.ZWave.Service.Rules
 			// until this pass has finished adding rules.
 			lock (this.syncRules)
 			{
+				foreach (BasicRule current in this.loadedRules)
+				{
+					current.unloadRule();
+				}
+				this.loadedRules.Clear();
 				// Stored rules are read before the scenes are turned into rules. They are added
 				// only after every scene trigger has been built.
 				List<RulesDTO> rules = Data.Rules.getRules(false);
