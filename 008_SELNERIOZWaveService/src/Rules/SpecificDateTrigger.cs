@@ -83,9 +83,9 @@ namespace SELNERIO.ZWave.Service.Rules
                 if (parser.intervalType != null)
                 {
                     intervalType = parser.intervalType.Value;
-                    // A rule repeats only when an interval type was given; with no type the date
-                    // runs once or is logged as past.
-                    isRepeating = true;
+                    // A rule repeats only when an interval type and a positive interval number
+                    // were given; otherwise the date runs once or is logged as past.
+                    isRepeating = intervalNumber > 0;
                 }
                 initRule();
             }
@@ -104,8 +104,8 @@ namespace SELNERIO.ZWave.Service.Rules
                     targetDate = baseTargetDate;
                     TimeSpan ts = new TimeSpan(targetDate.Ticks - DateTime.Now.Ticks);
 
-                    // Steps forward one interval at a time until the date is in the future. With
-                    // an interval number of zero the date never moves and this loop does not end.
+                    // Steps forward one interval at a time until the date is in the future. Only a
+                    // positive interval number makes the rule repeat, so the date always moves.
                     while (ts.TotalMilliseconds < 0 && isRepeating == true)
                     {
                         if (intervalType == IntervalTypes.Months)
@@ -131,9 +131,18 @@ namespace SELNERIO.ZWave.Service.Rules
                             }
 
                             int dayOfWeek = (int)targetDate.DayOfWeek;
-                            // Skips whole intervals until one lands on an allowed weekday. With a
-                            // 7-day interval on a disallowed day, or an empty list, the day never
-                            // changes and this loop does not end.
+                            // A whole number of weeks never changes the weekday, so such an
+                            // interval on a disallowed day cannot be scheduled.
+                            if (!daysOfWeek.Contains(dayOfWeek) && intervalTs.Ticks % TimeSpan.FromDays(7).Ticks == 0)
+                            {
+                                if (rule.enableLogging == true)
+                                {
+                                    SELNERIO.ZWave.Data.Rules.writeLog(string.Format("Timer not scheduled. Interval never reaches an allowed weekday."), rule, DBSettings.logSceneData);
+                                }
+                                return;
+                            }
+                            // Skips whole intervals until one lands on an allowed weekday. With an
+                            // empty list the day never matches and this loop does not end.
                             while (!daysOfWeek.Contains(dayOfWeek))
                             {
                                 targetDate = targetDate.Add(intervalTs);
@@ -250,8 +259,11 @@ namespace SELNERIO.ZWave.Service.Rules
                     }
                 }
                 // Rescheduling happens whether or not the conditions passed, so a failed check
-                // does not stop the series.
-                initRule();
+                // does not stop the series; a one-off rule is not rescheduled.
+                if (isRepeating == true)
+                {
+                    initRule();
+                }
             }
             catch (Exception ex)
             {
