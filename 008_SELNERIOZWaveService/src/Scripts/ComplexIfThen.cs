@@ -36,7 +36,7 @@ namespace SELNERIO.ZWave.Service.Scripts
                     // Check if the theater is on and the temperature is 74 or higher.
                     if ( theater.level >0 && theaterTherm.currentThermTempF >= 74)
                     {
-                        var setPoint = theaterTherm.thermostatSetPoints.Where(sp => sp.pointName == "heating1").FirstOrDefault().temperature;
+                        var setPoint = theaterTherm.thermostatSetPoints.Where(sp => sp.pointName == "heating1").Select(sp => sp.temperature).FirstOrDefault();
                         // The fan is set to level 255 whenever both tests hold. Nothing in this
                         // script turns it back off.
                         setDeviceLevel(theaterFan.deviceId, 255);
