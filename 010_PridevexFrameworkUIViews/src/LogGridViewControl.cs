@@ -53,8 +53,8 @@ namespace Pridevex.Framework.UI.Views
 			});
 
 			this.mDataTable = new DataTable();
-			// The binding source keeps this instance, because the DataTable setter only replaces
-			// the field and never rebinds.
+			// The binding source starts with this instance, and the DataTable setter rebinds it
+			// to any table assigned later.
 			this.LogBindingSource.DataSource = this.DataTable;
 		}
 
@@ -63,7 +63,11 @@ namespace Pridevex.Framework.UI.Views
 		public DataTable DataTable
 		{
 			get { return this.mDataTable; }
-			set { this.mDataTable = value; }
+			set
+			{
+				this.mDataTable = value;
+				this.LogBindingSource.DataSource = value;
+			}
 		}
 
 		private void btnClear_Click(object sender, EventArgs e)
@@ -92,10 +96,14 @@ namespace Pridevex.Framework.UI.Views
 				}
 				foreach (DataGridViewRow dataGridViewRow in this.logGridView.SelectedRows)
 				{
-					this.logGridView.Rows.Remove(dataGridViewRow);
-					if (this.LogBindingSource != null)
+					object boundItem = dataGridViewRow.DataBoundItem;
+					if (this.LogBindingSource != null && boundItem != null)
 					{
-						this.LogBindingSource.Remove(dataGridViewRow.DataBoundItem);
+						this.LogBindingSource.Remove(boundItem);
+					}
+					else
+					{
+						this.logGridView.Rows.Remove(dataGridViewRow);
 					}
 				}
 			}
