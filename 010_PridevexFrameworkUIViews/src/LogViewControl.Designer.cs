@@ -27,6 +27,7 @@ namespace Pridevex.Framework.UI.Views
 		public LogViewControl()
 		{
 			InitializeComponent();
+			logView.Items.Clear();
 
 			this.DoubleBuffered = true;
 
