@@ -221,13 +221,13 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                 Settings.Default.Save();
             }
 
-            if (securityTestSchemaform != null)
+            if (securityTestSchemaform != null && !securityTestSchemaform.IsDisposed)
             {
                 // BeginInvoke queues the close onto the form's UI thread, since Close may run from
                 // another thread.
                 securityTestSchemaform.BeginInvoke(new EventHandler((p, e) => { securityTestSchemaform.Close(); }));
             }
-            if (encryptDecryptForm != null)
+            if (encryptDecryptForm != null && !encryptDecryptForm.IsDisposed)
             {
                 encryptDecryptForm.BeginInvoke(new EventHandler((p, e) => { encryptDecryptForm.Close(); }));
             }
