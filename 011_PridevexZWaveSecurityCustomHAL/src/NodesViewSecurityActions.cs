@@ -234,13 +234,19 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                     break;
                 }
             }
-            // On the per-node path the result of each send is not collected; the method returns
-            // the initial sendStatus value.
+            // On the per-node path the method returns the first status other than CompleteOk,
+            // or CompleteOk when every send succeeds.
             if (sendFrameWithoutEncapsulation)
             {
+                bool isFirstNode = true;
                 foreach (IDeviceInfo deviceInfo in selectedNodes)
                 {
-                    SendCommand(SecurityManager.CurrentController, deviceInfo.Id, data, SubstituteModes.WithSecurity);
+                    TransmitStatuses nodeStatus = SendCommand(SecurityManager.CurrentController, deviceInfo.Id, data, SubstituteModes.WithSecurity);
+                    if (isFirstNode || (sendStatus == TransmitStatuses.CompleteOk && nodeStatus != TransmitStatuses.CompleteOk))
+                    {
+                        sendStatus = nodeStatus;
+                    }
+                    isFirstNode = false;
                 }
             }
             else
