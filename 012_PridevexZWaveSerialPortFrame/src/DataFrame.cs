@@ -77,15 +77,15 @@ namespace Pridevex.ZWave.SerialPortFrame
         public bool AddPayload(byte[] data)
         {
             if (data == null) throw new ArgumentNullException("data");
-            // This check is one byte stricter than the single-byte overload, so an array can never
-            // fill the last free slot. For a 200-byte buffer that is empty, at most 199 bytes are
+            // This check matches the single-byte overload, so an array can fill the buffer up to
+            // its last free slot. For a 200-byte buffer that is empty, at most 200 bytes are
             // accepted.
-            if ((payloadIdx + data.Length) > (payloadBuffer.Length - 1))
+            if ((payloadIdx + data.Length) > payloadBuffer.Length)
                 return false;
 
             data.CopyTo(payloadBuffer, payloadIdx);
-            // The cast wraps past 255, but the length check above keeps the index below the buffer
-            // size.
+            // The cast wraps past 255, but the length check above keeps the index at or below the
+            // buffer size.
             payloadIdx = (byte)(payloadIdx + data.Length);
 
             return true;
@@ -222,8 +222,10 @@ namespace Pridevex.ZWave.SerialPortFrame
 
         public static bool operator ==(DataFrame df1, DataFrame df2)
         {
-            // A null on either side gives false, so even two nulls compare unequal.
-            if (((object)df1 == null) || ((object)df2 == null))
+            // Two nulls compare equal; a null against a frame gives false.
+            if ((object)df1 == null)
+                return (object)df2 == null;
+            if ((object)df2 == null)
                 return false;
             if (df1.Type != df2.Type)
                 return false;
