@@ -305,9 +305,9 @@ namespace Pridevex.ZWave.SerialPortFrame
             set
             {
                 mIsRemoteSerialApi = value;
-                // Switching mode resets the parser to wait for a length byte. That fits remote
-                // framing, which starts with the length.
-                mParserState = FrameReceiveState.FRS_LENGTH;
+                // Switching mode resets the parser. Remote framing starts with the length byte,
+                // classic framing with a start byte.
+                mParserState = value ? FrameReceiveState.FRS_LENGTH : FrameReceiveState.FRS_SOF_HUNT;
             }
         }
 
@@ -394,13 +394,17 @@ namespace Pridevex.ZWave.SerialPortFrame
                     break;
                 case FrameReceiveState.FRS_COMMAND:
                     mCurrentDataFrame.Command = buffer;
-                    // With no payload, the command byte ends the frame. In remote mode no event is
-                    // raised for such a frame, because events are only raised in the data state.
+                    // With no payload, the command byte ends the frame. In remote mode such a
+                    // frame is reported at once.
                     if (mCurrentDataFrame.IsPayloadFull())
                     {
                         if (IsRemoteSerialApi)
                         {
                             mParserState = FrameReceiveState.FRS_LENGTH;
+
+                            AddLogPacket(mCurrentDataFrame, false, null);
+                            if (FrameReceived != null)
+                                FrameReceived(new FrameReceivedEventArgs(mCurrentDataFrame.GetPayloadBuffer(), false, mCurrentDataFrame.Command, mCurrentDataFrame.GetFrameBuffer()));
                         }
                         else
                         {
