@@ -303,8 +303,8 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             COMMAND_CLASS_CRC_16_ENCAP.CRC_16_ENCAP pCmd = new COMMAND_CLASS_CRC_16_ENCAP.CRC_16_ENCAP();
             pCmd.commandClass = data[0];
             pCmd.command = data[1];
-            // The whole original frame, class and command included, is copied into the payload.
-            pCmd.data = new List<byte>(data);
+            // Only the bytes after the class and command are copied into the payload.
+            pCmd.data = new List<byte>(data.Skip(2));
             pCmd.checksum = new byte[2];
             // The checksum is set to two placeholder bytes first so the serialised buffer already
             // has its final length. The CRC covers everything except those last two bytes.
