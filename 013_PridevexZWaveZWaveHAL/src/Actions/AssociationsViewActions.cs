@@ -86,10 +86,10 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             {
                 // The first byte of the report is the group count, so a count of 3 requests groups
                 // 1, 2 and 3, and a count of 0 requests none.
-                for (byte i = 1; i < ACHEvents[0].CommandBuffer[0] + 1; ++i)
+                for (int i = 1; i < ACHEvents[0].CommandBuffer[0] + 1; ++i)
                 {
                     COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GET pCmd2 = new COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GET();
-                    pCmd2.groupingIdentifier = i;
+                    pCmd2.groupingIdentifier = (byte)i;
 
                     // Group gets are addressed to the node that sent the report, not directly to
                     // device.Id.
