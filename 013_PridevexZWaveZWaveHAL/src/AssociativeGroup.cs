@@ -49,7 +49,7 @@ namespace Pridevex.ZWave.ZWaveHAL
         {
             get
             {
-                if( mDeviceIdsCurrencyManager.Position != -1 )
+                if( mDeviceIdsCurrencyManager != null && mDeviceIdsCurrencyManager.Position != -1 )
                 {
                     return (byte)mDeviceIdsCurrencyManager.Current;
                 }
