@@ -140,6 +140,7 @@ namespace Pridevex.ZWave.ZWaveHAL
             // Stopping first lets a repeated Initialize restart the pool with the new controller.
             SendDataPool.Stop();
             SendDataPool.Start(Controller, mLogManager, mXmlDataManager, 100, 65000, 10000);
+            SendDataPool.onCommandAborted -= new SendDataPool.CommandAbortedEventHandler(SendDataPool_onCommandAborted);
             SendDataPool.onCommandAborted += new SendDataPool.CommandAbortedEventHandler(SendDataPool_onCommandAborted);
         }
 
