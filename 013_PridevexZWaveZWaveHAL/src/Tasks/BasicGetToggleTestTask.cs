@@ -117,14 +117,15 @@ namespace Pridevex.ZWave.ZWaveHAL.Tasks
             {
                 for (byte nodeId = 0; nodeId < 240; nodeId++)
                 {
+                    IDeviceInfo device;
                     lock (locker)
                     {
-                        // The lock covers only the membership check, so the device lookup after it
-                        // runs outside the lock.
-                        if (this.mNodes.ContainsKey(nodeId) == false) continue;
+                        // The lock covers the membership check and the device lookup; the query
+                        // after it runs outside the lock.
+                        if (this.mNodes.TryGetValue(nodeId, out device) == false) continue;
                     }
 
-                    this.RequestDataInternal(this.mNodes[nodeId]);
+                    this.RequestDataInternal(device);
                     // A delay of zero or less means queries run back to back without pausing.
                     if (this.mDelay > 0) Thread.Sleep(this.mDelay);
                 }
