@@ -117,9 +117,10 @@ namespace Pridevex.ZWave.ZWaveHAL.Threading
                     this.mReadySignal.Set();
                     this.mSignal.WaitOne();
 
-                    if (this.mOperation != null)
+                    SendDataOperation operation = this.mOperation;
+                    if (operation != null)
                     {
-                        this.mController.ExecuteActionAsync(this.mOperation);
+                        this.mController.ExecuteActionAsync(operation);
 
                         bool isDone = true;
 
@@ -127,7 +128,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Threading
                         // with 5000 ms each slice is 500 ms.
                         for (int i = 0; i < 10; i++ )
                         {
-                            if (this.mOperation.WaitForCallbackSignal(this.mTimeoutBeforeAbort / 10))
+                            if (operation.WaitForCallbackSignal(this.mTimeoutBeforeAbort / 10))
                             {
                                 isDone = false;
                                 break;
@@ -143,19 +144,19 @@ namespace Pridevex.ZWave.ZWaveHAL.Threading
                         if (isDone)
                         {
                             // Abort...
-                            this.mLogManager.LogMessage(String.Format("Abort: {1:000} - {2}", this.mOperation.Result.State, this.mOperation.NodeId, this.GetCmdName(this.mOperation.Data)));
+                            this.mLogManager.LogMessage(String.Format("Abort: {1:000} - {2}", operation.Result.State, operation.NodeId, this.GetCmdName(operation.Data)));
                             SendDataAbortOperation abortOp = new SendDataAbortOperation(this.mLogManager);
                             this.mController.ExecuteActionAsync(abortOp);
 
                             if (this.onCommandAborted != null)
                             {
-                                this.onCommandAborted(this.mOperation.NodeId);
+                                this.onCommandAborted(operation.NodeId);
                             }
 
                             // Post-abort...
-                            if (!this.mOperation.WaitForCallbackSignal(this.mTimeoutAfterAbort))
+                            if (!operation.WaitForCallbackSignal(this.mTimeoutAfterAbort))
                             {
-                                this.mLogManager.LogMessage(String.Format("Callback is missing: {1:000} - {2}", this.mOperation.Result.State, this.mOperation.NodeId, this.GetCmdName(this.mOperation.Data)));
+                                this.mLogManager.LogMessage(String.Format("Callback is missing: {1:000} - {2}", operation.Result.State, operation.NodeId, this.GetCmdName(operation.Data)));
                             }
                         }
                     }
@@ -165,7 +166,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Threading
             }
             catch
             {
-
+                this.mIsOpen = false;
             }
         }
 
