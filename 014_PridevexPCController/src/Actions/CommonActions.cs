@@ -121,6 +121,8 @@ namespace Pridevex.PCController.Actions
 
             // Pause ACH to block processing multiple events while this function is running
             CustomLoader.Instance.PauseProcessACH();
+            try
+            {
 
             // Load Nodes
             ControllerManager.DoAction(new EventHandler(
@@ -189,8 +191,12 @@ namespace Pridevex.PCController.Actions
             ControllerManager.Actions.ErttFormActions.OnControllerChanged();
 #endif
 
-            // Resume processing queue of Async callbacks - events
-            CustomLoader.Instance.ResumeProcessACH();
+            }
+            finally
+            {
+                // Resume processing queue of Async callbacks - events
+                CustomLoader.Instance.ResumeProcessACH();
+            }
         }
 
         private void InitializeEntryPointHAL(string networkKey)
