@@ -77,9 +77,9 @@ namespace Pridevex.PCController.Actions
         else
           ControllerManager.FirmwareUpdateForm.FwUpgradableLabel.Text = "Firmware Upgradable: <none>";
         ControllerManager.FirmwareUpdateForm.NumOfTargetsTextBox.Text = Tools.GetHex(e.NumOfFirmwareTargets);
-        // This line reads both size bytes before the null and length check below, so it runs even
-        // when that check would fail.
-        ControllerManager.FirmwareUpdateForm.MaxFragmentSizeTextBox.Text = (((int) e.MaxFragmentSize[0] << 8) + (int) e.MaxFragmentSize[1]).ToString();
+        // This line reads both size bytes only when the field holds exactly two bytes.
+        if (e.MaxFragmentSize != null && e.MaxFragmentSize.Length == 2)
+          ControllerManager.FirmwareUpdateForm.MaxFragmentSizeTextBox.Text = (((int) e.MaxFragmentSize[0] << 8) + (int) e.MaxFragmentSize[1]).ToString();
         if (e.MaxFragmentSize != null && e.MaxFragmentSize.Length == 2)
         {
           // Maximum fragment size arrives as two bytes, high byte first; for example 0x00, 0x28
@@ -326,7 +326,7 @@ namespace Pridevex.PCController.Actions
         (object) (byte) num,
         (object) (byte) selectedItem.FirmwareTarget,
         (object) (byte) ((int) ControllerManager.FirmwareUpdateForm.FragmentSizeNumericUpDown.Value >> 8),
-        (object) (byte) ControllerManager.FirmwareUpdateForm.FragmentSizeNumericUpDown.Value
+        (object) (byte) ((int) ControllerManager.FirmwareUpdateForm.FragmentSizeNumericUpDown.Value & 0xFF)
       }, Resources.MsgFirmwareMetaDataUpdate, true, (byte) 0);
     }
 
