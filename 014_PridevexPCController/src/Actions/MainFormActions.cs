@@ -250,8 +250,9 @@ namespace Pridevex.PCController.Actions
                         {
                             controller.FirmwareUpdateNvmWrite(binPckPos, (short)fragments[i].Length, fragments[i]);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            this.ControllerManager.LogManager.LogMessage("Local Firmware Update failed: " + ex.Message);
                             // If a write fails, the controller and all per-network collections are
                             // dropped. The new image is never marked valid and no reset is sent.
                             this.ControllerManager.DocumentModel.Controller.Close();
