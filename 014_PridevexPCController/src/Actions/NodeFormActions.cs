@@ -67,9 +67,9 @@ namespace Pridevex.PCController.Actions
         private void NodesHAL_ItemChanged(object sender, EventArgs e)
         {
             // Index counts the loop's steps, so it ends at the match's position; if no device
-            // matches it ends at the last index, and that entry is replaced with the changed
-            // device.
+            // matches nothing is replaced.
             int Index = -1;
+            bool found = false;
 
             if (sender != null && sender is IDeviceInfo)
             {
@@ -91,10 +91,13 @@ namespace Pridevex.PCController.Actions
                     Index++;
 
                     if (device.Id == ((IDeviceInfo)sender).Id)
+                    {
+                        found = true;
                         break;
+                    }
                 }
 
-                if (Index > -1)
+                if (found && Index > -1)
                 {
                     // Replacing in place, not editing the old item, makes the bound grid and tree
                     // show the new object, and restoring Position keeps the selection on it.
@@ -317,15 +320,15 @@ namespace Pridevex.PCController.Actions
             CommandClassValue[] parsedValues = null;
             ControllerManager.XmlDataManager.ParseApplicationObject(applicationCommand.ToArray(), out parsedValues);
 
-            // Only the first parsed command is used. A null return here makes the foreach in
-            // CreatePrefetchedObject throw.
-            if (parsedValues != null)
+            // Only the first parsed command is used. An empty list is returned when nothing was
+            // parsed.
+            if (parsedValues != null && parsedValues.Length > 0)
             {
-                return parsedValues[0].CommandValue.ParamValues;
+                return parsedValues[0].CommandValue.ParamValues ?? new List<ParamValue>();
             }
             else
             {
-                return null;
+                return new List<ParamValue>();
             }
         }
 
