@@ -108,7 +108,8 @@ namespace Pridevex.PCController.Actions
                                 AssignReturnRoute(controller);
                             else
                             {
-                                QueueAction d = new QueueAction(new AssignReturnRouteDelegate(AssignReturnRoute), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Assign Return Route", 0);
+                                IDeviceInfo destination = ControllerManager.DocumentModel.RoutesCollection.SelectedDestinationRoute.Device;
+                                QueueAction d = new QueueAction(new AssignReturnRouteDelegate(delegate(IController c) { AssignReturnRoute(c, node, destination); }), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Assign Return Route", 0);
                                 ControllerManager.AddQueueCommand(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, d);
                                 ControllerManager.LogManager.LogMessage(String.Format("{0} added to command queue for Node {1}.", "Assign Return Route", ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id));
                             }
@@ -139,7 +140,7 @@ namespace Pridevex.PCController.Actions
                             else
                             {
                                 // The queued removal reuses MsgAssignReturnRoute as its message.
-                                QueueAction d = new QueueAction(new RemoveReturnRouteDelegate(RemoveReturnRoute), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Remove Return Route", 0);
+                                QueueAction d = new QueueAction(new RemoveReturnRouteDelegate(delegate(IController c) { RemoveReturnRoute(c, node); }), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Remove Return Route", 0);
                                 ControllerManager.AddQueueCommand(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, d);
                                 ControllerManager.LogManager.LogMessage(String.Format("{0} added to command queue for Node {1}.", "Remove Return Route", ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id));
                             }
@@ -171,15 +172,35 @@ namespace Pridevex.PCController.Actions
             }
         }
 
+        private void RemoveReturnRoute(IController controller, IDeviceInfo source)
+        {
+            try
+            {
+                if (controller.ConnectionStatus == ConnectionStatuses.Disconnected)
+                    controller.Open(controller.SerialPort);
+                controller.DeleteReturnRoute(source.Id);
+            }
+            catch (Exception e)
+            {
+                ControllerManager.ExceptionManager.RegisterException(e);
+            }
+        }
+
         /// <summary>
         /// The old return route is deleted before the new one is assigned. The selection is read
-        /// when this runs, so a queued command uses whatever is selected at that time.
+        /// when this runs; a queued command uses the nodes captured when it was queued.
         /// </summary>
         private void AssignReturnRoute(IController controller)
         {
             // Unlike RemoveReturnRoute, this does not reopen the port and does not catch errors.
             controller.DeleteReturnRoute(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id);
             controller.AssignReturnRoute(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, ControllerManager.DocumentModel.RoutesCollection.SelectedDestinationRoute.Device.Id);
+        }
+
+        private void AssignReturnRoute(IController controller, IDeviceInfo source, IDeviceInfo destination)
+        {
+            controller.DeleteReturnRoute(source.Id);
+            controller.AssignReturnRoute(source.Id, destination.Id);
         }
         #endregion
 
