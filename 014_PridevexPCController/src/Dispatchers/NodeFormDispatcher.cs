@@ -62,6 +62,7 @@ namespace Pridevex.PCController.Dispatchers
 
             form.vcNodesListView.CellContentClick -= actions.NodeFormActions.CellContentClick;
             form.vcRequestNodeNeighborUpdateToolStripButton.Click -= actions.NodeFormActions.OnRequestNodeNeighborUpdateClick;
+            form.vcAddNodeNetworkWideToolStripButton.Click -= actions.NodeFormActions.OnNetworkWideInclusionClick;
             form.vcAddNodeToolStripButton.Click -= actions.NodeFormActions.OnAddNodeClick;
             form.vcRemoveNodeToolStripButton.Click -= actions.NodeFormActions.OnRemoveNodeClick;
             form.vcNodeInfoToolStripButton.Click -= actions.NodeFormActions.OnNodeInfoClick;
@@ -70,6 +71,8 @@ namespace Pridevex.PCController.Dispatchers
             form.vcIsFailedNodeToolStripButton.Click -= actions.NodeFormActions.OnIsFailedNodeClick;
             form.vcReplaceFailedNodeToolStripButton.Click -= actions.NodeFormActions.OnReplaceFailedNodeClick;
             form.vcRemoveFailedNodeToolStripButton.Click -= actions.NodeFormActions.OnRemoveFailedNodeClick;
+            form.vcSetAllOnToolStripButton.Click -= actions.NodeFormActions.OnSetAllOnClick;
+            form.vcSetAllOffToolStripButton.Click -= actions.NodeFormActions.OnSetAllOffClick;
             form.vcSetWakeUpIntervalToolStripButton.Click -= actions.NodeFormActions.OnSetWakeUpIntervalClick;
             form.vcNopToolStripButton.Click -= actions.NodeFormActions.OnNopToolStripButtonClick;
             form.vcBasicToggleToolStripButton.Click -= actions.NodeFormActions.OnBasicToggleToolStripButtonClick;
