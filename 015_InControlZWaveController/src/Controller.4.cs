@@ -198,34 +198,37 @@ namespace InControlZWaveController
             // parameter and exposed as a "config_temp" report.
             if (node.manufacturerId == 0x86 && node.productId == 0x0B)
             {
-                // getConfigurationValue blocks for up to 10 seconds on parameter 0x5A. It assumes
-                // paramValue has at least two bytes, and it runs even when the request reported
-                // failure.
+                // getConfigurationValue blocks for up to 10 seconds on parameter 0x5A. With no
+                // value paramValue is null and nothing is reported; a value is assumed to have
+                // two bytes, and is used even when the request reported failure.
                 ConfigurationCommandResult cfg = this.getConfigurationValue(nodeId, 0x5A);
-                // The first byte is read as signed whole degrees and the second as a fraction in
-                // 1/256 steps. For example bytes 0xFE,0x80 give -2 + 128/256 = -1.5.
-                float f1 = (sbyte)cfg.paramValue[0] + (cfg.paramValue[1] / 256.0f);
+                if (cfg.paramValue != null)
+                {
+                    // The first byte is read as signed whole degrees and the second as a fraction in
+                    // 1/256 steps. For example bytes 0xFE,0x80 give -2 + 128/256 = -1.5.
+                    float f1 = (sbyte)cfg.paramValue[0] + (cfg.paramValue[1] / 256.0f);
 
-                string ccName = "config_temp";
-                CommandClassReport ccReport = node.getCCReport(ccName);
-                if (ccReport == null)
-                {
-                    ccReport = new CommandClassReport();
-                    ccReport.commandClassName = "config_temp";
-                    ccReport.displayValue = "degrees";
-                    ccReport.displayName = "Temperature";
-                    ccReport.val = f1;
-                    node.addCCReport(ccReport, ccName);
-                }
-                else
-                {
-                    ccReport.displayValue = "degrees";
-                    ccReport.val = f1;
-                }
+                    string ccName = "config_temp";
+                    CommandClassReport ccReport = node.getCCReport(ccName);
+                    if (ccReport == null)
+                    {
+                        ccReport = new CommandClassReport();
+                        ccReport.commandClassName = "config_temp";
+                        ccReport.displayValue = "degrees";
+                        ccReport.displayName = "Temperature";
+                        ccReport.val = f1;
+                        node.addCCReport(ccReport, ccName);
+                    }
+                    else
+                    {
+                        ccReport.displayValue = "degrees";
+                        ccReport.val = f1;
+                    }
 
-                if (onDeviceLevelChanged != null)
-                {
-                    onDeviceLevelChanged(node);
+                    if (onDeviceLevelChanged != null)
+                    {
+                        onDeviceLevelChanged(node);
+                    }
                 }
             }
 
