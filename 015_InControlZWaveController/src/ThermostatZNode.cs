@@ -101,13 +101,16 @@ namespace InControlZWaveController
             // Only the version 1 temperature report key is looked up. Other sensor report keys are
             // ignored.
             string key = SensorMultiLevelReport.getKey("SENSOR_MULTILEVEL_REPORT", "Temperature (version 1)");
-            // This read does not take the ccReports lock that addCCReport uses.
-            if (ccReports.ContainsKey(key))
+            // This read takes the ccReports lock that addCCReport uses.
+            lock (ccReports)
             {
-                SensorMultiLevelReport report = ccReports[key] as SensorMultiLevelReport;
-                if (report != null)
+                if (ccReports.ContainsKey(key))
                 {
-                    return report;
+                    SensorMultiLevelReport report = ccReports[key] as SensorMultiLevelReport;
+                    if (report != null)
+                    {
+                        return report;
+                    }
                 }
             }
 
