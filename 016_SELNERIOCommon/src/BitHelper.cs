@@ -12,10 +12,8 @@ namespace SELNERIO.Common
         /// <returns>The decimal equivalent of the binary string.</returns>
         public static int getBitValueOfBinaryString(string binary)
         {
-            // Parses as a 16-bit signed value and widens it, so more than 16 digits overflow and
-            // sixteen digits with a leading 1 come out negative, e.g. "1000000000000000" gives
-            // -32768.
-            return Convert.ToInt16(binary, 2);
+            // Parses as a 32-bit value, e.g. "1000000000000000" gives 32768.
+            return Convert.ToInt32(binary, 2);
         }
     }
 }
