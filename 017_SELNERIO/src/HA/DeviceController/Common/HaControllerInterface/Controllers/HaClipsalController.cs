@@ -131,7 +131,14 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                     string[] messages = data.Split(new string[] { "\r\n" }, StringSplitOptions.None);
                     foreach (string message in messages)
                     {
-                        processMessage(streamInfo, message);
+                        try
+                        {
+                            processMessage(streamInfo, message);
+                        }
+                        catch (Exception exMsg)
+                        {
+                            Console.WriteLine("Error processing message: " + exMsg.Message);
+                        }
                     }
                     streamInfo.streamMessage = "";
                 }
@@ -148,7 +155,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                 {
                     // EndRead must complete the pending read before the next BeginRead; a failure
                     // is logged and reading continues.
-                    streamInfo.streamObject.EndRead(ar);
+                    if (streamInfo.streamObject.EndRead(ar) == 0) return;
                 }
                 catch (Exception exRead)
                 {
@@ -194,7 +201,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                         {
                             device.level = 0;
                         }
-                        else if (data[1] == "ramp" && data[4] == "0")
+                        else if (data[1] == "ramp" && data.Length > 4 && data[4] == "0")
                         {
                             int newLevel = convertFromClipsalLevel(data[3]);
                             device.level = (byte)newLevel;
@@ -417,11 +424,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
                 this.finishedTracking();
 
-                eventClient.GetStream().Close();
+                if (eventClient.Connected) eventClient.GetStream().Close();
                 eventClient.Close();
-                statusClient.GetStream().Close();
+                if (statusClient.Connected) statusClient.GetStream().Close();
                 statusClient.Close();
-                controlClient.GetStream().Close();
+                if (controlClient.Connected) controlClient.GetStream().Close();
                 controlClient.Close();
                 Thread.Sleep(2000);
                 connectToCGate();
