@@ -139,7 +139,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                     if(linkedSenor != null)
                     {
                         //update the level and the last communication
-                        trackedDev.level = (byte)linkedSenor.value;
+                        trackedDev.level = linkedSenor.value;
                         trackedDev.lastCommunication = DateTime.Now;
                     }
                 }
