@@ -155,7 +155,10 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			foreach (TopologyMapItem item in topology)
 			{
 				SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(item.nodeId);
-				item.nodeName = haDevice.deviceName;
+				if (haDevice != null)
+				{
+					item.nodeName = haDevice.deviceName;
+				}
 			}
 			return topology;
 		}
