@@ -572,21 +572,23 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         /// <summary>
         /// Loads every DLL in the plugins folder beside the running assembly, except listed shared
         /// libraries, and creates each public type that implements IHaController and derives
-        /// directly from HaController. The folder must exist; EnumerateFiles throws if it does not.
+        /// directly from HaController. When the folder does not exist no plug-ins are loaded.
         /// </summary>
         private void loadPluginControllers()
         {
             var dirInfo = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "plugins"));
+            if (!dirInfo.Exists)
+                return;
             // Compared lower-case so the file name match ignores case.
             var skipLibraries = new string[] { "newtonsoft.json.dll", "selnerio.ha.devicecontroller.common.dll", "interop.upnplib.dll" };
             foreach (var dllInDir in dirInfo.EnumerateFiles("*.dll").Where(p => !skipLibraries.Contains(Path.GetFileName(p.FullName).ToLower())))
             {
-                // LoadFrom runs outside the try, so an assembly that fails to load stops the whole
-                // plug-in loop and is not logged here as a plug-in error.
-                var assembly = Assembly.LoadFrom(dllInDir.FullName);
+                // LoadFrom runs inside the try, so an assembly that fails to load is logged as a
+                // plug-in error and the loop goes on.
                 Logger.writeLog("Plugin: Processing " + dllInDir.FullName);
                 try
                 {
+                    var assembly = Assembly.LoadFrom(dllInDir.FullName);
                     // foreach publicly exported types which implements the IHaControllerV2, create an instance 
                     // and grab the name
                     foreach(Type typeInAssembly in assembly.GetExportedTypes())
@@ -688,10 +690,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                 foreach (var m in ha.mirroredDeviceIds)
                 {
                     // getDevice returns null for a device whose controller is missing, which
-                    // throws here and aborts the rest of loading.
+                    // is skipped here.
                     var device = getDevice(ha.deviceId);
                     var mirroredDevice = getDevice(m);
-                    device.mirroredDevices.Add(mirroredDevice);
+                    if (device != null)
+                        device.mirroredDevices.Add(mirroredDevice);
                 }
             }
 
@@ -769,7 +772,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             {
                 // Dictionary.Add throws for a deviceId already present; the error is logged and
                 // the existing owner entry stays.
-                deviceProvider.Add(device.deviceId, new DeviceProviderTypeInfo() { providerType = device.providerType, controllerName = controller.controllerName });
+                lock (deviceProvider)
+                    deviceProvider.Add(device.deviceId, new DeviceProviderTypeInfo() { providerType = device.providerType, controllerName = controller.controllerName });
             }
             catch(Exception ex)
             {
@@ -2316,7 +2320,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         /// </summary>
         public IHaController getController(Guid deviceId)
         {
-            var provider = deviceProvider[deviceId];
+            DeviceProviderTypeInfo provider;
+            lock (deviceProvider)
+                provider = deviceProvider[deviceId];
             var controller = (provider.providerType == DeviceProviderTypes.plugin) ? HaControllerFactory.getController(provider.controllerName) : HaControllerFactory.getController(provider.providerType);
 
             return controller;
@@ -2332,7 +2338,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         {
             try
             {
-                var provider = deviceProvider[deviceId];
+                DeviceProviderTypeInfo provider;
+                lock (deviceProvider)
+                    provider = deviceProvider[deviceId];
                 var controller = (provider.providerType == DeviceProviderTypes.plugin) ? HaControllerFactory.getController(provider.controllerName) : HaControllerFactory.getController(provider.providerType);
                 return controller.getHaDevice(deviceId);
             }
