@@ -27,9 +27,8 @@ namespace SELNERIO.ZWave.Service.Rules
             // Logging is skipped entirely when no rule is attached or its logging flag is off.
             if (rule != null && rule.enableLogging)
             {
-                // The message goes through string.Format with no arguments, so braces in the text
-                // must be doubled or the call throws a FormatException.
-                SELNERIO.ZWave.Data.Rules.writeLog(string.Format(message, new string[] { }), rule, DBSettings.logSceneData);
+                // The message is written as given, so braces in the text need no escaping.
+                SELNERIO.ZWave.Data.Rules.writeLog(message, rule, DBSettings.logSceneData);
             }
         }
 
