@@ -145,6 +145,8 @@ namespace SELNERIO.HA.DeviceController.Common.Device
         /// </summary>
         public TimeSpan getTimeAtLevel(double targetLevel, string compareOperator)
         {
+            if (levelHistory == null)
+                return new TimeSpan(0);
             lock (levelHistory)
             {
                 DateTime firstMatchTime = DateTime.MinValue;
