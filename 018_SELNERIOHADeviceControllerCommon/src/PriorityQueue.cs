@@ -27,13 +27,13 @@ namespace SELNERIO.HA.DeviceController.Common
         public void enque(T qItem, QueuePriority queuePriority)
         {
             Queue<T> queue;
-            if (queuePriority == QueuePriority.High)
+            if (queuePriority == QueuePriority.Primary)
                 queue = primaryQueue;
             else
                 queue = secondaryQueue;
 
             // Each level has its own lock so producers of one priority do not block the other.
-            lock ((queuePriority == QueuePriority.High) ? primaryLock : secondaryLock)
+            lock ((queuePriority == QueuePriority.Primary) ? primaryLock : secondaryLock)
             {
                 queue.Enqueue(qItem);
             }
