@@ -37,10 +37,10 @@ namespace SELNERIO.HA.DeviceController.Common
         public Days daysOfWeek { get; set; }
 
         /// <summary>
-        /// Declared virtual rather than override, so it hides the base member and is not reached
+        /// Overrides the base member, so it is reached
         /// through a SceneCondition reference.
         /// </summary>
-        public virtual string displayTriggerDetails
+        public override string displayTriggerDetails
         {
             get
             {
@@ -61,7 +61,7 @@ namespace SELNERIO.HA.DeviceController.Common
         public int deviceTargetLevel { get; set; }
         public int timeAtState { get; set; }
 
-        public virtual string displayTriggerDetails
+        public override string displayTriggerDetails
         {
             get
             {
@@ -100,7 +100,7 @@ namespace SELNERIO.HA.DeviceController.Common
         public DateTime endTime;
         public SceneConditionTimeType endTimeType { get; set; }
 
-        public virtual string displayTriggerDetails
+        public override string displayTriggerDetails
         {
             get
             {
