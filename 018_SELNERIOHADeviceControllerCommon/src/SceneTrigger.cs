@@ -136,8 +136,8 @@ namespace SELNERIO.HA.DeviceController.Common
         public int offsetMinutes { get; set; }
         
         /// <summary>
-        /// With randomOffset, the result falls between offsetMinutes and just under twice it in the
-        /// same direction, e.g. 10 gives 10 to 19; an offset of 0 makes Next(0, 0) return 0.
+        /// With randomOffset, the result falls between 0 and just under offsetMinutes in the
+        /// same direction, e.g. 10 gives 0 to 9; an offset of 0 makes Next(0, 0) return 0.
         /// </summary>
         public int offsetMinutesWithRandom {
             get
@@ -150,7 +150,7 @@ namespace SELNERIO.HA.DeviceController.Common
 
                     int randomMinutes = r.Next(0, Math.Abs(offsetMinutes));
 
-                    return offsetMinutes + randomMinutes;
+                    return Math.Sign(offsetMinutes) * randomMinutes;
                 }
 
                 return offsetMinutes;
