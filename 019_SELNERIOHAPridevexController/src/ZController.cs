@@ -288,6 +288,10 @@ namespace SELNERIO.HA.PridevexController
                         this._controller = null;
                     }
                 }
+                if (_controller == null)
+                {
+                    return;
+                }
                 Logger.writeLog(string.Format("Controller knows about {0} nodes", _controller.IncludedNodes.Count));
                 foreach (IDeviceInfo dev_info in _controller.IncludedNodes)
                 {
@@ -1210,7 +1214,7 @@ namespace SELNERIO.HA.PridevexController
                 }
 
                 parameterData = xmlDataManager.FillParameters(paramValues);
-                byte[] cd = xmlDataManager.FillCommand("COMMAND_CLASS_THERMOSTAT_MODE", "THERMOSTAT_MODE_SET", parameterData);
+                byte[] cd = xmlDataManager.FillCommand(command.Parent.KeyId, command.KeyId, parameterData);
                 sendCommand(device, cd, null, QueuePriority.Primary);
             }
         }
