@@ -49,6 +49,8 @@ namespace SELNERIO.InControl.Gui
 			// control change inside this block goes through the Dispatcher.
 			ThreadStart ts = new ThreadStart(() =>
 			{
+					controller.onDeviceFound -= new DeviceFoundEventHandler(c_onDeviceFound);
+					controller.onDeviceRemoved -= new DeviceRemovedEventHandler(c_onDeviceRemoved);
 					controller.onDeviceFound += new DeviceFoundEventHandler(c_onDeviceFound);
 					controller.onDeviceRemoved += new DeviceRemovedEventHandler(c_onDeviceRemoved);
                 if (mode == ZDeviceAddMode.Remove)
