@@ -191,7 +191,7 @@ namespace SELNERIO.InControl.Gui
                         // A "denied" message is treated as found, since the detected port exists
                         // but is held open by something else. The later COM sweep does not make
                         // this exception.
-                        if (detectedResult.result || detectedResult.message.ToLower().Contains("denied"))
+                        if (detectedResult.result || (detectedResult.message != null && detectedResult.message.ToLower().Contains("denied")))
                         {
                             showZWaveControllerStatusMessage("Congratulations! Your z-wave controller has been found and configured.");
                             this.lblZWaveControllerTestStatus.Dispatcher.BeginInvoke(
