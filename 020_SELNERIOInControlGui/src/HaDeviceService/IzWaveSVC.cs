@@ -461,7 +461,7 @@ namespace SELNERIO.InControl.Gui.HaDeviceService {
             UriTemplate="/saveRoom")]
         System.Nullable<System.Guid> saveRoom(string password, System.Nullable<System.Guid> roomId, string roomName);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IzWaveSVC/saveRoom", ReplyAction="http://tempuri.org/IzWaveSVC/saveRoomManagementOptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IzWaveSVC/saveRoomManagementOptions", ReplyAction="http://tempuri.org/IzWaveSVC/saveRoomManagementOptionsResponse")]
         [System.ServiceModel.Web.WebInvokeAttribute(RequestFormat=System.ServiceModel.Web.WebMessageFormat.Json, BodyStyle=System.ServiceModel.Web.WebMessageBodyStyle.WrappedRequest, ResponseFormat=System.ServiceModel.Web.WebMessageFormat.Json, Method="PUT", 
             UriTemplate="/saveRoomManagementOptions")]
         void saveRoomManagementOptions(string password, System.Nullable<System.Guid> roomId, bool enableRmOccupancy, bool enableRmAutoDim, int rmOccupancyTimeoutMins, System.Nullable<System.DateTime> rmAutoDimStartTime, bool enableRoBackOn);
