@@ -143,7 +143,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
             }
             set
             {
-                firstAction.endValue = value ? 255 : 0;
+                firstAction.endValue = value ? 50 : 0;
                 WebServiceProxy.saveSceneDevice(sceneId, sceneDeviceId, proxyDevice.haDevice.deviceId, commandOrder, firstAction.endValue, uri, metaData);
                 onPropertyChanged("blindStateOn");
                 onPropertyChanged("blindStateStop");
