@@ -68,6 +68,8 @@ namespace SELNERIO.InControl.Gui.Main
             win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             win.Owner = this;
             win.ShowDialog();
+
+            loadDoorCodes();
         }
 
         private void editCode()
