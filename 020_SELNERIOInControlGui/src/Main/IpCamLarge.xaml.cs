@@ -72,7 +72,7 @@ namespace SELNERIO.InControl.Gui.Main
 
         public void cameraImageComplete(Byte[] imageData)
         {
-            if (imageData != null)
+            if (imageData != null && imageData.Length > 0)
             {
                 BitmapImage img = new BitmapImage();
                 // OnLoad reads the whole stream during EndInit, so disposing the MemoryStream
