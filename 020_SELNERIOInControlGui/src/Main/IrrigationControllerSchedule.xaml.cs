@@ -53,6 +53,8 @@ namespace SELNERIO.InControl.Gui.Main {
 
         void proxy_onIrrigationDataReceived(Guid deviceId, IrrigationData data)
         {
+            if (deviceId != this.deviceId)
+                return;
             // The proxy event may be raised off the UI thread, so controls are only touched
             // through the dispatcher.
             this.Dispatcher.Invoke(new Action(() => {
