@@ -40,7 +40,7 @@ namespace SELNERIO.InControl.Gui
 
                 foreach (NetworkInterface n in NetworkInterface.GetAllNetworkInterfaces())
                 {
-                    if (n.NetworkInterfaceType == NetworkInterfaceType.Ethernet || n.NetworkInterfaceType == NetworkInterfaceType.Ethernet)
+                    if (n.NetworkInterfaceType == NetworkInterfaceType.Ethernet || n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211)
                     {
                         if (n.OperationalStatus == OperationalStatus.Up)
                         {
@@ -512,13 +512,13 @@ namespace SELNERIO.InControl.Gui
         {
             try
             {
+                DBSettings.smtpPassword = txtSmtpPassword.Password;
                 // Sending runs off the UI thread so the window stays responsive during the SMTP
                 // exchange. As a background thread, it does not keep the process alive on exit.
                 new System.Threading.Thread(new System.Threading.ThreadStart(() =>
                     {
                         try
                         {
-                            DBSettings.smtpPassword = txtSmtpPassword.Password;
                             SmtpClient smtp = new SmtpClient()
                             {
                                 Credentials = new NetworkCredential(DBSettings.smtpUserName, DBSettings.smtpPassword)
