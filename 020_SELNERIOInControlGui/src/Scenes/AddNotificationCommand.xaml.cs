@@ -31,11 +31,11 @@ namespace SELNERIO.InControl.Gui.Scenes
         {
             get
             {
-                // Index 0 is treated as the placeholder, whichever item the sorted view shows
-                // there.
-                if (this.cboDevices.SelectedIndex == 0)
+                // The placeholder is recognised by its instance, wherever the sorted view shows
+                // it.
+                if (object.ReferenceEquals(this.cboDevices.SelectedItem, this.triggerDevice))
                 {
-                    return this.triggerDevice; //the trigger device is at 0
+                    return this.triggerDevice; //the trigger device placeholder
                 }
                 else if (this.cboDevices.SelectedItem is HaProxyDevice)
                 {
