@@ -66,6 +66,11 @@ namespace SELNERIO.InControl.Gui.Scenes
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
+            if (sceneId.HasValue)
+            {
+                this.Close();
+                return;
+            }
             SceneProxy sceneProxy = WebServiceProxy.getHaServiceProxy().createScene(txtSceneName.Text);
             if (sceneProxy != null)
             {
