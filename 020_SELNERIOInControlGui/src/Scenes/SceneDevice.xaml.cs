@@ -87,7 +87,7 @@ namespace SELNERIO.InControl.Gui.Scenes
             dlg.Filter = "MP3 Files (.mp3)|*.mp3";
             if (dlg.ShowDialog() == true)
             {
-                string fileName = Path.GetFileName(dlg.FileName);
+                string fileName = Uri.EscapeDataString(Path.GetFileName(dlg.FileName));
 
                 SceneProxyDevice device = this.DataContext as SceneProxyDevice;
                 if (device != null)
