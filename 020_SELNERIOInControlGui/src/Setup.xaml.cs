@@ -159,10 +159,18 @@ namespace SELNERIO.InControl.Gui
 			{
 				this.lblUsbTestResult.Text = string.Format("Please wait, looking for USB stick...", new object[0]);
 			}
-			int port;
+			int port = 0;
 			// A failed parse leaves port at 0, which the result handler stores as the built-in
 			// stick; any positive number is stored as a COM port device.
-			int.TryParse(this.txtComPort.Text, out port);
+			if ((isChecked.GetValueOrDefault() == true && isChecked.HasValue))
+			{
+				int.TryParse(this.txtComPort.Text, out port);
+			}
+			else
+			{
+				// The built-in stick has no ports to sweep.
+				this.tryAutoDetect = false;
+			}
 			Thread thread = new Thread(() =>
 			{
 				// The port is captured here, so a later edit to the text box does not change which
