@@ -593,8 +593,10 @@ namespace SELNERIO.ZWave.Data
         private static List<SELNERIO.Common.FloorPlanDeviceDTO> toList(IQueryable<FloorPlanDevice> lst, bool includeImages, zwaveEntities context)
         {
             return (from d in lst
-                    join iOff in context.DeviceImages on d.stateOffImageId equals iOff.imageId
-                    join iOn in context.DeviceImages on d.stateOnImageId equals iOn.imageId
+                    join iOff in context.DeviceImages on d.stateOffImageId equals iOff.imageId into offImages
+                    from iOff in offImages.DefaultIfEmpty()
+                    join iOn in context.DeviceImages on d.stateOnImageId equals iOn.imageId into onImages
+                    from iOn in onImages.DefaultIfEmpty()
                     select new SELNERIO.Common.FloorPlanDeviceDTO
                     {
                         planId = d.planId,
