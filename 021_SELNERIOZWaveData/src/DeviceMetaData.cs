@@ -133,8 +133,8 @@ namespace SELNERIO.ZWave.Data
         }
 
         /// <summary>
-        /// Absent means false. A stored value is parsed and then inverted, so "true" gives false
-        /// and anything that does not parse as true gives true.
+        /// Absent means false. A stored value is parsed, so "true" gives true
+        /// and anything that does not parse as true gives false.
         /// </summary>
         public static bool getNeverUseSecureComms(Guid deviceId)
         {
@@ -145,7 +145,7 @@ namespace SELNERIO.ZWave.Data
                 return false; //legacy -- presently supporting Schlage using security
             }
             bool.TryParse(data, out result);
-            return !result;
+            return result;
         }
 
         /// <summary>
