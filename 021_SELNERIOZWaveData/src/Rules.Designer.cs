@@ -389,6 +389,11 @@ namespace SELNERIO.ZWave.Data
                 var triggers = c.RuleTrigger.Where(t => t.ruleId == ruleId);
                 var data = c.RuleTriggerUserData.Where(rd => rd.ruleId == ruleId);
                 var logs = c.RuleEventLogs.Where(r => r.ruleId == ruleId);
+                var conditions = c.RuleCondition.Where(cond => cond.ruleId == ruleId);
+                foreach (var cond in conditions)
+                {
+                    c.DeleteObject(cond);
+                }
                 foreach (var log in logs)
                 {
                     c.DeleteObject(log);
