@@ -588,8 +588,10 @@ namespace SELNERIO.ZWave.Data
                     context.SaveChanges();
                 }
             }
-            catch (Exception)
+            catch (Exception x)
             {
+                Logger.writeLog("Command not saved!", x);
+                throw;
             }
         }
 
@@ -610,10 +612,18 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var lst = context.SceneNodes.Select(n => n);
+                var lst = context.SceneNodes.OrderBy(n => n.sceneId).ThenBy(n => n.nodeOrder);
                 int i = 0;
+                Guid? lastSceneId = null;
                 foreach (var s in lst)
+                {
+                    if (lastSceneId != s.sceneId)
+                    {
+                        i = 0;
+                        lastSceneId = s.sceneId;
+                    }
                     s.nodeOrder = i++;
+                }
                 context.SaveChanges();
             }
         }
