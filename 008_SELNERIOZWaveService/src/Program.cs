@@ -479,11 +479,12 @@ namespace SELNERIO.ZWave.Service
                 plugins = new List<IServicePlugin>();
 
                 DirectoryInfo pluginDirectory = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "plugins"));
+                if (pluginDirectory.Exists)
                 foreach (FileInfo file in pluginDirectory.EnumerateFiles("*.dll"))
                 {
-                    Assembly assembly = Assembly.LoadFrom(file.FullName);
                     try
                     {
+                        Assembly assembly = Assembly.LoadFrom(file.FullName);
                         foreach (var type in assembly.GetExportedTypes())
                         {
                             foreach (Type i in type.GetInterfaces())

@@ -962,10 +962,10 @@ namespace SELNERIO.InControl.Gui
 				var directory = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "plugins"));
 				foreach (var file in directory.EnumerateFiles("*.dll"))
 				{
-					var asTypeLibrary = System.Reflection.Assembly.LoadFrom(file.FullName);
 					bool logged = false;
 					try
 					{
+						var asTypeLibrary = System.Reflection.Assembly.LoadFrom(file.FullName);
 						foreach (var classType in asTypeLibrary.GetExportedTypes())
 						{
 							foreach (var iface in classType.GetInterfaces())
