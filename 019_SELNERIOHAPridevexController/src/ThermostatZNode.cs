@@ -92,13 +92,17 @@ namespace SELNERIO.HA.PridevexController
             // Only the version 1 temperature report is looked up; other sensor reports are
             // ignored.
             string key = CommandClassReports.SensorMultiLevelReport.getKey("SENSOR_MULTILEVEL_REPORT", "Temperature (version 1)");
-            if (this.ccReports.ContainsKey(key))
+            // This read takes the ccReports lock that addCCReport uses.
+            lock (this.ccReports)
             {
-                // A report of another type stored under this key yields null.
-                CommandClassReports.SensorMultiLevelReport sensorReport = this.ccReports[key] as CommandClassReports.SensorMultiLevelReport;
-                if (sensorReport != null)
+                if (this.ccReports.ContainsKey(key))
                 {
-                    return sensorReport;
+                    // A report of another type stored under this key yields null.
+                    CommandClassReports.SensorMultiLevelReport sensorReport = this.ccReports[key] as CommandClassReports.SensorMultiLevelReport;
+                    if (sensorReport != null)
+                    {
+                        return sensorReport;
+                    }
                 }
             }
             return null;
