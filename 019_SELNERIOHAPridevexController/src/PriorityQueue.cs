@@ -41,7 +41,7 @@ namespace SELNERIO.HA.PridevexController
             object lockObject = null;
 
             // Any priority other than secondary goes to the primary queue.
-            if (queuePriority == QueuePriority.secondary)
+            if (queuePriority == QueuePriority.Secondary)
             {
                 queue = secondaryQueue;
                 lockObject = secondaryLock;
