@@ -241,8 +241,8 @@ namespace SELNERIO.InControl.Gui
 			Thread thread = new Thread(() =>
 			{
 				ControllerFactory controller = ControllerFactory.getController();
-				// The handler is added on every scan and never removed. If the factory returns the
-				// same controller each time, repeated scans report each device more than once.
+				// Removed first, so a repeated scan on the same controller reports each device once.
+				controller.onDeviceFound -= new DeviceFoundEventHandler(this.controller_onDeviceFound);
 				controller.onDeviceFound += new DeviceFoundEventHandler(this.controller_onDeviceFound);
 				controller.getDevices();
 				base.Dispatcher.BeginInvoke(new Action(delegate
