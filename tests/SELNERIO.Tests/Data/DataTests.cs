@@ -113,6 +113,9 @@ namespace SELNERIO.Tests.Data
             Assert.Equal("Night", rule.ruleName);
             Assert.Equal((int)RuleTriggerTypeEventType.AtSunset, rule.ruleTriggerId);
             Assert.Equal("2", Assert.Single(Rules.getRuleConditions(ruleId)).data2);
+
+            Rules.deleteRule(ruleId);
+            Assert.Empty(Rules.getRuleConditions(ruleId));
         }
 
         [Fact]
@@ -160,6 +163,11 @@ namespace SELNERIO.Tests.Data
             FloorPlanDeviceDTO device = Assert.Single(FloorPlanDevice.getDevices(planId));
             Assert.Equal(lamp, device.deviceId);
             Assert.Equal(new byte[] { 2, 2 }, device.imageOn);
+
+            // A device placed without images is listed too.
+            Guid fan = newDevice("Fan");
+            FloorPlan.addDevice(planId, fan, 30, 40, Guid.Empty, Guid.Empty);
+            Assert.Contains(FloorPlanDevice.getDevices(planId, false), d => d.deviceId == fan);
         }
     }
 }

@@ -109,6 +109,10 @@ namespace SELNERIO.Tests.Gui
             Assert.Equal(40, proxy.getSceneDevices(scene.sceneId).Single().level);
             WebServiceProxy.activateScene(scene.sceneId);
             Assert.True(GuiServiceFixture.waitFor(() => f.host.level(f.dimmer) == 40, 10));
+
+            // A blind's stop choice is stored as stop.
+            proxy.getSceneDevices(scene.sceneId).Single().blindStateStop = true;
+            Assert.True(proxy.getSceneDevices(scene.sceneId).Single().blindStateStop);
         }
 
         [Fact]

@@ -113,6 +113,44 @@ namespace SELNERIO.Tests.Rules
         }
 
         [Fact]
+        public void scriptLogKeepsBraces()
+        {
+            Guid ruleId = everySecond(script("writeLog(\"{data}\");"));
+
+            engine = new RulesEngine();
+
+            Assert.True(ServiceDomain.waitFor(() => log(ruleId).Contains("{data}")));
+        }
+
+        [Fact]
+        public void twoReloadsCloseTogetherLoadEachRuleOnce()
+        {
+            everySecond(script(""));
+            engine = new RulesEngine();
+            lock (engine.syncRules)
+            {
+                engine.reloadRules();
+                engine.reloadRules();
+            }
+
+            Assert.True(ServiceDomain.waitFor(() => { lock (engine.syncRules) return engine.loadedRules.Count > 0; }));
+            System.Threading.Thread.Sleep(2000);
+            lock (engine.syncRules)
+                Assert.Single(engine.loadedRules);
+        }
+
+        [Fact]
+        public void pastDateWithAnIntervalTypeButNoNumberIsNotScheduled()
+        {
+            Guid ruleId = rule(touchScript(), RuleTriggerTypeEventType.SpecificDatetime, RuleTriggerDataTemplateType.TargetDate, DateTime.Now.AddDays(-1).ToString(), RuleTriggerDataTemplateType.Interval, "Days");
+
+            // Set only once loaded: without an end to the date's stepping, Dispose would wait on it.
+            var loading = new RulesEngine();
+            Assert.True(ServiceDomain.waitFor(() => log(ruleId).Contains("Timer not scheduled. Date is in the past.")));
+            engine = loading;
+        }
+
+        [Fact]
         public void failingConditionBlocksTheRule()
         {
             Guid ruleId = everySecond(touchScript());

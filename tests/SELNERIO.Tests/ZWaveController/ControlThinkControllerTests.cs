@@ -64,6 +64,20 @@ namespace SELNERIO.Tests.ZWaveController
         }
 
         [Fact]
+        public void aSecondInstanceGetsLevelChanges()
+        {
+            controller.getDevices();
+            var second = new ControlThinkController();
+            var levels = new System.Collections.Generic.List<byte>();
+            second.onDeviceLevelChanged += (nodeId, newLevel, oldLevel) => levels.Add(newLevel);
+
+            second.setDeviceLevel(3, 30);
+            second.setDeviceLevel(3, 60);
+
+            Assert.NotEmpty(levels);
+        }
+
+        [Fact]
         public void aNodeThatIsNotThereFails()
         {
             Assert.Equal(0, controller.getDevice(99, true).nodeId);

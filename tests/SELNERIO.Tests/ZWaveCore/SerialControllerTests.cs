@@ -159,5 +159,17 @@ namespace SELNERIO.Tests.ZWaveCore
             Assert.Null(controller.RequestNodeInfo(8));
             Assert.False(receivedSignal.WaitOne(200));
         }
+
+        [Fact]
+        public void aClassStoredAgainAfterClearingIsKeptOnTheStick()
+        {
+            CommandClassesStore store = controller.CommandClassesStore;
+            store.Load();
+            store.Store(2, 0x25);
+            store.ClearEEPROMData();
+            store.Store(2, 0x25);
+            store.Load();
+            Assert.Equal(new byte[] { 0x25 }, store.CmdClasses(2));
+        }
     }
 }

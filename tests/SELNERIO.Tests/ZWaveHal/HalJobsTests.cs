@@ -117,6 +117,14 @@ namespace SELNERIO.Tests.ZWaveHal
         }
 
         [Fact]
+        public void crc16EncapsulationCarriesTheCommandOnce()
+        {
+            // The Z-Wave specification's example: Basic Get in CRC-16 encapsulation.
+            Assert.Equal(TransmitStatuses.CompleteOk, CustomLoader.CommandClassViewActions.SendCRC16Command(controller, new DeviceInfo(3), new byte[] { 0x20, 0x02 }));
+            Assert.Equal(new byte[] { 0x56, 0x01, 0x20, 0x02, 0x4D, 0x26 }, stick.Node(3).Received.Last());
+        }
+
+        [Fact]
         public void logKeepsTheHalMessagesForItsView()
         {
             log.Get();
