@@ -25,7 +25,7 @@ namespace InControlZWaveController
 
             foreach (CommandClassValue value in values)
             {
-                string commandName = null;
+                string paramName = null;
 
                 // Both variables refer to the same node lookup result.
                 ZNode comSource = getNode(sourceNodeId);
@@ -86,10 +86,10 @@ namespace InControlZWaveController
                     comSource.lastCommunication = DateTime.Now;
                 }
                 catch { }
-                string paramName = value.CommandValue.CommandDefinition.Name;
+                string commandName = value.CommandValue.CommandDefinition.Name;
 
                 // perform the correct processs for the command  received
-                switch (paramName)
+                switch (commandName)
                 {
                     // Report back the irrigation system info
                     #region IRRIGATION_SYSTEM_INFO_REPORT
@@ -123,8 +123,8 @@ namespace InControlZWaveController
                             int sceneNumber = 0;
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "sequence_number":
                                         sequence = pTemp.ByteValueList[0];
@@ -157,8 +157,8 @@ namespace InControlZWaveController
                         {
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "reports_to_follow":
                                         break;
@@ -179,8 +179,8 @@ namespace InControlZWaveController
                         {
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "role_type":
                                         break;
@@ -210,8 +210,8 @@ namespace InControlZWaveController
                             string stateText = "";
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "state":
                                     case "barrier_state": //(V2)
@@ -268,8 +268,8 @@ namespace InControlZWaveController
 
                         foreach (ParamValue pram in value.CommandValue.ParamValues)
                         {
-                            commandName = pram.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pram.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "command_class":
                                     channelCmd = pram.ByteValueList[0];
@@ -341,8 +341,8 @@ namespace InControlZWaveController
                         foreach (ParamValue pTest in value.CommandValue.ParamValues)
                             try
                             {
-                                commandName = pTest.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTest.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "end_points":
                                         epCount = pTest.ByteValueList[0];
@@ -378,8 +378,8 @@ namespace InControlZWaveController
                             try
                             {
 
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "command_class_identifier":
                                         byte security_cmd_class_id = pTemp.ByteValueList[0];
@@ -529,8 +529,8 @@ namespace InControlZWaveController
                             int value_ = 0;
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "size":
                                         byte size = pTemp.ByteValueList[0];
@@ -634,8 +634,8 @@ namespace InControlZWaveController
                             {
                                 foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                                 {
-                                    commandName = pTemp.ParamDefinition.Name.ToLower();
-                                    switch (commandName)
+                                    paramName = pTemp.ParamDefinition.Name.ToLower();
+                                    switch (paramName)
                                     {
                                         case "fan_mode":
                                             zThermostatNode.fanMode = (ThermostatZNodeFanMode)pTemp.ByteValueList[0];
@@ -662,8 +662,8 @@ namespace InControlZWaveController
                             {
                                 foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                                 {
-                                    commandName = pTemp.ParamDefinition.Name.ToLower();
-                                    switch (commandName)
+                                    paramName = pTemp.ParamDefinition.Name.ToLower();
+                                    switch (paramName)
                                     {
                                         case "fan_operating_state":
                                             zThermostatNode.fanState = (TheremostatZNodeFanState)pTemp.ByteValueList[0];
@@ -731,8 +731,8 @@ namespace InControlZWaveController
                         {
                             try
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "number_of_commands":
                                         byte numOfCmds = pTemp.ByteValueList[0];
@@ -771,8 +771,8 @@ namespace InControlZWaveController
                             {
                                 foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                                 {
-                                    commandName = pTemp.ParamDefinition.Name.ToLower();
-                                    switch (commandName)
+                                    paramName = pTemp.ParamDefinition.Name.ToLower();
+                                    switch (paramName)
                                     {
                                         case "mode":
                                             zNodeBasicRemote.operatingMode = (ThermostatZNodeSystemMode)pTemp.ByteValueList[0];
@@ -801,8 +801,8 @@ namespace InControlZWaveController
                             bool isHidden = false;
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "meter_type":
                                         meterType = pTemp.ByteValueList[0];
@@ -912,8 +912,8 @@ namespace InControlZWaveController
 
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "sensor_type":
                                         typeTxt = pTemp.TextValue;
@@ -963,8 +963,8 @@ namespace InControlZWaveController
                         ZNode zNodeSwitch = getNode(sourceNodeId);
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "value":
                                     if (zNodeSwitch.level != pTemp.ByteValueList[0])
@@ -1011,8 +1011,8 @@ namespace InControlZWaveController
                             int sensorValue = 0;
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "sensor_type":
                                         sensorType = pTemp.ByteValueList[0];
@@ -1081,8 +1081,8 @@ namespace InControlZWaveController
                         {
                             Console.WriteLine("ParamDefinition.Name:" + pTemp.ParamDefinition.Name);
                             
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "sensor_value":
                                     sensorStateParam = pTemp.ByteValueList[0];
@@ -1316,8 +1316,8 @@ namespace InControlZWaveController
                         {
                             try
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "record_number":
                                         byte record = pTemp.ByteValueList[0];
@@ -1363,8 +1363,8 @@ namespace InControlZWaveController
                         {
                             try
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "event":
                                         evt = pTemp.TextValue;
@@ -1476,8 +1476,8 @@ namespace InControlZWaveController
                                 bool reportFound = false;
                                 foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                                 {
-                                    commandName = pTemp.ParamDefinition.Name.ToLower();
-                                    switch (commandName)
+                                    paramName = pTemp.ParamDefinition.Name.ToLower();
+                                    switch (paramName)
                                     {
                                         case "alarm_type":
                                             alarmCode = pTemp.ByteValueList[0];
@@ -1596,8 +1596,8 @@ namespace InControlZWaveController
 
                                 foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                                 {
-                                    commandName = pTemp.ParamDefinition.Name.ToLower();
-                                    switch (commandName)
+                                    paramName = pTemp.ParamDefinition.Name.ToLower();
+                                    switch (paramName)
                                     {
                                         //V1
                                         case "alarm_type":
@@ -1691,8 +1691,8 @@ namespace InControlZWaveController
 
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "supported_users":
                                     zNodeEntry1.maxEntryCodes = pTemp.ByteValueList[0];
@@ -1712,8 +1712,8 @@ namespace InControlZWaveController
                             byte userCodePosition = 0;
                             foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                             {
-                                commandName = pTemp.ParamDefinition.Name.ToLower();
-                                switch (commandName)
+                                paramName = pTemp.ParamDefinition.Name.ToLower();
+                                switch (paramName)
                                 {
                                     case "user_identifier":
                                         userCodePosition = pTemp.ByteValueList[0];
@@ -1785,8 +1785,8 @@ namespace InControlZWaveController
                         Console.ResetColor();
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 //could be incorrectly annotated "BYTE* BIT_16" should be "BYTE* "
                                 case "manufacturer_id":
@@ -1827,8 +1827,8 @@ namespace InControlZWaveController
                         ZNode zNodeInfo = getNode(sourceNodeId);
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
 
                                 case "manufacturer_id":
@@ -1871,8 +1871,8 @@ namespace InControlZWaveController
                         byte scene = 0;
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "scene_id":
                                     scene = pTemp.ByteValueList[0];
@@ -1895,8 +1895,8 @@ namespace InControlZWaveController
                         int currentVal = 0;
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "capability_id":
                                 case "color_component_id":
@@ -1957,8 +1957,8 @@ namespace InControlZWaveController
                     case "SWITCH_COLOR_SUPPORTED_REPORT":
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
                         {
-                            commandName = pTemp.ParamDefinition.Name.ToLower();
-                            switch (commandName)
+                            paramName = pTemp.ParamDefinition.Name.ToLower();
+                            switch (paramName)
                             {
                                 case "capability_mask":
                                     byte capability = pTemp.ByteValueList[0];
