@@ -430,17 +430,17 @@ namespace InControlZWaveController
                     #region THERMOSTAT_SETPOINT_SUPPORTED_REPORT
                     case "THERMOSTAT_SETPOINT_SUPPORTED_REPORT":
 
-                        ZNode zNodeThermostat1 = getNode(sourceNodeId);
+                        ZNode setpointSupportNode = getNode(sourceNodeId);
 
                         // Convert any normal thermostat into a thermostat node
-                        ThermostatZNode thermostatNode = zNodeThermostat1 as ThermostatZNode;
+                        ThermostatZNode thermostatNode = setpointSupportNode as ThermostatZNode;
                         // A node that is not already a thermostat is wrapped in a new
                         // ThermostatZNode built from its device info. The setpoints below are
                         // added to that new object.
                         if (thermostatNode == null)
                         {
-                            thermostatNode = new ThermostatZNode(zNodeThermostat1.deviceInfo);
-                            zNodeThermostat1 = thermostatNode;
+                            thermostatNode = new ThermostatZNode(setpointSupportNode.deviceInfo);
+                            setpointSupportNode = thermostatNode;
                         }
 
                         // Each byte of the first parameter is a bitmask. Bit j of byte i marks
@@ -519,8 +519,8 @@ namespace InControlZWaveController
                     #region THERMOSTAT_SETPOINT_REPORT
                     case "THERMOSTAT_SETPOINT_REPORT":
                         {
-                            ThermostatZNode zNodeThermostat2 = getNode(sourceNodeId) as ThermostatZNode;
-                            if (zNodeThermostat2 == null)
+                            ThermostatZNode zThermostatNode = getNode(sourceNodeId) as ThermostatZNode;
+                            if (zThermostatNode == null)
                                 break;
 
                             int scale = 0;
@@ -559,20 +559,20 @@ namespace InControlZWaveController
                             ThermostatZNodeSetPointTypes type = (ThermostatZNodeSetPointTypes)setpointIntType;
 
                             ThermostatZNodeSetPoint point = null;
-                            if (zNodeThermostat2.setpoints.ContainsKey(type) == true)
-                                point = zNodeThermostat2.setpoints[type];
+                            if (zThermostatNode.setpoints.ContainsKey(type) == true)
+                                point = zThermostatNode.setpoints[type];
                             else
                             {
                                 point = new ThermostatZNodeSetPoint();
                                 point.setpointType = type;
-                                zNodeThermostat2.addSetpoint(point);
+                                zThermostatNode.addSetpoint(point);
                             }
 
                             if (point != null)
                             {
-                                zNodeThermostat2.setpoints[type].precisionScaleValue.precision = precision;
-                                zNodeThermostat2.setpoints[type].precisionScaleValue.scale = scale;
-                                zNodeThermostat2.setpoints[type].precisionScaleValue.val = value_;
+                                zThermostatNode.setpoints[type].precisionScaleValue.precision = precision;
+                                zThermostatNode.setpoints[type].precisionScaleValue.scale = scale;
+                                zThermostatNode.setpoints[type].precisionScaleValue.val = value_;
 
                                 // A copy is also stored as a sensor style report keyed by the
                                 // command name and setpoint type.
@@ -584,11 +584,11 @@ namespace InControlZWaveController
                                 report.precisionScaleValue.scale = scale;
                                 report.precisionScaleValue.val = value_;
 
-                                addCCReport(zNodeThermostat2, report, key);
+                                addCCReport(zThermostatNode, report, key);
                             }
 
                             if (onDeviceLevelChanged != null)
-                                onDeviceLevelChanged(zNodeThermostat2);
+                                onDeviceLevelChanged(zThermostatNode);
                         }
                         break;
                     #endregion
@@ -596,9 +596,9 @@ namespace InControlZWaveController
                     #region THERMOSTAT_OPERATING_STATE_REPORT
                     case "THERMOSTAT_OPERATING_STATE_REPORT":
                         {
-                            ZNode zNodeBasicRemote = getNode(sourceNodeId);
-                            ThermostatZNode zNode4 = zNodeBasicRemote as ThermostatZNode;
-                            if (zNode4 == null)
+                            ZNode node = getNode(sourceNodeId);
+                            ThermostatZNode zThermostatNode = node as ThermostatZNode;
+                            if (zThermostatNode == null)
                                 break;
 
                             try
@@ -607,15 +607,15 @@ namespace InControlZWaveController
                                 // The state is accepted as a hex number first, then as an enum
                                 // name.
                                 if (Int32.TryParse(value.CommandValue.ParamValues[0].TextValue, System.Globalization.NumberStyles.HexNumber, null, out statusInt))
-                                    zNode4.operatingState = (ThermostatZNodeOperatingStates)statusInt;
+                                    zThermostatNode.operatingState = (ThermostatZNodeOperatingStates)statusInt;
                                 else
                                 {
                                     ThermostatZNodeOperatingStates state;
                                     if (Enum.TryParse(value.CommandValue.ParamValues[0].TextValue, out state))
-                                        zNode4.operatingState = state;
+                                        zThermostatNode.operatingState = state;
                                 }
                                 if (onDeviceLevelChanged != null)
-                                    onDeviceLevelChanged(zNodeBasicRemote);
+                                    onDeviceLevelChanged(node);
                             }
                             catch (Exception) { }
                             break;
@@ -625,8 +625,8 @@ namespace InControlZWaveController
                     #region THERMOSTAT_FAN_MODE_REPORT
                     case "THERMOSTAT_FAN_MODE_REPORT":
                         {
-                            ZNode zNode7 = getNode(sourceNodeId);
-                            ThermostatZNode zThermostatNode = zNode7 as ThermostatZNode;
+                            ZNode node = getNode(sourceNodeId);
+                            ThermostatZNode zThermostatNode = node as ThermostatZNode;
                             if (zThermostatNode == null)
                                 break;
 
@@ -643,7 +643,7 @@ namespace InControlZWaveController
                                     }
                                 }
                                 if (onDeviceLevelChanged != null)
-                                    onDeviceLevelChanged(zNode7);
+                                    onDeviceLevelChanged(node);
                             }
                             catch { }
                             break;
@@ -653,8 +653,8 @@ namespace InControlZWaveController
                     #region THERMOSTAT_FAN_STATE_REPORT
                     case "THERMOSTAT_FAN_STATE_REPORT":
                         {
-                            ZNode zNode8 = getNode(sourceNodeId);
-                            ThermostatZNode zThermostatNode = zNode8 as ThermostatZNode;
+                            ZNode node = getNode(sourceNodeId);
+                            ThermostatZNode zThermostatNode = node as ThermostatZNode;
                             if (zThermostatNode == null)
                                 break;
 
@@ -671,7 +671,7 @@ namespace InControlZWaveController
                                     }
                                 }
                                 if (onDeviceLevelChanged != null)
-                                    onDeviceLevelChanged(zNode8);
+                                    onDeviceLevelChanged(node);
                             }
                             catch { }
                             break;
@@ -686,14 +686,14 @@ namespace InControlZWaveController
                         {
                             // Throws if there is no number_of_commands parameter. The catch below
                             // logs it, and no embedded command is processed.
-                            byte numOfCmds3 = (byte)value.CommandValue.ParamValues.Where(p => p.ParamDefinition.Name.ToLower() == "number_of_commands").FirstOrDefault().ByteValueList[0];
+                            byte numberOfCommands = (byte)value.CommandValue.ParamValues.Where(p => p.ParamDefinition.Name.ToLower() == "number_of_commands").FirstOrDefault().ByteValueList[0];
                             // The frame holds a length byte per embedded command, then that
                             // command's class byte, command byte and (length - 2) payload bytes.
                             // Reading starts at offset 3. For example, a length of 4 at offset 3
                             // gives the class at 4, the command at 5 and the payload at 6..7, and
                             // the next length byte is read at 8.
                             int pos = 3;
-                            for (int i = 0; i < numOfCmds3; i++)
+                            for (int i = 0; i < numberOfCommands; i++)
                             {
                                 if (pos >= value.Data.Length)
                                     break;
@@ -762,9 +762,9 @@ namespace InControlZWaveController
                     #region THERMOSTAT_MODE_REPORT
                     case "THERMOSTAT_MODE_REPORT":
                         {
-                            ZNode zNode9 = getNode(sourceNodeId);
-                            ThermostatZNode zNodeBasicRemote = zNode9 as ThermostatZNode;
-                            if (zNodeBasicRemote == null)
+                            ZNode node = getNode(sourceNodeId);
+                            ThermostatZNode zThermostatNode = node as ThermostatZNode;
+                            if (zThermostatNode == null)
                                 break;
 
                             try
@@ -775,12 +775,12 @@ namespace InControlZWaveController
                                     switch (paramName)
                                     {
                                         case "mode":
-                                            zNodeBasicRemote.operatingMode = (ThermostatZNodeSystemMode)pTemp.ByteValueList[0];
+                                            zThermostatNode.operatingMode = (ThermostatZNodeSystemMode)pTemp.ByteValueList[0];
                                             break;
                                     }
                                 }
                                 if (onDeviceLevelChanged != null)
-                                    onDeviceLevelChanged(zNode9);
+                                    onDeviceLevelChanged(node);
                             }
                             catch { }
                             break;
@@ -1005,7 +1005,7 @@ namespace InControlZWaveController
                     #region SENSOR_ALARM_REPORT
                     case "SENSOR_ALARM_REPORT":
                         {
-                            ZNode zNodeTemp2 = getNode(sourceNodeId);
+                            ZNode alarmNode = getNode(sourceNodeId);
 
                             int sensorType = 0;
                             int sensorValue = 0;
@@ -1069,8 +1069,8 @@ namespace InControlZWaveController
 
                     #region SENSOR_BINARY_REPORT
                     case "SENSOR_BINARY_REPORT":
-                        ZNode zNodeTemp1 = getNode(sourceNodeId);
-                        if (zNodeTemp1 == null)
+                        ZNode binarySensorNode = getNode(sourceNodeId);
+                        if (binarySensorNode == null)
                             break;
 
                         byte sensorStateParam = 0;
@@ -1098,29 +1098,29 @@ namespace InControlZWaveController
                             sensorType_ = "binary_sensor";
 
                         // Raised only when the state differs from the stored level.
-                        if (zNodeTemp1.level != sensorStateParam)
+                        if (binarySensorNode.level != sensorStateParam)
                         {
                             raiseEvent(sourceNodeId, DeviceEventTypes.LevelChanged, sensorStateParam);
                         }
-                        zNodeTemp1.level = sensorStateParam;
+                        binarySensorNode.level = sensorStateParam;
                         // v2 report
                         {
                             // The report is keyed by the sensor type text, so each binary sensor
                             // type on a node keeps its own report.
                             string key = sensorType_;
-                            CommandClassReport rep = zNodeTemp1.getCCReport(key);
+                            CommandClassReport rep = binarySensorNode.getCCReport(key);
                             if (rep == null)
                             {
                                 rep = new CommandClassReport();
                                 rep.commandClassName = "SENSOR_BINARY_REPORT";
-                                zNodeTemp1.addCCReport(rep, key);
+                                binarySensorNode.addCCReport(rep, key);
                             }
                             rep.displayName = sensorType_;
                             rep.val = sensorStateParam;
                             rep.displayValue = sensorStateTextParam;
 
                             if (onDeviceLevelChanged != null)
-                                onDeviceLevelChanged(zNodeTemp1);
+                                onDeviceLevelChanged(binarySensorNode);
                         }
                         break;
                     #endregion
@@ -1334,14 +1334,14 @@ namespace InControlZWaveController
 
                     #region DOOR_LOCK_OPERATION_REPORT
                     case "DOOR_LOCK_OPERATION_REPORT":
-                        ZNode zNodeD = getNode(sourceNodeId);
+                        ZNode doorLockNode = getNode(sourceNodeId);
                         bool disengaged = value.CommandValue.ParamValues[0].TextValue == "Door Secured";
-                        if (zNodeD.level != value.CommandValue.ParamValues[0].ByteValueList[0])
+                        if (doorLockNode.level != value.CommandValue.ParamValues[0].ByteValueList[0])
                             raiseEvent(sourceNodeId, DeviceEventTypes.DoorLockChanged, 255);
-                        zNodeD.level = value.CommandValue.ParamValues[0].ByteValueList[0];
+                        doorLockNode.level = value.CommandValue.ParamValues[0].ByteValueList[0];
                         byte activeLockMode = value.CommandValue.ParamValues[3].ByteValueList[0];
                         if (onDeviceLevelChanged != null)
-                            onDeviceLevelChanged(zNodeD);
+                            onDeviceLevelChanged(doorLockNode);
                         break;
                     #endregion
 
@@ -1685,8 +1685,8 @@ namespace InControlZWaveController
 
                     #region USERS_NUMBER_REPORT
                     case "USERS_NUMBER_REPORT":
-                        EntryControlZNode zNodeEntry1 = getNode(sourceNodeId) as EntryControlZNode;
-                        if (zNodeEntry1 == null)
+                        EntryControlZNode usersNumberNode = getNode(sourceNodeId) as EntryControlZNode;
+                        if (usersNumberNode == null)
                             break;
 
                         foreach (ParamValue pTemp in value.CommandValue.ParamValues)
@@ -1695,7 +1695,7 @@ namespace InControlZWaveController
                             switch (paramName)
                             {
                                 case "supported_users":
-                                    zNodeEntry1.maxEntryCodes = pTemp.ByteValueList[0];
+                                    usersNumberNode.maxEntryCodes = pTemp.ByteValueList[0];
                                     break;
                             }
                         }
@@ -1705,8 +1705,8 @@ namespace InControlZWaveController
                     #region USER_CODE_REPORT
                     case "USER_CODE_REPORT":
                         {
-                            EntryControlZNode zNodeEntry2 = getNode(sourceNodeId) as EntryControlZNode;
-                            if (zNodeEntry2 == null)
+                            EntryControlZNode userCodeNode = getNode(sourceNodeId) as EntryControlZNode;
+                            if (userCodeNode == null)
                                 break;
 
                             byte userCodePosition = 0;
@@ -1725,10 +1725,10 @@ namespace InControlZWaveController
                                         // user_identifier must come before user_code in the
                                         // parameter order. Otherwise the code is stored under
                                         // position 0.
-                                        if (zNodeEntry2.entryCodes.ContainsKey(userCodePosition))
-                                            zNodeEntry2.entryCodes[userCodePosition] = pTemp.TextValue;
+                                        if (userCodeNode.entryCodes.ContainsKey(userCodePosition))
+                                            userCodeNode.entryCodes[userCodePosition] = pTemp.TextValue;
                                         else
-                                            zNodeEntry2.entryCodes.Add(userCodePosition, pTemp.TextValue);
+                                            userCodeNode.entryCodes.Add(userCodePosition, pTemp.TextValue);
                                         break;
                                 }
                             }
