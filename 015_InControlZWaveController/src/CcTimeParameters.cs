@@ -8,12 +8,11 @@ using Pridevex.ZWave.Devices;
 namespace InControlZWaveController
 {
     /// <summary>
-    /// Builds a Time Parameters Set frame. The method name prepareValveRun matches the irrigation
-    /// builder, but this one sets the clock.
+    /// Builds a Time Parameters Set frame.
     /// </summary>
     public class CcTimeParameters
     {
-        public static byte[] prepareValveRun(XmlDataManager xmlDataManager, IDeviceInfo device, DateTime time)
+        public static byte[] prepareTimeParametersSet(XmlDataManager xmlDataManager, IDeviceInfo device, DateTime time)
         {
             const string _command_from_xml = "TIME_PARAMETERS_SET";
             const string _class_name_from_xml = "COMMAND_CLASS_TIME_PARAMETERS";

@@ -850,9 +850,9 @@ namespace InControlZWaveController
         public void sendTime(byte nodeId, DateTime time, QueuePriority priority)
         {
             Pridevex.ZWave.Devices.IDeviceInfo d = getNativeDevice(nodeId);
-            // prepareValveRun builds the time command from the current local time passed by the
-            // caller.
-            byte[] cmdBuffer = CcTimeParameters.prepareValveRun(xmlDataManager, d, time);
+            // prepareTimeParametersSet builds the time command from the current local time passed
+            // by the caller.
+            byte[] cmdBuffer = CcTimeParameters.prepareTimeParametersSet(xmlDataManager, d, time);
             sendCommand(d, cmdBuffer, null, priority);
         }
 
