@@ -58,15 +58,15 @@ namespace InControlZWaveController
                 {
                     // The node's stored report is read only after the signal, so the reply handler
                     // must store it before setting the handle.
-                    IrrigationZNode ingrigationNode = getNode(nodeId) as IrrigationZNode;
-                    if (ingrigationNode != null && ingrigationNode.irrigationReport != null)
+                    IrrigationZNode irrigationNode = getNode(nodeId) as IrrigationZNode;
+                    if (irrigationNode != null && irrigationNode.irrigationReport != null)
                     {
                         IrrigationData idata = new IrrigationData();
-                        idata.supportedValveCount = ingrigationNode.irrigationReport.supportedValveCount;
-                        idata.supportsMasterValve = ingrigationNode.irrigationReport.supportsMasterValve;
-                        idata.tableMaxSize = ingrigationNode.irrigationReport.tableMaxSize;
+                        idata.supportedValveCount = irrigationNode.irrigationReport.supportedValveCount;
+                        idata.supportsMasterValve = irrigationNode.irrigationReport.supportsMasterValve;
+                        idata.tableMaxSize = irrigationNode.irrigationReport.tableMaxSize;
                         // The valve tables are assigned by reference, not copied.
-                        idata.valveTables = ingrigationNode.irrigationReport.valveTables;
+                        idata.valveTables = irrigationNode.irrigationReport.valveTables;
                         return idata;
                     }
                 }

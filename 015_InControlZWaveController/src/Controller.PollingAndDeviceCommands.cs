@@ -206,7 +206,7 @@ namespace InControlZWaveController
                 {
                     // The first byte is read as signed whole degrees and the second as a fraction in
                     // 1/256 steps. For example bytes 0xFE,0x80 give -2 + 128/256 = -1.5.
-                    float f1 = (sbyte)cfg.paramValue[0] + (cfg.paramValue[1] / 256.0f);
+                    float temperature = (sbyte)cfg.paramValue[0] + (cfg.paramValue[1] / 256.0f);
 
                     string ccName = "config_temp";
                     CommandClassReport ccReport = node.getCCReport(ccName);
@@ -216,13 +216,13 @@ namespace InControlZWaveController
                         ccReport.commandClassName = "config_temp";
                         ccReport.displayValue = "degrees";
                         ccReport.displayName = "Temperature";
-                        ccReport.val = f1;
+                        ccReport.val = temperature;
                         node.addCCReport(ccReport, ccName);
                     }
                     else
                     {
                         ccReport.displayValue = "degrees";
-                        ccReport.val = f1;
+                        ccReport.val = temperature;
                     }
 
                     if (onDeviceLevelChanged != null)

@@ -11,8 +11,8 @@ namespace InControlZWaveController
         /// </summary>
         public Dictionary<byte, string> entryCodes { get; set; }
 
-        public EntryControlZNode(IDeviceInfo deviceInfO)
-            : base(deviceInfO)
+        public EntryControlZNode(IDeviceInfo deviceInfo)
+            : base(deviceInfo)
         {
             entryCodes = new Dictionary<byte, string>();
         }
