@@ -31,9 +31,7 @@ namespace InControlZWaveController
                 ParamValue aParamValue = ParamValue.CreateParamValue(param);
                 pv_list.Add(aParamValue);
 
-                string test = param.Name.ToLower();
-
-                switch (test)
+                switch (param.Name.ToLower())
                 {
                     case "valve_id":
                         // The value list may arrive empty or pre-filled with a default, so set the
@@ -101,8 +99,7 @@ namespace InControlZWaveController
             {
                 ParamValue aParamValue = ParamValue.CreateParamValue(param);
                 pv_list.Add(aParamValue);
-                string test = param.Name.ToLower();
-                switch (test)
+                switch (param.Name.ToLower())
                 {
                     case "valve_id":
                         if (aParamValue.ByteValueList.Count == 0)

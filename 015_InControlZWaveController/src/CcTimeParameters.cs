@@ -31,9 +31,7 @@ namespace InControlZWaveController
                 ParamValue aParamValue = ParamValue.CreateParamValue(param);
                 pv_list.Add(aParamValue);
 
-                string test = param.Name.ToLower();
-
-                switch (test)
+                switch (param.Name.ToLower())
                 {
                     case "year_1":
                         // The year is sent high byte first, so 2024 (0x07E8) is sent as 0x07 in

@@ -719,8 +719,7 @@ namespace InControlZWaveController
                                 xmlDataManager.ParseApplicationObject(bytes.ToArray(), out vals);
                                 // Only the last value the parser returns for each embedded command
                                 // is processed.
-                                CommandClassValue[] values2 = new CommandClassValue[] { vals[vals.Length - 1] };
-                                processApplicationCommand(sourceNodeId, values2, null);
+                                processApplicationCommand(sourceNodeId, new CommandClassValue[] { vals[vals.Length - 1] }, null);
                             }
                         }
                         catch (Exception ex)

@@ -342,8 +342,7 @@ namespace InControlZWaveController
 
         Pridevex.ZWave.Devices.IDeviceInfo getNativeDevice(byte nodeId)
         {
-            Pridevex.ZWave.Devices.IDeviceInfo d = ControllerManager.DocumentModel.Devices.Where(n => n.Id == nodeId).FirstOrDefault();
-            return d;
+            return ControllerManager.DocumentModel.Devices.Where(n => n.Id == nodeId).FirstOrDefault();
         }
 
         /// <summary>
@@ -570,9 +569,7 @@ namespace InControlZWaveController
 
             byte[] buffer = xmlDataManager.FillParameters(paramValues);
 
-            string s = Tools.ToHexString(buffer);
-
-            Console.WriteLine("Association Command data: " + s);
+            Console.WriteLine("Association Command data: " + Tools.ToHexString(buffer));
 
             byte[] cmdBuffer = xmlDataManager.FillCommand("COMMAND_CLASS_ASSOCIATION_COMMAND_CONFIGURATION", "COMMAND_CONFIGURATION_SET", buffer.ToArray());
 
