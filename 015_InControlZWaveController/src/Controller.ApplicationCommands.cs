@@ -536,13 +536,13 @@ namespace InControlZWaveController
                                         byte size = pTemp.ByteValueList[0];
                                         break;
                                     case "precision":
-                                        precision = (int)pTemp.ByteValueList[0];
+                                        precision = pTemp.ByteValueList[0];
                                         break;
                                     case "scale":
-                                        scale = (int)pTemp.ByteValueList[0];
+                                        scale = pTemp.ByteValueList[0];
                                         break;
                                     case "setpoint_type":
-                                        setpointIntType = (int)pTemp.ByteValueList[0];
+                                        setpointIntType = pTemp.ByteValueList[0];
                                         break;
                                     case "value":
                                         try
@@ -1451,7 +1451,7 @@ namespace InControlZWaveController
                                     evt = "None";
 
                                 rep.displayName = notificationType;
-                                rep.val = (int)evtInt;
+                                rep.val = evtInt;
                                 rep.displayValue = evt;
 
                                 if (onDeviceLevelChanged != null)
