@@ -642,9 +642,9 @@ namespace SELNERIO.HA.PridevexController
                             {
                                 tmp = Tools.ToHexString((uint)parameterValue);
                             }
-                            byte[] bytes2 = Tools.FromHexString(tmp);
+                            byte[] valueBytes = Tools.FromHexString(tmp);
                             int j = 0;
-                            foreach (byte b in bytes2)
+                            foreach (byte b in valueBytes)
                             {
                                 if (paramValue.ByteValueList.Count <= j)
                                 {
@@ -1301,9 +1301,9 @@ namespace SELNERIO.HA.PridevexController
             string cmdName = "";
             try
             {
-                Pridevex.ZWave.Application.CommandClass commandClass1 = this.xmlDataManager.FindCommandClass(commandData[0]);
-                Pridevex.ZWave.Application.Command command1 = this.xmlDataManager.FindCommand(commandClass1, commandData[1]);
-                cmdName = command1.Name;
+                Pridevex.ZWave.Application.CommandClass commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
+                Pridevex.ZWave.Application.Command command = this.xmlDataManager.FindCommand(commandClass, commandData[1]);
+                cmdName = command.Name;
             }
             catch
             {
@@ -1449,15 +1449,15 @@ namespace SELNERIO.HA.PridevexController
                                     }
 
                                     TransmitStatuses SendDataResult;
-                                    DateTime nowDt1 = DateTime.Now;
-                                    Pridevex.ZWave.Application.CommandClass commandClass1 = null;
+                                    DateTime sendDataStarted = DateTime.Now;
+                                    Pridevex.ZWave.Application.CommandClass commandClass = null;
                                     try
                                     {
                                        bool isSecurityAware = false;
                                        try
                                        {
 
-                                           commandClass1 = this.xmlDataManager.FindCommandClass(commandData[0]);
+                                           commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
 
 
                                            if (device.SupportedCommandClasses == null || device.SupportedCommandClasses.Length == 0)
@@ -1519,7 +1519,7 @@ namespace SELNERIO.HA.PridevexController
                                        {
                                            Logger.writeLog("Error during logging operation", ex);
                                        }
-                                       nowDt1 = DateTime.Now;
+                                       sendDataStarted = DateTime.Now;
                                        try
                                        {
                                            if (device.Type.ToLower().Contains("entry control"))
@@ -1554,8 +1554,8 @@ namespace SELNERIO.HA.PridevexController
                                            SendDataResult = TransmitStatuses.Ok;
                                            try
                                            {
-                                               Command command1 = this.xmlDataManager.FindCommand(commandClass1, (byte)commandData[1]);
-                                               deviceLog(node, false, string.Format("Sending command {1} result: assumed {0}", SendDataResult, command1.Name));
+                                               Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                               deviceLog(node, false, string.Format("Sending command {1} result: assumed {0}", SendDataResult, command.Name));
                                            }
                                            catch (Exception ex)
                                            {
@@ -1580,7 +1580,7 @@ namespace SELNERIO.HA.PridevexController
                                                    try
                                                    {
                                                        
-                                                       Pridevex.ZWave.Application.Command command1 = this.xmlDataManager.FindCommand(commandClass1,(byte)commandData[1]);
+                                                       Pridevex.ZWave.Application.Command command = this.xmlDataManager.FindCommand(commandClass,(byte)commandData[1]);
                                                        switch (SendDataResult)
                                                        {
                                                            case Pridevex.ZWave.Enums.TransmitStatuses.NoAck:
@@ -1591,7 +1591,7 @@ namespace SELNERIO.HA.PridevexController
                                                                node.setErrorFlag(ErrorType.NoAckError);
                                                                if (this.onDeviceError != null)
                                                                {
-                                                                   this.onDeviceError.Invoke(node, string.Format("Device did not acknowledge command {0}. Status from device: {1}", command1.Name, SendDataResult));
+                                                                   this.onDeviceError.Invoke(node, string.Format("Device did not acknowledge command {0}. Status from device: {1}", command.Name, SendDataResult));
                                                                }
                                                                break;
                                                            case Pridevex.ZWave.Enums.TransmitStatuses.NotReady:
@@ -1618,10 +1618,10 @@ namespace SELNERIO.HA.PridevexController
                                            }
                                            try
                                            {
-                                               commandClass1 = this.xmlDataManager.FindCommandClass(commandData[0]);
-                                               Command command1 = this.xmlDataManager.FindCommand(commandClass1, (byte)commandData[1]);
-                                               deviceLog(node, false, string.Format("Sending command {1} result: {0}", SendDataResult, command1.Name));
-                                               if (command1.Name == "THERMOSTAT_SETPOINT_SET")
+                                               commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
+                                               Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                               deviceLog(node, false, string.Format("Sending command {1} result: {0}", SendDataResult, command.Name));
+                                               if (command.Name == "THERMOSTAT_SETPOINT_SET")
                                                {
                                                    Logger.writeLog(string.Format("Thermostat: Setpoint to {0}", commandData[4]));
                                                }
@@ -1639,12 +1639,12 @@ namespace SELNERIO.HA.PridevexController
                                         SendDataResult = TransmitStatuses.NoAck;
                                         try
                                         {
-                                            commandClass1 = this.xmlDataManager.FindCommandClass(commandData[0]);
-                                            Command command1 = this.xmlDataManager.FindCommand(commandClass1, (byte)commandData[1]);
-                                            deviceLog(node, false, string.Format("Sending command failed with a timeout: {0}", command1.Name));
+                                            commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
+                                            Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                            deviceLog(node, false, string.Format("Sending command failed with a timeout: {0}", command.Name));
                                             if (this.onDeviceError != null)
                                             {
-                                                this.onDeviceError.Invoke(node, string.Format("Sending command {0} failed. USB controller timed out.", command1.Name));
+                                                this.onDeviceError.Invoke(node, string.Format("Sending command {0} failed. USB controller timed out.", command.Name));
                                             }
 
                                         }
@@ -1655,8 +1655,8 @@ namespace SELNERIO.HA.PridevexController
                                        
                                     }
 
-                                    DateTime nowDt2 = DateTime.Now;
-                                    double totalSeconds = new TimeSpan(nowDt2.Ticks - nowDt1.Ticks).TotalSeconds;
+                                    DateTime sendDataFinished = DateTime.Now;
+                                    double totalSeconds = new TimeSpan(sendDataFinished.Ticks - sendDataStarted.Ticks).TotalSeconds;
                                     if (totalSeconds >= 10 && SendDataResult != TransmitStatuses.Ok)
                                     {
                                         node.consequtiveErrorCount++;
@@ -1671,9 +1671,9 @@ namespace SELNERIO.HA.PridevexController
                                         {
                                             if (this.onDeviceError != null)
                                             {
-                                                commandClass1 = this.xmlDataManager.FindCommandClass(commandData[0]);
-                                                Command command1 = this.xmlDataManager.FindCommand(commandClass1, (byte)commandData[1]);
-                                                this.onDeviceError.Invoke(node, string.Format("The device delayed for {1} seconds while sending command {0}.", command1.Name, totalSeconds));
+                                                commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
+                                                Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                                this.onDeviceError.Invoke(node, string.Format("The device delayed for {1} seconds while sending command {0}.", command.Name, totalSeconds));
                                             }
                                         }
                                         catch { }
@@ -1689,7 +1689,7 @@ namespace SELNERIO.HA.PridevexController
 
                                     if (auditNodes != null && auditNodes.Contains(device.Id))
                                     {
-                                        double secondsToSend = (nowDt2 - sendCommandStarted).TotalSeconds;
+                                        double secondsToSend = (sendDataFinished - sendCommandStarted).TotalSeconds;
                                         try
                                         {
                                             Logger.writeLog(string.Format("Audit: Command {0} completed with result {2}. Time to send: {1} seconds", cmdName, secondsToSend, SendDataResult), true);
@@ -2255,11 +2255,11 @@ namespace SELNERIO.HA.PridevexController
                         ssr.precisionScaleValue.precision = meterPrecision;
                         ssr.precisionScaleValue.scale = meterScale;
                         ssr.precisionScaleValue.value = meterValue;
-                        ZNode dev2 = this.getNode(sourceNodeId);
-                        dev2.addCCReport(ssr, SensorMultiLevelReport.getKey(ssr.commandClassName, ssr.sensorType, ssr.precisionScaleValue.scale));
+                        ZNode meterNode = this.getNode(sourceNodeId);
+                        meterNode.addCCReport(ssr, SensorMultiLevelReport.getKey(ssr.commandClassName, ssr.sensorType, ssr.precisionScaleValue.scale));
                         if (onDeviceLevelChanged != null)
                         {
-                            onDeviceLevelChanged.Invoke(dev2);
+                            onDeviceLevelChanged.Invoke(meterNode);
                         }
                         break;
 
@@ -2292,36 +2292,36 @@ namespace SELNERIO.HA.PridevexController
 
                     case "SWITCH_BINARY_REPORT":
                     case "SWITCH_TOGGLE_BINARY_REPORT":
-                        ZNode dev3 = this.getNode(sourceNodeId);
+                        ZNode binarySwitchNode = this.getNode(sourceNodeId);
 
                         foreach(ParamValue p in ccv.CommandValue.ParamValues)
                         {
                             switch (p.ParamDefinition.Name.ToLower())
                             {
                                 case "value":
-                                    dev3.level = p.ByteValueList[0];
+                                    binarySwitchNode.level = p.ByteValueList[0];
                                     break;
                             }
                         }
                         if (onDeviceLevelChanged != null)
                         {
-                            onDeviceLevelChanged.Invoke(dev3);
+                            onDeviceLevelChanged.Invoke(binarySwitchNode);
                         }
                         break;
                     case "SWITCH_MULTILEVEL_SET":
                     case "BASIC_SET":
-                        ZNode dev4 = this.getNode(sourceNodeId);
+                        ZNode basicSetNode = this.getNode(sourceNodeId);
 
-                        int level2 = int.Parse(ccv.CommandValue.ParamValues[0].TextValue, System.Globalization.NumberStyles.HexNumber);
-                        dev4.level = (byte)level2;
+                        int basicLevel = int.Parse(ccv.CommandValue.ParamValues[0].TextValue, System.Globalization.NumberStyles.HexNumber);
+                        basicSetNode.level = (byte)basicLevel;
                         if (onDeviceLevelChanged != null)
                         {
-                            onDeviceLevelChanged.Invoke(dev4);
+                            onDeviceLevelChanged.Invoke(basicSetNode);
                         }
                         break;
 
                     case "SENSOR_ALARM_REPORT":
-                        ZNode dev5 = this.getNode(sourceNodeId);
+                        ZNode sensorAlarmNode = this.getNode(sourceNodeId);
                         int sensorAlarmType = 0;
                         int zwaveAlarmLevel = 0;
                         foreach (Pridevex.ZWave.Application.ParamValue pv in ccv.CommandValue.ParamValues)
@@ -2364,10 +2364,10 @@ namespace SELNERIO.HA.PridevexController
                         smlr.sensorType = s;
                         smlr.precisionScaleValue.precision = 1;
                         smlr.precisionScaleValue.value = zwaveAlarmLevel;
-                        ZNode dev6 = this.getNode(sourceNodeId);
-                        dev6.addCCReport(smlr, SensorMultiLevelReport.getKey(smlr.commandClassName, smlr.sensorType, smlr.precisionScaleValue.scale));
+                        ZNode alarmReportNode = this.getNode(sourceNodeId);
+                        alarmReportNode.addCCReport(smlr, SensorMultiLevelReport.getKey(smlr.commandClassName, smlr.sensorType, smlr.precisionScaleValue.scale));
                         if (this.onDeviceLevelChanged != null)
-                            this.onDeviceLevelChanged.Invoke(dev6);
+                            this.onDeviceLevelChanged.Invoke(alarmReportNode);
                         Logger.writeLog(string.Format("unprocessed sensor_alarm_report received from {0}. Type: {1}, State: {2}", sourceNodeId, sensorAlarmType, zwaveAlarmLevel), true);
                         break;
 
@@ -2379,8 +2379,8 @@ namespace SELNERIO.HA.PridevexController
                             Console.WriteLine("BINARY REPORT");
                             Console.BackgroundColor = backColor;
                         }
-                        ZNode dev7 = this.getNode(sourceNodeId);
-                        if (dev7 != null)
+                        ZNode binarySensorNode = this.getNode(sourceNodeId);
+                        if (binarySensorNode != null)
                         {
                             byte zwaveSensorState = 0;
                             foreach (ParamValue pv in ccv.CommandValue.ParamValues)
@@ -2393,30 +2393,30 @@ namespace SELNERIO.HA.PridevexController
                                         break;
                                 }
                             }
-                            dev7.level = zwaveSensorState;
+                            binarySensorNode.level = zwaveSensorState;
                             if (this.onDeviceLevelChanged != null)
-                                this.onDeviceLevelChanged.Invoke(dev7);
+                                this.onDeviceLevelChanged.Invoke(binarySensorNode);
                         }
                         break;
 
                     case "BASIC_REPORT":
-                        ZNode dev77 = this.getNode(sourceNodeId);
-                        dev77.pollsToResponseRatio = 0;
-                        if (dev77.hasPollError)
+                        ZNode basicReportNode = this.getNode(sourceNodeId);
+                        basicReportNode.pollsToResponseRatio = 0;
+                        if (basicReportNode.hasPollError)
                         {
-                            dev77.hasPollError = false;
+                            basicReportNode.hasPollError = false;
                             if (this.onDeviceRecovered != null)
-                                this.onDeviceRecovered.Invoke(dev77);
+                                this.onDeviceRecovered.Invoke(basicReportNode);
                         }
 
                         if (ccv.Data.Length < 3)
                             break;
                         int tmpint = int.Parse(ccv.Data[2].ToString());
-                        dev77.level = (byte)tmpint;
+                        basicReportNode.level = (byte)tmpint;
                         if (this.onDeviceLevelChanged != null)
                         {
 
-                            this.onDeviceLevelChanged.Invoke(dev77);
+                            this.onDeviceLevelChanged.Invoke(basicReportNode);
                         }
                         if (queueWaitHandles.ContainsKey(sourceNodeId))
                         {
@@ -2446,14 +2446,14 @@ namespace SELNERIO.HA.PridevexController
                     case "BATTERY_REPORT":
                         int batlevel = 0;
                         int.TryParse(ccv.CommandValue.ParamValues[0].TextValue, System.Globalization.NumberStyles.HexNumber, null, out batlevel);
-                        ZNode dev8 = this.getNode(sourceNodeId);
+                        ZNode batteryNode = this.getNode(sourceNodeId);
                         BatteryReport br = new BatteryReport();
                         br.commandClassName = ccv.CommandValue.CommandDefinition.Name;
                         br.batteryLevelPercent = batlevel;
-                        dev8.addCCReport(br, BatteryReport.createKey(br.commandClassName));
+                        batteryNode.addCCReport(br, BatteryReport.createKey(br.commandClassName));
                         if (this.onDeviceLevelChanged != null)
                         {
-                            this.onDeviceLevelChanged.Invoke(dev8);
+                            this.onDeviceLevelChanged.Invoke(batteryNode);
                         }
                         break;
 
@@ -2468,21 +2468,21 @@ namespace SELNERIO.HA.PridevexController
                             Console.WriteLine("WAKE UP REPORT");
                             Console.BackgroundColor = backColor;
                         }
-                        ZNode dev9 = this.getNode(sourceNodeId);
+                        ZNode wakeUpNode = this.getNode(sourceNodeId);
                         try
                         {
                             BatteryReport batteryReport = null;
-                            if (dev9.ccReports.ContainsKey(BatteryReport.createKey("BATTERY_REPORT")))
+                            if (wakeUpNode.ccReports.ContainsKey(BatteryReport.createKey("BATTERY_REPORT")))
                             {
-                                batteryReport = dev9.ccReports[BatteryReport.createKey("BATTERY_REPORT")] as BatteryReport;
+                                batteryReport = wakeUpNode.ccReports[BatteryReport.createKey("BATTERY_REPORT")] as BatteryReport;
                             }
                             if (batteryReport == null || (new TimeSpan(DateTime.Now.Ticks - batteryReport.dateReported.Ticks)).TotalDays >= 1) //don't get battery every time, once a day is more than enough.
                             {
-                                this.requestBatteryUpdate(dev9.deviceInfo, QueuePriority.Primary);
+                                this.requestBatteryUpdate(wakeUpNode.deviceInfo, QueuePriority.Primary);
                             }
-                            if (dev9.type == "Sensor Binary")
+                            if (wakeUpNode.type == "Sensor Binary")
                             {
-                                this.sendBinarySensorGet(dev9.deviceInfo);
+                                this.sendBinarySensorGet(wakeUpNode.deviceInfo);
                             }
                         }
                         catch(Exception)
@@ -2490,14 +2490,14 @@ namespace SELNERIO.HA.PridevexController
 
                         }
 
-                        ZWaveCommandQueueItem cqItem = dev9.deQueueCommand();
+                        ZWaveCommandQueueItem cqItem = wakeUpNode.deQueueCommand();
                         while (cqItem != null)
                         {
                             this.sendCommand(cqItem.device, cqItem.commandData, cqItem.commandQueueItem, QueuePriority.Primary);                               
-                            cqItem = dev9.deQueueCommand();
+                            cqItem = wakeUpNode.deQueueCommand();
                         }
 
-                        this.requestSensorMultiLevel(dev9.deviceInfo, null, QueuePriority.Primary);
+                        this.requestSensorMultiLevel(wakeUpNode.deviceInfo, null, QueuePriority.Primary);
                         break;
 
                     case "ASSOCIATION_REPORT":
@@ -2528,13 +2528,13 @@ namespace SELNERIO.HA.PridevexController
                         break;
 
                     case "DOOR_LOCK_OPERATION_REPORT":
-                        ZNode dev10 = this.getNode(sourceNodeId);
+                        ZNode doorLockNode = this.getNode(sourceNodeId);
                         bool isLocked = ccv.CommandValue.ParamValues[0].TextValue == "Door Secured";
-                        dev10.level = ccv.CommandValue.ParamValues[0].ByteValueList[0];
+                        doorLockNode.level = ccv.CommandValue.ParamValues[0].ByteValueList[0];
                         byte btHandle = ccv.CommandValue.ParamValues[3].ByteValueList[0];
                         if (this.onDeviceLevelChanged != null)
                         {
-                            this.onDeviceLevelChanged.Invoke(dev10);
+                            this.onDeviceLevelChanged.Invoke(doorLockNode);
                         }
                         break;
                     case "DOOR_LOCK_OPERATION_SET":
@@ -2543,11 +2543,11 @@ namespace SELNERIO.HA.PridevexController
                     case "ALARM_REPORT":
                         try
                         {
-                            ZNode dev11_tmp = this.getNode(sourceNodeId);
+                            ZNode alarmNode = this.getNode(sourceNodeId);
                             
-                            if (dev11_tmp is EntryControlZNode)
+                            if (alarmNode is EntryControlZNode)
                             {
-                                EntryControlZNode entryControlNode = dev11_tmp as EntryControlZNode;
+                                EntryControlZNode entryControlNode = alarmNode as EntryControlZNode;
                                 byte zwaveAlarmType = 0;
                                 byte zwaveAlarmEvent = 0; //used with alarm_type 6 only
 
@@ -2634,22 +2634,22 @@ namespace SELNERIO.HA.PridevexController
                         break;
 
                     case "USERS_NUMBER_REPORT":
-                        EntryControlZNode dev12 = this.getNode(sourceNodeId) as EntryControlZNode;
-                        if (dev12 == null)
+                        EntryControlZNode usersNumberNode = this.getNode(sourceNodeId) as EntryControlZNode;
+                        if (usersNumberNode == null)
                             break;
                         foreach (ParamValue pv in ccv.CommandValue.ParamValues)
                         {
                             switch (pv.ParamDefinition.Name.ToLower())
                             {
                                 case "supported_users":
-                                    dev12.maxEntryCodes = pv.ByteValueList[0];
+                                    usersNumberNode.maxEntryCodes = pv.ByteValueList[0];
                                     break;
                             }
                         }
                         break;
                     case "USER_CODE_REPORT":
-                        EntryControlZNode dev11 = this.getNode(sourceNodeId) as EntryControlZNode;
-                        if (dev11 == null)
+                        EntryControlZNode userCodeNode = this.getNode(sourceNodeId) as EntryControlZNode;
+                        if (userCodeNode == null)
                             break;
                         byte userId = 0;
                         foreach (ParamValue pv in ccv.CommandValue.ParamValues)
@@ -2663,10 +2663,10 @@ namespace SELNERIO.HA.PridevexController
                                     int x = pv.ByteValueList[0];
                                     break;
                                 case "user_code":
-                                    if (dev11.entryCodes.ContainsKey(userId))
-                                        dev11.entryCodes[userId] = pv.TextValue;
+                                    if (userCodeNode.entryCodes.ContainsKey(userId))
+                                        userCodeNode.entryCodes[userId] = pv.TextValue;
                                     else
-                                        dev11.entryCodes.Add(userId, pv.TextValue);
+                                        userCodeNode.entryCodes.Add(userId, pv.TextValue);
                                     break;
                                 
                                     
@@ -2674,7 +2674,7 @@ namespace SELNERIO.HA.PridevexController
                         }
                         break;
                     case "CONFIGURATION_REPORT":
-                        ZNode dev13 = this.getNode(sourceNodeId);
+                        ZNode configurationNode = this.getNode(sourceNodeId);
                         int targetConfigParameter = 0;
                         
                         int.TryParse(ccv.CommandValue.ParamValues[0].TextValue, System.Globalization.NumberStyles.HexNumber, null, out targetConfigParameter);
@@ -2685,10 +2685,10 @@ namespace SELNERIO.HA.PridevexController
                         int configIntValue;
                         int.TryParse(ccv.CommandValue.ParamValues[3].TextValue.Replace(" ", ""), System.Globalization.NumberStyles.HexNumber, null, out configIntValue);
 
-                        lock (dev13.configParameters)
+                        lock (configurationNode.configParameters)
                         {
-                            if (!dev13.configParameters.ContainsKey((byte)targetConfigParameter))
-                                dev13.configParameters.Add((byte)targetConfigParameter, new ConfigParam()
+                            if (!configurationNode.configParameters.ContainsKey((byte)targetConfigParameter))
+                                configurationNode.configParameters.Add((byte)targetConfigParameter, new ConfigParam()
                                 {
                                     values = ccv.CommandValue.ParamValues[3].ByteValueList.ToArray(),
                                     intValue = configIntValue,
@@ -2696,7 +2696,7 @@ namespace SELNERIO.HA.PridevexController
                                     
                                 });
                             else
-                                dev13.configParameters[(byte)targetConfigParameter] = new ConfigParam()
+                                configurationNode.configParameters[(byte)targetConfigParameter] = new ConfigParam()
                                 {
                                     values = ccv.CommandValue.ParamValues[3].ByteValueList.ToArray(),
                                     intValue = configIntValue,
@@ -2718,7 +2718,7 @@ namespace SELNERIO.HA.PridevexController
                         }
                         break;
                     case "MANUFACTURER_SPECIFIC_REPORT":
-                        ZNode dev14 = this.getNode(sourceNodeId);
+                        ZNode manufacturerNode = this.getNode(sourceNodeId);
                         foreach (ParamValue pv in ccv.CommandValue.ParamValues)
                         {
                             switch (pv.ParamDefinition.Name.ToLower())
@@ -2727,12 +2727,12 @@ namespace SELNERIO.HA.PridevexController
                                     byte b1;
                                     if (!byte.TryParse(pv.TextValue.Replace(" ", ""), System.Globalization.NumberStyles.HexNumber, null, out b1))
                                         break;
-                                    dev14.manufacturerId = b1;
+                                    manufacturerNode.manufacturerId = b1;
                                     break;
                                 case "product_id":
                                     byte b2;
                                     if (byte.TryParse(pv.TextValue.Replace(" ", ""), System.Globalization.NumberStyles.HexNumber, null, out b2))
-                                        dev14.productId = b2;
+                                        manufacturerNode.productId = b2;
                                     break;
 
                                 case "product_id_2":
@@ -2935,8 +2935,8 @@ namespace SELNERIO.HA.PridevexController
 
                     case "SCENE_ACTIVATION_SET":
                         lastSecurityCommunication = DateTime.Now;
-                        ZNode dev15 = this.getNode(sourceNodeId);
-                        if (dev15 == null)
+                        ZNode sceneNode = this.getNode(sourceNodeId);
+                        if (sceneNode == null)
                             break;
                         byte sceneId = 0;
                         foreach (ParamValue pv in ccv.CommandValue.ParamValues)
@@ -2953,7 +2953,7 @@ namespace SELNERIO.HA.PridevexController
                         }
                         if (this.onSceneActivated == null)
                             break;
-                        this.onSceneActivated.Invoke(dev15, sceneId);
+                        this.onSceneActivated.Invoke(sceneNode, sceneId);
                         break;
 
 
@@ -3250,13 +3250,13 @@ namespace SELNERIO.HA.PridevexController
                             else
                             {
                                 byte bits = command.Bits;
-                                byte[] buffer2 = new byte[(data.Length - 1)];
-                                buffer2[0] = (byte)(data[1] << bits);
+                                byte[] buffer = new byte[(data.Length - 1)];
+                                buffer[0] = (byte)(data[1] << bits);
                                 if (data.Length > 2)
                                 {
-                                    Array.Copy(data, 2, buffer2, 1, buffer2.Length - 1);
+                                    Array.Copy(data, 2, buffer, 1, buffer.Length - 1);
                                 }
-                                value.ProcessParameters(buffer2, bits);
+                                value.ProcessParameters(buffer, bits);
                             }
                             this.ProcessParametersTextValue(value.ParamValues, commandClass);
                             list.Add(new CommandClassValue { CommandClassDefinition = commandClass, CommandValue = value, Data = data });
@@ -3335,10 +3335,10 @@ namespace SELNERIO.HA.PridevexController
                     try
                     {
                         Logger.writeLog("Node added! Checking security information");
-                        IDeviceInfo NodeInfo1 = controller.GetProtocolInfo(addedNode.Id, false);
-                        addedNode.Capability = NodeInfo1.Capability;
-                        addedNode.Security = NodeInfo1.Security;
-                        addedNode.Reserved = NodeInfo1.Reserved;
+                        IDeviceInfo protocolInfo = controller.GetProtocolInfo(addedNode.Id, false);
+                        addedNode.Capability = protocolInfo.Capability;
+                        addedNode.Security = protocolInfo.Security;
+                        addedNode.Reserved = protocolInfo.Reserved;
                         if (addedNode.SupportedCommandClasses != null)
                         {
                             foreach (byte kid in addedNode.SupportedCommandClasses)
@@ -3802,8 +3802,8 @@ namespace SELNERIO.HA.PridevexController
                                 configLog.AppendLine("Configuring Smart Energy Micro Switch (Aeon Labs)");
                                 configLog.AppendLine("Auto-report status changes...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 80, 1, 2);
-                                ConfigurationCommandResult cResult4 = this.getConfigurationValue(node.nodeId, 80);
-                                if (cResult4.success && cResult4.paramIntValue == 2)
+                                ConfigurationCommandResult smartEnergyResult = this.getConfigurationValue(node.nodeId, 80);
+                                if (smartEnergyResult.success && smartEnergyResult.paramIntValue == 2)
                                 {
                                     configLog.AppendLine(".... success! (you can safely increase POLL TIME)");
                                 }
@@ -3813,8 +3813,8 @@ namespace SELNERIO.HA.PridevexController
                                 }
                                 configLog.AppendLine("Enable reporting for energy changes...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 90, 1, 1);
-                                cResult4 = this.getConfigurationValue(node.nodeId, 90);
-                                if (cResult4.success && cResult4.paramIntValue == 1)
+                                smartEnergyResult = this.getConfigurationValue(node.nodeId, 90);
+                                if (smartEnergyResult.success && smartEnergyResult.paramIntValue == 1)
                                 {
                                     configLog.AppendLine(".... success!");
                                 }
@@ -3824,8 +3824,8 @@ namespace SELNERIO.HA.PridevexController
                                 }
                                 configLog.AppendLine("Set WATT trigger to 10...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 91, 2, 10);
-                                cResult4 = this.getConfigurationValue(node.nodeId, 91);
-                                if (cResult4.success && cResult4.paramIntValue == 10)
+                                smartEnergyResult = this.getConfigurationValue(node.nodeId, 91);
+                                if (smartEnergyResult.success && smartEnergyResult.paramIntValue == 10)
                                 {
                                     configLog.AppendLine(".... success!");
                                 }
@@ -3836,8 +3836,8 @@ namespace SELNERIO.HA.PridevexController
                                 int p = BitHelper.getBitValueOfBinaryString("00001110");
                                 configLog.AppendLine("Set report types...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 101, 4, p);
-                                cResult4 = this.getConfigurationValue(node.nodeId, 101);
-                                if (cResult4.success && cResult4.paramIntValue == p)
+                                smartEnergyResult = this.getConfigurationValue(node.nodeId, 101);
+                                if (smartEnergyResult.success && smartEnergyResult.paramIntValue == p)
                                 {
                                     configLog.AppendLine(".... success!");
                                 }
@@ -3847,8 +3847,8 @@ namespace SELNERIO.HA.PridevexController
                                 }
                                 configLog.AppendLine("Set report interval to 30 seconds...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 111, 4, 30); //specified in seconds
-                                cResult4 = this.getConfigurationValue(node.nodeId, 111);
-                                if (cResult4.success && cResult4.paramIntValue == 30)
+                                smartEnergyResult = this.getConfigurationValue(node.nodeId, 111);
+                                if (smartEnergyResult.success && smartEnergyResult.paramIntValue == 30)
                                 {
                                     configLog.AppendLine(".... success!");
                                 }
@@ -3868,8 +3868,8 @@ namespace SELNERIO.HA.PridevexController
                                 configLog.AppendLine("Auto-report status changes...");
 
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 80, 1, 2);
-                                ConfigurationCommandResult cResult = this.getConfigurationValue(node.nodeId, 80);
-                                if (cResult.success && cResult.paramIntValue == 2)
+                                ConfigurationCommandResult microSwitchResult = this.getConfigurationValue(node.nodeId, 80);
+                                if (microSwitchResult.success && microSwitchResult.paramIntValue == 2)
                                 {
                                     configLog.AppendLine(".... success! (you can safely increase POLL TIME)");
                                 }
@@ -3882,8 +3882,8 @@ namespace SELNERIO.HA.PridevexController
                                 configLog.AppendLine("Configuring multi sensor 6 (Aeon Labs)");
                                 configLog.AppendLine("Enable motion...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 0x04, 1, 0x01);
-                                ConfigurationCommandResult cResult2 = this.getConfigurationValue(node.nodeId, 0x04);
-                                if (cResult2.success && cResult2.paramIntValue == 1)
+                                ConfigurationCommandResult motionResult = this.getConfigurationValue(node.nodeId, 0x04);
+                                if (motionResult.success && motionResult.paramIntValue == 1)
                                 {
                                     configLog.AppendLine(".... success!");
                                 } else
@@ -3896,8 +3896,8 @@ namespace SELNERIO.HA.PridevexController
                                 configLog.AppendLine("Configuring Keyfob (Aeon Labs)");
                                 configLog.AppendLine("Enable scene functionality...");
                                 this.setConfigurationValueAndWaitForSend(node.nodeId, 0xFA, 1, 0x01);
-                                ConfigurationCommandResult cResult3 = this.getConfigurationValue(node.nodeId, 250);
-                                if (cResult3.success && cResult3.paramIntValue == 1)
+                                ConfigurationCommandResult keyfobResult = this.getConfigurationValue(node.nodeId, 250);
+                                if (keyfobResult.success && keyfobResult.paramIntValue == 1)
                                 {
 
                                     configLog.AppendLine(".... success!");
