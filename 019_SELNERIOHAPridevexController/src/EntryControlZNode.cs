@@ -8,8 +8,8 @@ namespace SELNERIO.HA.PridevexController
         public Dictionary<byte, string> entryCodes { get; set; }
         public int maxEntryCodes { get; set; }
 
-        public EntryControlZNode(IDeviceInfo deviceInfO)
-            : base(deviceInfO)
+        public EntryControlZNode(IDeviceInfo deviceInfo)
+            : base(deviceInfo)
         {
             // Starts empty; maxEntryCodes stays 0 until set and is not enforced here.
             this.entryCodes = new Dictionary<byte, string>();  
