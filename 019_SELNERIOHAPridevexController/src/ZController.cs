@@ -1554,7 +1554,7 @@ namespace SELNERIO.HA.PridevexController
                                            SendDataResult = TransmitStatuses.Ok;
                                            try
                                            {
-                                               Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                               Command command = this.xmlDataManager.FindCommand(commandClass, commandData[1]);
                                                deviceLog(node, false, string.Format("Sending command {1} result: assumed {0}", SendDataResult, command.Name));
                                            }
                                            catch (Exception ex)
@@ -1580,7 +1580,7 @@ namespace SELNERIO.HA.PridevexController
                                                    try
                                                    {
                                                        
-                                                       Pridevex.ZWave.Application.Command command = this.xmlDataManager.FindCommand(commandClass,(byte)commandData[1]);
+                                                       Pridevex.ZWave.Application.Command command = this.xmlDataManager.FindCommand(commandClass,commandData[1]);
                                                        switch (SendDataResult)
                                                        {
                                                            case Pridevex.ZWave.Enums.TransmitStatuses.NoAck:
@@ -1619,7 +1619,7 @@ namespace SELNERIO.HA.PridevexController
                                            try
                                            {
                                                commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
-                                               Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                               Command command = this.xmlDataManager.FindCommand(commandClass, commandData[1]);
                                                deviceLog(node, false, string.Format("Sending command {1} result: {0}", SendDataResult, command.Name));
                                                if (command.Name == "THERMOSTAT_SETPOINT_SET")
                                                {
@@ -1640,7 +1640,7 @@ namespace SELNERIO.HA.PridevexController
                                         try
                                         {
                                             commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
-                                            Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                            Command command = this.xmlDataManager.FindCommand(commandClass, commandData[1]);
                                             deviceLog(node, false, string.Format("Sending command failed with a timeout: {0}", command.Name));
                                             if (this.onDeviceError != null)
                                             {
@@ -1672,7 +1672,7 @@ namespace SELNERIO.HA.PridevexController
                                             if (this.onDeviceError != null)
                                             {
                                                 commandClass = this.xmlDataManager.FindCommandClass(commandData[0]);
-                                                Command command = this.xmlDataManager.FindCommand(commandClass, (byte)commandData[1]);
+                                                Command command = this.xmlDataManager.FindCommand(commandClass, commandData[1]);
                                                 this.onDeviceError.Invoke(node, string.Format("The device delayed for {1} seconds while sending command {0}.", command.Name, totalSeconds));
                                             }
                                         }

@@ -40,11 +40,11 @@ namespace SELNERIO.HA.PridevexController.CommandClassReports
             {
                 if (precision > 0)
                 {
-                    return ((double)value) / System.Math.Pow(10, precision);
+                    return value / System.Math.Pow(10, precision);
                 }
                 else
                 {
-                    return (double)value;
+                    return value;
                 }
             } 
         }
