@@ -87,8 +87,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		public void toggleConnection()
 		{
 			writeDebugConsole("nativeController locked in toggle connection");
-			object obj = nativeControllerSynclock;
-			Monitor.Enter(obj);
+			object controllerLock = nativeControllerSynclock;
+			Monitor.Enter(controllerLock);
 			try
 			{
 				_nativeController.disconnect();
@@ -106,7 +106,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			}
 			finally
 			{
-				Monitor.Exit(obj);
+				Monitor.Exit(controllerLock);
 			}
 			writeDebugConsole("nativeController unlocked in toggleConnection");
 		}
@@ -124,8 +124,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			get
 			{
 				writeDebugConsole("NativeController outsideLock");
-				object obj = nativeControllerSynclock;
-				Monitor.Enter(obj);
+				object controllerLock = nativeControllerSynclock;
+				Monitor.Enter(controllerLock);
 				try
 				{
 					writeDebugConsole("nativeControlle inside lock");
@@ -141,7 +141,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				}
 				finally
 				{
-					Monitor.Exit(obj);
+					Monitor.Exit(controllerLock);
 				}
 				// The field is read after the lock is released, so a concurrent toggleConnection
 				// can swap or null it between the check and the return.
@@ -177,12 +177,12 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			{
 				port = DBSettings.openZWaveComPort;
 			}
-			string text = "COM" + port;
+			string portName = "COM" + port;
 			// The network stick type reaches the stick's Serial API over TCP at the gateway address.
 			if (stickType == UsbStickType.OpenZwaveHttpGateway)
-				text = "socket:///" + DBSettings.zwaveGatewayIp + ":" + DBSettings.zwaveGatewayPort;
-			_nativeController = new Controller(text);
-			bool flag = false;
+				portName = "socket:///" + DBSettings.zwaveGatewayIp + ":" + DBSettings.zwaveGatewayPort;
+			_nativeController = new Controller(portName);
+			bool connectFailed = false;
 			try
 			{
 				_nativeController.onDeviceLevelChanged += _nativeController_onDeviceLevelChanged;
@@ -198,14 +198,14 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				_nativeController.onDeviceIncludeStatusChange += _nativeController_onDeviceIncludeStatusChange;
 				_nativeController.onDeviceEvent += _nativeController_onDeviceEvent;
 				_nativeController.dataAccessor = this;
-				string text2 = DBSettings.getZwKey();
+				string networkKey = DBSettings.getZwKey();
 				// A missing stored key falls back to a fixed network key; connect is always given
 				// a non-null key.
-				if (text2 == null)
+				if (networkKey == null)
 				{
-					text2 = "<ZWAVE_NETWORK_KEY>";
+					networkKey = "<ZWAVE_NETWORK_KEY>";
 				}
-				_nativeController.connect(enableTracking: false, text2);
+				_nativeController.connect(enableTracking: false, networkKey);
 				// Reaching this line means connect did not throw; a previous error is cleared and
 				// replaced with a success message.
 				if (hasControllerError)
@@ -218,29 +218,29 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			catch (UnauthorizedAccessException ex)
 			{
 				handleUnauthorizedControllerError(ex);
-				flag = true;
+				connectFailed = true;
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				flag = true;
+				connectFailed = true;
 				// Serial port access failures can arrive wrapped, so the inner exception is
 				// checked to route them to the same access-denied handling.
-				if (ex2.InnerException != null && ex2.InnerException.GetType() == typeof(UnauthorizedAccessException))
+				if (ex.InnerException != null && ex.InnerException.GetType() == typeof(UnauthorizedAccessException))
 				{
-					handleUnauthorizedControllerError(ex2.InnerException);
+					handleUnauthorizedControllerError(ex.InnerException);
 				}
 				else
 				{
-					Logger.writeLog("Error during controller connection", ex2);
+					Logger.writeLog("Error during controller connection", ex);
 					hasControllerError = true;
-					controllerErrorMessage = $"Can't open COM{port}. \r\n\r\n{ex2.Message}";
+					controllerErrorMessage = $"Can't open COM{port}. \r\n\r\n{ex.Message}";
 				}
 			}
 			finally
 			{
-				// flag is true only when a catch ran; it decides between detaching handlers and
+				// connectFailed is true only when a catch ran; it decides between detaching handlers and
 				// announcing the controller online.
-				if (flag)
+				if (connectFailed)
 				{
 					raiseStatusMessage(null, "Unable to connect to z-wave controller: " + controllerErrorMessage);
 					try
@@ -441,9 +441,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(device.nodeId);
 			if (haDevice != null)
 			{
-				if (Guid.TryParse(getDeviceMetadata(haDevice.deviceId, dataName), out var result))
+				if (Guid.TryParse(getDeviceMetadata(haDevice.deviceId, dataName), out var linkedSceneId))
 				{
-					DeviceManager.getDeviceManager().activateScene(result);
+					DeviceManager.getDeviceManager().activateScene(linkedSceneId);
 				}
 				raiseSceneActivatedByDevice(haDevice.deviceId, sceneId);
 			}
@@ -589,18 +589,18 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					thermostat.thermostatSetPoints.Clear();
 					foreach (KeyValuePair<ThermostatZNodeSetPointTypes, ThermostatZNodeSetPoint> setpoint in thermostatZNode.setpoints)
 					{
-						decimal num = (decimal)setpoint.Value.precisionScaleValue.calculatedValue;
+						decimal setPointTemperature = (decimal)setpoint.Value.precisionScaleValue.calculatedValue;
 						// Scale 1 means the set point is reported in Fahrenheit; it is converted
 						// and rounded to one decimal when the user prefers Celsius, e.g. 68 F
 						// becomes 20.0.
 						if (DBSettings.temperaturePreference == TemperaturePreferance.Celcius && setpoint.Value.precisionScaleValue.scale == 1)
 						{
-							num = Math.Round((decimal)Temperature.toCelcius(setpoint.Value.precisionScaleValue.calculatedValue), 1);
+							setPointTemperature = Math.Round((decimal)Temperature.toCelcius(setpoint.Value.precisionScaleValue.calculatedValue), 1);
 						}
 						thermostat.thermostatSetPoints.Add(new ThermoSetPoint
 						{
 							pointName = setpoint.Value.setpointType.ToString(),
-							temperature = num
+							temperature = setPointTemperature
 						});
 					}
 				}
@@ -614,29 +614,29 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				}
 				// ToList snapshots the reports so the native layer can add reports while this loop
 				// runs.
-				foreach (KeyValuePair<string, CommandClassReport> item in device.ccReports.ToList())
+				foreach (KeyValuePair<string, CommandClassReport> ccReport in device.ccReports.ToList())
 				{
-					if (item.Value is SensorMultiLevelReport sensorMultiLevelReport2)
+					if (ccReport.Value is SensorMultiLevelReport sensorMultiLevelReport)
 					{
-						double value = sensorMultiLevelReport2.precisionScaleValue.calculatedValue;
-						string label = sensorMultiLevelReport2.label;
-						if (sensorMultiLevelReport2.sensorType.ToLower().Contains("temp"))
+						double value = sensorMultiLevelReport.precisionScaleValue.calculatedValue;
+						string label = sensorMultiLevelReport.label;
+						if (sensorMultiLevelReport.sensorType.ToLower().Contains("temp"))
 						{
 							// Scale 0 is Celsius and scale 1 Fahrenheit. A reading is converted
 							// only when its scale differs from the user's preference; otherwise
 							// the report's own label is kept.
-							if (sensorMultiLevelReport2.precisionScaleValue.scale == 0 && DBSettings.temperaturePreference == TemperaturePreferance.Fahrenheit)
+							if (sensorMultiLevelReport.precisionScaleValue.scale == 0 && DBSettings.temperaturePreference == TemperaturePreferance.Fahrenheit)
 							{
 								value = Temperature.toFahrenheit(value);
 								label = "F";
 							}
-							else if (sensorMultiLevelReport2.precisionScaleValue.scale == 1 && DBSettings.temperaturePreference == TemperaturePreferance.Celcius)
+							else if (sensorMultiLevelReport.precisionScaleValue.scale == 1 && DBSettings.temperaturePreference == TemperaturePreferance.Celcius)
 							{
 								value = Temperature.toCelcius(value);
 								label = "C";
 							}
 						}
-						SensorReading existingSensorReading = getExistingSensorReading(haDevice.sensorReadings, sensorMultiLevelReport2.keyName, sensorMultiLevelReport2.sensorType);
+						SensorReading existingSensorReading = getExistingSensorReading(haDevice.sensorReadings, sensorMultiLevelReport.keyName, sensorMultiLevelReport.sensorType);
 						if (existingSensorReading != null)
 						{
 							existingSensorReading.label = label;
@@ -646,39 +646,39 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 						{
 							haDevice.sensorReadings.Add(new SensorReading
 							{
-								uniqueKey = sensorMultiLevelReport2.keyName,
+								uniqueKey = sensorMultiLevelReport.keyName,
 								label = label,
-								name = sensorMultiLevelReport2.sensorType,
+								name = sensorMultiLevelReport.sensorType,
 								value = value
 							});
 						}
 					}
 					else
 					{
-						if (item.Value is MultiChannelEndpointReport multiChannelEndpointReport)
+						if (ccReport.Value is MultiChannelEndpointReport multiChannelEndpointReport)
 						{
 							// Multi-channel endpoints are keyed by the text "End Point N".
 							// setPower(Guid, string, bool) parses N back out of the third
 							// space-separated word, so this format must stay in sync.
-							string text = "End Point " + multiChannelEndpointReport.epNum;
-							SensorReading existingSensorReading2 = getExistingSensorReading(haDevice.sensorReadings, text, text);
-							if (existingSensorReading2 == null)
+							string endpointName = "End Point " + multiChannelEndpointReport.epNum;
+							SensorReading existingSensorReading = getExistingSensorReading(haDevice.sensorReadings, endpointName, endpointName);
+							if (existingSensorReading == null)
 							{
 								haDevice.sensorReadings.Add(new SensorReading
 								{
-									uniqueKey = text,
+									uniqueKey = endpointName,
 									label = "",
-									name = text,
+									name = endpointName,
 									value = multiChannelEndpointReport.level
 								});
 							}
 							else
 							{
-								existingSensorReading2.value = multiChannelEndpointReport.level;
+								existingSensorReading.value = multiChannelEndpointReport.level;
 							}
 							continue;
 						}
-						if (item.Value is BatteryReport batteryReport)
+						if (ccReport.Value is BatteryReport batteryReport)
 						{
 							DbHaDevice.setBatteryLevel(haDevice.deviceId, batteryReport.batteryLevelPercent);
 							haDevice.batteryLevel = batteryReport.batteryLevelPercent;
@@ -686,26 +686,26 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 						}
 						else
 						{
-							CommandClassReport value2 = item.Value;
+							CommandClassReport report = ccReport.Value;
 							// Reports without a display name fall back to an empty key. All such
 							// reports then share one reading, which the last one processed
 							// overwrites.
-							string text2 = value2.displayName ?? "";
-							SensorReading existingSensorReading3 = getExistingSensorReading(haDevice.sensorReadings, text2, text2);
-							if (existingSensorReading3 == null)
+							string displayName = report.displayName ?? "";
+							SensorReading existingSensorReading = getExistingSensorReading(haDevice.sensorReadings, displayName, displayName);
+							if (existingSensorReading == null)
 							{
 								haDevice.sensorReadings.Add(new SensorReading
 								{
-									uniqueKey = text2,
-									label = value2.displayValue,
-									name = text2,
-									value = value2.val
+									uniqueKey = displayName,
+									label = report.displayValue,
+									name = displayName,
+									value = report.val
 								});
 							}
 							else
 							{
-								existingSensorReading3.value = value2.val;
-								existingSensorReading3.label = value2.displayValue;
+								existingSensorReading.value = report.val;
+								existingSensorReading.label = report.displayValue;
 							}
 						}
 					}
@@ -812,9 +812,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					}
 					Console.WriteLine("Terminating polling process for pridevex controller.");
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					Console.WriteLine("An error occurred while polling in pridevex controller." + ex2.Message);
+					Console.WriteLine("An error occurred while polling in pridevex controller." + ex.Message);
 				}
 			})
 			{
@@ -824,24 +824,24 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			zWaveControllerMonitorAsync();
 		}
 
-		private void checkSecurityFlag(SELNERIO.HA.DeviceController.Common.Device.HaDevice device, ZNode n)
+		private void checkSecurityFlag(SELNERIO.HA.DeviceController.Common.Device.HaDevice device, ZNode node)
 		{
 			try
 			{
-				if (n == null)
+				if (node == null)
 				{
-					n = getNativeDevice((byte)device.nodeId);
+					node = getNativeDevice((byte)device.nodeId);
 				}
-				string deviceMetadata = getDeviceMetadata(device.deviceId, DeviceMetaDataKeys.isSecuredDevice.ToString());
-				if (deviceMetadata == null || !bool.TryParse(deviceMetadata, out var result))
+				string isSecuredSetting = getDeviceMetadata(device.deviceId, DeviceMetaDataKeys.isSecuredDevice.ToString());
+				if (isSecuredSetting == null || !bool.TryParse(isSecuredSetting, out var isSecured))
 				{
 					// Without a stored override, a node is treated as secured exactly when its
 					// type contains "entry control".
-					n.isSecuredDevice = n.type.ToLower().Contains("entry control");
+					node.isSecuredDevice = node.type.ToLower().Contains("entry control");
 				}
 				else
 				{
-					n.isSecuredDevice = result;
+					node.isSecuredDevice = isSecured;
 				}
 			}
 			catch (Exception)
@@ -851,27 +851,27 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
 		private void pollDevices()
 		{
-			foreach (ZNode item in nativeController.devices)
+			foreach (ZNode node in nativeController.devices)
 			{
 				if (pausePolling)
 				{
 					break;
 				}
-				SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(item.nodeId);
+				SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(node.nodeId);
 				if (haDevice != null)
 				{
 					try
 					{
-						haDevice.isListening = item.IsListening;
-						haDevice.queuedCommandCount = item.queuedCommands.Count;
-						checkSecurityFlag(haDevice, item);
+						haDevice.isListening = node.IsListening;
+						haDevice.queuedCommandCount = node.queuedCommands.Count;
+						checkSecurityFlag(haDevice, node);
 					}
 					catch
 					{
 					}
 					try
 					{
-						haDevice.lastCommunication = item.lastCommunication;
+						haDevice.lastCommunication = node.lastCommunication;
 					}
 					catch
 					{
@@ -879,7 +879,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					// Polling continues only while the node stays under 10 consecutive errors, 3
 					// busy replies and 5 aborted commands. Past those limits one of the branches
 					// below applies instead.
-					if (haDevice.pollDevice && item.consequtiveErrorCount <= 10 && item.appBusyError <= 3 && item.abortedErrorCount <= 5)
+					if (haDevice.pollDevice && node.consequtiveErrorCount <= 10 && node.appBusyError <= 3 && node.abortedErrorCount <= 5)
 					{
 						if (new TimeSpan(DateTime.Now.Ticks - haDevice.lastPollTime.Ticks).TotalSeconds < (double)haDevice.pollDeviceSeconds)
 						{
@@ -888,7 +888,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 						haDevice.lastPollTime = DateTime.Now;
 						// The stick itself is never polled, but its poll time is still stamped so
 						// it is skipped until the next interval.
-						if (item.nodeId == nativeController.id)
+						if (node.nodeId == nativeController.id)
 						{
 							continue;
 						}
@@ -896,18 +896,18 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 						{
 							if (haDevice.smartRoutePolling)
 							{
-								nativeController.pollDevice(item.nodeId);
+								nativeController.pollDevice(node.nodeId);
 							}
 							else
 							{
-								nativeController.pollDevice(item.nodeId, QueuePriority.Low);
+								nativeController.pollDevice(node.nodeId, QueuePriority.Low);
 							}
 						}
 						catch (Exception)
 						{
 						}
 					}
-					else if (item.abortedErrorCount >= 5 && haDevice.pollDevice)
+					else if (node.abortedErrorCount >= 5 && haDevice.pollDevice)
 					{
 						if (DBSettings.getShouldDisableAfterFailedPolls)
 						{
@@ -915,16 +915,16 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 							haDevice.hasError = true;
 							haDevice.pollDevice = false;
 							raiseOnDeviceError(haDevice.deviceId, haDevice.errorText);
-							Logger.writeLog("Polling disabled for nodeId " + item.nodeId + " because of too many failed communication attempts.", true);
+							Logger.writeLog("Polling disabled for nodeId " + node.nodeId + " because of too many failed communication attempts.", true);
 						}
 						haDevice.level = 0.0;
 					}
-					else if (item.appBusyError > 3 && haDevice.pollDevice)
+					else if (node.appBusyError > 3 && haDevice.pollDevice)
 					{
 						haDevice.errorText = "Polling disabled. Too many APPLICATION_BUSY reported from device. Try resetting it (remove battery, opening air-gap).";
 						haDevice.hasError = true;
 						haDevice.pollDevice = false;
-						Logger.writeLog("Polling disabled for nodeId " + item.nodeId + " because of too many APPLICATION_BUSY reports. Try rebooting device.", true);
+						Logger.writeLog("Polling disabled for nodeId " + node.nodeId + " because of too many APPLICATION_BUSY reports. Try rebooting device.", true);
 					}
 				}
 				// A 1-second gap between nodes spreads traffic on the network, so one pass takes
@@ -946,23 +946,23 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				{
 					if (isFinishedTracking)
 					{
-						foreach (ZNode item in nativeController.devices)
+						foreach (ZNode node in nativeController.devices)
 						{
-							if (getHaDevice(item.nodeId) != null)
+							if (getHaDevice(node.nodeId) != null)
 							{
 								continue;
 							}
-							string text = "";
+							string suggestedName = "";
 							DeviceType type = DeviceType.LightSwitch;
-							switch (item.type)
+							switch (node.type)
 							{
 							case "Generic Controller":
 							case "Static Controller":
 								// Only node 1 of a controller type is named "USB Stick". Other
 								// controllers get the type name.
-								if (item.nodeId == 1)
+								if (node.nodeId == 1)
 								{
-									text = "USB Stick";
+									suggestedName = "USB Stick";
 								}
 								type = DeviceType.ZWaveController;
 								break;
@@ -974,7 +974,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 								// Entry control nodes with generic 64 and specific 7 are
 								// registered as garage doors; all other entry control nodes become
 								// door locks.
-								if (item.genericType == 64 && item.specificType == 7)
+								if (node.genericType == 64 && node.specificType == 7)
 								{
 									type = DeviceType.Garage;
 								}
@@ -987,7 +987,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 								type = DeviceType.THERMOSTAT;
 								break;
 							case "Switch Remote":
-								text = "Remote Switch";
+								suggestedName = "Remote Switch";
 								type = DeviceType.LightSwitch;
 								break;
 							case "Switch Multilevel":
@@ -1006,49 +1006,49 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 								type = DeviceType.SmokeDetector;
 								break;
 							case "Wall Controller":
-								text = "Wall controller";
+								suggestedName = "Wall controller";
 								type = DeviceType.ZWaveController;
 								break;
 							default:
-								text = "Other Device";
+								suggestedName = "Other Device";
 								type = DeviceType.LightSwitch;
 								break;
 							}
 							raiseStatusMessage(null, $"Interviewing new device of type {type}");
-							string text2 = (string.IsNullOrEmpty(text) ? type.ToString() : text);
+							string deviceName = (string.IsNullOrEmpty(suggestedName) ? type.ToString() : suggestedName);
 							// Manufacturer details are queried only from awake nodes other than
 							// the stick. -255 marks a node that was asked and did not answer, so
 							// it is not asked again, and it is excluded from the product info save
 							// below.
-							if (item.IsListening && item.manufacturerId == 0 && item.nodeId != nativeController.id)
+							if (node.IsListening && node.manufacturerId == 0 && node.nodeId != nativeController.id)
 							{
-								nativeController.populateManufactureDetails(item);
-								if (item.manufacturerId == 0)
+								nativeController.populateManufactureDetails(node);
+								if (node.manufacturerId == 0)
 								{
-									item.manufacturerId = -255;
+									node.manufacturerId = -255;
 								}
 							}
-							if (item.manufacturerId > 0)
+							if (node.manufacturerId > 0)
 							{
-								type = getTypeBasedOnManufactureInfo(item, type, out text);
-								if (!string.IsNullOrEmpty(text))
+								type = getTypeBasedOnManufactureInfo(node, type, out suggestedName);
+								if (!string.IsNullOrEmpty(suggestedName))
 								{
-									text2 = text;
+									deviceName = suggestedName;
 								}
 							}
-							raiseStatusMessage(null, $"Adding new device {text2}");
-							Logger.writeLog($"New device {item.nodeId} of type {item.type}");
-							Guid? guid = raiseDiscoveredDeviceWithDeviceId(DeviceProviderTypes.openzwave, controllerName, type, item.nodeId, text2);
-							// guid.Value throws if registration returned no id. The surrounding
+							raiseStatusMessage(null, $"Adding new device {deviceName}");
+							Logger.writeLog($"New device {node.nodeId} of type {node.type}");
+							Guid? newDeviceId = raiseDiscoveredDeviceWithDeviceId(DeviceProviderTypes.openzwave, controllerName, type, node.nodeId, deviceName);
+							// newDeviceId.Value throws if registration returned no id. The surrounding
 							// catch then logs and retries this node on the next pass.
 							if (DBSettings.recoveryMode)
 							{
-								DbHaDevice.setIsNewRecoveryDevice(guid.Value, true);
-								getHaDevice(guid.Value).isNewRecoveryDevice = true;
+								DbHaDevice.setIsNewRecoveryDevice(newDeviceId.Value, true);
+								getHaDevice(newDeviceId.Value).isNewRecoveryDevice = true;
 							}
-							if (item.manufacturerId >= 0 && guid.HasValue)
+							if (node.manufacturerId >= 0 && newDeviceId.HasValue)
 							{
-								saveDeviceProductInfo(guid.Value, item);
+								saveDeviceProductInfo(newDeviceId.Value, node);
 							}
 						}
 					}
@@ -1062,13 +1062,13 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			}
 		}
 
-		private void saveDeviceProductInfo(Guid newDeviceId, ZNode n)
+		private void saveDeviceProductInfo(Guid newDeviceId, ZNode node)
 		{
-			setDeviceMetadata(newDeviceId, DATA_MANUFACTURE, n.manufacturerId.ToString());
-			setDeviceMetadata(newDeviceId, DATA_PRODUCT, n.productId.ToString());
-			if (n.productTypeId != null)
+			setDeviceMetadata(newDeviceId, DATA_MANUFACTURE, node.manufacturerId.ToString());
+			setDeviceMetadata(newDeviceId, DATA_PRODUCT, node.productId.ToString());
+			if (node.productTypeId != null)
 			{
-				setDeviceMetadata(newDeviceId, DATA_PRODUCT_TYPE, n.productTypeId.ToString());
+				setDeviceMetadata(newDeviceId, DATA_PRODUCT_TYPE, node.productTypeId.ToString());
 			}
 		}
 
@@ -1181,14 +1181,14 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		private ZNode getNativeDevice(byte nodeId)
 		{
 			writeDebugConsole("start getnativedevice");
-			DateTime now = DateTime.Now;
+			DateTime waitStart = DateTime.Now;
 			writeDebugConsole($"NativeController:{nativeController == null}");
 			// Waits up to about 30 seconds for a connection in progress, then searches the node
 			// list anyway; returns null when no node has the id.
 			while (nativeController.isConnecting)
 			{
 				Thread.Sleep(1000);
-				if ((DateTime.Now - now).TotalSeconds > 30.0)
+				if ((DateTime.Now - waitStart).TotalSeconds > 30.0)
 				{
 					break;
 				}
@@ -1199,20 +1199,20 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
 		public List<SELNERIO.HA.DeviceController.Common.Device.HaDevice> getHaDevices()
 		{
-			List<SELNERIO.HA.DeviceController.Common.Device.HaDevice> list = new List<SELNERIO.HA.DeviceController.Common.Device.HaDevice>();
-			object obj = deviceSyncObject;
-			Monitor.Enter(obj);
+			List<SELNERIO.HA.DeviceController.Common.Device.HaDevice> haDevices = new List<SELNERIO.HA.DeviceController.Common.Device.HaDevice>();
+			object devicesLock = deviceSyncObject;
+			Monitor.Enter(devicesLock);
 			try
 			{
 				foreach (KeyValuePair<byte, SELNERIO.HA.DeviceController.Common.Device.ZWave.ZWaveHaDevice> device in devices)
 				{
-					list.Add(device.Value);
+					haDevices.Add(device.Value);
 				}
-				return list;
+				return haDevices;
 			}
 			finally
 			{
-				Monitor.Exit(obj);
+				Monitor.Exit(devicesLock);
 			}
 		}
 
@@ -1255,22 +1255,22 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			{
 				byte.TryParse(dbDevice.uniqueName, out nodeId);
 			}
-			int result = 0;
-			int result2 = 0;
+			int manufacturerId = 0;
+			int productId = 0;
 			try
 			{
-				string deviceMetadata = getDeviceMetadata(dbDevice.deviceId, DATA_MANUFACTURE);
-				string deviceMetadata2 = getDeviceMetadata(dbDevice.deviceId, DATA_PRODUCT);
+				string storedManufacturerId = getDeviceMetadata(dbDevice.deviceId, DATA_MANUFACTURE);
+				string storedProductId = getDeviceMetadata(dbDevice.deviceId, DATA_PRODUCT);
 				writeDebugConsole("About to getDevice (trackDevice)");
 				ZNode nativeDevice = getNativeDevice(nodeId);
 				writeDebugConsole("Done with getDevice (trackDevicce)");
-				if (int.TryParse(deviceMetadata, out result))
+				if (int.TryParse(storedManufacturerId, out manufacturerId))
 				{
-					nativeDevice.manufacturerId = result;
+					nativeDevice.manufacturerId = manufacturerId;
 				}
-				if (int.TryParse(deviceMetadata2, out result2))
+				if (int.TryParse(storedProductId, out productId))
 				{
-					nativeDevice.productId = result2;
+					nativeDevice.productId = productId;
 				}
 			}
 			catch (Exception ex)
@@ -1284,26 +1284,26 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				try
 				{
 					ThermostatZNode thermostatZNode = getNativeDevice(nodeId) as ThermostatZNode;
-					string deviceMetadata3 = getDeviceMetadata(dbDevice.deviceId, "setPoints");
-					if (deviceMetadata3 != null && thermostatZNode != null)
+					string storedSetPoints = getDeviceMetadata(dbDevice.deviceId, "setPoints");
+					if (storedSetPoints != null && thermostatZNode != null)
 					{
 						// Stored set point names are pipe separated; unknown names are skipped so
 						// the thermostat only gets recognised set point types.
-						string[] array = deviceMetadata3.Split(new string[1] { "|" }, StringSplitOptions.RemoveEmptyEntries);
-						foreach (string value in array)
+						string[] setPointNames = storedSetPoints.Split(new string[1] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+						foreach (string setPointName in setPointNames)
 						{
-							if (Enum.TryParse<ThermostatZNodeSetPointTypes>(value, out var result3))
+							if (Enum.TryParse<ThermostatZNodeSetPointTypes>(setPointName, out var setPointType))
 							{
 								ThermostatZNodeSetPoint thermostatZNodeSetPoint = new ThermostatZNodeSetPoint();
-								thermostatZNodeSetPoint.setpointType = result3;
+								thermostatZNodeSetPoint.setpointType = setPointType;
 								thermostatZNode.addSetpoint(thermostatZNodeSetPoint);
 							}
 						}
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					Logger.writeLog("getDeviceMetadata", ex2);
+					Logger.writeLog("getDeviceMetadata", ex);
 				}
 				break;
 			default:
@@ -1312,10 +1312,10 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			}
 			zWaveHaDevice.deviceId = dbDevice.deviceId;
 			zWaveHaDevice.pollDevice = !dbDevice.disablePolling;
-			zWaveHaDevice.manufactureId = result;
-			zWaveHaDevice.productId = result2;
-			object obj = deviceSyncObject;
-			Monitor.Enter(obj);
+			zWaveHaDevice.manufactureId = manufacturerId;
+			zWaveHaDevice.productId = productId;
+			object devicesLock = deviceSyncObject;
+			Monitor.Enter(devicesLock);
 			try
 			{
 				if (!devices.ContainsKey(nodeId))
@@ -1325,7 +1325,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			}
 			finally
 			{
-				Monitor.Exit(obj);
+				Monitor.Exit(devicesLock);
 			}
 			loadCCReports(zWaveHaDevice);
 			if (dbDevice.batteryLevel > 0)
@@ -1379,13 +1379,13 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				{
 					// Type names are embedded so the stored reports can be read back as their
 					// concrete report classes.
-					string text = JsonConvert.SerializeObject(device.ccReports, new JsonSerializerSettings
+					string serializedReports = JsonConvert.SerializeObject(device.ccReports, new JsonSerializerSettings
 					{
 						TypeNameHandling = TypeNameHandling.Objects
 					});
-					if (text != null)
+					if (serializedReports != null)
 					{
-						setDeviceMetadata(haDevice.deviceId, "ccRpt", text);
+						setDeviceMetadata(haDevice.deviceId, "ccRpt", serializedReports);
 					}
 				}
 			}
@@ -1451,14 +1451,14 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
 		public bool setLevel(object providerDeviceId, int newLevel)
 		{
-			bool flag = false;
+			bool success = false;
 			ZNode nativeDevice = getNativeDevice((byte)providerDeviceId);
 			if (nativeDevice != null)
 			{
 				SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(providerDeviceId);
 				if (haDevice != null && haDevice.deviceType == DeviceType.VariableLevelLightbulb)
 				{
-					flag = nativeController.sendMultiLevelSet(nativeDevice.nodeId, (byte)newLevel);
+					success = nativeController.sendMultiLevelSet(nativeDevice.nodeId, (byte)newLevel);
 				}
 				else if (haDevice != null && haDevice.deviceType == DeviceType.BlindController)
 				{
@@ -1466,24 +1466,24 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					// 255. 0 and 255 send nothing and return false.
 					if (newLevel > 0 && newLevel < 255)
 					{
-						flag = nativeController.sendMultiLevelStop(nativeDevice.nodeId);
+						success = nativeController.sendMultiLevelStop(nativeDevice.nodeId);
 					}
 				}
 				else if (haDevice.deviceType == DeviceType.LightSwitch && newLevel == 100)
 				{
 					// 100 is sent as 99 to light switches because 99 is the top multilevel value.
-					flag = nativeController.setLevel(nativeDevice.nodeId, 99);
+					success = nativeController.setLevel(nativeDevice.nodeId, 99);
 				}
 				else
 				{
-					flag = nativeController.setLevel(nativeDevice.nodeId, (byte)newLevel);
+					success = nativeController.setLevel(nativeDevice.nodeId, (byte)newLevel);
 				}
 				if (haDevice.pollDevice)
 				{
 					nativeController.pollDevice(nativeDevice.nodeId);
 				}
 			}
-			return flag;
+			return success;
 		}
 
 		public bool setPower(object providerDeviceId, bool powered)
@@ -1529,22 +1529,22 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				// fields 3-5 are the colour channels and an optional field 6 is white. For example
 				// a brightness of 128 gives (int)(50.2) = 50, and any non-zero brightness gives at
 				// least 1.
-				string[] array = value.ToString().Split(new char[1] { '|' });
-				double.TryParse(array[3], out var result);
-				double.TryParse(array[4], out var result2);
-				double.TryParse(array[5], out var result3);
-				double result4 = 0.0;
-				if (array.Length >= 7)
+				string[] colorFields = value.ToString().Split(new char[1] { '|' });
+				double.TryParse(colorFields[3], out var red);
+				double.TryParse(colorFields[4], out var green);
+				double.TryParse(colorFields[5], out var blue);
+				double white = 0.0;
+				if (colorFields.Length >= 7)
 				{
-					double.TryParse(array[6], out result4);
+					double.TryParse(colorFields[6], out white);
 				}
-				int.TryParse(array[2], out var result5);
-				int num = (int)((double)result5 / 255.0 * 100.0);
-				if (num <= 0 && result5 > 0)
+				int.TryParse(colorFields[2], out var brightness);
+				int brightnessPercent = (int)((double)brightness / 255.0 * 100.0);
+				if (brightnessPercent <= 0 && brightness > 0)
 				{
-					num = 1;
+					brightnessPercent = 1;
 				}
-				nativeController.sendColorColorSwitchSet((byte)providerDeviceId, num, (byte)result4, (byte)result, (byte)result2, (byte)result3);
+				nativeController.sendColorColorSwitchSet((byte)providerDeviceId, brightnessPercent, (byte)white, (byte)red, (byte)green, (byte)blue);
 			}
 			return true;
 		}
@@ -1623,13 +1623,13 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
 		public HaDeviceDetails getDeviceDetails(object providerDeviceId)
 		{
-			byte b = (byte)providerDeviceId;
-			ZNode nativeDevice = getNativeDevice(b);
-			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(b);
+			byte nodeId = (byte)providerDeviceId;
+			ZNode nativeDevice = getNativeDevice(nodeId);
+			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(nodeId);
 			return new HaDeviceDetails
 			{
 				lastCommunication = nativeDevice.lastCommunication,
-				queuedCommandCount = nativeController.getQueuedCommandCount(b),
+				queuedCommandCount = nativeController.getQueuedCommandCount(nodeId),
 				pollTimeSeconds = haDevice.pollDeviceSeconds,
 				pollDevice = haDevice.pollDevice,
 				smartRoutePolling = haDevice.smartRoutePolling,
@@ -1640,7 +1640,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		public AssociationCommandResult getDeviceAssociates(byte groupId, object providerDeviceId)
 		{
 			AssociationCommandResult associationCommandResult = new AssociationCommandResult();
-			List<Guid> list = new List<Guid>();
+			List<Guid> associatedIds = new List<Guid>();
 			try
 			{
 				if (getNativeDevice((byte)providerDeviceId) == null)
@@ -1661,7 +1661,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(nodeId);
 					if (haDevice != null)
 					{
-						list.Add(haDevice.deviceId);
+						associatedIds.Add(haDevice.deviceId);
 					}
 					else
 					{
@@ -1669,7 +1669,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					}
 				}
 				associationCommandResult.success = true;
-				associationCommandResult.associatedIds = list;
+				associationCommandResult.associatedIds = associatedIds;
 				return associationCommandResult;
 			}
 			catch (Exception ex)
@@ -1711,9 +1711,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		public void setThermostatSetPoint(object deviceProviderId, string setPointName, decimal temperatureValue, bool isCelcius)
 		{
 			ZNode nativeDevice = getNativeDevice((byte)deviceProviderId);
-			if (Enum.TryParse<ThermostatZNodeSetPointTypes>(setPointName, ignoreCase: true, out var result))
+			if (Enum.TryParse<ThermostatZNodeSetPointTypes>(setPointName, ignoreCase: true, out var setPointType))
 			{
-				nativeController.setThermostatSetpoint(nativeDevice.nodeId, (byte)result, temperatureValue, isCelcius);
+				nativeController.setThermostatSetpoint(nativeDevice.nodeId, (byte)setPointType, temperatureValue, isCelcius);
 			}
 		}
 
@@ -1942,12 +1942,12 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			SELNERIO.HA.DeviceController.Common.Device.HaDevice haDevice = getHaDevice(deviceId);
 			if (haDevice != null)
 			{
-				bool flag = nativeController.irrigationValveRun((byte)haDevice.providerDeviceId, zoneNumber, durationSeconds);
-				if (flag)
+				bool started = nativeController.irrigationValveRun((byte)haDevice.providerDeviceId, zoneNumber, durationSeconds);
+				if (started)
 				{
 					updateCurrentZone(deviceId, zoneNumber, durationSeconds);
 				}
-				return flag;
+				return started;
 			}
 			return false;
 		}
@@ -1958,17 +1958,17 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 			if (haDevice != null)
 			{
 				haDevice.level = zoneNumber;
-				string text = "cIrrZone";
+				string readingKey = "cIrrZone";
 				if (haDevice.sensorReadings == null)
 				{
 					haDevice.sensorReadings = new List<SensorReading>();
 				}
-				SensorReading sensorReading = getExistingSensorReading(haDevice.sensorReadings, text, "irrigationZone");
+				SensorReading sensorReading = getExistingSensorReading(haDevice.sensorReadings, readingKey, "irrigationZone");
 				if (sensorReading == null)
 				{
 					sensorReading = new SensorReading
 					{
-						uniqueKey = text,
+						uniqueKey = readingKey,
 						label = "Minutes",
 						name = "Current Zone"
 					};
@@ -2013,21 +2013,21 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 		/// </summary>
 		private void zWaveControllerMonitor()
 		{
-			bool flag = false;
+			bool wasConnected = false;
 			while (isOnline)
 			{
 				try
 				{
 					if (nativeController.isConnected)
 					{
-						flag = true;
+						wasConnected = true;
 					}
 					try
 					{
-						if (!nativeController.isConnected && flag)
+						if (!nativeController.isConnected && wasConnected)
 						{
 							disconnectNativeController();
-							flag = false;
+							wasConnected = false;
 							// Each nativeController access may itself reconnect when an error is
 							// flagged, besides the explicit call below.
 							while (!nativeController.isConnected)
