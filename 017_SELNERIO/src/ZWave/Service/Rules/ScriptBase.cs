@@ -140,8 +140,8 @@ namespace SELNERIO.ZWave.Service.Rules
             Random rand = new Random(DateTime.Now.Millisecond);
             if (allLights.Count > 0)
             {
-                int randomLight = rand.Next(0, allLights.Count);
-                return allLights[randomLight];
+                int randomIndex = rand.Next(0, allLights.Count);
+                return allLights[randomIndex];
             }
             return null;
         }
@@ -155,8 +155,8 @@ namespace SELNERIO.ZWave.Service.Rules
             Random rand = new Random(DateTime.Now.Millisecond);
             if (allLightDtos.Count > 0)
             {
-                int randomLight = rand.Next(0, allLightDtos.Count);
-                SceneDeviceDTO device = allLightDtos[randomLight];
+                int randomIndex = rand.Next(0, allLightDtos.Count);
+                SceneDeviceDTO device = allLightDtos[randomIndex];
                 // The scene's deviceId is passed as a Guid, so the lookup matches on deviceId, not
                 // providerDeviceId.
                 return getNode(device.deviceId.Value);

@@ -502,45 +502,45 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                         // Reads the number after the first dash, so evt-3 gives 3. A key that
                         // merely contains evt- with a non-number after it throws and drops the
                         // whole event in the outer catch.
-                        var intEvent = int.Parse(sr.uniqueKey.Split('-')[1]);
+                        var eventIndex = int.Parse(sr.uniqueKey.Split('-')[1]);
                         // Entries at 6 are removed and all others shift up one; evt-5 becomes
                         // evt-6 and is removed on the next event, so at most seven event entries
                         // remain.
-                        if (intEvent > 5)
+                        if (eventIndex > 5)
                             d.sensorReadings.Remove(sr);
                         else
-                            sr.uniqueKey = keyBase + (intEvent + 1);
+                            sr.uniqueKey = keyBase + (eventIndex + 1);
                     }
                     var key = keyBase + "0";
-                    var newSensor = d.sensorReadings.Where(s => s.uniqueKey == key).FirstOrDefault();
-                    if (newSensor == null)
+                    var eventReading = d.sensorReadings.Where(s => s.uniqueKey == key).FirstOrDefault();
+                    if (eventReading == null)
                     {
-                        newSensor = new SensorReading() { uniqueKey = key };
-                        d.sensorReadings.Add(newSensor);
+                        eventReading = new SensorReading() { uniqueKey = key };
+                        d.sensorReadings.Add(eventReading);
                     }
                     // Name and label are set first; if the value cast fails, the earlier
                     // assignments stay.
                     try
                     {
-                        newSensor.name = eventArgs.eventType.ToString();
-                        newSensor.label = DateTime.Now.ToString();
+                        eventReading.name = eventArgs.eventType.ToString();
+                        eventReading.label = DateTime.Now.ToString();
                         // Each of the three casts only works for a boxed value of exactly that
                         // type, so at most one of them succeeds and the others are swallowed.
-                        newSensor.value = (double)eventArgs.eventValue;
+                        eventReading.value = (double)eventArgs.eventValue;
                     }
                     catch (Exception ex)
                     { }
 
                     try
                     {
-                        newSensor.value = (int)((byte)eventArgs.eventValue);
+                        eventReading.value = (int)((byte)eventArgs.eventValue);
                     }
                     catch (Exception ex)
                     { }
 
                     try
                     {
-                        newSensor.value = (int)((int)eventArgs.eventValue);
+                        eventReading.value = (int)((int)eventArgs.eventValue);
                     }
                     catch (Exception ex)
                     { }
@@ -1778,9 +1778,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                             {
                                 // Uses the triggering device when the node has no target device
                                 // and trigger metadata exists.
-                                Guid? note = n.notificationCommandDeviceId;
+                                Guid? notificationDeviceId = n.notificationCommandDeviceId;
                                 if (((n.notificationCommandDeviceId == null) || (n.notificationCommandDeviceId == Guid.Empty)) && (tmd != null) && (tmd.triggeringDevice != null))
-                                    note = tmd.triggeringDevice.deviceId;
+                                    notificationDeviceId = tmd.triggeringDevice.deviceId;
 
                                 string msg = global::SELNERIO.HA.DeviceController.Common.TextParser.parseData(n.notificationCommandTitle, getDeviceByShortId, tmd);
 
@@ -1788,7 +1788,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 
                                 // Sticky is true whenever a target id is set on the node, even
                                 // when that id is Guid.Empty.
-                                sendNotification(note, msg, subtext, (n.notificationCommandDeviceId != null), true);
+                                sendNotification(notificationDeviceId, msg, subtext, (n.notificationCommandDeviceId != null), true);
                             }
                             else if (n.commandType == SceneCommandType.sendEmailCommand)
                             {
@@ -1796,10 +1796,10 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                                 {
                                     string subject = "";
                                     string body = "";
-                                    // note is computed but not used by the email command.
-                                    Guid? note = n.notificationCommandDeviceId;
+                                    // notificationDeviceId is computed but not used by the email command.
+                                    Guid? notificationDeviceId = n.notificationCommandDeviceId;
                                     if (((n.notificationCommandDeviceId == null) || (n.notificationCommandDeviceId == Guid.Empty)) && (tmd != null) && (tmd.triggeringDevice != null))
-                                        note = tmd.triggeringDevice.deviceId;
+                                        notificationDeviceId = tmd.triggeringDevice.deviceId;
 
                                     subject = global::SELNERIO.HA.DeviceController.Common.TextParser.parseData(n.sendEmailCommandSubject, getDeviceByShortId, tmd);
 

@@ -102,13 +102,13 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                                 // Just one Z-Wave option
                                 if (DBSettings.usbStickType == UsbStickType.XSTICK)
                                 {
-                                    HaZWaveController newZenZWave = new HaZWaveController(DBSettings.usbStickType, DBSettings.openZWaveComPort);
-                                    newZenZWave.onDiscoveredUnTrackedDevice += new DiscoveredUnTrackedDeviceHandler(addUnTrackedDevice);
-                                    newZenZWave.setLogWriterCallback(DeviceManager.getDeviceManager());
-                                    newZenZWave.setDbAccessCallback(DeviceManager.getDeviceManager());
+                                    HaZWaveController newZWave = new HaZWaveController(DBSettings.usbStickType, DBSettings.openZWaveComPort);
+                                    newZWave.onDiscoveredUnTrackedDevice += new DiscoveredUnTrackedDeviceHandler(addUnTrackedDevice);
+                                    newZWave.setLogWriterCallback(DeviceManager.getDeviceManager());
+                                    newZWave.setDbAccessCallback(DeviceManager.getDeviceManager());
 
-                                    newZenZWave.PropertyChanged += haController_PropertyChanged;
-                                    controllers.Add(DeviceProviderTypes.ZWave.ToString(), newZenZWave);
+                                    newZWave.PropertyChanged += haController_PropertyChanged;
+                                    controllers.Add(DeviceProviderTypes.ZWave.ToString(), newZWave);
                                 }
                                 else if (DBSettings.openZWaveComPort > 0)
                                 {

@@ -276,12 +276,12 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
         public List<HaDevice> getHaDevices()
         {
-            List<HaDevice> udpevices = new List<HaDevice>();
+            List<HaDevice> haDevices = new List<HaDevice>();
             foreach (KeyValuePair<String, HaDevice> dev in devices)
             {
-                udpevices.Add(dev.Value);
+                haDevices.Add(dev.Value);
             }
-            return udpevices;
+            return haDevices;
         }
 
         public HaDevice getHaDevice(object providerId)

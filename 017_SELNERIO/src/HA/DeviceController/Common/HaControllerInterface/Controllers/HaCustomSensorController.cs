@@ -135,11 +135,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                     string deviceSensorName = getSensorNameOfLinkedDevice(trackedDev);
                     // Unlike polling, this handler matches the reading by name only, not by unique
                     // key.
-                    var linkedSenor = dev.sensorReadings.Where(sr => sr.name == deviceSensorName).FirstOrDefault();
-                    if(linkedSenor != null)
+                    var linkedSensor = dev.sensorReadings.Where(sr => sr.name == deviceSensorName).FirstOrDefault();
+                    if(linkedSensor != null)
                     {
                         //update the level and the last communication
-                        trackedDev.level = linkedSenor.value;
+                        trackedDev.level = linkedSensor.value;
                         trackedDev.lastCommunication = DateTime.Now;
                     }
                 }
@@ -207,16 +207,16 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 
         public static DeviceProviderTypes getProviderTypeOfLinkedDevice(HaDevice haDevice)
         {
-            DeviceProviderTypes deviceType;
+            DeviceProviderTypes providerType;
 
             // Every id helper splits on '|' and needs exactly three parts. Any other count falls
             // back to a default value.
             string[] split = haDevice.providerDeviceId.ToString().Split('|');
             if (split.Length == 3)
             {
-                string deviceTypeStr = split[0];
-                if (Enum.TryParse<DeviceProviderTypes>(deviceTypeStr, out deviceType))
-                    return deviceType;
+                string providerTypeText = split[0];
+                if (Enum.TryParse<DeviceProviderTypes>(providerTypeText, out providerType))
+                    return providerType;
             }
 
             // An unknown or malformed type falls back to ZWaveProvider.

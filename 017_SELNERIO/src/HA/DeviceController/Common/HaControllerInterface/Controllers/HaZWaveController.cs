@@ -286,11 +286,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                                     {
                                         haDevice.level = device.Level;
                                     }
-                                    catch (Exception cte)
+                                    catch (Exception ex)
                                     {
                                         haDevice.errorText = "Command timed out.";
                                         haDevice.hasError = true;
-                                        Logger.writeLog("Error polling RemoteSwitch. NodeId " + haDevice.providerDeviceId, cte);
+                                        Logger.writeLog("Error polling RemoteSwitch. NodeId " + haDevice.providerDeviceId, ex);
                                     }
                                     break;
                                 default:
@@ -851,15 +851,15 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         {
             // A snapshot is taken under the lock, so callers can enumerate it while tracking goes
             // on.
-            System.Collections.Generic.List<HaDevice> devices = new System.Collections.Generic.List<HaDevice>();
+            System.Collections.Generic.List<HaDevice> haDevices = new System.Collections.Generic.List<HaDevice>();
             lock (deviceSyncObject)
             {
                 foreach (var d in this.devices)
                 {
-                    devices.Add(d.Value);
+                    haDevices.Add(d.Value);
                 }
             }
-            return devices;
+            return haDevices;
         }
 
         /// <summary>
@@ -1000,13 +1000,13 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                 if (device.GetType() == typeof(ControlThink.ZWave.Devices.Specific.GeneralThermostatV2))
                 {
                     ControlThink.ZWave.Devices.Specific.GeneralThermostatV2 thermostat = ((ControlThink.ZWave.Devices.Specific.GeneralThermostatV2)device);
-                    ControlThink.ZWave.Devices.ThermostatSetpointType stepValue;
-                    if (Enum.TryParse<ControlThink.ZWave.Devices.ThermostatSetpointType>(setPointName, true, out stepValue))
+                    ControlThink.ZWave.Devices.ThermostatSetpointType setPointType;
+                    if (Enum.TryParse<ControlThink.ZWave.Devices.ThermostatSetpointType>(setPointName, true, out setPointType))
                     {
                         // The new temperature keeps the scale the device already reports, so
                         // newTemperature must be given in that same scale.
-                        var scale = thermostat.ThermostatSetpoints[stepValue].Temperature.Scale;
-                        thermostat.ThermostatSetpoints[stepValue].Temperature = new Temperature(newTemperature, scale);
+                        var scale = thermostat.ThermostatSetpoints[setPointType].Temperature.Scale;
+                        thermostat.ThermostatSetpoints[setPointType].Temperature = new Temperature(newTemperature, scale);
                     }
                 }
             }

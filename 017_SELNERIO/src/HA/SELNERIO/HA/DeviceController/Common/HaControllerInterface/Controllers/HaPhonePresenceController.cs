@@ -67,10 +67,10 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         {
             // Only the provider id is set, so deviceId stays at its default and the Guid lookup
             // will not find this device unless it is set elsewhere.
-            var trackDevice = new HaDevice {providerDeviceId = haDbDevice.uniqueName};
+            var device = new HaDevice {providerDeviceId = haDbDevice.uniqueName};
             // This add takes no lock, unlike the lookups, which lock the same list.
-            trackedDevices.Add(trackDevice);
-            return trackDevice;
+            trackedDevices.Add(device);
+            return device;
         }
 
         public void startTrackingNewDevice(string phoneDeviceId)
