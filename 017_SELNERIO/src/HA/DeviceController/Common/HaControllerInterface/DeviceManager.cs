@@ -1171,11 +1171,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         /// IHaThermostat, otherwise through the ZenWave controller by device id. The celsius flag
         /// comes from the stored temperature preference.
         /// </summary>
-        public void setZWaveThermostatSetPoint(Guid nodeId, string setPointName, decimal temperatureValue)
+        public void setZWaveThermostatSetPoint(Guid deviceId, string setPointName, decimal temperatureValue)
         {
             try
             {
-                var haDevice = getDevice(nodeId);
+                var haDevice = getDevice(deviceId);
                 if (haDevice != null)
                 {
                     var thermostatController = dm.getController(haDevice.deviceId) as IHaThermostat;
@@ -1188,7 +1188,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                         // 4/1/2016 - Moved to zenwave controller
                         var localControllerV2 = HaControllerFactory.getController(DeviceProviderTypes.ZenWave) as HaZWaveController;
                         // Throws when no ZenWave controller exists; the catch logs it.
-                        localControllerV2.setSetPoint(nodeId, setPointName, temperatureValue);
+                        localControllerV2.setSetPoint(deviceId, setPointName, temperatureValue);
                     }
                 }
 

@@ -991,11 +991,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         /// Only GeneralThermostatV2 devices are written, and the setpoint name is matched
         /// case-insensitively to the library enum. Unknown names are ignored silently.
         /// </summary>
-        public void setSetPoint(System.Guid nodeId, string setPointName, decimal newTemperature)
+        public void setSetPoint(System.Guid deviceId, string setPointName, decimal newTemperature)
         {
             try
             {
-                HaDevice dev = getHaDevice(nodeId);
+                HaDevice dev = getHaDevice(deviceId);
                 ZWaveDevice device = getNativeDevice((byte)dev.providerDeviceId);
                 if (device.GetType() == typeof(ControlThink.ZWave.Devices.Specific.GeneralThermostatV2))
                 {
@@ -1020,11 +1020,11 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         /// Picks a supported fan mode that matches the requested HA mode. AutoOrLow is tried before
         /// AutoOrHigh, and OnOrHigh before CirculationOrOff. If none is supported, nothing changes.
         /// </summary>
-        public void setFanMode(System.Guid nodeId, SELNERIO.HA.DeviceController.Common.ThermoFanMode fanMode)
+        public void setFanMode(System.Guid deviceId, SELNERIO.HA.DeviceController.Common.ThermoFanMode fanMode)
         {
             try
             {
-                HaDevice dev = getHaDevice(nodeId);
+                HaDevice dev = getHaDevice(deviceId);
                 ZWaveDevice device = nativeController.Devices.GetByNodeID((byte)dev.providerDeviceId);
                 if (device.GetType() == typeof(ControlThink.ZWave.Devices.Specific.GeneralThermostatV2))
                 {
