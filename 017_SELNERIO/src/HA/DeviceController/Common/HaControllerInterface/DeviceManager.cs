@@ -181,8 +181,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                         var allControllers = HaControllerFactory.getAllActiveController();
                         foreach (IHaController controller in allControllers)
                         {
-                            var newController = controller.getHaDevices();
-                            dList.AddRange(newController);
+                            dList.AddRange(controller.getHaDevices());
                         }
                         // With a device cap, only visible devices count toward it, and devices
                         // past the cap are dropped in controller enumeration order, before the
@@ -540,7 +539,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
 
                     try
                     {
-                        eventReading.value = (int)((int)eventArgs.eventValue);
+                        eventReading.value = (int)eventArgs.eventValue;
                     }
                     catch (Exception ex)
                     { }
@@ -1703,8 +1702,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             if (shortId == 0 && tmd != null)
                 shortId = tmd.triggeringDevice.shortId;
 
-            var allDevices = this.devices;
-            return allDevices.Where(s => s.shortId == shortId).FirstOrDefault();
+            return this.devices.Where(s => s.shortId == shortId).FirstOrDefault();
         }
 
         /// <summary>
@@ -2323,9 +2321,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
             DeviceProviderTypeInfo provider;
             lock (deviceProvider)
                 provider = deviceProvider[deviceId];
-            var controller = (provider.providerType == DeviceProviderTypes.plugin) ? HaControllerFactory.getController(provider.controllerName) : HaControllerFactory.getController(provider.providerType);
-
-            return controller;
+            return (provider.providerType == DeviceProviderTypes.plugin) ? HaControllerFactory.getController(provider.controllerName) : HaControllerFactory.getController(provider.providerType);
 
         }
 

@@ -340,8 +340,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
             string pwr = "off";
             if (powered) pwr = "on";
 
-            string msg = "lighting " + pwr + " " + providerDeviceId.ToString();
-            sendCommand(msg);
+            sendCommand("lighting " + pwr + " " + providerDeviceId.ToString());
         }
 
         public void executeSpecialCommand(object providerDeviceId, SpecialCommand command, object value)

@@ -1419,8 +1419,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
             // An unknown id gives null, not a failed result.
             if (commandStage.ContainsKey(commandId))
             {
-                ZwaveCommandResult result = commandStage[commandId];
-                return result;
+                return commandStage[commandId];
             }
             return null;
         }

@@ -881,7 +881,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					// below applies instead.
 					if (haDevice.pollDevice && node.consequtiveErrorCount <= 10 && node.appBusyError <= 3 && node.abortedErrorCount <= 5)
 					{
-						if (new TimeSpan(DateTime.Now.Ticks - haDevice.lastPollTime.Ticks).TotalSeconds < (double)haDevice.pollDeviceSeconds)
+						if (new TimeSpan(DateTime.Now.Ticks - haDevice.lastPollTime.Ticks).TotalSeconds < haDevice.pollDeviceSeconds)
 						{
 							continue;
 						}
@@ -1539,7 +1539,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 					double.TryParse(colorFields[6], out white);
 				}
 				int.TryParse(colorFields[2], out var brightness);
-				int brightnessPercent = (int)((double)brightness / 255.0 * 100.0);
+				int brightnessPercent = (int)(brightness / 255.0 * 100.0);
 				if (brightnessPercent <= 0 && brightness > 0)
 				{
 					brightnessPercent = 1;
@@ -1977,8 +1977,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
 				sensorReading.name = "Zone " + zoneNumber;
 				// Remaining time is rounded up to whole minutes, e.g. 61 seconds shows as 2
 				// minutes. "minutes" is plural only above one.
-				sensorReading.value = Math.Ceiling((double)secondsRemaining / 60.0);
-				haDevice.status = $"Watering Zone {zoneNumber} - {Math.Ceiling((double)secondsRemaining / 60.0)} minute{((Math.Ceiling((double)secondsRemaining / 60.0) > 1.0) ? "s" : "")} remaining";
+				sensorReading.value = Math.Ceiling(secondsRemaining / 60.0);
+				haDevice.status = $"Watering Zone {zoneNumber} - {Math.Ceiling(secondsRemaining / 60.0)} minute{((Math.Ceiling(secondsRemaining / 60.0) > 1.0) ? "s" : "")} remaining";
 			}
 		}
 

@@ -122,7 +122,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
         {
             // An unknown id gives null here and the property reads below throw.
             var device = getHaDevice(providerDeviceId);
-            var toReturn = new HaDeviceDetails
+            return new HaDeviceDetails
             {
                 allowRoomManagerUse = false,
                 isSleeping = false,
@@ -140,7 +140,6 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                 smartRoutePolling = false,
                 pushUpdates = false
             };
-            return toReturn;
         }
 
         public ControllerTestResult testController()
