@@ -205,10 +205,10 @@ namespace SELNERIO.ZWave.Service.Rules
 												rulesDTO.userData = userData;
 												userData.Add(new RuleTriggerUserDataDTO
 												{
-													triggerTypeDataTemplateId = 8,
+													triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName,
 													triggerData = scene.sceneName
 												});
-												item.triggerTypeDataTemplateId = 8;
+												item.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName;
 												item.triggerData = scene.sceneName;
 												userData.Add(item);
 												switch (sceneTimeTrigger.triggerTimeType)
@@ -323,14 +323,14 @@ namespace SELNERIO.ZWave.Service.Rules
 											deviceRule.ruleName = scene.sceneName;
 											deviceRule.sceneId = new Guid?(scene.sceneId);
 											RuleTriggerUserDataDTO sceneNameData = new RuleTriggerUserDataDTO();
-											sceneNameData.triggerTypeDataTemplateId = 8;
+											sceneNameData.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName;
 											sceneNameData.triggerData = scene.sceneName;
 											deviceUserData.Add(sceneNameData);
 											// The scene name goes in twice under template 8, the
 											// same as for time triggers.
 											deviceUserData.Add(new RuleTriggerUserDataDTO
 											{
-												triggerTypeDataTemplateId = 8,
+												triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName,
 												triggerData = scene.sceneName
 											});
 											deviceRule.userData = deviceUserData;

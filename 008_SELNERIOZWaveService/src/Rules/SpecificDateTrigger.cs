@@ -34,13 +34,13 @@ namespace SELNERIO.ZWave.Service.Rules
         {
             return new List<RuleTriggerUserDataDTO>()
             {
-                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 1, triggerData = targetDate.ToString()},
-                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 6, triggerData = intervalNumber.ToString()},
-                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 2, triggerData =string.Join(",",daysOfWeek)},
-                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 5, triggerData = intervalType.ToString()},
-                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 3, triggerData = randomOffsetMin.ToString()},
-                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = 4, triggerData = randomOffsetMax.ToString()}
-            }.Where(d => intervalType != null || d.triggerTypeDataTemplateId != 5).ToList();
+                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.TargetDate, triggerData = targetDate.ToString()},
+                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.IntervalNumber, triggerData = intervalNumber.ToString()},
+                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.DaysOfWeek, triggerData =string.Join(",",daysOfWeek)},
+                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.Interval, triggerData = intervalType.ToString()},
+                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.MinMinutes, triggerData = randomOffsetMin.ToString()},
+                new RuleTriggerUserDataDTO{ triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.MaxMinutes, triggerData = randomOffsetMax.ToString()}
+            }.Where(d => intervalType != null || d.triggerTypeDataTemplateId != (int)RuleTriggerDataTemplateType.Interval).ToList();
         }
 
         public DateTime targetDate { get; private set; }

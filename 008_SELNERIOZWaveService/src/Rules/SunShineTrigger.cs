@@ -24,22 +24,22 @@ namespace SELNERIO.ZWave.Service.Rules
         {
             List<RuleTriggerUserDataDTO> list = new List<RuleTriggerUserDataDTO>();
             RuleTriggerUserDataDTO item = new RuleTriggerUserDataDTO();
-            item.triggerTypeDataTemplateId = 2;
+            item.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.DaysOfWeek;
             item.triggerData = string.Join<int>(",", daysOfWeek);
             list.Add(item);
             list.Add(new RuleTriggerUserDataDTO
             {
-                triggerTypeDataTemplateId = 12,
+                triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.MinuteOffset,
                 triggerData = minuteOffset.ToString()
             });
             list.Add(new RuleTriggerUserDataDTO
             {
-                triggerTypeDataTemplateId = 3,
+                triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.MinMinutes,
                 triggerData = randomOffsetMin.ToString()
             });
             list.Add(new RuleTriggerUserDataDTO
             {
-                triggerTypeDataTemplateId = 4,
+                triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.MaxMinutes,
                 triggerData = randomOffsetMax.ToString()
             });
             return list;

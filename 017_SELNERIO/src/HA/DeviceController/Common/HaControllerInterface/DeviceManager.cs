@@ -1732,7 +1732,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                         var userData = new List<RuleTriggerUserDataDTO>();
                         var userDto = new RuleTriggerUserDataDTO();
                         ruleResult.userData = userData;
-                        userData.Add(new RuleTriggerUserDataDTO() { triggerTypeDataTemplateId = 8, triggerData = scene.sceneName });
+                        userData.Add(new RuleTriggerUserDataDTO() { triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName, triggerData = scene.sceneName });
 
                         ZWave.Service.Rules.ScriptEngine.runScript(scene.scriptName, ruleResult, false, nodes, tmd);
                     }
@@ -2058,7 +2058,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                         var userData = new List<RuleTriggerUserDataDTO>();
                         var userDto = new RuleTriggerUserDataDTO();
                         ruleResult.userData = userData;
-                        userData.Add(new RuleTriggerUserDataDTO() { triggerTypeDataTemplateId = 8, triggerData = scene.sceneName });
+                        userData.Add(new RuleTriggerUserDataDTO() { triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName, triggerData = scene.sceneName });
 
                         ZWave.Service.Rules.ScriptEngine.runScript(scene.scriptNamePost, ruleResult, false, nodes, tmd);
                     }
