@@ -124,7 +124,7 @@ namespace SELNERIO.ZWave.Service
             AppDomain currentDomain = System.AppDomain.CurrentDomain;
             currentDomain.UnhandledException += new System.UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
-            bool installService = false, uninstall = false, rc = false, stop = false;
+            bool installService = false, uninstall = false, runInConsole = false, stop = false;
 
             try
             {
@@ -147,7 +147,7 @@ namespace SELNERIO.ZWave.Service
                     case "/c":
                     case "/console":
                     case "-console":
-                        rc = true;
+                        runInConsole = true;
                         stop = false;
                         break;
                     case "-i":
@@ -155,7 +155,7 @@ namespace SELNERIO.ZWave.Service
                     case "-install":
                     case "/install":
                         installService = true;
-                        rc = false;
+                        runInConsole = false;
                         stop = false;
                         break;
                     case "-u":
@@ -163,12 +163,12 @@ namespace SELNERIO.ZWave.Service
                     case "-uninstall":
                     case "/uninstall":
                         uninstall = true;
-                        rc = false;
+                        runInConsole = false;
                         stop = false;
                         break;
                     case "/service":
                         /* silently ignore /service */
-                        rc = false;
+                        runInConsole = false;
                         stop = false;
                         break;
                     case "/stop":
@@ -178,7 +178,7 @@ namespace SELNERIO.ZWave.Service
                 }
             }
 
-            if (rc)
+            if (runInConsole)
                 startServiceInConsoleMode(args);
             else if (stop)
                 stopExistingService();
@@ -364,10 +364,10 @@ namespace SELNERIO.ZWave.Service
                         DBSettings.serverBindPort = newPort;
                         break;
                     case "shownode":
-                        int dId = 0;
-                        if (parts.Length > 1 && int.TryParse(parts[1], out dId))
+                        int nodeId = 0;
+                        if (parts.Length > 1 && int.TryParse(parts[1], out nodeId))
                         {
-                            HaDevice d = wcfHost.zWaveServiceSingleton.dm.getDevice((byte)dId);
+                            HaDevice d = wcfHost.zWaveServiceSingleton.dm.getDevice((byte)nodeId);
                             if (d != null)
                             {
                                 Console.WriteLine("NodeID named {2} is of type {0} with class type of {1}. Current Level at {3}, last changed at {4:g}\r\n", d.deviceType , d.GetType(), d.deviceName, d.level, d.lastLevelUpdate);

@@ -12,9 +12,9 @@ namespace SELNERIO.ZWave.Service
 	/// </summary>
 	public class ZvsPlugin
 	{
-		private string p;
-		private string p_2;
-		private string p_3;
+		private string applicationName;
+		private string friendlyName;
+		private string licenseRegisteredDate;
 		protected bool IsReady { get; set; }
 		protected DeviceManager dm;
 		
@@ -35,14 +35,14 @@ namespace SELNERIO.ZWave.Service
 		/// <summary>
 		/// Constructs the default plugin for specified application
 		/// </summary>
-		/// <param name="p">The name of the application</param>
-		/// <param name="p_2">The friendly name used for plugins</param>
-		/// <param name="p_3">The license registered date</param>
-		public ZvsPlugin(string p, string p_2, string p_3)
+		/// <param name="applicationName">The name of the application</param>
+		/// <param name="friendlyName">The friendly name used for plugins</param>
+		/// <param name="licenseRegisteredDate">The license registered date</param>
+		public ZvsPlugin(string applicationName, string friendlyName, string licenseRegisteredDate)
 		{
-			this.p = p;
-			this.p_2 = p_2;
-			this.p_3 = p_3;
+			this.applicationName = applicationName;
+			this.friendlyName = friendlyName;
+			this.licenseRegisteredDate = licenseRegisteredDate;
 			dm = DeviceManager.getDeviceManager();
 			dm.onDeviceLevelChange += new DeviceManager.haDeviceLevelChangedEventHandler(dm_onDeviceLevelChange);
 		}

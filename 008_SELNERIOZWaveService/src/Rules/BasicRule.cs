@@ -32,11 +32,11 @@ namespace SELNERIO.ZWave.Service.Rules
         /// Only rules with a scene id get an entry. Each call replaces the id kept from the
         /// previous call.
         /// </summary>
-        protected void createTriggerLogEntry(DateTime schedueldTime)
+        protected void createTriggerLogEntry(DateTime scheduledTime)
         {
             if (rule.sceneId.HasValue)
             {
-                triggerLogEntryId = DbSceneTriggerLog.createInitialLogEntry(rule.sceneId.Value, schedueldTime, "Scheduled Trigger Time");
+                triggerLogEntryId = DbSceneTriggerLog.createInitialLogEntry(rule.sceneId.Value, scheduledTime, "Scheduled Trigger Time");
             }
         }
 

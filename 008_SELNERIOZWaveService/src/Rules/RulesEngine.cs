@@ -29,9 +29,9 @@ namespace SELNERIO.ZWave.Service.Rules
 			// until this pass has finished adding rules.
 			lock (this.syncRules)
 			{
-				foreach (BasicRule current in this.loadedRules)
+				foreach (BasicRule rule in this.loadedRules)
 				{
-					current.unloadRule();
+					rule.unloadRule();
 				}
 				this.loadedRules.Clear();
 				// Stored rules are read before the scenes are turned into rules. They are added
@@ -199,18 +199,18 @@ namespace SELNERIO.ZWave.Service.Rules
 												rulesDTO.sceneId = new Guid?(scene.sceneId);
 												// Template 8 carries the scene name. The list holds
 												// it twice: one entry from the initializer and one
-												// from item.
+												// from sceneNameData.
 												List<RuleTriggerUserDataDTO> userData = new List<RuleTriggerUserDataDTO>();
-												RuleTriggerUserDataDTO item = new RuleTriggerUserDataDTO();
+												RuleTriggerUserDataDTO sceneNameData = new RuleTriggerUserDataDTO();
 												rulesDTO.userData = userData;
 												userData.Add(new RuleTriggerUserDataDTO
 												{
 													triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName,
 													triggerData = scene.sceneName
 												});
-												item.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName;
-												item.triggerData = scene.sceneName;
-												userData.Add(item);
+												sceneNameData.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName;
+												sceneNameData.triggerData = scene.sceneName;
+												userData.Add(sceneNameData);
 												switch (sceneTimeTrigger.triggerTimeType)
 												{
 													case SceneTriggerTimeType.SunRise:
@@ -245,33 +245,33 @@ namespace SELNERIO.ZWave.Service.Rules
 															}
 															else
 															{
-																IntervalTypes intervalTypes = IntervalTypes.Days;
+																IntervalTypes intervalType = IntervalTypes.Days;
 																DateTime startTime = sceneTimeTrigger.triggerTime.Value;
 																switch (sceneTimeTrigger.repeatIntervalType)
 																{
 																	case SceneTriggerRepeatInterval.Daily:
-																		intervalTypes = IntervalTypes.Days;
+																		intervalType = IntervalTypes.Days;
 																		break;
 																	case SceneTriggerRepeatInterval.Hourly:
-																		intervalTypes = IntervalTypes.Hours;
+																		intervalType = IntervalTypes.Hours;
 																		break;
 																	case SceneTriggerRepeatInterval.Minutes:
-																		intervalTypes = IntervalTypes.Minutes;
+																		intervalType = IntervalTypes.Minutes;
 																		break;
 																	case SceneTriggerRepeatInterval.Seconds:
-																		intervalTypes = IntervalTypes.Seconds;
+																		intervalType = IntervalTypes.Seconds;
 																		break;
 																	case SceneTriggerRepeatInterval.Monthly:
 																		// Monthly repeats start from repeatStartDate at the
 																		// time of day of triggerTime. Other intervals start
 																		// from triggerTime itself.
 																		startTime = sceneTimeTrigger.repeatStartDate.Add(sceneTimeTrigger.triggerTime.Value.TimeOfDay);
-																		intervalTypes = IntervalTypes.Months;
+																		intervalType = IntervalTypes.Months;
 																		break;
 																}
 																// repeatIntervalNumber.Value throws when it is null,
 																// and the catch then drops the trigger.
-																userData.AddRange(SpecificDateTrigger.createData(startTime, new IntervalTypes?(intervalTypes), sceneTimeTrigger.repeatIntervalNumber.Value, new List<int>(), 0, sceneTimeTrigger.randomOffset ? sceneTimeTrigger.offsetMinutes : 0));
+																userData.AddRange(SpecificDateTrigger.createData(startTime, new IntervalTypes?(intervalType), sceneTimeTrigger.repeatIntervalNumber.Value, new List<int>(), 0, sceneTimeTrigger.randomOffset ? sceneTimeTrigger.offsetMinutes : 0));
 																this.loadedRules.Add(new SpecificDateTrigger(userData, rulesDTO));
 															}
 															break;
@@ -354,14 +354,14 @@ namespace SELNERIO.ZWave.Service.Rules
 					{
 						while (triggerEnumerator.MoveNext())
 						{
-							RuleTriggerDTO t = triggerEnumerator.Current;
+							RuleTriggerDTO trigger = triggerEnumerator.Current;
 							// Stored user data holds all triggers of a rule. Each trigger gets
 							// only the rows with its own triggerId.
 							List<RuleTriggerUserDataDTO> triggerData = (from ud in dbRule.userData
-																		where ud.triggerId == t.triggerId
+																		where ud.triggerId == trigger.triggerId
 																		select ud).ToList<RuleTriggerUserDataDTO>();
 							// Trigger event types with no case here are skipped without a rule.
-							switch (t.ruleTriggerTypeEventType)
+							switch (trigger.ruleTriggerTypeEventType)
 							{
 								case RuleTriggerTypeEventType.RandomDaysofWeek:
 									this.loadedRules.Add(new RandomIntervalTrigger(triggerData, dbRule));
@@ -398,9 +398,9 @@ namespace SELNERIO.ZWave.Service.Rules
             {
                 if (this.loadedRules != null)
                 {
-                    foreach (BasicRule current in this.loadedRules)
+                    foreach (BasicRule rule in this.loadedRules)
                     {
-                        current.unloadRule();
+                        rule.unloadRule();
                     }
                 }
                 this.loadedRules = new List<BasicRule>();

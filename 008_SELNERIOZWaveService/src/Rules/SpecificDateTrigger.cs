@@ -159,9 +159,9 @@ namespace SELNERIO.ZWave.Service.Rules
                     {
                         // Next's upper bound is exclusive, hence the +1; min 5 and max 10 give 5
                         // to 10 minutes.
-                        int rnd = new Random(DateTime.Now.Millisecond).Next(randomMin, randomMax+1);
-                        message = string.Format("(randomly added {0} minutes)", rnd);
-                        targetDate = targetDate.AddMinutes(rnd);
+                        int randomMinutes = new Random(DateTime.Now.Millisecond).Next(randomMin, randomMax+1);
+                        message = string.Format("(randomly added {0} minutes)", randomMinutes);
+                        targetDate = targetDate.AddMinutes(randomMinutes);
 
                         ts = new TimeSpan(targetDate.Ticks - DateTime.Now.Ticks);
                     }

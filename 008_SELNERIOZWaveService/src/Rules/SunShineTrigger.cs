@@ -23,10 +23,10 @@ namespace SELNERIO.ZWave.Service.Rules
         public static List<RuleTriggerUserDataDTO> createData(int minuteOffset, int randomOffsetMin, int randomOffsetMax, List<int> daysOfWeek)
         {
             List<RuleTriggerUserDataDTO> list = new List<RuleTriggerUserDataDTO>();
-            RuleTriggerUserDataDTO item = new RuleTriggerUserDataDTO();
-            item.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.DaysOfWeek;
-            item.triggerData = string.Join<int>(",", daysOfWeek);
-            list.Add(item);
+            RuleTriggerUserDataDTO daysOfWeekData = new RuleTriggerUserDataDTO();
+            daysOfWeekData.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.DaysOfWeek;
+            daysOfWeekData.triggerData = string.Join<int>(",", daysOfWeek);
+            list.Add(daysOfWeekData);
             list.Add(new RuleTriggerUserDataDTO
             {
                 triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.MinuteOffset,
@@ -80,10 +80,10 @@ namespace SELNERIO.ZWave.Service.Rules
                 DateTime date = DateTime.Now;
                 double minutes = 0.0;
                 DateTime triggerDateTime = DateTime.MinValue;
-                long value = 0L;
+                long delayMs = 0L;
                 // Steps forward one day at a time until the time is more than 5 minutes away and
                 // falls on an allowed weekday. If daysOfWeek is empty, this never ends.
-                while (value <= 0L)
+                while (delayMs <= 0L)
                 {
                     double julian = SunShineCalculator.getJD(date.Year, date.Month, date.Day);
                     if (this.triggerTime == SunShineTriggerTime.Sunrise)
@@ -100,13 +100,13 @@ namespace SELNERIO.ZWave.Service.Rules
                     // min. Any other mix adds nothing.
                     if (this.randomMax > 0 && this.randomMin >= 0)
                     {
-                        int num = new Random(DateTime.Now.Millisecond).Next(this.randomMin, this.randomMax);
-                        minutes += (double)num;
+                        int randomMinutes = new Random(DateTime.Now.Millisecond).Next(this.randomMin, this.randomMax);
+                        minutes += (double)randomMinutes;
                     }
                     else if (this.randomMin <= 0 && this.randomMax < 0)
                     {
-                        int num2 = new Random(DateTime.Now.Millisecond).Next(this.randomMax, this.randomMin);
-                        minutes += (double)num2;
+                        int randomMinutes = new Random(DateTime.Now.Millisecond).Next(this.randomMax, this.randomMin);
+                        minutes += (double)randomMinutes;
                     }
                     // The result is counted in minutes from local midnight. Example: 420 minutes
                     // plus an offset of 15 gives 07:15.
@@ -116,17 +116,17 @@ namespace SELNERIO.ZWave.Service.Rules
                     // fired from rescheduling into the same event.
                     if (timeSpan.TotalMilliseconds <= 0.0 || timeSpan.TotalMinutes <= 5.0)
                     {
-                        value = 0L;
+                        delayMs = 0L;
                         date = date.AddDays(1.0);
                     }
                     else
                     {
-                        value = (long)timeSpan.TotalMilliseconds;
+                        delayMs = (long)timeSpan.TotalMilliseconds;
                     }
-                    int item = (int)triggerDateTime.DayOfWeek;
-                    if (value != 0L && !this.daysOfWeek.Contains(item))
+                    int dayOfWeek = (int)triggerDateTime.DayOfWeek;
+                    if (delayMs != 0L && !this.daysOfWeek.Contains(dayOfWeek))
                     {
-                        value = 0L;
+                        delayMs = 0L;
                         date = date.AddDays(1.0);
                     }
                 }
@@ -136,7 +136,7 @@ namespace SELNERIO.ZWave.Service.Rules
                 }
                 // Period -1 makes a one-shot timer. timerFired calls init again to set the next
                 // one.
-                this.tmrEvent = new Timer(new TimerCallback(this.timerFired), null, value, -1L);
+                this.tmrEvent = new Timer(new TimerCallback(this.timerFired), null, delayMs, -1L);
 
                 createTriggerLogEntry(date);
             }

@@ -15,9 +15,9 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
         DateTime secondTime;
         bool useOr = false;
 
-        public BetweenTimes(RuleConditionDto c)
+        public BetweenTimes(RuleConditionDto condition)
         {
-            this.condition = c;
+            this.condition = condition;
             this.getTimeData();
         }
 

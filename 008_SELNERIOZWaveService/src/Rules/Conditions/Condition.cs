@@ -18,11 +18,11 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
 
         public HaDevice getDevice(String data)
         {
-            Guid g;
+            Guid deviceId;
 
-            if (Guid.TryParse(data, out g))
+            if (Guid.TryParse(data, out deviceId))
             {
-                return HA.DeviceController.Common.HaControllerInterface.DeviceManager.getDeviceManager().getDevice(g);
+                return HA.DeviceController.Common.HaControllerInterface.DeviceManager.getDeviceManager().getDevice(deviceId);
             }
 
             return null; //device could not be found
@@ -55,16 +55,16 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
             double julian = SunShineCalculator.getJD(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             if (data.ToLower() == "sunrise")
             {
-                double time1 = SunShineCalculator.calcSunriseSet(true, julian, DBSettings.latitude, DBSettings.longitude, timeZoneOffset, DateTime.Now.IsDaylightSavingTime());
+                double sunMinutes = SunShineCalculator.calcSunriseSet(true, julian, DBSettings.latitude, DBSettings.longitude, timeZoneOffset, DateTime.Now.IsDaylightSavingTime());
 
                 // Sun times come back as minutes after local midnight of today.
-                time = DateTime.Now.Date.AddMinutes(time1);
+                time = DateTime.Now.Date.AddMinutes(sunMinutes);
             }
             else if (data.ToLower() == "sunset")
             {
-                double time1 = SunShineCalculator.calcSunriseSet(false, julian, DBSettings.latitude, DBSettings.longitude, timeZoneOffset, DateTime.Now.IsDaylightSavingTime());
+                double sunMinutes = SunShineCalculator.calcSunriseSet(false, julian, DBSettings.latitude, DBSettings.longitude, timeZoneOffset, DateTime.Now.IsDaylightSavingTime());
 
-                time = DateTime.Now.Date.AddMinutes(time1);
+                time = DateTime.Now.Date.AddMinutes(sunMinutes);
             }
             else if (data.ToLower() == "dark")
             {

@@ -14,21 +14,21 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
 
         public Days days { get; set; }
 
-        public DayOfWeek(RuleConditionDto c)
+        public DayOfWeek(RuleConditionDto condition)
         {
-            this.condition = c;
-            Days dw = new Days();
+            this.condition = condition;
+            Days parsedDays = new Days();
             // data1 holds the Days value as text, which may name several days. If parsing fails,
             // days stays at its default.
-            if (Enum.TryParse(c.data1, out dw))
+            if (Enum.TryParse(condition.data1, out parsedDays))
             {
-                this.days = dw;
+                this.days = parsedDays;
             }
         }
 
         public override bool conditionEvaluation()
         {
-            Weekdays day = new Weekdays(new Days[] { this.days });
+            Weekdays allowedDays = new Weekdays(new Days[] { this.days });
 
             Days currentDay = new Days();
             // Maps System.DayOfWeek to Days, because the two enums do not share values.
@@ -57,7 +57,7 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
                     break;
             }
 
-            bool pass = day.contains(currentDay);
+            bool pass = allowedDays.contains(currentDay);
 
             return pass;
         }

@@ -16,9 +16,9 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
 
         public int level { get; set; }
 
-        public StateOfDevice(RuleConditionDto c)
+        public StateOfDevice(RuleConditionDto condition)
         {
-            this.condition = c;
+            this.condition = condition;
             // Null when data1 is not a Guid or the device is unknown. Evaluating then throws.
             this.device = this.getDevice(condition.data1);
             this.compareOperator = condition.data2;
