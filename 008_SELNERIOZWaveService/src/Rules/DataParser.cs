@@ -32,7 +32,7 @@ namespace SELNERIO.ZWave.Service.Rules
             DataParser parser = new DataParser() { isValid = true };
             foreach (RuleTriggerUserDataDTO dto in data)
             {
-                switch ((RuleTriggerDataTemplateType)dto.ruleTriggerDataTemplateType)
+                switch (dto.ruleTriggerDataTemplateType)
                 {
                     case RuleTriggerDataTemplateType.NodeIdList:
                         try

@@ -196,7 +196,7 @@ namespace SELNERIO.ZWave.Service.Rules
 												rulesDTO.scriptName = "activateScene.cs";
 												rulesDTO.conditions = conditions;
 												rulesDTO.ruleName = scene.sceneName;
-												rulesDTO.sceneId = new Guid?(scene.sceneId);
+												rulesDTO.sceneId = scene.sceneId;
 												// Template 8 carries the scene name. The list holds
 												// it twice: one entry from the initializer and one
 												// from sceneNameData.
@@ -234,7 +234,7 @@ namespace SELNERIO.ZWave.Service.Rules
 															// the random range instead.
 															if (!sceneTimeTrigger.randomOffset && sceneTimeTrigger.offsetMinutes != 0 && sceneTimeTrigger.triggerTime.HasValue)
 															{
-																sceneTimeTrigger.triggerTime = new DateTime?(sceneTimeTrigger.triggerTime.Value.AddMinutes((double)sceneTimeTrigger.offsetMinutes));
+																sceneTimeTrigger.triggerTime = sceneTimeTrigger.triggerTime.Value.AddMinutes(sceneTimeTrigger.offsetMinutes);
 															}
 															if (sceneTimeTrigger.repeatIntervalType == SceneTriggerRepeatInterval.JustInTime)
 															{
@@ -271,7 +271,7 @@ namespace SELNERIO.ZWave.Service.Rules
 																}
 																// repeatIntervalNumber.Value throws when it is null,
 																// and the catch then drops the trigger.
-																userData.AddRange(SpecificDateTrigger.createData(startTime, new IntervalTypes?(intervalType), sceneTimeTrigger.repeatIntervalNumber.Value, new List<int>(), 0, sceneTimeTrigger.randomOffset ? sceneTimeTrigger.offsetMinutes : 0));
+																userData.AddRange(SpecificDateTrigger.createData(startTime, intervalType, sceneTimeTrigger.repeatIntervalNumber.Value, new List<int>(), 0, sceneTimeTrigger.randomOffset ? sceneTimeTrigger.offsetMinutes : 0));
 																this.loadedRules.Add(new SpecificDateTrigger(userData, rulesDTO));
 															}
 															break;
@@ -321,7 +321,7 @@ namespace SELNERIO.ZWave.Service.Rules
 											deviceRule.scriptName = "activateScene.cs";
 											deviceRule.conditions = conditions;
 											deviceRule.ruleName = scene.sceneName;
-											deviceRule.sceneId = new Guid?(scene.sceneId);
+											deviceRule.sceneId = scene.sceneId;
 											RuleTriggerUserDataDTO sceneNameData = new RuleTriggerUserDataDTO();
 											sceneNameData.triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.SceneName;
 											sceneNameData.triggerData = scene.sceneName;

@@ -55,7 +55,7 @@ namespace SELNERIO.ZWave.Service.Rules
             if (isValid == true)
             {
                 intervalType = parser.intervalType.Value;
-                intervalNumber = (double)parser.intervalNumber.Value;
+                intervalNumber = parser.intervalNumber.Value;
                 initRule();
             }
         }

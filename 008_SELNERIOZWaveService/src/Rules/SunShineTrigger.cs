@@ -72,7 +72,7 @@ namespace SELNERIO.ZWave.Service.Rules
             {
                 // One hour is taken off during daylight saving. The calculator is then told about
                 // daylight saving separately, so the offset is not counted twice.
-                double timeZoneOffset = (double)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours;
+                double timeZoneOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours;
                 if (DateTime.Now.IsDaylightSavingTime())
                 {
                     timeZoneOffset -= 1.0;
@@ -94,19 +94,19 @@ namespace SELNERIO.ZWave.Service.Rules
                     {
                         minutes = SunShineCalculator.calcSunriseSet(false, julian, DBSettings.latitude, DBSettings.longitude, timeZoneOffset, DateTime.Now.IsDaylightSavingTime());
                     }
-                    minutes += (double)this.minuteOffset;
+                    minutes += this.minuteOffset;
                     // A range from 0 or more up to a positive max adds between randomMin and
                     // randomMax minus 1 minutes. A range with a negative max draws from max up to
                     // min. Any other mix adds nothing.
                     if (this.randomMax > 0 && this.randomMin >= 0)
                     {
                         int randomMinutes = new Random(DateTime.Now.Millisecond).Next(this.randomMin, this.randomMax);
-                        minutes += (double)randomMinutes;
+                        minutes += randomMinutes;
                     }
                     else if (this.randomMin <= 0 && this.randomMax < 0)
                     {
                         int randomMinutes = new Random(DateTime.Now.Millisecond).Next(this.randomMax, this.randomMin);
-                        minutes += (double)randomMinutes;
+                        minutes += randomMinutes;
                     }
                     // The result is counted in minutes from local midnight. Example: 420 minutes
                     // plus an offset of 15 gives 07:15.

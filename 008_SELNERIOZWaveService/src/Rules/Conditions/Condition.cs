@@ -46,7 +46,7 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
 
             // Daylight saving is handled the same way as in SunShineTrigger, so scheduled times
             // and condition times agree.
-            double timeZoneOffset = (double)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours;
+            double timeZoneOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours;
             if (DateTime.Now.IsDaylightSavingTime())
             {
                 timeZoneOffset -= 1;

@@ -57,9 +57,7 @@ namespace SELNERIO.ZWave.Service.Rules.Conditions
                     break;
             }
 
-            bool pass = allowedDays.contains(currentDay);
-
-            return pass;
+            return allowedDays.contains(currentDay);
         }
     }
 }
