@@ -49,10 +49,10 @@ namespace SELNERIO.InControl.Gui
 			// control change inside this block goes through the Dispatcher.
 			ThreadStart ts = new ThreadStart(() =>
 			{
-					controller.onDeviceFound -= new DeviceFoundEventHandler(c_onDeviceFound);
-					controller.onDeviceRemoved -= new DeviceRemovedEventHandler(c_onDeviceRemoved);
-					controller.onDeviceFound += new DeviceFoundEventHandler(c_onDeviceFound);
-					controller.onDeviceRemoved += new DeviceRemovedEventHandler(c_onDeviceRemoved);
+					controller.onDeviceFound -= new DeviceFoundEventHandler(controller_onDeviceFound);
+					controller.onDeviceRemoved -= new DeviceRemovedEventHandler(controller_onDeviceRemoved);
+					controller.onDeviceFound += new DeviceFoundEventHandler(controller_onDeviceFound);
+					controller.onDeviceRemoved += new DeviceRemovedEventHandler(controller_onDeviceRemoved);
                 if (mode == ZDeviceAddMode.Remove)
                 {
 						controller.startRemoveDevice(new AsyncCallback(controllerReady));
@@ -96,13 +96,13 @@ namespace SELNERIO.InControl.Gui
         /// The database delete runs on the thread that raised the event. Only the label update is
         /// marshalled to the UI thread.
         /// </summary>
-        void c_onDeviceRemoved(Byte nodeId)
+        void controller_onDeviceRemoved(Byte nodeId)
         {
             ZDevice.deleteDevice(nodeId);
             this.Dispatcher.Invoke(new Action(() => { lblStatus.Text = "Device has been removed."; }));
         }
 
-        void c_onDeviceFound(Byte nodeId, string deviceName)
+        void controller_onDeviceFound(Byte nodeId, string deviceName)
         {
             // The reported device name is used for both name arguments.
             ZDevice.saveDevice(nodeId, deviceName, deviceName, SELNERIO.HA.DeviceController.Common.DeviceProviderTypes.ZWave);

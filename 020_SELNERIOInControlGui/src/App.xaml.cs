@@ -50,8 +50,8 @@ namespace SELNERIO.InControl.Gui
         /// </summary>
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            ErrorReport f = new ErrorReport((Exception)e.ExceptionObject);
-            f.ShowDialog();
+            ErrorReport errorReport = new ErrorReport((Exception)e.ExceptionObject);
+            errorReport.ShowDialog();
         }
     }
 }

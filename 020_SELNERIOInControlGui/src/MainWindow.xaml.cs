@@ -608,7 +608,7 @@ namespace SELNERIO.InControl.Gui
 
 			var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
-			bool axialPluginMessages = false;
+			bool pluginUpdatesPending = false;
 
 
 			try
@@ -636,7 +636,7 @@ namespace SELNERIO.InControl.Gui
 			if (Directory.EnumerateFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "pupdate*.msi").Count() > 0)
 			{
 				// Updates r enecessary
-				axialPluginMessages = true;
+				pluginUpdatesPending = true;
 
 
 				Task.Factory.StartNew(() =>
@@ -825,7 +825,7 @@ namespace SELNERIO.InControl.Gui
 			catch
 			{ }
 			new Thread(new ThreadStart(updateCheck)) { IsBackground = true }.Start();
-			if (!axialPluginMessages)
+			if (!pluginUpdatesPending)
 			{
 				Task.Factory.StartNew(() =>
 				{
@@ -869,12 +869,12 @@ namespace SELNERIO.InControl.Gui
 						{
 							if (client.isAuthenticated)
 							{
-								var nots = client.getNotificationInfo();
-								if (nots != null)
+								var notificationInfo = client.getNotificationInfo();
+								if (notificationInfo != null)
 								{
 									this.Dispatcher.Invoke((Action)(() =>
 									{
-										this.lblNotifications.Text = String.Format("Notifications: " + nots.remainingNotifications);
+										this.lblNotifications.Text = String.Format("Notifications: " + notificationInfo.remainingNotifications);
 									}));
 								}
 								else

@@ -283,14 +283,14 @@ namespace SELNERIO.InControl.Gui
                 // The flag stays true only while both checks pass, and only then is the key saved.
                 // Both checks always run, so a key with a bad character and a wrong length shows
                 // two messages.
-                bool errorFound = true;
+                bool keyValid = true;
                 string chars = "01234567890ABCDEF ";
 
                 foreach (char c in value)
                 {
                     if (!chars.Contains(c.ToString().ToUpper()))
                     {
-                        errorFound = false;
+                        keyValid = false;
                         MessageBox.Show("Characters must be numerical 0-9 and/or letters A-F", "Invalid key", MessageBoxButton.OK, MessageBoxImage.Error);
                         break;
                     }
@@ -299,11 +299,11 @@ namespace SELNERIO.InControl.Gui
                 // Spaces are only separators, so the length is counted without them.
                 if (value.Replace(" ", "").Length != 32)
                 {
-                    errorFound = false;
+                    keyValid = false;
                     MessageBox.Show("Key should be 32 characters in length. Your key is at " + value.Replace(" ", "").Length + " characters.", "Invalid key", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
 
-                if (errorFound)
+                if (keyValid)
                     DBSettings.setZwKey(value);
             }
         }
@@ -597,9 +597,9 @@ namespace SELNERIO.InControl.Gui
             {
                 // One remote call per selected device. Each completion triggers its own refresh,
                 // so the list reloads once per removed device.
-                foreach (object obj in lstPushDevices.SelectedItems)
+                foreach (object selectedItem in lstPushDevices.SelectedItems)
                 {
-                    RegisteredPushDeviceDto registeredPushDevice = obj as RegisteredPushDeviceDto;
+                    RegisteredPushDeviceDto registeredPushDevice = selectedItem as RegisteredPushDeviceDto;
                     if (registeredPushDevice != null)
                     {
                         WebServiceProxy.getHaServiceProxy().removeRegisteredPushDevice(registeredPushDevice.pushDeviceId, this);

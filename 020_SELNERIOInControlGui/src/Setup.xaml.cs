@@ -177,7 +177,7 @@ namespace SELNERIO.InControl.Gui
 				// port this thread tests.
 				bool success = ControllerFactory.testController(true, port);
 				this.foundUsbStick = success;
-				Action func = delegate
+				Action showResult = delegate
 				{
 					this.pbStickTest.Visibility = System.Windows.Visibility.Hidden;
 					if (success)
@@ -224,7 +224,7 @@ namespace SELNERIO.InControl.Gui
 						}
 					}
 				};
-				this.Dispatcher.Invoke(func, new object[0]);
+				this.Dispatcher.Invoke(showResult, new object[0]);
 			});
 			thread.Start();
 		}
@@ -249,9 +249,9 @@ namespace SELNERIO.InControl.Gui
 				{
 					this.pbScanDevices.Visibility = System.Windows.Visibility.Hidden;
 					this.lblDeviceScan.Text = "Scan complete.";
-					int i = ZDevice.getDeviceCount();
-					// "s" is added only when i > 1, so 0 shows "0 device found."
-					this.lblDeviceScanCount.Text = string.Format("{0} device{1} found.", i, (i > 1) ? "s" : "");
+					int deviceCount = ZDevice.getDeviceCount();
+					// "s" is added only when deviceCount > 1, so 0 shows "0 device found."
+					this.lblDeviceScanCount.Text = string.Format("{0} device{1} found.", deviceCount, (deviceCount > 1) ? "s" : "");
 					this.btnNext.IsEnabled = true;
 					this.btnBack.IsEnabled = true;
 				}));

@@ -542,7 +542,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
                     }
                     catch (Exception ex)
                     {
-                        String foo = ex.Message;
+                        String message = ex.Message;
                     }
                 }
                 return _commandValues;
@@ -603,10 +603,10 @@ namespace SELNERIO.InControl.Gui.HaProxy
                 {
                     if (commandValues.ContainsKey(SELNERIO.Common.NotificationCommandData.DeviceId.ToString()))
                     {
-                        var foo = new Guid();
+                        var deviceId = new Guid();
                         // A key that is present but not a valid GUID yields Guid.Empty, not null.
-                        Guid.TryParse(commandValues[SELNERIO.Common.NotificationCommandData.DeviceId.ToString()] as String, out foo);
-                        return (Guid?)foo;
+                        Guid.TryParse(commandValues[SELNERIO.Common.NotificationCommandData.DeviceId.ToString()] as String, out deviceId);
+                        return (Guid?)deviceId;
                     }
                 }
                 return null;

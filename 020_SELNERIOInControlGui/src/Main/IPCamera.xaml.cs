@@ -28,10 +28,10 @@ namespace SELNERIO.InControl.Gui.Main
 		/// </summary>
 		static private void deviceIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-            IpCamera us = d as IpCamera;
-			if (us != null)
+            IpCamera camera = d as IpCamera;
+			if (camera != null)
 			{
-				us.loadImage();
+				camera.loadImage();
 			}
 		}
 
@@ -70,9 +70,9 @@ namespace SELNERIO.InControl.Gui.Main
             {
                 BitmapImage img = new BitmapImage();
             
-                using (MemoryStream str = new MemoryStream(imageData))
+                using (MemoryStream stream = new MemoryStream(imageData))
                 {
-                    str.Position = 0;
+                    stream.Position = 0;
 
                     img.BeginInit();
                     img.CreateOptions = BitmapCreateOptions.PreservePixelFormat;
@@ -80,7 +80,7 @@ namespace SELNERIO.InControl.Gui.Main
                     // the using block ends.
                     img.CacheOption = BitmapCacheOption.OnLoad;
                     img.UriSource = null;
-                    img.StreamSource = str;
+                    img.StreamSource = stream;
                     img.EndInit();
                 }
                 // The bitmap is built off the UI thread, so it is frozen to let the image's

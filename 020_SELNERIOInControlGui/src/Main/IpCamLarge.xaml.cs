@@ -139,7 +139,7 @@ namespace SELNERIO.InControl.Gui.Main
                     // Failures opening the stream are discarded, so a bad URL shows no message.
                     mjpeg.ParseStream(new Uri(device.liveStreamUrl));
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
                 }
             }

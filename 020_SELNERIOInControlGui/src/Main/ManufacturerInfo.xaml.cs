@@ -92,13 +92,13 @@ namespace SELNERIO.InControl.Gui.Main {
         }
 
         private void btnBrowse_Click(object sender, RoutedEventArgs e) {
-            bool? dialog = false;
-            dialog = true;
+            bool? okResult = false;
+            okResult = true;
             OpenFileDialog dlg = new OpenFileDialog();
             bool? result = dlg.ShowDialog();
             // Only a confirmed file choice gives true; Cancel or closing the file dialog starts
             // nothing.
-            if (result != null && result == true && result == dialog) {
+            if (result != null && result == true && result == okResult) {
                 string path = dlg.FileName;
                 WebServiceProxy proxy = WebServiceProxy.getHaServiceProxy();
                 proxy.updateFirmware(deviceId, path);

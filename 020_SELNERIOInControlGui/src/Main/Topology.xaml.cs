@@ -152,23 +152,23 @@ namespace SELNERIO.InControl.Gui.Main
                     }
                     if (!lineFound)
                     {
-                        Line l1 = new Line();
-                        l1.Stroke = canSee ? System.Windows.Media.Brushes.Green : System.Windows.Media.Brushes.Red;
+                        Line line = new Line();
+                        line.Stroke = canSee ? System.Windows.Media.Brushes.Green : System.Windows.Media.Brushes.Red;
                         // Half of deviceRadius (20) puts the line end at the centre of the 40-unit
                         // node. TopologyNode.dragged uses the same centre.
-                        l1.X1 = Canvas.GetLeft(source) + deviceRadius / 2;
-                        l1.Y1 = Canvas.GetTop(source) + deviceRadius / 2;
-                        l1.Tag = makeLineName(source, destination);
+                        line.X1 = Canvas.GetLeft(source) + deviceRadius / 2;
+                        line.Y1 = Canvas.GetTop(source) + deviceRadius / 2;
+                        line.Tag = makeLineName(source, destination);
                         // attachedLines1 holds lines that start at this node and attachedLines2
                         // holds lines that end there. dragged() moves X1/Y1 or X2/Y2 to match.
-                        source.attachedLines1.Add(l1);
+                        source.attachedLines1.Add(line);
 
-                        l1.X2 = Canvas.GetLeft(destination) + deviceRadius / 2;
-                        l1.Y2 = Canvas.GetTop(destination) + deviceRadius / 2;
-                        destination.attachedLines2.Add(l1);
-                        l1.StrokeThickness = 1;
-                        l1.AllowDrop = false;
-                        rootArea.Children.Add(l1);
+                        line.X2 = Canvas.GetLeft(destination) + deviceRadius / 2;
+                        line.Y2 = Canvas.GetTop(destination) + deviceRadius / 2;
+                        destination.attachedLines2.Add(line);
+                        line.StrokeThickness = 1;
+                        line.AllowDrop = false;
+                        rootArea.Children.Add(line);
                     }
                 }
             }
@@ -189,16 +189,16 @@ namespace SELNERIO.InControl.Gui.Main
             // ellipse or label inside it.
             canvas.PreviewMouseDown += new MouseButtonEventHandler(canvas_MouseDown);
 
-            Ellipse daeOutLine = new Ellipse();
+            Ellipse outline = new Ellipse();
             SolidColorBrush mySolidColorBrush = new SolidColorBrush();
             mySolidColorBrush.Color = TopologyNode.regularColor;
-            daeOutLine.Fill = mySolidColorBrush;
-            daeOutLine.StrokeThickness = 2;
-            daeOutLine.Stroke = System.Windows.Media.Brushes.Black;
-            daeOutLine.Width = deviceRadius;
-            daeOutLine.Height = deviceRadius;
+            outline.Fill = mySolidColorBrush;
+            outline.StrokeThickness = 2;
+            outline.Stroke = System.Windows.Media.Brushes.Black;
+            outline.Width = deviceRadius;
+            outline.Height = deviceRadius;
 
-            canvas.Children.Add(daeOutLine);
+            canvas.Children.Add(outline);
 
             Label label = new Label();
             label.Content = name;

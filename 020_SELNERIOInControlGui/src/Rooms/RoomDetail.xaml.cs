@@ -41,7 +41,7 @@ namespace SELNERIO.InControl.Gui.Rooms
 
         private System.Threading.Timer updateTimer;
 
-        private void updateOccupancyCountdown(object ignroed)
+        private void updateOccupancyCountdown(object state)
         {
             // Timer callbacks run off the UI thread, so the refresh is marshalled onto the
             // dispatcher; Invoke blocks the timer thread until it completes.
@@ -169,17 +169,17 @@ namespace SELNERIO.InControl.Gui.Rooms
                 modal.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 // ShowDialog returns a nullable bool; only an explicit true adds the checked
                 // devices.
-                bool? upload = modal.ShowDialog();
-                if ( upload == true )
+                bool? dialogResult = modal.ShowDialog();
+                if ( dialogResult == true )
                 {
-                    BindingList<HaProxyDevice> blah = this.lstDevices.ItemsSource as BindingList<HaProxyDevice>;
+                    BindingList<HaProxyDevice> roomDevices = this.lstDevices.ItemsSource as BindingList<HaProxyDevice>;
                     foreach( AssociationDevice newDevice in modal.availableDevices )
                     {
                         if( newDevice.isChecked )
                         {
                             // Each checked device is fetched again by id so the list holds the
                             // same HaProxyDevice type it was bound with.
-                            blah.Add( WebServiceProxy.getHaServiceProxy().getDevice( newDevice.deviceId ) );
+                            roomDevices.Add( WebServiceProxy.getHaServiceProxy().getDevice( newDevice.deviceId ) );
                         }
                     }
                 }

@@ -63,40 +63,40 @@ namespace SELNERIO.InControl.Gui.Rules
                 // don't produce empty blocks.
                 if (s.Trim() != String.Empty)
                 {
-                    TextBlock l = new TextBlock();
-                    l.FontSize = 14;
-                    l.Text = s.Trim();
-                    l.TextWrapping = TextWrapping.Wrap;
-                    l.Margin = new Thickness(0, 0, 4, 0);
+                    TextBlock textBlock = new TextBlock();
+                    textBlock.FontSize = 14;
+                    textBlock.Text = s.Trim();
+                    textBlock.TextWrapping = TextWrapping.Wrap;
+                    textBlock.Margin = new Thickness(0, 0, 4, 0);
                     // The trimmed text is only a placeholder. For field segments it is replaced by
                     // the field's replacement text.
                     if (s.StartsWith("*"))
                     {
                         string key = s.Replace("*", "");
-                        l.Text = conditionText.getReplacementText(key);
-                        Guid newDeviceId = Guid.Empty;
+                        textBlock.Text = conditionText.getReplacementText(key);
+                        Guid deviceId = Guid.Empty;
                         // For device fields the stored value is a device id. It is shown by name
                         // only when it parses as a Guid and the proxy returns a device; otherwise
                         // the raw text stays.
                         if (conditionText.getFieldForKey(key).editType == RuleConditionTextEditType.DeviceSelection)
-                            if (Guid.TryParse(l.Text, out newDeviceId))
+                            if (Guid.TryParse(textBlock.Text, out deviceId))
                             {
-                                HaProxyDevice de = HaProxy.WebServiceProxy.getHaServiceProxy().getDevice(newDeviceId);
-                                if (de != null)
+                                HaProxyDevice device = HaProxy.WebServiceProxy.getHaServiceProxy().getDevice(deviceId);
+                                if (device != null)
                                 {
-                                    l.Text = de.deviceName;
+                                    textBlock.Text = device.deviceName;
                                 }
                             }
-                        l.Padding = new Thickness(3, 0, 3, 0);
-                        l.Background = new SolidColorBrush(Color.FromArgb(150, 9, 145, 180));
-                        l.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
-                        l.Cursor = System.Windows.Input.Cursors.Hand;
-                        l.MouseDown += new MouseButtonEventHandler(l_MouseDown);
+                        textBlock.Padding = new Thickness(3, 0, 3, 0);
+                        textBlock.Background = new SolidColorBrush(Color.FromArgb(150, 9, 145, 180));
+                        textBlock.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
+                        textBlock.Cursor = System.Windows.Input.Cursors.Hand;
+                        textBlock.MouseDown += new MouseButtonEventHandler(field_MouseDown);
                         // The key is kept in Tag so the click handler can report which field was
                         // clicked.
-                        l.Tag = key;
+                        textBlock.Tag = key;
                     }
-                    spTextItems.Children.Add(l);
+                    spTextItems.Children.Add(textBlock);
                 }
             }
         }
@@ -104,14 +104,14 @@ namespace SELNERIO.InControl.Gui.Rules
         /// <summary>
         /// Only TextBlocks for field segments have this handler, so Tag is always a key here.
         /// </summary>
-        void l_MouseDown(object sender, MouseButtonEventArgs e)
+        void field_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (onEditStart != null)
             {
-                TextBlock tx = sender as TextBlock;
-                if (tx != null)
+                TextBlock textBlock = sender as TextBlock;
+                if (textBlock != null)
                 {
-                    onEditStart(this, tx.Tag.ToString(), conditionText, e);
+                    onEditStart(this, textBlock.Tag.ToString(), conditionText, e);
                 }
             }
         }

@@ -50,14 +50,14 @@ namespace SELNERIO.InControl.Gui.Rules
                     // If the stored value is not a Guid, deviceId is Guid.Empty and the selection
                     // dialog opens with no current device.
                     Guid.TryParse(textData.replaceValue, out deviceId);
-                    var D = new DeviceSelection(deviceId);
-                    D.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    D.ShowInTaskbar = false;
-                    D.Owner = this;
+                    var deviceSelection = new DeviceSelection(deviceId);
+                    deviceSelection.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                    deviceSelection.ShowInTaskbar = false;
+                    deviceSelection.Owner = this;
                     // The new id is written to the field only when the dialog is confirmed, so a
                     // cancel keeps the old value.
-                    if (D.ShowDialog()==true)
-                        textData.replaceValue = D.selectedDeviceId.ToString();
+                    if (deviceSelection.ShowDialog()==true)
+                        textData.replaceValue = deviceSelection.selectedDeviceId.ToString();
                     break;
                 case RuleConditionTextEditType.PositiveIntegerSelection:
                     break;

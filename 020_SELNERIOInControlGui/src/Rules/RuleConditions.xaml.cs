@@ -115,74 +115,74 @@ namespace SELNERIO.InControl.Gui.Rules
                     Guid currentDataDevice;
                     // If the stored value is not a Guid, the dialog starts with Guid.Empty.
                     Guid.TryParse(textData.replaceValue, out currentDataDevice);
-                    var D = new DeviceSelection(currentDataDevice);
-                    D.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    D.ShowInTaskbar = false;
-                    D.Owner = this;
-                    D.Title = textData.editHint;
-                    D.WindowStyle = System.Windows.WindowStyle.ToolWindow;
-                    if (D.ShowDialog() == true)
+                    var deviceSelection = new DeviceSelection(currentDataDevice);
+                    deviceSelection.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                    deviceSelection.ShowInTaskbar = false;
+                    deviceSelection.Owner = this;
+                    deviceSelection.Title = textData.editHint;
+                    deviceSelection.WindowStyle = System.Windows.WindowStyle.ToolWindow;
+                    if (deviceSelection.ShowDialog() == true)
                     {
-                        selCon.setData(dataKey, D.selectedDeviceId.ToString());
+                        selCon.setData(dataKey, deviceSelection.selectedDeviceId.ToString());
                     }                    
                     break;
                 case RuleConditionTextEditType.FreeFormTimeSelectionWithSunsetSunrise:
-                    var T = new TimeEntry(textData.replaceValue);
-                    T.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    T.ShowInTaskbar = false;
-                    T.Owner = this;
-                    T.WindowStyle = System.Windows.WindowStyle.ToolWindow;
-                    T.Title = textData.editHint;
-                    if (T.ShowDialog() == true)
+                    var timeEntry = new TimeEntry(textData.replaceValue);
+                    timeEntry.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                    timeEntry.ShowInTaskbar = false;
+                    timeEntry.Owner = this;
+                    timeEntry.WindowStyle = System.Windows.WindowStyle.ToolWindow;
+                    timeEntry.Title = textData.editHint;
+                    if (timeEntry.ShowDialog() == true)
                     {
-                        string dispTime = "";
+                        string timeValue = "";
                         // Sunrise, sunset and dark take precedence over a clock time and are
                         // stored as the keywords "sunrise", "sunset" and "dark". Otherwise the
                         // time is stored in short time format ("t"), which depends on the current
                         // culture.
-                        if (T.isSunrise)
+                        if (timeEntry.isSunrise)
                         {
-                            dispTime = "sunrise";
-                        }else if (T.isSunset)
+                            timeValue = "sunrise";
+                        }else if (timeEntry.isSunset)
                         {
-                            dispTime = "sunset";
+                            timeValue = "sunset";
                         }
-                        else if (T.isDark)
+                        else if (timeEntry.isDark)
                         {
-                            dispTime = "dark";
+                            timeValue = "dark";
                         }
                         else
                         {
-                            dispTime = T.selectedTimeValue.ToString("t");
+                            timeValue = timeEntry.selectedTimeValue.ToString("t");
                         }
-                        selCon.setData(dataKey, dispTime);
+                        selCon.setData(dataKey, timeValue);
                     }
                     break;
                 case RuleConditionTextEditType.PositiveIntegerSelection:
-                    int iVal = 0;
+                    int currentValue = 0;
                     // If the stored value does not parse, the entry dialog starts at 0.
-                    int.TryParse(textData.replaceValue, out iVal);
-                    var I = new IntegerEntry(iVal);
-                    I.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    I.ShowInTaskbar = false;
-                    I.Owner = this;
-                    I.Title = textData.editHint;
-                    I.WindowStyle = System.Windows.WindowStyle.ToolWindow;
-                    if (I.ShowDialog() == true)
+                    int.TryParse(textData.replaceValue, out currentValue);
+                    var integerEntry = new IntegerEntry(currentValue);
+                    integerEntry.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                    integerEntry.ShowInTaskbar = false;
+                    integerEntry.Owner = this;
+                    integerEntry.Title = textData.editHint;
+                    integerEntry.WindowStyle = System.Windows.WindowStyle.ToolWindow;
+                    if (integerEntry.ShowDialog() == true)
                     {
-                        selCon.setData(dataKey, I.numericValue.ToString());
+                        selCon.setData(dataKey, integerEntry.numericValue.ToString());
                     }
                     break;
                 case RuleConditionTextEditType.SelectList:
-                    var ddS = new DropDownSelection(textData.editSelectionValues, textData.replaceValue);
-                    ddS.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    ddS.ShowInTaskbar = false;
-                    ddS.Owner = this;
-                    ddS.Title = textData.editHint;
-                    ddS.WindowStyle = System.Windows.WindowStyle.ToolWindow;
-                    if (ddS.ShowDialog() == true)
+                    var dropDownSelection = new DropDownSelection(textData.editSelectionValues, textData.replaceValue);
+                    dropDownSelection.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                    dropDownSelection.ShowInTaskbar = false;
+                    dropDownSelection.Owner = this;
+                    dropDownSelection.Title = textData.editHint;
+                    dropDownSelection.WindowStyle = System.Windows.WindowStyle.ToolWindow;
+                    if (dropDownSelection.ShowDialog() == true)
                     {
-                        selCon.setData(dataKey, ddS.selectedItem);
+                        selCon.setData(dataKey, dropDownSelection.selectedItem);
                     }
                     break;
                 default:
@@ -205,8 +205,8 @@ namespace SELNERIO.InControl.Gui.Rules
         {
             // The Delete button sits inside the item template, so the clicked row's condition is
             // found from the button's list container.
-            var relateObj = (lstConditions.ContainerFromElement((Button)sender) as ListBoxItem);
-            RuleConditionDto relatedCondition = relateObj.Content as RuleConditionDto;
+            var listItem = (lstConditions.ContainerFromElement((Button)sender) as ListBoxItem);
+            RuleConditionDto relatedCondition = listItem.Content as RuleConditionDto;
             WebServiceProxy.getHaServiceProxy().deleteConditionAsync(relatedCondition.conditionId,this);            
         }
 

@@ -240,7 +240,7 @@ namespace SELNERIO.InControl.Gui.Rules
             get
             {
                 // Never null; on any failure it returns the ids parsed so far.
-                var devices = new ObservableCollection<Guid>();
+                var deviceIds = new ObservableCollection<Guid>();
                 try
                 {
                     var userDataCollection = this.DataContext as BindingList<RuleUserDataDTO>;
@@ -260,14 +260,14 @@ namespace SELNERIO.InControl.Gui.Rules
 
                         if (nodeList != null)
                         {
-                            foreach (var device in nodeList.Split(','))
+                            foreach (var deviceId in nodeList.Split(','))
                             {
                                 try
                                 {
                                     // Items that are not valid Guids, including the empty item
                                     // from an empty string, are skipped one by one rather than
                                     // ending the parse.
-                                    devices.Add(Guid.Parse(device));
+                                    deviceIds.Add(Guid.Parse(deviceId));
                                 }
                                 catch
                                 {
@@ -279,7 +279,7 @@ namespace SELNERIO.InControl.Gui.Rules
                 catch
                 {
                 }
-                return devices;
+                return deviceIds;
             }
         }
         /// <summary>

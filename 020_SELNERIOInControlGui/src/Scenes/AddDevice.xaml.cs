@@ -65,14 +65,14 @@ namespace SELNERIO.InControl.Gui.Scenes
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             ObservableCollection<HaProxyDevice> allDevices = WebServiceProxy.getHaServiceProxy().devices;
-            ObservableCollection<HaProxyDevice> devicesNotInScene = new ObservableCollection<HaProxyDevice>();
+            ObservableCollection<HaProxyDevice> devicesInScene = new ObservableCollection<HaProxyDevice>();
 
             // foreach existing device where it has a proxydevice (not toggle device etc)
             foreach (SceneProxyDevice existingDevice in existingDevices)
             {
                 if (existingDevice.proxyDevice != null)
                 {
-                    devicesNotInScene.Add(existingDevice.proxyDevice);
+                    devicesInScene.Add(existingDevice.proxyDevice);
                 }
             }
 

@@ -92,18 +92,18 @@ namespace SELNERIO.InControl.Gui.Scenes
             {
                 // A copy of the service list, so adding the placeholder never changes the
                 // service's own collection.
-                ObservableCollection<HaProxyDevice> zlist = new ObservableCollection<HaProxyDevice>(WebServiceProxy.getHaServiceProxy().devices);
+                ObservableCollection<HaProxyDevice> deviceList = new ObservableCollection<HaProxyDevice>(WebServiceProxy.getHaServiceProxy().devices);
                 try
                 {
-                    zlist.Add(this.triggerDevice);
+                    deviceList.Add(this.triggerDevice);
                 }
                 catch (Exception ex)
                 {
-                    string sss = ex.Message;
+                    string message = ex.Message;
                 }
                 // A new collection gets a new default view, so the group and sort descriptions are
                 // added on every read. The Count checks matter only for a reused view.
-                ICollectionView view = CollectionViewSource.GetDefaultView(zlist);
+                ICollectionView view = CollectionViewSource.GetDefaultView(deviceList);
                 if (view.GroupDescriptions.Count == 0)
                 {
                     view.GroupDescriptions.Add(new PropertyGroupDescription("deviceName"));

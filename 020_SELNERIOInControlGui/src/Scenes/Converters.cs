@@ -18,10 +18,10 @@ namespace SELNERIO.InControl.Gui.Scenes
                 return retVal;
 
             //Applied to strings only : seperator - "|" pipe 
-            var Strings = parameter.ToString().Split('|');
+            var strings = parameter.ToString().Split('|');
 
             //Loop for string
-            foreach (var singleString in Strings)
+            foreach (var singleString in strings)
             {
                 bool flipLogic = false;
                 string parameterString = singleString;

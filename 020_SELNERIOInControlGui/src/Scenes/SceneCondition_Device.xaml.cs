@@ -174,11 +174,11 @@ namespace SELNERIO.InControl.Gui.Scenes
             bool allfieldsok = true;
             StringBuilder missing = new StringBuilder();
             Int32 i;
-            Guid g;
+            Guid parsedDeviceId;
 
-            if (Guid.TryParse(ruleCondition.data1, out g))
+            if (Guid.TryParse(ruleCondition.data1, out parsedDeviceId))
             {
-                deviceId = g;
+                deviceId = parsedDeviceId;
                 HaProxyDevice hadevice = WebServiceProxy.getHaServiceProxy().getDevice(this.deviceId);
                 condition.deviceName = hadevice.deviceName;
             }
@@ -228,8 +228,8 @@ namespace SELNERIO.InControl.Gui.Scenes
 
             RuleConditionTextFields fld = conditionText.getFieldForKey(dataKey);
             Window wnd;
-            Nullable<bool> xResults;
-            Boolean mainResults;
+            Nullable<bool> dialogResult;
+            Boolean okResult;
 
             switch (fld.editType)
             {
@@ -243,9 +243,9 @@ namespace SELNERIO.InControl.Gui.Scenes
                     wnd.Owner = this;
                     wnd.Title = fld.editHint;
                     wnd.WindowStyle = WindowStyle.ToolWindow;
-                    xResults = wnd.ShowDialog();
-                    mainResults = true;
-                    if (xResults == mainResults)
+                    dialogResult = wnd.ShowDialog();
+                    okResult = true;
+                    if (dialogResult == okResult)
                     {
                         ruleCondition.setData(dataKey, ((SELNERIO.InControl.Gui.Rules.ConditionEdits.DeviceSelection)wnd).selectedDeviceId.ToString());
                     }
@@ -257,37 +257,37 @@ namespace SELNERIO.InControl.Gui.Scenes
                     wnd.Owner = this;
                     wnd.WindowStyle = WindowStyle.ToolWindow;
                     wnd.Title = fld.editHint;
-                    xResults = wnd.ShowDialog();
-                    mainResults = true;
-                    if (xResults == mainResults)
+                    dialogResult = wnd.ShowDialog();
+                    okResult = true;
+                    if (dialogResult == okResult)
                     {
                         // The keywords are checked in order: sunrise, then sunset, then dark.
                         // Otherwise the time is stored in the current culture's short time format
                         // ("t"), e.g. "6:30 PM".
-                        String x = "";
-                        if (((ConditionEdits.TimeEntry)wnd).isSunrise) x = "sunrise";
-                        else if (((ConditionEdits.TimeEntry)wnd).isSunset) x = "sunset";
-                        else if (((ConditionEdits.TimeEntry)wnd).isDark) x = "dark";
+                        String timeValue = "";
+                        if (((ConditionEdits.TimeEntry)wnd).isSunrise) timeValue = "sunrise";
+                        else if (((ConditionEdits.TimeEntry)wnd).isSunset) timeValue = "sunset";
+                        else if (((ConditionEdits.TimeEntry)wnd).isDark) timeValue = "dark";
                         else
-                            x = ((ConditionEdits.TimeEntry)wnd).selectedTimeValue.ToString("t");
+                            timeValue = ((ConditionEdits.TimeEntry)wnd).selectedTimeValue.ToString("t");
 
 
-                        ruleCondition.setData(dataKey, x);
+                        ruleCondition.setData(dataKey, timeValue);
                     }
                     break;
                 case RuleConditionTextEditType.PositiveIntegerSelection:
 
                     // A non-numeric current value starts the editor at 0.
-                    int val = 0; Int32.TryParse(fld.replaceValue, out val);
-                    wnd = new ConditionEdits.IntegerEntry(val);
+                    int currentValue = 0; Int32.TryParse(fld.replaceValue, out currentValue);
+                    wnd = new ConditionEdits.IntegerEntry(currentValue);
                     wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     wnd.ShowInTaskbar = false;
                     wnd.Owner = this;
                     wnd.Title = fld.editHint;
                     wnd.WindowStyle = WindowStyle.ToolWindow;
-                    xResults = wnd.ShowDialog();
-                    mainResults = true;
-                    if (xResults == mainResults)
+                    dialogResult = wnd.ShowDialog();
+                    okResult = true;
+                    if (dialogResult == okResult)
                     {
                         ruleCondition.setData(dataKey, ((ConditionEdits.IntegerEntry)wnd).numericValue.ToString());
                     }
@@ -299,9 +299,9 @@ namespace SELNERIO.InControl.Gui.Scenes
                     wnd.Owner = this;
                     wnd.Title = fld.editHint;
                     wnd.WindowStyle = WindowStyle.ToolWindow;
-                    xResults = wnd.ShowDialog();
-                    mainResults = true;
-                    if (xResults == mainResults)
+                    dialogResult = wnd.ShowDialog();
+                    okResult = true;
+                    if (dialogResult == okResult)
                     {
                         ruleCondition.setData(dataKey, ((ConditionEdits.DropDownSelection)wnd).selectedItem);
                     }

@@ -25,8 +25,8 @@ namespace SELNERIO.InControl.Gui.Scenes
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            WebServiceProxy ws = WebServiceProxy.getHaServiceProxy();
-            lstScenes.ItemsSource = ws.scenes;
+            WebServiceProxy proxy = WebServiceProxy.getHaServiceProxy();
+            lstScenes.ItemsSource = proxy.scenes;
         }
 
         private void lstScenes_SelectionChanged(object sender, SelectionChangedEventArgs e)

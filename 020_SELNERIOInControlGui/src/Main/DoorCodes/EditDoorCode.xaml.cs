@@ -13,10 +13,10 @@ namespace SELNERIO.InControl.Gui.Main.DoorCodes
 
         public String currentCode { get; set; }
 
-        public EditDoorCode(Guid codeId, byte? userId, String currentCode)
+        public EditDoorCode(Guid deviceId, byte? userId, String currentCode)
         {
             InitializeComponent();
-            deviceId = codeId;
+            this.deviceId = deviceId;
             this.userId = userId;
             this.currentCode = currentCode;
             // The window binds to itself, so the code box edits currentCode directly and Save
