@@ -139,9 +139,9 @@ namespace SELNERIO.InControl.Gui.Main
                     TopologyNode destination = ((TopologyNode)(targetItem.frameworkObject));
 
                     bool lineFound = false;
-                    if (source.attachedLines1.Count > 0)
+                    if (source.outgoingLines.Count > 0)
                     {
-                        foreach (Line curLine in source.attachedLines1)
+                        foreach (Line curLine in source.outgoingLines)
                         {
                             if (curLine.Tag.ToString() == makeLineName(source, destination))
                             {
@@ -159,13 +159,13 @@ namespace SELNERIO.InControl.Gui.Main
                         line.X1 = Canvas.GetLeft(source) + deviceRadius / 2;
                         line.Y1 = Canvas.GetTop(source) + deviceRadius / 2;
                         line.Tag = makeLineName(source, destination);
-                        // attachedLines1 holds lines that start at this node and attachedLines2
+                        // outgoingLines holds lines that start at this node and incomingLines
                         // holds lines that end there. dragged() moves X1/Y1 or X2/Y2 to match.
-                        source.attachedLines1.Add(line);
+                        source.outgoingLines.Add(line);
 
                         line.X2 = Canvas.GetLeft(destination) + deviceRadius / 2;
                         line.Y2 = Canvas.GetTop(destination) + deviceRadius / 2;
-                        destination.attachedLines2.Add(line);
+                        destination.incomingLines.Add(line);
                         line.StrokeThickness = 1;
                         line.AllowDrop = false;
                         rootArea.Children.Add(line);

@@ -15,29 +15,29 @@ namespace SELNERIO.InControl.Gui.Main
         public static Color highlightColor = Color.FromRgb(255, 255, 000);
         public TopologyNode()
         {
-            attachedLines1 = new System.Collections.Generic.List<System.Windows.Shapes.Line>();
-            attachedLines2 = new System.Collections.Generic.List<System.Windows.Shapes.Line>();
+            outgoingLines = new System.Collections.Generic.List<System.Windows.Shapes.Line>();
+            incomingLines = new System.Collections.Generic.List<System.Windows.Shapes.Line>();
         }
         /// <summary>
         /// Lines where this node is the source, whose X1/Y1 sit on this node.
         /// </summary>
-        public System.Collections.Generic.List<System.Windows.Shapes.Line> attachedLines1 { get; set; }
+        public System.Collections.Generic.List<System.Windows.Shapes.Line> outgoingLines { get; set; }
         /// <summary>
         /// Lines where this node is the destination, whose X2/Y2 sit on this node.
         /// </summary>
-        public System.Collections.Generic.List<System.Windows.Shapes.Line> attachedLines2 { get; set; }
+        public System.Collections.Generic.List<System.Windows.Shapes.Line> incomingLines { get; set; }
         /// <summary>
         /// Recentres each attached line end on this node. For a 40-wide node the offset is 20,
         /// matching updateMap.
         /// </summary>
         public void dragged()
         {
-            foreach (System.Windows.Shapes.Line l in attachedLines1)
+            foreach (System.Windows.Shapes.Line l in outgoingLines)
             {
                 l.X1 = Canvas.GetLeft(this) + this.Width / 2;
                 l.Y1 = Canvas.GetTop(this) + this.Height / 2;
             }
-            foreach (System.Windows.Shapes.Line l in attachedLines2)
+            foreach (System.Windows.Shapes.Line l in incomingLines)
             {
                 l.X2 = Canvas.GetLeft(this) + this.Width / 2;
                 l.Y2 = Canvas.GetTop(this) + this.Height / 2;
@@ -48,14 +48,14 @@ namespace SELNERIO.InControl.Gui.Main
         /// </summary>
         public void hideOriginatingLines()
         {
-            foreach (System.Windows.Shapes.Line l in attachedLines1)
+            foreach (System.Windows.Shapes.Line l in outgoingLines)
             {
                 l.Visibility = Visibility.Collapsed;
             }
         }
         public void showOriginatingLines()
         {
-            foreach (System.Windows.Shapes.Line l in attachedLines1)
+            foreach (System.Windows.Shapes.Line l in outgoingLines)
             {
                 l.Visibility = Visibility.Visible;
             }
