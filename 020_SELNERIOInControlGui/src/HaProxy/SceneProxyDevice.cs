@@ -228,7 +228,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
         {
             get
             {
-                return (int)firstAction.startValue;
+                return firstAction.startValue;
             }
             set
             {
@@ -606,7 +606,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
                         var deviceId = new Guid();
                         // A key that is present but not a valid GUID yields Guid.Empty, not null.
                         Guid.TryParse(commandValues[SELNERIO.Common.NotificationCommandData.DeviceId.ToString()] as String, out deviceId);
-                        return (Guid?)deviceId;
+                        return deviceId;
                     }
                 }
                 return null;

@@ -114,8 +114,8 @@ namespace SELNERIO.InControl.Gui.Main
             int currentAngle = 360;
             foreach (TopologyMapItem item in topology)
             {
-                left = center_x + (double)(distanceFromCenter * Math.Cos(currentAngle * Math.PI / 180.0));
-                top = center_y + (double)(distanceFromCenter * Math.Sin(currentAngle * Math.PI / 180.0));
+                left = center_x + distanceFromCenter * Math.Cos(currentAngle * Math.PI / 180.0);
+                top = center_y + distanceFromCenter * Math.Sin(currentAngle * Math.PI / 180.0);
 
                 // Nodes are created only once, so a refresh keeps positions the user has dragged.
                 if (item.frameworkObject == null)

@@ -40,7 +40,7 @@ namespace SELNERIO.InControl.Gui.Scenes
                         {
                             // commandOrder is post-incremented, so checked devices get consecutive
                             // orders starting at the value passed in, in list (name) order.
-                            SELNERIO.InControl.Gui.HaProxy.WebServiceProxy.saveSceneDevice(sceneId, null, item.deviceId, commandOrder++, (int)item.currentLevel, item.uri, item.metaData);
+                            SELNERIO.InControl.Gui.HaProxy.WebServiceProxy.saveSceneDevice(sceneId, null, item.deviceId, commandOrder++, item.currentLevel, item.uri, item.metaData);
                         }
                         else
                         {

@@ -31,7 +31,7 @@ namespace SELNERIO.InControl.Gui.Scenes
 		public SceneDeviceTrigger sceneTrigger
 		{
 			get { return _sceneTrigger; }
-			set { _sceneTrigger = (SceneDeviceTrigger)value; }
+			set { _sceneTrigger = value; }
 		}
 
 		public Guid sceneTriggerId
@@ -48,7 +48,7 @@ namespace SELNERIO.InControl.Gui.Scenes
 
 		public int levelChangeTarget
 		{
-			get { return (int)_sceneTrigger.levelChangeTarget; }
+			get { return _sceneTrigger.levelChangeTarget; }
 			set { _sceneTrigger.levelChangeTarget = value; }
 		}
 
