@@ -50,7 +50,7 @@ namespace SELNERIO.InControl.Gui.HaProxy
                 // The DTO and bindings change before the service save, so if saveScene throws, the
                 // local name already holds the new value.
                 this.onPropertyChanged("sceneName");
-                Guid? r = WebServiceProxy.saveScene(this.sceneId, value);
+                WebServiceProxy.saveScene(this.sceneId, value);
             }
         }
 

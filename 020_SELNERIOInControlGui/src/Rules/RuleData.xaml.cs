@@ -227,9 +227,7 @@ namespace SELNERIO.InControl.Gui.Rules
                 // The whole value is rebuilt from every checked device each time, in device-list
                 // order; no checked devices gives an empty string.
                 IEnumerable<string> ids = devices.Where(d => d.isChecked).Select(a => a.deviceId.ToString());
-                string commaSeparated = string.Join(",", ids);
-
-                dataTemplate.dataValue = commaSeparated;
+                dataTemplate.dataValue = string.Join(",", ids);
             }
         }
         /// <summary>

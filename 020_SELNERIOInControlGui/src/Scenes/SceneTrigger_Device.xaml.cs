@@ -229,8 +229,7 @@ namespace SELNERIO.InControl.Gui.Scenes
 		{
 			get
 			{
-				HaProxyDevice selDevice = WebServiceProxy.getHaServiceProxy().devices.Where(d => d.deviceId == _sceneTrigger.deviceId).FirstOrDefault();
-				return (selDevice);
+				return WebServiceProxy.getHaServiceProxy().devices.Where(d => d.deviceId == _sceneTrigger.deviceId).FirstOrDefault();
 			}
 			set
 			{
