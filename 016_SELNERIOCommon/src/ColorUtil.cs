@@ -148,9 +148,9 @@ namespace SELNERIO.Common
             {
                 //Calculate the closest point on the color gamut triangle	
                 //and use that as xy value	
-                var pAB = getClosetPointToPoints(hueRed, hueGreen, xy);
-                var pAC = getClosetPointToPoints(hueBlue, hueRed, xy);
-                var pBC = getClosetPointToPoints(hueGreen, hueBlue, xy);
+                var pAB = getClosestPointOnSegment(hueRed, hueGreen, xy);
+                var pAC = getClosestPointOnSegment(hueBlue, hueRed, xy);
+                var pBC = getClosestPointOnSegment(hueGreen, hueBlue, xy);
 
                 //Get the distances per point and see which point is closer to our Point.	
                 var dAB = getDistanceBetweenTwoPoints(xy, pAB);
@@ -158,23 +158,23 @@ namespace SELNERIO.Common
                 var dBC = getDistanceBetweenTwoPoints(xy, pBC);
 
                 var lowest = dAB;
-                var closetsPoint = pAB;
+                var closestPoint = pAB;
 
                 // Strict less-than keeps the earlier edge when distances tie.
                 if (dAC < lowest)
                 {
                     lowest = dAC;
-                    closetsPoint = pAC;
+                    closestPoint = pAC;
                 }
                 if (dBC < lowest)
                 {
                     lowest = dBC;
-                    closetsPoint = pBC;
+                    closestPoint = pBC;
                 }
 
                 //Change the xy value to a value which is within the reach of the lamp.
-                xy.x = closetsPoint.x;
-                xy.y = closetsPoint.y;
+                xy.x = closestPoint.x;
+                xy.y = closestPoint.y;
             }
             return xy;
         }
@@ -191,7 +191,7 @@ namespace SELNERIO.Common
         /// Projects p onto segment ab, with t clamped to [0,1] so the result stays between the
         /// endpoints; if a equals b, t becomes NaN.
         /// </summary>
-        private static Point getClosetPointToPoints(Point a, Point b, Point p)
+        private static Point getClosestPointOnSegment(Point a, Point b, Point p)
         {
             var AP = new Point(p.x - a.x, p.y - a.y);
             var AB = new Point(b.x - a.x, b.y - a.y);

@@ -63,20 +63,20 @@ namespace SELNERIO.Common
             using (WebClient web = new WebClient())
             {
                 
-                var str = web.DownloadString("https://api.incontrol.example/interaction/login");
-                var string2 = web.ResponseHeaders["set-cookie"];
+                var loginPage = web.DownloadString("https://api.incontrol.example/interaction/login");
+                var setCookieHeader = web.ResponseHeaders["set-cookie"];
 
                 // Only the first cookie of the header is kept as the csrf cookie.
-                string[] allCookies = string2.Split(';');
+                string[] allCookies = setCookieHeader.Split(';');
                 string firstCookie = allCookies[0];                
                 string[] firstCookieValues = firstCookie.Split('=');
                 string csrfCookie = firstCookieValues[0];
-                string csrfReseponse = firstCookieValues[1];
+                string csrfResponse = firstCookieValues[1];
                 _csrfCookie = allCookies[0];
 
-                int startIndex = str.IndexOf("<form");
-                int endIndex = str.IndexOf("</form>", startIndex);
-                string form = str.Substring(startIndex, endIndex - startIndex);
+                int startIndex = loginPage.IndexOf("<form");
+                int endIndex = loginPage.IndexOf("</form>", startIndex);
+                string form = loginPage.Substring(startIndex, endIndex - startIndex);
 
                 string inputName = "<input type=\"hidden\" name=\"csrf\" value=\"";
                 int csrfFormStart = form.IndexOf(inputName);

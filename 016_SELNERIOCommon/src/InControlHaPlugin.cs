@@ -50,11 +50,11 @@ namespace SELNERIO.Common
         /// </summary>
         public override int GetHashCode()
         {
-            int hashCurrentVersion = pluginName == null ? 0 : pluginName.GetHashCode();
-            int hashCurrentVersionKey = currentVersion == null ? 0 : currentVersion.GetHashCode();
+            int hashPluginName = pluginName == null ? 0 : pluginName.GetHashCode();
+            int hashCurrentVersion = currentVersion == null ? 0 : currentVersion.GetHashCode();
 
             //Calculate the hash code for the product.
-            return hashCurrentVersion ^ hashCurrentVersionKey;
+            return hashPluginName ^ hashCurrentVersion;
         }
     }
 }
