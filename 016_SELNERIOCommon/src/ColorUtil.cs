@@ -209,8 +209,7 @@ namespace SELNERIO.Common
                 t = 1.0;
             }
 
-            var newPoint = new Point(a.x + AB.x * t, a.y + AB.y * t);
-            return newPoint;
+            return new Point(a.x + AB.x * t, a.y + AB.y * t);
         }
 
         private static bool isInReachOfLamp(double x, double y)

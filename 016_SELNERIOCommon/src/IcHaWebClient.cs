@@ -98,8 +98,7 @@ namespace SELNERIO.Common
             {
                 var data = Encoding.UTF8.GetBytes(string.Format("csrf={2}&username={0}&password={1}", Uri.EscapeDataString(this.userName ?? string.Empty), Uri.EscapeDataString(this.password ?? string.Empty), _csrfResponse));
 
-                var str = "https://api.incontrol.example/interaction/login";
-                var request = (HttpWebRequest)WebRequest.Create(str);
+                var request = (HttpWebRequest)WebRequest.Create("https://api.incontrol.example/interaction/login");
                 request.ContentType = "application/x-www-form-urlencoded";
                 // Redirects stay off so the session cookies set by the login response itself can
                 // be read.
