@@ -12,15 +12,15 @@ namespace SELNERIO.HA.DeviceController.Common
 
         protected override WebRequest GetWebRequest(Uri address)
         {
-            var w = base.GetWebRequest(address);
+            var request = base.GetWebRequest(address);
             // The timeout only applies when the base class creates a request; a null request is
             // passed straight back.
-            if (w != null)
+            if (request != null)
             {
-                w.Timeout = timeout;
+                request.Timeout = timeout;
             }
 
-            return w;
+            return request;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace SELNERIO.HA.DeviceController.Common
                 return primaryQueue.Count + secondaryQueue.Count;
             }
         }
-        public void enque(T qItem, QueuePriority queuePriority)
+        public void enque(T item, QueuePriority queuePriority)
         {
             Queue<T> queue;
             if (queuePriority == QueuePriority.Primary)
@@ -35,7 +35,7 @@ namespace SELNERIO.HA.DeviceController.Common
             // Each level has its own lock so producers of one priority do not block the other.
             lock ((queuePriority == QueuePriority.Primary) ? primaryLock : secondaryLock)
             {
-                queue.Enqueue(qItem);
+                queue.Enqueue(item);
             }
         }
 

@@ -30,17 +30,17 @@ namespace SELNERIO.HA.DeviceController.Common
             {
                 if (retrieveDevice != null)
                 {
-                    var productName = "";
+                    var propertyName = "";
                     var deviceShortId = 0;
                     // "<device[12].level>" splits into "<device", "12" and ".level>", giving id 12
-                    // and product "level".
+                    // and property "level".
                     string[] textSplit = matchedForDevice.ToString().Split('[',']');
                     if (textSplit.Length == 3)
                     {
                         // An empty or non-numeric id leaves deviceShortId at 0, which resolves to
                         // the triggering device.
                         int.TryParse(textSplit[1], out deviceShortId);
-                        productName = textSplit[2].Trim('.', '>');
+                        propertyName = textSplit[2].Trim('.', '>');
                     }
 
                     var device = retrieveDevice(deviceShortId, triggerMetaData);
@@ -48,9 +48,9 @@ namespace SELNERIO.HA.DeviceController.Common
                     {
                         var newText = "";
 
-                        // Unknown product names give an empty string, so the placeholder is
+                        // Unknown property names give an empty string, so the placeholder is
                         // removed rather than left in place.
-                        switch (productName.ToLower())
+                        switch (propertyName.ToLower())
                         {
                             case "level":
                                 newText = device.level.ToString();

@@ -23,7 +23,7 @@ namespace SELNERIO.HA.DeviceController.Common
         /// The handler receives the short id and the trigger metadata, so id 0 can resolve to the
         /// triggering device.
         /// </summary>
-        public delegate HaDevice RequestHaDeviceEventHandler(int shortId, TriggerMetaData tmd);
+        public delegate HaDevice RequestHaDeviceEventHandler(int shortId, TriggerMetaData triggerMetaData);
 
         public event RequestHaDeviceEventHandler onRequestDevice;
 
@@ -41,22 +41,22 @@ namespace SELNERIO.HA.DeviceController.Common
             return null;
         }
 
-        public void sendHttpCommand(string httpUrl, string httpVerb, string httpHeaders, string httpData, TriggerMetaData tmd)
+        public void sendHttpCommand(string httpUrl, string httpVerb, string httpHeaders, string httpData, TriggerMetaData triggerMetaData)
         {
             try
             {
-                using (IcHaWebClient mjpWebClient = new IcHaWebClient())
+                using (IcHaWebClient webClient = new IcHaWebClient())
                 {
                     // 30 seconds expressed in milliseconds: 30 * 1000 = 30000.
-                    mjpWebClient.timeout = (int)new TimeSpan(0, 0, 0, 30, 0).TotalMilliseconds;
+                    webClient.timeout = (int)new TimeSpan(0, 0, 0, 30, 0).TotalMilliseconds;
 
-                    mjpWebClient.DownloadStringCompleted += c_DownloadStringCompleted;
-                    mjpWebClient.UploadStringCompleted += c_UploadStringCompleted;
+                    webClient.DownloadStringCompleted += webClient_DownloadStringCompleted;
+                    webClient.UploadStringCompleted += webClient_UploadStringCompleted;
 
                     // The URL is substituted before parsing, so device values can form part of the
                     // host or path.
                     var uri = new Uri(
-                        TextParser.parseData(httpUrl, getDevice, tmd)
+                        TextParser.parseData(httpUrl, getDevice, triggerMetaData)
                         );
 
                     if (!string.IsNullOrEmpty(httpHeaders))
@@ -70,7 +70,7 @@ namespace SELNERIO.HA.DeviceController.Common
                             {
                                 if (!string.IsNullOrEmpty(headerItem))
                                 {
-                                    mjpWebClient.Headers.Add(headerItem);
+                                    webClient.Headers.Add(headerItem);
                                 }
                             }
                         }
@@ -86,17 +86,17 @@ namespace SELNERIO.HA.DeviceController.Common
                     switch (httpVerb.ToUpper())
                     {
                         case "GET":
-                            mjpWebClient.DownloadStringAsync(uri);
+                            webClient.DownloadStringAsync(uri);
                             break;
 
                         default:
-                            mjpWebClient.UploadStringAsync(uri, httpVerb.ToUpper(), TextParser.parseData(httpData, getDevice, tmd));
+                            webClient.UploadStringAsync(uri, httpVerb.ToUpper(), TextParser.parseData(httpData, getDevice, triggerMetaData));
                             break;
                     }
 
                     // A one-shot timer (period -1) cancels the request after 30 seconds if it is
                     // still pending.
-                    timeoutTimer = new System.Threading.Timer(timeout, mjpWebClient, 30 * 1000, -1);
+                    timeoutTimer = new System.Threading.Timer(timeout, webClient, 30 * 1000, -1);
                 }
             }
             catch (Exception ex)
@@ -142,7 +142,7 @@ namespace SELNERIO.HA.DeviceController.Common
         /// Reading Result throws when the request failed or was cancelled; the inner exception's
         /// message is preferred.
         /// </summary>
-        void c_UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
+        void webClient_UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
         {
             try
             {
@@ -161,7 +161,7 @@ namespace SELNERIO.HA.DeviceController.Common
             }
         }
 
-        void c_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             try
             {
