@@ -198,10 +198,9 @@ namespace SELNERIO.ZWave.WCFService
         }
 
         /// <summary>
-        /// Despite the name, this only builds the "devices" command for the one device and does not
-        /// send it.
+        /// Builds the "devices" command for the one device; it does not send it.
         /// </summary>
-        private HaCommand sendDeviceUpdate(Guid deviceId)
+        private HaCommand buildDeviceUpdate(Guid deviceId)
         {
             var devices = new List<HaDevice>() { dm.getDevice(deviceId) };
             Dictionary<string, object> commandData = new Dictionary<string, object>();
@@ -237,7 +236,7 @@ namespace SELNERIO.ZWave.WCFService
         /// </summary>
         private void dm_deviceChanged(Guid deviceId, ChangeStateType changeType, double oldLevel, double newLevel)
         {
-            HaCommand command = sendDeviceUpdate(deviceId);
+            HaCommand command = buildDeviceUpdate(deviceId);
 
             //direct connect devices
             try
@@ -305,9 +304,9 @@ namespace SELNERIO.ZWave.WCFService
                         {
                             if (device.deviceType == 0)
                             {
-                                InControlHaComWebClient ihcwc = new InControlHaComWebClient(DBSettings.cloudUserName, DBSettings.cloudPassword);
+                                InControlHaComWebClient cloudClient = new InControlHaComWebClient(DBSettings.cloudUserName, DBSettings.cloudPassword);
 
-                                ihcwc.sendDeviceUpdateNotification(device.pushId, deviceId, level);
+                                cloudClient.sendDeviceUpdateNotification(device.pushId, deviceId, level);
                             }
                         }
                     }
@@ -355,8 +354,8 @@ namespace SELNERIO.ZWave.WCFService
         {
             if (DBSettings.enhancedSecurityEnabled)
             {
-                var pw = new SecurityPasswordHandler();
-                return pw.getPassword(password).passwordName;
+                var passwordHandler = new SecurityPasswordHandler();
+                return passwordHandler.getPassword(password).passwordName;
             }
 
             return "Unknown";

@@ -126,16 +126,16 @@ namespace SELNERIO.ZWave.WCFService {
         private void processCommands( IMessage data, Client socket )
         {
 
-            ConsoleColor c = Console.ForegroundColor;
+            ConsoleColor previousColor = Console.ForegroundColor;
             Console.ForegroundColor = ConsoleColor.Green;
             Console.WriteLine("recv [socket].[command] event " + data.Json.ToJsonString());
-            Console.ForegroundColor = c;
+            Console.ForegroundColor = previousColor;
            
             raiseMessageReceived(((JObject)data.Json.Args[0]).ToString(Formatting.None), socket, this);
 
-            JsonCommand jc = data.Json.GetFirstArgAs<JsonCommand>();
+            JsonCommand command = data.Json.GetFirstArgAs<JsonCommand>();
 
-            switch (jc.serviceCommand)
+            switch (command.serviceCommand)
             {
                 case "devices":
                     emitDeviceData(socket);
@@ -144,11 +144,11 @@ namespace SELNERIO.ZWave.WCFService {
                     try
                     {
 
-                        var jo = jc.extra as JObject;
-                        var d = jo.Property("device").Value;
-                        if (jo != null)
+                        var extra = command.extra as JObject;
+                        var deviceToken = extra.Property("device").Value;
+                        if (extra != null)
                         {
-                            var device = (new JsonSerializer()).Deserialize(new JTokenReader(d), typeof(HaDevice)) as HaDevice;
+                            var device = (new JsonSerializer()).Deserialize(new JTokenReader(deviceToken), typeof(HaDevice)) as HaDevice;
                             if (device!=null)
                                 service.updateDeviceLevel(serverPassword, device);
                         }
@@ -162,11 +162,11 @@ namespace SELNERIO.ZWave.WCFService {
                     try
                     {
 
-                        var jo = jc.extra as JObject;
-                        long presetLocation = (long)jo.Property("presetLocation").Value;
-                        String nodeId = (String)jo.Property("nodeId").Value;
-                        long level = (long)jo.Property("level").Value;
-                        String deviceId = (String)jo.Property("deviceId").Value;
+                        var extra = command.extra as JObject;
+                        long presetLocation = (long)extra.Property("presetLocation").Value;
+                        String nodeId = (String)extra.Property("nodeId").Value;
+                        long level = (long)extra.Property("level").Value;
+                        String deviceId = (String)extra.Property("deviceId").Value;
                         service.setLevelPreset(serverPassword, nodeId, deviceId, (int)presetLocation, (int)level);
                         Guid deviceGuid;
                         if (Guid.TryParse(nodeId, out deviceGuid))
@@ -180,11 +180,11 @@ namespace SELNERIO.ZWave.WCFService {
                 case "renameDevice":
                     try
                     {
-                        var jo = jc.extra as JObject;
-                        var _id = (String)jo.Property("deviceId").Value;
-                        var newName = (String)jo.Property("deviceName").Value;
+                        var extra = command.extra as JObject;
+                        var deviceIdText = (String)extra.Property("deviceId").Value;
+                        var newName = (String)extra.Property("deviceName").Value;
                         Guid deviceId;
-                        if (Guid.TryParse(_id, out deviceId))
+                        if (Guid.TryParse(deviceIdText, out deviceId))
                         {
                             service.renameDevice(serverPassword, deviceId, newName);
                             emitDeviceData(socket, deviceId);
@@ -200,14 +200,14 @@ namespace SELNERIO.ZWave.WCFService {
                     try
                     {
 
-                        var jo = jc.extra as JObject;
-                        bool powered = (bool)jo.Property("powered").Value;
-                        int minutes = (int)jo.Property("minutes").Value;
-                        int seconds = (int)jo.Property("seconds").Value;
-                        int hours = (int)jo.Property("hours").Value;
-                        var _id = (String)jo.Property("deviceId").Value;
+                        var extra = command.extra as JObject;
+                        bool powered = (bool)extra.Property("powered").Value;
+                        int minutes = (int)extra.Property("minutes").Value;
+                        int seconds = (int)extra.Property("seconds").Value;
+                        int hours = (int)extra.Property("hours").Value;
+                        var deviceIdText = (String)extra.Property("deviceId").Value;
                         Guid deviceId;
-                        if (Guid.TryParse(_id, out deviceId))
+                        if (Guid.TryParse(deviceIdText, out deviceId))
                         {
                             service.setDeviceTimer(serverPassword, powered, deviceId, null, hours, minutes, seconds);
                         }
@@ -233,7 +233,7 @@ namespace SELNERIO.ZWave.WCFService {
                 case "getScenes":
                     try
                     {
-                        emitSceneData(socket, jc.deviceIdentifier);
+                        emitSceneData(socket, command.deviceIdentifier);
                     }
                     catch ( Exception ex )
                     {
@@ -243,11 +243,11 @@ namespace SELNERIO.ZWave.WCFService {
                 case "activateSceneByGuid":
                     try
                     {
-                         var jo = jc.extra as JObject;
-                        var _sceneId = (String)jo.Property("sceneId").Value;
+                         var extra = command.extra as JObject;
+                        var sceneIdText = (String)extra.Property("sceneId").Value;
 
                         Guid sceneId;
-                        if ( Guid.TryParse( _sceneId, out sceneId ) ) {
+                        if ( Guid.TryParse( sceneIdText, out sceneId ) ) {
                             service.activateSceneByGuid( serverPassword, sceneId, true );              
                         }
                     }
@@ -257,63 +257,63 @@ namespace SELNERIO.ZWave.WCFService {
                     }
                 break;
                 case "thermoSetFanMode":
-                    var fmData = jc.extra as JObject;
-                    string nnodeId = "";
+                    var fanModeData = command.extra as JObject;
+                    string fanModeNodeId = "";
                     string fanMode = "";
-                    if (fmData.GetType() == typeof(JObject) )
+                    if (fanModeData.GetType() == typeof(JObject) )
                     {
-                        nnodeId = (String)fmData.Property("nodeId").Value;
-                        fanMode = fmData.Property("fanMode").Value.ToString();
+                        fanModeNodeId = (String)fanModeData.Property("nodeId").Value;
+                        fanMode = fanModeData.Property("fanMode").Value.ToString();
                     }
-                    else if ( fmData.GetType( ) == typeof( JContainer) ) {
+                    else if ( fanModeData.GetType( ) == typeof( JContainer) ) {
 
-                        nnodeId = fmData["nodeId"].Value<string>();
-                        fanMode = fmData["fanMode"].Value<string>();
+                        fanModeNodeId = fanModeData["nodeId"].Value<string>();
+                        fanMode = fanModeData["fanMode"].Value<string>();
 
                     }
-                    ThermoFanMode fmode;
-                    if (Enum.TryParse(fanMode, out fmode))
+                    ThermoFanMode parsedFanMode;
+                    if (Enum.TryParse(fanMode, out parsedFanMode))
                     {
-                        service.setThermoFanMode(serverPassword, nnodeId, fmode );
+                        service.setThermoFanMode(serverPassword, fanModeNodeId, parsedFanMode );
                     }
-                    Guid did;
-                    if (Guid.TryParse(nnodeId, out did))
-                        emitDeviceData(socket, did);
+                    Guid fanModeDeviceId;
+                    if (Guid.TryParse(fanModeNodeId, out fanModeDeviceId))
+                        emitDeviceData(socket, fanModeDeviceId);
                 break;
                 case "thermoSetSystemMode":
-                    var smData = jc.extra as JObject;
-                    String nId = (String)smData.Property("nodeId").Value;
-                    var _syMode = smData.Property("systemMode").Value.ToString();
-                    ThermoSystemMode sMode;
-                    if (Enum.TryParse(_syMode, out sMode))
+                    var systemModeData = command.extra as JObject;
+                    String systemModeNodeId = (String)systemModeData.Property("nodeId").Value;
+                    var systemModeText = systemModeData.Property("systemMode").Value.ToString();
+                    ThermoSystemMode systemMode;
+                    if (Enum.TryParse(systemModeText, out systemMode))
                     {
-                        service.setThermoSystemMode(serverPassword, nId, sMode);
+                        service.setThermoSystemMode(serverPassword, systemModeNodeId, systemMode);
 
                     }
-                    Guid dId;
-                    if (Guid.TryParse(nId, out dId))
-                        emitDeviceData(socket, dId);
+                    Guid systemModeDeviceId;
+                    if (Guid.TryParse(systemModeNodeId, out systemModeDeviceId))
+                        emitDeviceData(socket, systemModeDeviceId);
                 break;
                 case "thermoSetPoint":
-                    var spData = jc.extra as JObject;
-                    String snodeId = (String)spData.Property("nodeId").Value;
-                    String sname = (String)spData.Property("setPointName").Value;
-                    decimal tempVal = (decimal) spData.Property("temperatureValue").Value;
+                    var setPointData = command.extra as JObject;
+                    String setPointNodeId = (String)setPointData.Property("nodeId").Value;
+                    String setPointName = (String)setPointData.Property("setPointName").Value;
+                    decimal temperatureValue = (decimal) setPointData.Property("temperatureValue").Value;
                     
-                    service.setThermoSetpoint(serverPassword, snodeId, sname, tempVal);
-                    Guid sdId;
-                    if (Guid.TryParse(snodeId, out sdId))
-                        emitDeviceData(socket, sdId);
+                    service.setThermoSetpoint(serverPassword, setPointNodeId, setPointName, temperatureValue);
+                    Guid setPointDeviceId;
+                    if (Guid.TryParse(setPointNodeId, out setPointDeviceId))
+                        emitDeviceData(socket, setPointDeviceId);
                 break;
                 case "getRules":
                         socket.Emit("message", new JsonCommand(){ commandType="rules", commandData = service.getRules(serverPassword)});
                         
                 break;
                 case "ruleEnabled":
-                    var jObject = jc.extra as JObject;
+                    var ruleEnabledData = command.extra as JObject;
                     Guid ruleId;
-                    var ruleIdStr = (string)jObject.Property("ruleId").Value;
-                    var enabled = (bool)jObject.Property("isEnabled").Value;
+                    var ruleIdStr = (string)ruleEnabledData.Property("ruleId").Value;
+                    var enabled = (bool)ruleEnabledData.Property("isEnabled").Value;
                     Guid.TryParse(ruleIdStr, out ruleId);
                     var rule = Rules.getRule(ruleId);
                     if(rule == null) break;
@@ -325,8 +325,8 @@ namespace SELNERIO.ZWave.WCFService {
                     try
                     {
                         Guid deviceId;
-                        var jObject2 = jc.extra as JObject;
-                        Guid.TryParse((string)jObject2.Property("deviceId").Value, out deviceId);
+                        var snapshotData = command.extra as JObject;
+                        Guid.TryParse((string)snapshotData.Property("deviceId").Value, out deviceId);
                         var image = service.getCameraSnapshot(serverPassword, deviceId);
                         socket.Emit("message", 
                             new JsonCommand { 
@@ -439,9 +439,9 @@ namespace SELNERIO.ZWave.WCFService {
         void socketIo_SocketConnectionClosed( object sender, EventArgs e ) {
             try {
                 lock ( syncSocketIoLockObject ) {
-                    var s = sender as SocketIOClient.Client;
+                    var client = sender as SocketIOClient.Client;
                     try {
-                        Logger.writeLog( string.Format( "socket: Cloud: SocketConnectionClosed Error Message = " + s.LastErrorMessage ) );
+                        Logger.writeLog( string.Format( "socket: Cloud: SocketConnectionClosed Error Message = " + client.LastErrorMessage ) );
                     } catch ( Exception ex ) { Logger.writeLog( "socket: error in socketConClosed", ex ); }
                     socketIo.Opened -= socketIo_Opened;
                     socketIo.Message -= socketIo_Message;

@@ -15,18 +15,18 @@ namespace SELNERIO.ZWave.WCFService {
 
         String getContent(HttpListenerRequest request)
         {
-            string resBody;
+            string requestBody;
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
             {
-                resBody = reader.ReadToEnd();
+                requestBody = reader.ReadToEnd();
             }
-            return resBody;
+            return requestBody;
         }
 
         public void sendMessage(HttpListenerContext context)
         {
-            var s = getContent(context.Request);
-            raiseMessageReceived(s, context, this);
+            var content = getContent(context.Request);
+            raiseMessageReceived(content, context, this);
         }
 
         #region implement webproxy callback

@@ -624,8 +624,8 @@ namespace SELNERIO.ZWave.WCFService
                     }
                     deviceChanged = false;
 
-                    TimeSpan nowTicks = new TimeSpan(DateTime.Now.Ticks - startTicks);
-                    Console.WriteLine("Finished refreshing device list in " + nowTicks.TotalSeconds + " seconds.");
+                    TimeSpan elapsed = new TimeSpan(DateTime.Now.Ticks - startTicks);
+                    Console.WriteLine("Finished refreshing device list in " + elapsed.TotalSeconds + " seconds.");
                     raiseRefreshedList();
                     tmrPopulateDevices.Change(TimeSpan.FromSeconds(this.refreshSeconds), TimeSpan.FromSeconds(this.refreshSeconds));
                 }
@@ -722,20 +722,20 @@ namespace SELNERIO.ZWave.WCFService
                 {
                     Logger.writeLog(string.Format("Thermostat setpoint {0} going to {1}", setPointName, temperatureValue));
                     HaDevice dev = null;
-                    byte test;
+                    byte nodeIdByte;
 
-                    if (byte.TryParse(nodeId, out test))
+                    if (byte.TryParse(nodeId, out nodeIdByte))
                     {
-                        dev = this.getDevice(password, test);
+                        dev = this.getDevice(password, nodeIdByte);
                         dm.setZWaveThermostatSetPoint(dev.deviceId, setPointName, temperatureValue);
                     }
                     else
                     {
-                        Guid test2;
-                        if (Guid.TryParse(nodeId, out test2))
+                        Guid deviceGuid;
+                        if (Guid.TryParse(nodeId, out deviceGuid))
                         {
                             dev = this.getDevice(password, nodeId);
-                            dm.setZWaveThermostatSetPoint(test2, setPointName, temperatureValue);
+                            dm.setZWaveThermostatSetPoint(deviceGuid, setPointName, temperatureValue);
                         }
                         
                     }
@@ -762,18 +762,18 @@ namespace SELNERIO.ZWave.WCFService
             {
                 try
                 {
-                    Guid test;
-                    byte test2;
-                    if (Guid.TryParse(nodeId, out test))
+                    Guid deviceGuid;
+                    byte nodeIdByte;
+                    if (Guid.TryParse(nodeId, out deviceGuid))
                     {
-                        dm.setZWaveThermostatFanMode(test, fanMode);
+                        dm.setZWaveThermostatFanMode(deviceGuid, fanMode);
                     }
-                    else if (byte.TryParse(nodeId, out test2))
+                    else if (byte.TryParse(nodeId, out nodeIdByte))
                     {
-                        dm.setZWaveThermostatFanMode(test2, fanMode);
+                        dm.setZWaveThermostatFanMode(nodeIdByte, fanMode);
                     }
 
-                    var thermostat = this.getDevice(SELNERIO.ZWave.BusinessObjects.DBSettings.password, test.ToString()) as Thermostat;
+                    var thermostat = this.getDevice(SELNERIO.ZWave.BusinessObjects.DBSettings.password, deviceGuid.ToString()) as Thermostat;
                     if (thermostat != null)
                     {
                         thermostat.thermostatFanMode = fanMode;
@@ -793,18 +793,18 @@ namespace SELNERIO.ZWave.WCFService
             {
                 try
                 {
-                    Guid test;
-                    byte test2;
-                    if (Guid.TryParse(nodeId, out test))
+                    Guid deviceGuid;
+                    byte nodeIdByte;
+                    if (Guid.TryParse(nodeId, out deviceGuid))
                     {
-                        dm.setZWaveThermostatSystemState(test, systemMode);
+                        dm.setZWaveThermostatSystemState(deviceGuid, systemMode);
                     }
-                    else if (byte.TryParse(nodeId, out test2))
+                    else if (byte.TryParse(nodeId, out nodeIdByte))
                     {
-                        dm.setZWaveThermostatSystemState(test2, systemMode);
+                        dm.setZWaveThermostatSystemState(nodeIdByte, systemMode);
                     }
 
-                    var thermostat = this.getDevice(SELNERIO.ZWave.BusinessObjects.DBSettings.password, test.ToString()) as Thermostat;
+                    var thermostat = this.getDevice(SELNERIO.ZWave.BusinessObjects.DBSettings.password, deviceGuid.ToString()) as Thermostat;
                     if (thermostat != null)
                     {
                         thermostat.thermostatSystemMode = systemMode;
@@ -1120,21 +1120,21 @@ namespace SELNERIO.ZWave.WCFService
                     var rooms = SELNERIO.ZWave.Data.Room.getRooms();
                     foreach (var room in rooms)
                     {
-                        var mgdRoomInfo = this.dm.roomManager.getRoom(room.roomId);
-                        if (mgdRoomInfo != null)
+                        var managedRoom = this.dm.roomManager.getRoom(room.roomId);
+                        if (managedRoom != null)
                         {
-                            room.occupancyTimer = mgdRoomInfo.getTimeUnOccupied();
-                            room.isOccupied = mgdRoomInfo.isOccupied;
-                            room.occupanyTimeout = mgdRoomInfo.occupancyTimeout;
-                            room.occupancyStartTime = (mgdRoomInfo.occupancyStartTime == null
-                                                        || mgdRoomInfo.occupancyStartTime == DateTime.MinValue)
+                            room.occupancyTimer = managedRoom.getTimeUnOccupied();
+                            room.isOccupied = managedRoom.isOccupied;
+                            room.occupanyTimeout = managedRoom.occupancyTimeout;
+                            room.occupancyStartTime = (managedRoom.occupancyStartTime == null
+                                                        || managedRoom.occupancyStartTime == DateTime.MinValue)
                                                             ? null :
-                                                        mgdRoomInfo.occupancyStartTime;
+                                                        managedRoom.occupancyStartTime;
 
-                            room.occupanyTimerStartTime = (mgdRoomInfo.occupanyTimerStartTime == null
-                                                        || mgdRoomInfo.occupanyTimerStartTime == DateTime.MinValue)
+                            room.occupanyTimerStartTime = (managedRoom.occupanyTimerStartTime == null
+                                                        || managedRoom.occupanyTimerStartTime == DateTime.MinValue)
                                                             ? null :
-                                                        mgdRoomInfo.occupanyTimerStartTime;
+                                                        managedRoom.occupanyTimerStartTime;
                         }
                     }
                     return rooms;
@@ -1740,9 +1740,9 @@ namespace SELNERIO.ZWave.WCFService
                 Logger.writeLog(string.Format("RD: Starting getRulesData for ruleId {0} and triggerEventTypeId {1}", ruleId, triggerEventTypeId));
                 if (validAuth(password))
                 {
-                    var ud = Data.RuleUserData.getRulesData(ruleId, triggerEventTypeId);
-                    Logger.writeLog(string.Format("RD: Found {0} data", ud.Count));
-                    return ud;
+                    var rulesData = Data.RuleUserData.getRulesData(ruleId, triggerEventTypeId);
+                    Logger.writeLog(string.Format("RD: Found {0} data", rulesData.Count));
+                    return rulesData;
                 }
             }
             catch (Exception ex)
@@ -1758,9 +1758,9 @@ namespace SELNERIO.ZWave.WCFService
             {
                 Logger.writeLog(string.Format("RD: Starting getRulesData for ruleId {0} and triggerEventTypeId {1}", ruleId, triggerEventTypeId));
                 
-                    var ud = Data.RuleUserData.getRulesData(ruleId, triggerEventTypeId);
-                    Logger.writeLog(string.Format("RD: Found {0} data", ud.Count));
-                    return ud;
+                    var rulesData = Data.RuleUserData.getRulesData(ruleId, triggerEventTypeId);
+                    Logger.writeLog(string.Format("RD: Found {0} data", rulesData.Count));
+                    return rulesData;
                 
             }
             catch (Exception ex)
@@ -1840,42 +1840,42 @@ namespace SELNERIO.ZWave.WCFService
 
         public CommandResult saveRuleCondition(Guid conditionId, Guid ruleId, RuleConditionTypes conditionType, string password, string data1, string data2, string data3, string data4, string data5, string data6)
         {
-            CommandResult cr = new CommandResult();
+            CommandResult result = new CommandResult();
             try
             {
                 if (validAuth(password))
                 {
                     ZWave.Data.Rules.saveCondition(conditionId, ruleId, conditionType, data1, data2, data3, data4, data5, data6);
-                    cr.success = true;
+                    result.success = true;
                 }
             }
             catch (Exception ex)
             {
                 Logger.writeLog("Error during saveRuleCondition: ", ex);
-                cr.success = false;
-                cr.message = ex.Message;
+                result.success = false;
+                result.message = ex.Message;
             }
-            return cr;
+            return result;
         }
 
         public CommandResult deleteRuleCondition(Guid conditionId, string password)
         {
-            CommandResult cr = new CommandResult();
+            CommandResult result = new CommandResult();
             try
             {
                 if (validAuth(password))
                 {
                     ZWave.Data.Rules.deleteCondition(conditionId);
-                    cr.success = true;
+                    result.success = true;
                 }
             }
             catch (Exception ex)
             {
                 Logger.writeLog("Error during saveRuleCondition: ", ex);
-                cr.success = false;
-                cr.message = ex.Message;
+                result.success = false;
+                result.message = ex.Message;
             }
-            return cr;
+            return result;
         }
 
         public System.Version getServerVersion()
@@ -1889,19 +1889,19 @@ namespace SELNERIO.ZWave.WCFService
             {
                 if (validAuth(password))
                 {
-                    Guid test;
-                    byte test2;
-                    if (Guid.TryParse(deviceIdRaw, out test))
+                    Guid deviceGuid;
+                    byte nodeIdByte;
+                    if (Guid.TryParse(deviceIdRaw, out deviceGuid))
                     {
-                        DbLevelPreset.setLevelPreset(test, phoneId, presetLocation, (byte)presetLevel);
+                        DbLevelPreset.setLevelPreset(deviceGuid, phoneId, presetLocation, (byte)presetLevel);
                     }
-                    else if (byte.TryParse(deviceIdRaw, out test2))
+                    else if (byte.TryParse(deviceIdRaw, out nodeIdByte))
                     {
-                        test = this.getDevice(password, test2).deviceId;
-                        DbLevelPreset.setLevelPreset(test, phoneId, presetLocation, (byte)presetLevel);
+                        deviceGuid = this.getDevice(password, nodeIdByte).deviceId;
+                        DbLevelPreset.setLevelPreset(deviceGuid, phoneId, presetLocation, (byte)presetLevel);
                     }
 
-                    var device = this.getDevice(password, test.ToString());
+                    var device = this.getDevice(password, deviceGuid.ToString());
                     if (device != null)
                     {
                         var preset = device.levelPresets.Where(p => p.presetLocation == presetLocation).FirstOrDefault();
@@ -2327,10 +2327,10 @@ namespace SELNERIO.ZWave.WCFService
                     
                     
                     var dev = this.getDevice(password, deviceId.ToString());
-                    var configAssoc = HaControllerFactory.getController(dev.providerType) as IHaConfiguration;
-                    if (configAssoc != null)
+                    var configurationController = HaControllerFactory.getController(dev.providerType) as IHaConfiguration;
+                    if (configurationController != null)
                     {
-                        return configAssoc.getConfigurationValue(dev.providerDeviceId, parameterNumber);
+                        return configurationController.getConfigurationValue(dev.providerDeviceId, parameterNumber);
                     }
                     else
                     {
@@ -2630,22 +2630,22 @@ namespace SELNERIO.ZWave.WCFService
 
         public CommandResult autoConfigure(string password, Guid deviceId)
         {
-            CommandResult cr = new CommandResult();
+            CommandResult result = new CommandResult();
             try
             {
                 if (validAuth(password))
                 {
-                    cr = dm.autoConfigure(deviceId);
-                    return cr;
+                    result = dm.autoConfigure(deviceId);
+                    return result;
                 }
             }
             catch (Exception ex)
             {
                 Logger.writeLog("Error in getDoorCodes", ex);
-                cr.success = false;
-                cr.message = ex.Message;
+                result.success = false;
+                result.message = ex.Message;
             }
-            return cr;
+            return result;
         }
 
         public Guid addNewDevice(string password, DeviceProviderTypes provider, string controllerName, DeviceType deviceType, object providerDeviceId, string deviceName)

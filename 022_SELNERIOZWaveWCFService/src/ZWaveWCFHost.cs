@@ -90,9 +90,9 @@ namespace SELNERIO.ZWave.WCFService
                 host.UnknownMessageReceived += new EventHandler<UnknownMessageReceivedEventArgs>(host_UnknownMessageReceived);
               
                 // expose the service metadata over HTTP GET and a mex endpoint
-                ServiceMetadataBehavior smb = new ServiceMetadataBehavior();
-                smb.HttpGetEnabled = true;
-                host.Description.Behaviors.Add(smb);
+                ServiceMetadataBehavior metadataBehavior = new ServiceMetadataBehavior();
+                metadataBehavior.HttpGetEnabled = true;
+                host.Description.Behaviors.Add(metadataBehavior);
                 // Mono's WebServiceHost puts the web behaviour on every endpoint, and the mex
                 // endpoint cannot take it, so there the metadata is only served over HTTP GET.
                 if (Type.GetType("Mono.Runtime") == null)
@@ -104,16 +104,16 @@ namespace SELNERIO.ZWave.WCFService
                 host.Open();
                 Console.WriteLine(string.Format("WCF Service Host has been started at {0}", string.Format(url, port)));
             }
-            catch (AddressAlreadyInUseException x) {
+            catch (AddressAlreadyInUseException ex) {
                 Console.ForegroundColor = ConsoleColor.Red;
                 Logger.writeLog("Someone else is using port " + port + "... shutting down!",true);
                 Console.ForegroundColor = ConsoleColor.Gray;
                 this.stop();
-                throw x;
+                throw ex;
             }
-            catch (Exception xx)
+            catch (Exception ex)
             {
-                Console.WriteLine("Unable to start host: " + xx.Message);
+                Console.WriteLine("Unable to start host: " + ex.Message);
                 this.stop();
                 
             }
