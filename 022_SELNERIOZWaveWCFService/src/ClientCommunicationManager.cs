@@ -206,9 +206,7 @@ namespace SELNERIO.ZWave.WCFService
             Dictionary<string, object> commandData = new Dictionary<string, object>();
             commandData.Add("devices", devices);
 
-            HaCommand command = new HaCommand() { commandType = "devices", commandData = commandData };
-
-            return command;
+            return new HaCommand() { commandType = "devices", commandData = commandData };
         }
 
         private void sendStatusMessage(Guid? deviceId, string message, double percent, bool showMessage, bool showPercent)
@@ -338,7 +336,7 @@ namespace SELNERIO.ZWave.WCFService
             if (DBSettings.enhancedSecurityEnabled)
             {
                 if (accessType == DeviceAccessType.View)
-                    hasAccess = (bool)(Filter.hasDeviceViewAccess(password, deviceId, new SecurityPasswordHandler()));
+                    hasAccess = Filter.hasDeviceViewAccess(password, deviceId, new SecurityPasswordHandler());
                 else if (accessType == DeviceAccessType.Control)
                     hasAccess = Filter.hasDeviceControlAccess(password, deviceId, new SecurityPasswordHandler());
             }

@@ -25,8 +25,7 @@ namespace SELNERIO.ZWave.WCFService {
 
         public void sendMessage(HttpListenerContext context)
         {
-            var content = getContent(context.Request);
-            raiseMessageReceived(content, context, this);
+            raiseMessageReceived(getContent(context.Request), context, this);
         }
 
         #region implement webproxy callback

@@ -345,8 +345,7 @@ namespace SELNERIO.ZWave.WCFService
                 var deviceGuid = Guid.Empty;
                 if (Guid.TryParse(deviceId, out deviceGuid))
                 {
-                    var device = dm.getDevice(deviceGuid);
-                    return device;
+                    return dm.getDevice(deviceGuid);
                 }
                 else { return null; }
             }
@@ -1491,8 +1490,7 @@ namespace SELNERIO.ZWave.WCFService
 
             try
             {
-                var sceneDevices = ZWave.Data.SceneNodes.getSceneDevices(sceneId);
-                return sceneDevices;
+                return ZWave.Data.SceneNodes.getSceneDevices(sceneId);
             }
             catch (Exception ex)
             {
