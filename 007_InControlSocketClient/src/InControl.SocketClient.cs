@@ -97,8 +97,7 @@ namespace InControl.SocketClient
             {
                 if (socket.State == WebSocketState.Open)
                 {
-                    string str = JsonConvert.SerializeObject(command, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All });
-                    socket.Send(str);
+                    socket.Send(JsonConvert.SerializeObject(command, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All }));
                 }
             }
         }
