@@ -57,13 +57,13 @@ namespace SELNERIO.ZWave.Data
             {
                 using (var context = Context.getContext())
                 {
-                    var a = new Alert();
+                    var alert = new Alert();
                     // Local time, not UTC; readers comparing alert dates must use the same clock.
-                    a.alertDate = DateTime.Now;
-                    a.alertId = Guid.NewGuid();
-                    a.sceneMessage = message;
-                    a.severity = severity;
-                    context.AddToAlerts(a);
+                    alert.alertDate = DateTime.Now;
+                    alert.alertId = Guid.NewGuid();
+                    alert.sceneMessage = message;
+                    alert.severity = severity;
+                    context.AddToAlerts(alert);
                     context.SaveChanges();
                 }
             }

@@ -23,13 +23,13 @@ namespace SELNERIO.ZWave.Data
             else
                 model = "res://*/DataModel.csdl|res://*/DataModel.ssdl|res://*/DataModel.msl";
 
-            EntityConnectionStringBuilder b = new EntityConnectionStringBuilder()
+            EntityConnectionStringBuilder connectionBuilder = new EntityConnectionStringBuilder()
             {
                 Provider = provider,
                 ProviderConnectionString = Settings.connectionString,
                 Metadata = model
             };
-            return new zwaveEntities(b.ToString());
+            return new zwaveEntities(connectionBuilder.ToString());
         }
     }
 }

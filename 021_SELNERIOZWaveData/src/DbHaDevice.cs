@@ -17,7 +17,7 @@ namespace SELNERIO.ZWave.Data
         /// Shared by every caller of saveDevice so that reading the maximum ids and adding the new
         /// row happen as one step within this process.
         /// </summary>
-        private static object sycnMaxNodeIdLookup = new object();
+        private static object syncMaxNodeIdLookup = new object();
 
         /// <summary>
         /// Updates the row matching deviceId, or creates one when none matches (including a null
@@ -30,7 +30,7 @@ namespace SELNERIO.ZWave.Data
             {
                 // nextNodeId and nextShortId open their own contexts, so the lock, not this
                 // context, is what keeps two concurrent inserts from taking the same id.
-                lock (sycnMaxNodeIdLookup)
+                lock (syncMaxNodeIdLookup)
                 {
                     ZWaveDevice zwaveDevice = context.ZWaveDevices.Where(c => c.deviceId == deviceId).FirstOrDefault();
                     if (zwaveDevice == null)
@@ -157,12 +157,12 @@ namespace SELNERIO.ZWave.Data
         /// </summary>
         public static object getDevice(HA.DeviceController.Common.DeviceProviderTypes providerType, object providerId)
         {
-            using (zwaveEntities z = Context.getContext())
+            using (zwaveEntities context = Context.getContext())
             {
-                int iProviderType = (int)providerType;
-                string sPrivicerId = providerId.ToString();
+                int providerTypeValue = (int)providerType;
+                string providerIdText = providerId.ToString();
 
-                List<HaDeviceDto> devices = toList(z.ZWaveDevices.Where(d => d.deviceProvider == iProviderType && d.uniqueName == sPrivicerId), z);
+                List<HaDeviceDto> devices = toList(context.ZWaveDevices.Where(d => d.deviceProvider == providerTypeValue && d.uniqueName == providerIdText), context);
                 return devices.Count > 0 ? devices[0] : null;
             }
         }

@@ -56,10 +56,10 @@ namespace SELNERIO.ZWave.Data
             {
                 // Only checks whether any schedule exists for the device, so calling this again
                 // after setup never adds a second one.
-                IrrigationSchedule scheduleA = (from s in context.IrrigationSchedules where s.deviceId == deviceId select s).FirstOrDefault();
+                IrrigationSchedule existingSchedule = (from s in context.IrrigationSchedules where s.deviceId == deviceId select s).FirstOrDefault();
 
                 // add the initial schedule if it doesn't exists
-                if (scheduleA == null)
+                if (existingSchedule == null)
                 {
                     // Runs in its own context, so the lookup above and this insert are not one
                     // transaction.

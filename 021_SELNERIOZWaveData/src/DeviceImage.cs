@@ -40,11 +40,11 @@ namespace SELNERIO.ZWave.Data
         {
             using (var context = Context.getContext())
             {
-                string sImageType = imageType.ToString();
+                string imageTypeName = imageType.ToString();
 
                 // If several rows share the name, the first one the query returns wins, in no set
                 // order.
-                var result = toList(context.DeviceImages.Where(i => i.imageName == sImageType));
+                var result = toList(context.DeviceImages.Where(i => i.imageName == imageTypeName));
                 if (result.Count == 0)
                 {
                     return null;
@@ -70,25 +70,25 @@ namespace SELNERIO.ZWave.Data
         /// Upsert keyed by enum name: the first save creates the row with a new Guid, later saves
         /// replace only the bytes and keep that Guid.
         /// </summary>
-        public static Guid setDeviceImage(DeviceImageTypes imageType, byte[] bImg)
+        public static Guid setDeviceImage(DeviceImageTypes imageType, byte[] imageBytes)
         {
             using (var context = Context.getContext())
             {
-                string sImageType = imageType.ToString();
+                string imageTypeName = imageType.ToString();
 
-                var imgobj = context.DeviceImages.Where(i => i.imageName == sImageType).FirstOrDefault();
-                if (imgobj == null)
+                var image = context.DeviceImages.Where(i => i.imageName == imageTypeName).FirstOrDefault();
+                if (image == null)
                 {
-                    imgobj = new DeviceImage();
-                    imgobj.imageId = Guid.NewGuid();
-                    imgobj.imageName = sImageType;
-                    context.DeviceImages.AddObject(imgobj);
+                    image = new DeviceImage();
+                    image.imageId = Guid.NewGuid();
+                    image.imageName = imageTypeName;
+                    context.DeviceImages.AddObject(image);
                 }
                 // A null array throws in the imageData setter because the column is not nullable.
-                imgobj.imageData = bImg;
+                image.imageData = imageBytes;
 
                 context.SaveChanges();
-                return imgobj.imageId;
+                return image.imageId;
             }
         }
 
@@ -96,9 +96,9 @@ namespace SELNERIO.ZWave.Data
         /// Projects inside the query so the DTO list carries no attached entities after the context
         /// is disposed.
         /// </summary>
-        private static List<DeviceImageDTO> toList(IQueryable<DeviceImage> img)
+        private static List<DeviceImageDTO> toList(IQueryable<DeviceImage> images)
         {
-            return img.Select(i => new DeviceImageDTO()
+            return images.Select(i => new DeviceImageDTO()
             {
                 imageId = i.imageId,
                 imageName = i.imageName,

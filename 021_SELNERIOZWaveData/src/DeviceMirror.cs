@@ -26,8 +26,8 @@ namespace SELNERIO.ZWave.Data
             {
                 // This query is built but never enumerated, so it sends nothing to the database.
                 ctx.DeviceMirrors.Select(dd => dd);
-                DeviceMirror m = new DeviceMirror() { mirrorId = Guid.NewGuid(), deviceId = hostDeviceId, mirrorToDeviceId = mirrorDeviceId };
-                ctx.AddToDeviceMirrors(m);
+                DeviceMirror mirror = new DeviceMirror() { mirrorId = Guid.NewGuid(), deviceId = hostDeviceId, mirrorToDeviceId = mirrorDeviceId };
+                ctx.AddToDeviceMirrors(mirror);
                 ctx.SaveChanges();
             }
         }
@@ -40,10 +40,10 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities ctx = Context.getContext())
             {
-                DeviceMirror m = ctx.DeviceMirrors.Where(d => d.deviceId == hostDeviceId && d.mirrorToDeviceId == mirrorDeviceId).FirstOrDefault();
-                if (m != null)
+                DeviceMirror mirror = ctx.DeviceMirrors.Where(d => d.deviceId == hostDeviceId && d.mirrorToDeviceId == mirrorDeviceId).FirstOrDefault();
+                if (mirror != null)
                 {
-                    ctx.DeleteObject(m);
+                    ctx.DeleteObject(mirror);
                     ctx.SaveChanges();
                 }
             }

@@ -26,8 +26,8 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities ctx = Context.getContext())
             {
-                List<FloorPlanDTO> lst = toFloorPlanList(ctx.FloorPlans.Select(p => p));
-                return lst.Count == 0 ? null : lst[0];
+                List<FloorPlanDTO> plans = toFloorPlanList(ctx.FloorPlans.Select(p => p));
+                return plans.Count == 0 ? null : plans[0];
             }
         }
 

@@ -131,38 +131,38 @@ namespace SELNERIO.ZWave.Data
             {
                 // Where followed by FirstOrDefault returns null when nothing matches, rather than
                 // throwing.
-                var rpd = context.RegisteredPushDevices.Where(d => d.pushId == apid).FirstOrDefault();
+                var pushDevice = context.RegisteredPushDevices.Where(d => d.pushId == apid).FirstOrDefault();
 
                 // Records whether the row existed before the new device is created below, because
-                // rpd is no longer null afterward.
-                var existing = rpd != null;
+                // pushDevice is no longer null afterward.
+                var existing = pushDevice != null;
                 
                 //if no device found then create new one and set defaults
-                if (rpd == null)
+                if (pushDevice == null)
                 {
-                    rpd = new RegisteredPushDevice();
+                    pushDevice = new RegisteredPushDevice();
                     // A new Guid key is used for new rows only, so an existing device keeps its
                     // pushDeviceId.
-                    rpd.pushDeviceId = Guid.NewGuid();
+                    pushDevice.pushDeviceId = Guid.NewGuid();
                     // A new device always takes the supplied name, which may be null, whatever
                     // updateNameIfExists says.
-                    rpd.deviceName = deviceName;
-                    context.AddToRegisteredPushDevices(rpd);
+                    pushDevice.deviceName = deviceName;
+                    context.AddToRegisteredPushDevices(pushDevice);
                 }
 
-                rpd.pushId = apid;
+                pushDevice.pushId = apid;
                 
                 //do not update shared device name if updating name is not allowed and this is not a new 
                 if ((deviceName != null) && (existing && updateNameIfExists))
                 {
                     // An existing device is renamed only when a non-null name is given and
                     // updateNameIfExists is true. A null name never clears a stored one.
-                    rpd.deviceName = deviceName;
+                    pushDevice.deviceName = deviceName;
                 }
 
                 // The enum is stored as its integer value, so reordering PushDeviceType members
                 // would change the meaning of stored rows.
-                rpd.deviceType = (int)deviceType;
+                pushDevice.deviceType = (int)deviceType;
                 context.SaveChanges();
             }
         }
@@ -200,12 +200,12 @@ namespace SELNERIO.ZWave.Data
         {
             using (var context = Context.getContext())
             {
-                var rpd = context.RegisteredPushDevices.Where(d => d.pushDeviceId == pushDeviceId).FirstOrDefault();
+                var pushDevice = context.RegisteredPushDevices.Where(d => d.pushDeviceId == pushDeviceId).FirstOrDefault();
 
                 //if no device found exit
-                if (rpd != null) 
+                if (pushDevice != null) 
                 {
-                    context.DeleteObject(rpd);
+                    context.DeleteObject(pushDevice);
                     context.SaveChanges();
                 }
             }

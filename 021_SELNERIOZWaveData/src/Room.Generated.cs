@@ -245,10 +245,10 @@ namespace SELNERIO.ZWave.Data
             using (var Entities = Context.getContext())
             {
                 var rooms = Entities.Rooms.Where(r => r.roomId == roomId);
-                var l = toList(rooms);
+                var roomList = toList(rooms);
                 // The key is unique, so the list holds zero or one room. An empty list maps to
                 // null.
-                return(l.Count==0) ? null : l[0];
+                return(roomList.Count==0) ? null : roomList[0];
             }
         }
         #endregion

@@ -59,9 +59,9 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var x = (from d in context.RuleTriggerUserData where d.triggerTypeDataTemplateId == 7 select d);
+                var nodeListRows = (from d in context.RuleTriggerUserData where d.triggerTypeDataTemplateId == 7 select d);
 
-                foreach (var row in x)
+                foreach (var row in nodeListRows)
                 {
                     // A row that fails to parse, or names a node with no device, throws here and
                     // is left unchanged while the others continue.

@@ -341,13 +341,13 @@ namespace SELNERIO.ZWave.Data
                 sceneDevice.currentUri = uri;
                 sceneDevice.metaData = metaData;
 
-                var ac = context.ScNodeActions.Where(n => n.sceneDeviceId == sceneDevice.sceneDeviceId).FirstOrDefault();
-                if(ac == null)
+                var action = context.ScNodeActions.Where(n => n.sceneDeviceId == sceneDevice.sceneDeviceId).FirstOrDefault();
+                if(action == null)
                 {
-                    ac = new ScNodeActions() { nodeActionId = Guid.NewGuid(), millisecondTimeSpan = 0, SceneNodes = sceneDevice, propertyName = "level", startValue = 0 , abortIfDifferent = false};
-                    context.ScNodeActions.AddObject(ac);
+                    action = new ScNodeActions() { nodeActionId = Guid.NewGuid(), millisecondTimeSpan = 0, SceneNodes = sceneDevice, propertyName = "level", startValue = 0 , abortIfDifferent = false};
+                    context.ScNodeActions.AddObject(action);
                 }
-                ac.endValue = level;
+                action.endValue = level;
                 context.SaveChanges();
             }
         }
@@ -363,14 +363,14 @@ namespace SELNERIO.ZWave.Data
                     sceneDevice = new SceneNodes() { deviceId = deviceId, sceneId = sceneId, sceneDeviceId = Guid.NewGuid() };
                     context.SceneNodes.AddObject(sceneDevice);
                 }
-                var ac = context.ScNodeActions.Where(n => n.sceneDeviceId == sceneDevice.sceneDeviceId).FirstOrDefault();
-                if (ac == null)
+                var action = context.ScNodeActions.Where(n => n.sceneDeviceId == sceneDevice.sceneDeviceId).FirstOrDefault();
+                if (action == null)
                 {
-                    ac = new ScNodeActions() { nodeActionId = Guid.NewGuid(), millisecondTimeSpan = 0, SceneNodes = sceneDevice, propertyName = "level", abortIfDifferent = false };
-                    context.ScNodeActions.AddObject(ac);
+                    action = new ScNodeActions() { nodeActionId = Guid.NewGuid(), millisecondTimeSpan = 0, SceneNodes = sceneDevice, propertyName = "level", abortIfDifferent = false };
+                    context.ScNodeActions.AddObject(action);
                 }
-                ac.startValue = startLevel;
-                ac.endValue = endLevel;
+                action.startValue = startLevel;
+                action.endValue = endLevel;
                 context.SaveChanges();
             }
         }
@@ -383,9 +383,9 @@ namespace SELNERIO.ZWave.Data
             }
         }
 
-        private static List<SceneDTO> toList(IQueryable<Scene> lst)
+        private static List<SceneDTO> toList(IQueryable<Scene> scenes)
         {
-            return lst.OrderBy(s => s.sceneName).Select(s => new SceneDTO()
+            return scenes.OrderBy(s => s.sceneName).Select(s => new SceneDTO()
             {
                 sceneId = s.sceneId,
                 sceneName = s.sceneName,
@@ -402,8 +402,8 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                List<SceneDTO> l = toList(context.Scene.Where(s => s.sceneId == guid));
-                return l.Count > 0 ? l[0] : null;
+                List<SceneDTO> sceneList = toList(context.Scene.Where(s => s.sceneId == guid));
+                return sceneList.Count > 0 ? sceneList[0] : null;
             }
         }
 
@@ -577,13 +577,13 @@ namespace SELNERIO.ZWave.Data
                     if (commandValues.ContainsKey("level"))
                     {
                         //Level is a macro, so repackage it as an action.
-                        var acs = context.ScNodeActions.Where(n => n.sceneDeviceId == node.sceneDeviceId).FirstOrDefault();
-                        if (acs == null)
+                        var action = context.ScNodeActions.Where(n => n.sceneDeviceId == node.sceneDeviceId).FirstOrDefault();
+                        if (action == null)
                         {
-                            acs = new ScNodeActions() { nodeActionId = Guid.NewGuid(), millisecondTimeSpan = 0, SceneNodes = node, propertyName = "level", startValue = 0 };
-                            context.ScNodeActions.AddObject(acs);
+                            action = new ScNodeActions() { nodeActionId = Guid.NewGuid(), millisecondTimeSpan = 0, SceneNodes = node, propertyName = "level", startValue = 0 };
+                            context.ScNodeActions.AddObject(action);
                         }
-                        acs.endValue = (int)commandValues["level"];                        
+                        action.endValue = (int)commandValues["level"];                        
                     }
                     context.SaveChanges();
                 }
@@ -612,10 +612,10 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var lst = context.SceneNodes.OrderBy(n => n.sceneId).ThenBy(n => n.nodeOrder);
+                var orderedNodes = context.SceneNodes.OrderBy(n => n.sceneId).ThenBy(n => n.nodeOrder);
                 int i = 0;
                 Guid? lastSceneId = null;
-                foreach (var s in lst)
+                foreach (var s in orderedNodes)
                 {
                     if (lastSceneId != s.sceneId)
                     {
@@ -633,13 +633,13 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var node = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
-                if (node != null)
+                var scene = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
+                if (scene != null)
                 {
                     List<SceneTrigger> triggers;
-                    if (node.sceneTriggers != null)
+                    if (scene.sceneTriggers != null)
                     {
-                        triggers = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneTrigger>>(node.sceneTriggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
+                        triggers = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneTrigger>>(scene.sceneTriggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     }
                     else
                     {
@@ -659,7 +659,7 @@ namespace SELNERIO.ZWave.Data
                     if (!existing)
                         triggers.Add(sceneTrigger);
                     string s = Newtonsoft.Json.JsonConvert.SerializeObject(triggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    node.sceneTriggers = s;
+                    scene.sceneTriggers = s;
                     context.SaveChanges();
                 }
             }
@@ -669,10 +669,10 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var node = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
-                if (node != null)
+                var scene = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
+                if (scene != null)
                 {
-                    List<SceneTrigger> triggers = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneTrigger>>(node.sceneTriggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
+                    List<SceneTrigger> triggers = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneTrigger>>(scene.sceneTriggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     foreach (var t in triggers)
                     {
                         if (t.sceneTriggerId == triggerId)
@@ -682,7 +682,7 @@ namespace SELNERIO.ZWave.Data
                         }
                     }
                     string s = Newtonsoft.Json.JsonConvert.SerializeObject(triggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    node.sceneTriggers = s;
+                    scene.sceneTriggers = s;
                     context.SaveChanges();
                 }
             }
@@ -692,12 +692,12 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var node = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
-                if (node != null)
+                var scene = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
+                if (scene != null)
                 {
-                    if (node.sceneTriggers != null)
+                    if (scene.sceneTriggers != null)
                     {
-                        return Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneTrigger>>(node.sceneTriggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneTrigger>>(scene.sceneTriggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     }
                 }
             }
@@ -708,13 +708,13 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var node = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
-                if (node != null)
+                var scene = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
+                if (scene != null)
                 {
                     List<SceneCondition> conditions;
-                    if (node.sceneConditions != null)
+                    if (scene.sceneConditions != null)
                     {
-                        conditions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneCondition>>(node.sceneConditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
+                        conditions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneCondition>>(scene.sceneConditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     }
                     else
                     {
@@ -734,7 +734,7 @@ namespace SELNERIO.ZWave.Data
                     if (!existing)
                         conditions.Add(condition);
                     string s = Newtonsoft.Json.JsonConvert.SerializeObject(conditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    node.sceneConditions = s;                    
+                    scene.sceneConditions = s;                    
                     context.SaveChanges();
                 }
             }
@@ -744,12 +744,12 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var node = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
-                if (node != null)
+                var scene = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
+                if (scene != null)
                 {
-                    if (node.sceneConditions != null)
+                    if (scene.sceneConditions != null)
                     {
-                        return Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneCondition>>(node.sceneConditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneCondition>>(scene.sceneConditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     }
                 }
             }
@@ -760,10 +760,10 @@ namespace SELNERIO.ZWave.Data
         {
             using (zwaveEntities context = Context.getContext())
             {
-                var node = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
-                if (node != null)
+                var scene = context.Scene.Where(s => s.sceneId == sceneId).FirstOrDefault();
+                if (scene != null)
                 {
-                    List<SceneCondition> conditions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneCondition>>(node.sceneConditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
+                    List<SceneCondition> conditions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SceneCondition>>(scene.sceneConditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     foreach (var t in conditions)
                     {
                         if (t.conditionID == conditionId)
@@ -773,7 +773,7 @@ namespace SELNERIO.ZWave.Data
                         }
                     }
                     string s = Newtonsoft.Json.JsonConvert.SerializeObject(conditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    node.sceneConditions = s;
+                    scene.sceneConditions = s;
                     context.SaveChanges();
                 }
             }

@@ -357,10 +357,10 @@ namespace SELNERIO.ZWave.Data
         {
             using (var ctx = Context.getContext())
             {
-                var lst = from sd in ctx.SceneNodes where sd.sceneId == sceneId select sd;
+                var sceneNodes = from sd in ctx.SceneNodes where sd.sceneId == sceneId select sd;
                 // The list is materialized inside toList, before the context is disposed;
                 // returning the query itself would fail once the using block ends.
-                return toList(lst);
+                return toList(sceneNodes);
             }
         }
 
@@ -392,12 +392,12 @@ namespace SELNERIO.ZWave.Data
             }
         }
 
-        static List<SceneDeviceDTO> toList(IQueryable<SceneNodes> lst)
+        static List<SceneDeviceDTO> toList(IQueryable<SceneNodes> sceneNodes)
         {
             // Ordering by nodeOrder runs in the database before projection. Equal nodeOrder values
             // have no defined order between them. Actions inside each device are not ordered.
             return
-                 lst.OrderBy(sd => sd.nodeOrder)
+                 sceneNodes.OrderBy(sd => sd.nodeOrder)
                  .Select(sd => new SceneDeviceDTO()
                  {
                      sceneDeviceId = sd.sceneDeviceId,
@@ -430,14 +430,14 @@ namespace SELNERIO.ZWave.Data
         {
             using (var ctx = Context.getContext())
             {
-                var nde = (from s in ctx.ScNodeActions where s.nodeActionId == sceneNodeActionId select s).FirstOrDefault();
-                if (nde != null)
+                var action = (from s in ctx.ScNodeActions where s.nodeActionId == sceneNodeActionId select s).FirstOrDefault();
+                if (action != null)
                 {
-                    nde.millisecondTimeSpan = rampDelay;
-                    nde.setStartValue = setStartValue;
-                    nde.startValue = startValue;
-                    nde.startDelay = startDelay;
-                    nde.abortIfDifferent = abortIfDifferent;
+                    action.millisecondTimeSpan = rampDelay;
+                    action.setStartValue = setStartValue;
+                    action.startValue = startValue;
+                    action.startDelay = startDelay;
+                    action.abortIfDifferent = abortIfDifferent;
                     ctx.SaveChanges();
                 }
             }
@@ -451,10 +451,10 @@ namespace SELNERIO.ZWave.Data
         {
             using (var ctx = Context.getContext())
             {
-                var nde = (from n in ctx.SceneNodes where n.sceneDeviceId == sceneDeviceId select n).FirstOrDefault();
-                if (nde != null)
+                var sceneNode = (from n in ctx.SceneNodes where n.sceneDeviceId == sceneDeviceId select n).FirstOrDefault();
+                if (sceneNode != null)
                 {
-                    nde.noCommand = noCommand;
+                    sceneNode.noCommand = noCommand;
                     ctx.SaveChanges();
                 }
             }
