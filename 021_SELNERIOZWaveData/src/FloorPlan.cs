@@ -199,14 +199,12 @@ namespace SELNERIO.ZWave.Data
                 }
             }
 
-            FloorPlanMetaData val = new FloorPlanMetaData()
+            return new FloorPlanMetaData()
             {
                 floorPlanId = plan.planId,
                 lastChangeDate = plan.lastChangeDate,
                 fileNames = filenames
             };
-
-            return val;
         }
 
         /// <summary>

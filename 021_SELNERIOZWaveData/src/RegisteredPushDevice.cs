@@ -182,14 +182,12 @@ namespace SELNERIO.ZWave.Data
             {
                 // The projection runs in the database, and ToList runs the query before the
                 // context is disposed. Returns an empty list when nothing is registered.
-                var registeredDevices = context.RegisteredPushDevices.Select(d => new RegisteredPushDeviceDto() 
+                return context.RegisteredPushDevices.Select(d => new RegisteredPushDeviceDto() 
                 {   pushDeviceId = d.pushDeviceId,
                     pushId = d.pushId, 
                     deviceType = d.deviceType, 
                     deviceName = d.deviceName 
                 }).ToList<RegisteredPushDeviceDto>();
-
-                return registeredDevices;
             }
         }
 

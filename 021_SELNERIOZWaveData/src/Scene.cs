@@ -565,8 +565,7 @@ namespace SELNERIO.ZWave.Data
                     {
                         try
                         {
-                            string _md = JsonConvert.SerializeObject(commandValues);
-                            node.metaData = _md;
+                            node.metaData = JsonConvert.SerializeObject(commandValues);
                         }
                         catch (Exception x)
                         {
@@ -658,8 +657,7 @@ namespace SELNERIO.ZWave.Data
                     }
                     if (!existing)
                         triggers.Add(sceneTrigger);
-                    string s = Newtonsoft.Json.JsonConvert.SerializeObject(triggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    scene.sceneTriggers = s;
+                    scene.sceneTriggers = Newtonsoft.Json.JsonConvert.SerializeObject(triggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     context.SaveChanges();
                 }
             }
@@ -681,8 +679,7 @@ namespace SELNERIO.ZWave.Data
                             break;
                         }
                     }
-                    string s = Newtonsoft.Json.JsonConvert.SerializeObject(triggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    scene.sceneTriggers = s;
+                    scene.sceneTriggers = Newtonsoft.Json.JsonConvert.SerializeObject(triggers, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     context.SaveChanges();
                 }
             }
@@ -733,8 +730,7 @@ namespace SELNERIO.ZWave.Data
                     }
                     if (!existing)
                         conditions.Add(condition);
-                    string s = Newtonsoft.Json.JsonConvert.SerializeObject(conditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    scene.sceneConditions = s;                    
+                    scene.sceneConditions = Newtonsoft.Json.JsonConvert.SerializeObject(conditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});                    
                     context.SaveChanges();
                 }
             }
@@ -772,8 +768,7 @@ namespace SELNERIO.ZWave.Data
                             break;
                         }
                     }
-                    string s = Newtonsoft.Json.JsonConvert.SerializeObject(conditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
-                    scene.sceneConditions = s;
+                    scene.sceneConditions = Newtonsoft.Json.JsonConvert.SerializeObject(conditions, new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All});
                     context.SaveChanges();
                 }
             }
