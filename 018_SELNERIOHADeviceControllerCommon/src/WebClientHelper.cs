@@ -94,9 +94,9 @@ namespace SELNERIO.HA.DeviceController.Common
                             break;
                     }
 
-                    // A one-shot timer (period -1) cancels the request after 30 seconds if it is
-                    // still pending.
-                    timeoutTimer = new System.Threading.Timer(timeout, webClient, 30 * 1000, -1);
+                    // A one-shot timer (period Timeout.Infinite) cancels the request after 30 seconds
+                    // if it is still pending.
+                    timeoutTimer = new System.Threading.Timer(timeout, webClient, 30 * 1000, System.Threading.Timeout.Infinite);
                 }
             }
             catch (Exception ex)

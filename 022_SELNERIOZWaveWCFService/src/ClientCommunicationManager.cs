@@ -300,7 +300,7 @@ namespace SELNERIO.ZWave.WCFService
                     { 
                         foreach (RegisteredPushDeviceDto device in registeredDevices)
                         {
-                            if (device.deviceType == 0)
+                            if (device.deviceType == (int)PushDeviceType.Android)
                             {
                                 InControlHaComWebClient cloudClient = new InControlHaComWebClient(DBSettings.cloudUserName, DBSettings.cloudPassword);
 

@@ -930,11 +930,11 @@ namespace SELNERIO.ZWave.WCFService
 
             if (this.tmrPopulateDevices != null)
             {
-                this.tmrPopulateDevices.Change(-1, -1);
+                this.tmrPopulateDevices.Change(Timeout.Infinite, Timeout.Infinite);
             }
             if (this.tmrTriggerEvents != null)
             {
-                this.tmrTriggerEvents.Change(-1, -1);
+                this.tmrTriggerEvents.Change(Timeout.Infinite, Timeout.Infinite);
             }
 
             this.dm.stop();
