@@ -160,17 +160,17 @@ namespace Pridevex.ZWave.SerialPortFrame
         /// <returns></returns>
         public byte[] GetFrameBuffer()
         {
-            byte[] b;
+            byte[] frame;
             if (IsRemoteSerialApi)
             {
                 // The remote serial API frame has no start byte and no checksum: length, type,
                 // command, then payload. The length byte counts itself, type and command, so a
                 // 2-byte payload gives a length of 5.
-                b = new byte[payloadIdx + 3];
-                b[0] = (byte)(payloadIdx + 3);
-                b[1] = (byte)Type;
-                b[2] = cmd;
-                Array.Copy(payloadBuffer, 0, b, 3, payloadIdx);
+                frame = new byte[payloadIdx + 3];
+                frame[0] = (byte)(payloadIdx + 3);
+                frame[1] = (byte)Type;
+                frame[2] = cmd;
+                Array.Copy(payloadBuffer, 0, frame, 3, payloadIdx);
             }
             else
             {
@@ -178,16 +178,16 @@ namespace Pridevex.ZWave.SerialPortFrame
                 // is the payload plus 5 bytes. The length byte counts itself, type and command but
                 // not the start byte or checksum, so a 2-byte payload gives a length of 5 in a
                 // 7-byte frame.
-                b = new byte[payloadIdx + 5];
-                b[0] = (byte)MiscellaneousTypes.HEADER_START; // SOF
-                b[1] = (byte)(payloadIdx + 3);
-                b[2] = (byte)Type;
-                b[3] = cmd;
-                Array.Copy(payloadBuffer, 0, b, 4, payloadIdx);
-                b[b.Length - 1] = calculateChecksum();
+                frame = new byte[payloadIdx + 5];
+                frame[0] = (byte)MiscellaneousTypes.HEADER_START; // SOF
+                frame[1] = (byte)(payloadIdx + 3);
+                frame[2] = (byte)Type;
+                frame[3] = cmd;
+                Array.Copy(payloadBuffer, 0, frame, 4, payloadIdx);
+                frame[frame.Length - 1] = calculateChecksum();
             }
 
-            return b;
+            return frame;
 
         }
 

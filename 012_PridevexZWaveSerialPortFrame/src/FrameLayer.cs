@@ -192,39 +192,39 @@ namespace Pridevex.ZWave.SerialPortFrame
 
         private int WriteInner(IDataFrame frame)
         {
-            byte retVal = (byte)Z_WaveStatusCodes.WAVE_SUCCESS;
-            int retVal2 = 0;
+            byte statusFlags = (byte)Z_WaveStatusCodes.WAVE_SUCCESS;
+            int writeResult = 0;
 
             // The count of CAN-triggered retries is capped. The worker resets it for each new
             // frame, and the recursive calls below keep it.
             if (attemptsCAN < (int)MiscellaneousTypes.CAN_MAX_ATTEMPTS)
             {
-                retVal |= (byte)Z_WaveStatusCodes.WAVE_LOCK;
+                statusFlags |= (byte)Z_WaveStatusCodes.WAVE_LOCK;
 
                 ackSignal.Reset();
                 AddLogPacket(frame, true, null);
-                retVal |= (byte)Z_WaveStatusCodes.WAVE_PUT;
-                retVal2 = Write(((DataFrame)frame).GetFrameBuffer());
-                retVal |= (byte)Z_WaveStatusCodes.WAVE_WRITE;
+                statusFlags |= (byte)Z_WaveStatusCodes.WAVE_PUT;
+                writeResult = Write(((DataFrame)frame).GetFrameBuffer());
+                statusFlags |= (byte)Z_WaveStatusCodes.WAVE_WRITE;
 
                 // Without an ack the frame is sent up to 3 times: once at the start, again after
                 // 1000 ms, and again after a further 2000 ms. No wait follows the third send. The
                 // remote serial API has no acknowledge, so its frames are sent once.
                 if (!IsRemoteSerialApi && !ackSignal.WaitOne(ACK_TIME1))
                 {
-                    retVal |= (byte)Z_WaveStatusCodes.WAVE_RETRIES;
+                    statusFlags |= (byte)Z_WaveStatusCodes.WAVE_RETRIES;
                     AddLogPacket(frame, true, null);
-                    retVal2 = Write(((DataFrame)frame).GetFrameBuffer());
+                    writeResult = Write(((DataFrame)frame).GetFrameBuffer());
 
                     if (!ackSignal.WaitOne(ACK_TIME2))
                     {
-                        retVal |= (byte)Z_WaveStatusCodes.WAVE_REPLY_TIMEOUT;
+                        statusFlags |= (byte)Z_WaveStatusCodes.WAVE_REPLY_TIMEOUT;
                         AddLogPacket(frame, true, null);
-                        retVal2 = Write(((DataFrame)frame).GetFrameBuffer());
+                        writeResult = Write(((DataFrame)frame).GetFrameBuffer());
                     }
                     else if (isCANreceived)
                     {
-                        retVal |= (byte)Z_WaveStatusCodes.WAVE_CAN;
+                        statusFlags |= (byte)Z_WaveStatusCodes.WAVE_CAN;
                         attemptsCAN++;
                         isCANreceived = false;
                         // After a CAN the frame is sent again after 500 ms through recursion. Each
@@ -235,7 +235,7 @@ namespace Pridevex.ZWave.SerialPortFrame
                 }
                 else if (isCANreceived)
                 {
-                    retVal |= (byte)Z_WaveStatusCodes.WAVE_CAN_WAIT;
+                    statusFlags |= (byte)Z_WaveStatusCodes.WAVE_CAN_WAIT;
                     attemptsCAN++;
                     isCANreceived = false;
                     Thread.Sleep(ACK_TIME_CAN2);
@@ -244,12 +244,12 @@ namespace Pridevex.ZWave.SerialPortFrame
             }
             else
             {
-                retVal |= (byte)Z_WaveStatusCodes.WAVE_NOACK;
+                statusFlags |= (byte)Z_WaveStatusCodes.WAVE_NOACK;
             }
 
-            // This returns only the last port write result. The status flags in retVal are never
+            // This returns only the last port write result. The flags in statusFlags are never
             // returned.
-            return retVal2;
+            return writeResult;
         }
 
         private void AddLogPacket(LogPacket packet)
@@ -314,48 +314,48 @@ namespace Pridevex.ZWave.SerialPortFrame
         /// <summary>
         /// Parser for Z-Wave frames according to the PC Controller specification
         /// </summary>
-        /// <param name="buffer">Raw data receiev from the serial port</param>
+        /// <param name="rawByte">Raw data receiev from the serial port</param>
         /// <returns>True if successful parsing</returns>
-        private bool ParseRawData(byte buffer)
+        private bool ParseRawData(byte rawByte)
         {
             switch (mParserState)
             {
                 case FrameReceiveState.FRS_SOF_HUNT:
-                    if (buffer == (byte)MiscellaneousTypes.HEADER_START)
+                    if (rawByte == (byte)MiscellaneousTypes.HEADER_START)
                     {
                         mParserState = FrameReceiveState.FRS_LENGTH;
                     }
-                    else if (buffer == (byte)HeaderTypes.ACK)
+                    else if (rawByte == (byte)HeaderTypes.ACK)
                     {
                         isCANreceived = false;
                         // An ACK releases the sender waiting in WriteInner and clears any pending
                         // CAN flag.
                         ackSignal.Set();
-                        AddLogPacket(new LogPacket(new byte[] { buffer }, false, false, Tools.CurrentDateTime, buffer, typeof(HeaderTypes)));
+                        AddLogPacket(new LogPacket(new byte[] { rawByte }, false, false, Tools.CurrentDateTime, rawByte, typeof(HeaderTypes)));
                         if (AcknowledgeReceived != null)
                             AcknowledgeReceived(new FrameReceivedEventArgs(new byte[] { (byte)HeaderTypes.ACK }, false, (byte)0, new byte[] {0}));
                     }
-                    else if (buffer == (byte)HeaderTypes.NAK)
+                    else if (rawByte == (byte)HeaderTypes.NAK)
                     {
                         // A NAK does not set the ack signal. The sender keeps waiting until its
                         // timeout and then resends.
                         isCANreceived = false;
-                        AddLogPacket(new LogPacket(new byte[] { buffer }, false, false, Tools.CurrentDateTime, buffer, typeof(HeaderTypes)));
+                        AddLogPacket(new LogPacket(new byte[] { rawByte }, false, false, Tools.CurrentDateTime, rawByte, typeof(HeaderTypes)));
                     }
-                    else if (buffer == (byte)HeaderTypes.CAN)
+                    else if (rawByte == (byte)HeaderTypes.CAN)
                     {
                         // A CAN also releases the waiting sender, but sets the flag so that
                         // WriteInner retries the frame after a pause.
                         isCANreceived = true;
                         ackSignal.Set();
-                        AddLogPacket(new LogPacket(new byte[] { buffer }, false, false, Tools.CurrentDateTime, buffer, typeof(HeaderTypes)));
+                        AddLogPacket(new LogPacket(new byte[] { rawByte }, false, false, Tools.CurrentDateTime, rawByte, typeof(HeaderTypes)));
                     }
                     break;
                 case FrameReceiveState.FRS_LENGTH:
                     // A length outside 3..88 is dropped. The classic parser goes back to hunting
                     // for a start byte. The remote parser has no start byte, so it reads the next
                     // byte as a new length.
-                    if ((buffer < MIN_FRAME_SIZE) || (buffer > MAX_FRAME_SIZE))
+                    if ((rawByte < MIN_FRAME_SIZE) || (rawByte > MAX_FRAME_SIZE))
                     {
                         if (IsRemoteSerialApi)
                         {
@@ -370,12 +370,12 @@ namespace Pridevex.ZWave.SerialPortFrame
                     {
                         // The length byte counts itself, type and command, so the payload is the
                         // length minus 3. A length byte of 5 gives a 2-byte payload.
-                        mCurrentDataFrame = new DataFrame((byte)(buffer - 3), IsRemoteSerialApi);
+                        mCurrentDataFrame = new DataFrame((byte)(rawByte - 3), IsRemoteSerialApi);
                         mParserState = FrameReceiveState.FRS_TYPE;
                     }
                     break;
                 case FrameReceiveState.FRS_TYPE:
-                    mCurrentDataFrame.Type = (FrameTypes)buffer;
+                    mCurrentDataFrame.Type = (FrameTypes)rawByte;
                     if ((mCurrentDataFrame.Type == FrameTypes.Request) || (mCurrentDataFrame.Type == FrameTypes.Response))
                     {
                         mParserState = FrameReceiveState.FRS_COMMAND;
@@ -393,7 +393,7 @@ namespace Pridevex.ZWave.SerialPortFrame
                     }
                     break;
                 case FrameReceiveState.FRS_COMMAND:
-                    mCurrentDataFrame.Command = buffer;
+                    mCurrentDataFrame.Command = rawByte;
                     // With no payload, the command byte ends the frame. In remote mode such a
                     // frame is reported at once.
                     if (mCurrentDataFrame.IsPayloadFull())
@@ -417,7 +417,7 @@ namespace Pridevex.ZWave.SerialPortFrame
                     }
                     break;
                 case FrameReceiveState.FRS_DATA:
-                    if (!mCurrentDataFrame.AddPayload(buffer))
+                    if (!mCurrentDataFrame.AddPayload(rawByte))
                     {
                         //trying to add more data to buffer than it can handle
                         if (IsRemoteSerialApi)
@@ -451,7 +451,7 @@ namespace Pridevex.ZWave.SerialPortFrame
                     }
                     break;
                 case FrameReceiveState.FRS_CHECKSUM:
-                    if (mCurrentDataFrame.IsChecksumValid(buffer))
+                    if (mCurrentDataFrame.IsChecksumValid(rawByte))
                     {
                         AddLogPacket(mCurrentDataFrame, false, null);
                         TransmitACK();

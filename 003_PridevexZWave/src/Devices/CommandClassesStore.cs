@@ -302,12 +302,12 @@ namespace Pridevex.ZWave.Devices
         /// </summary>
         /// <param name="nodeId">The id of the node that support changes</param>
         /// <param name="index">The index of the class to mark in the mask</param>
-        /// <param name="val">True if node supports the class otherwise false</param>
+        /// <param name="isSupported">True if node supports the class otherwise false</param>
         [CLSCompliant(false)]
-        private void StoreNodeMaskByte(byte nodeId, byte index, bool val)
+        private void StoreNodeMaskByte(byte nodeId, byte index, bool isSupported)
         {
             uint address, offset;
-            byte val2;
+            byte maskByte;
 
             try
             {
@@ -317,7 +317,7 @@ namespace Pridevex.ZWave.Devices
                 address = EEP_CLASS_START + (uint)(EEP_BITMASK_LENGTH * index);
                 offset = (uint)(nodeId - 1) >> 3;   // integer division
 
-                if (val)
+                if (isSupported)
                 {
                     NodeMask[index].ZWaveNodeMaskSetBit(nodeId);
                 }
@@ -327,13 +327,13 @@ namespace Pridevex.ZWave.Devices
                 }
 
                 // Only the single byte at the node's offset is written, not the whole mask.
-                val2 = NodeMask[index].Get(nodeId);
+                maskByte = NodeMask[index].Get(nodeId);
 
                 if (!UsingExternalStorage)
-                    mController.Memory.PutByte(address + offset, val2);
+                    mController.Memory.PutByte(address + offset, maskByte);
                 else
                     if (PutExternalStorageBuffer != null)
-                        PutExternalStorageBuffer(address + offset, new byte[] { val2 }, 1);
+                        PutExternalStorageBuffer(address + offset, new byte[] { maskByte }, 1);
             }
             catch
             {

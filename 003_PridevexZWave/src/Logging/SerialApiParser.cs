@@ -34,13 +34,13 @@ namespace Pridevex.ZWave.Logging
                                     lsb.Append(String.Format("capabilities={0}; ", Tools.GetHex(payload[1])));
                                     // Running node number across all mask bytes; being a byte, it
                                     // wraps to 0 after 255 if the mask is longer than 32 bytes.
-                                    byte nodeBytes = 0;
+                                    byte nodeId = 0;
                                     if (payload[2] > 0)
                                     {
                                         lsb.Append(String.Format("nodes="));
                                         for (int i = 0; i < payload[2]; i++)
                                         {
-                                            byte nodeByte = payload[3 + i];
+                                            byte maskByte = payload[3 + i];
                                             // Node mask decoding: bit j of mask byte i stands for
                                             // node 8*i + j + 1, so nodes are numbered from 1.
                                             // Example: mask bytes 0x05, 0x80 list nodes 001, 003
@@ -50,9 +50,9 @@ namespace Pridevex.ZWave.Logging
                                                 // The counter advances for every bit, set or not, so
                                                 // a node's number depends only on the bit's position
                                                 // in the mask.
-                                                nodeBytes = (byte)(nodeBytes + 1);
-                                                if ((nodeByte & (1 << j)) > 0)
-                                                    lsb.Append(String.Format("{0} ", nodeBytes.ToString("000")));
+                                                nodeId = (byte)(nodeId + 1);
+                                                if ((maskByte & (1 << j)) > 0)
+                                                    lsb.Append(String.Format("{0} ", nodeId.ToString("000")));
                                             }
                                         }
                                         lsb.Append(String.Format("; "));
@@ -114,22 +114,22 @@ namespace Pridevex.ZWave.Logging
                                     lsb.Append(String.Format("ManufacturerId={0} {1}; ", Tools.GetHex(payload[2]), Tools.GetHex(payload[3])));
                                     lsb.Append(String.Format("ManufacturerProductType={0} {1}; ", Tools.GetHex(payload[4]), Tools.GetHex(payload[5])));
                                     lsb.Append(String.Format("ManufacturerProductId={0} {1}; ", Tools.GetHex(payload[6]), Tools.GetHex(payload[7])));
-                                    byte nodeBytes = 0;
+                                    byte funcId = 0;
                                     lsb.Append(String.Format("SupportedFuncIds="));
                                     // The supported-function mask runs from index 8 to the end of
                                     // the payload, so its length is the payload length minus 8 and
                                     // an 8-byte payload prints an empty list.
                                     for (int i = 0; i < payload.Length - 8; i++)
                                     {
-                                        byte nodeByte = payload[i + 8];
+                                        byte maskByte = payload[i + 8];
                                         for (int j = 0; j < 8; j++)
                                         {
                                             // Function ids count from 1 like node ids: bit j of
                                             // byte i stands for id 8*i + j + 1, printed in hex
                                             // rather than decimal.
-                                            nodeBytes = (byte)(nodeBytes + 1);
-                                            if ((nodeByte & (1 << j)) > 0)
-                                                lsb.Append(String.Format("{0} ", Tools.GetHex(nodeBytes)));
+                                            funcId = (byte)(funcId + 1);
+                                            if ((maskByte & (1 << j)) > 0)
+                                                lsb.Append(String.Format("{0} ", Tools.GetHex(funcId)));
                                         }
                                     }
                                     lsb.Append(String.Format("; "));
@@ -727,18 +727,18 @@ namespace Pridevex.ZWave.Logging
                                 }
                                 else
                                 {
-                                    byte nodeBytes = 0;
+                                    byte nodeId = 0;
                                     lsb.Append(String.Format("Nodes="));
                                     // The whole payload is read as one node mask, with node
                                     // numbers counted from 1 as above.
                                     for (int i = 0; i < payload.Length; i++)
                                     {
-                                        byte nodeByte = payload[i];
+                                        byte maskByte = payload[i];
                                         for (int j = 0; j < 8; j++)
                                         {
-                                            nodeBytes = (byte)(nodeBytes + 1);
-                                            if ((nodeByte & (1 << j)) > 0)
-                                                lsb.Append(String.Format("{0} ", nodeBytes.ToString("000")));
+                                            nodeId = (byte)(nodeId + 1);
+                                            if ((maskByte & (1 << j)) > 0)
+                                                lsb.Append(String.Format("{0} ", nodeId.ToString("000")));
                                         }
                                     }
                                     lsb.Append(String.Format("; "));
@@ -826,19 +826,19 @@ namespace Pridevex.ZWave.Logging
                                     // bytes start one byte later.
                                     if (payload.Length > 4 + payload[3])
                                     {
-                                        byte longNodeBytes = 0;
+                                        byte nodeId = 0;
                                         lsb.Append(String.Format("multiDestsNodes="));
                                         for (int i = 0; i < payload[4 + payload[3]]; i++)
                                         {
-                                            byte longNodeByte = payload[5 + payload[3] + i];
+                                            byte maskByte = payload[5 + payload[3] + i];
                                             for (int j = 0; j < 8; j++)
                                             {
                                                 // Multicast destinations are numbered as in the
                                                 // other node masks, bit j of mask byte i standing
                                                 // for node 8*i + j + 1.
-                                                longNodeBytes = (byte)(longNodeBytes + 1);
-                                                if ((longNodeByte & (1 << j)) > 0)
-                                                    lsb.Append(String.Format("{0} ", longNodeBytes.ToString("000")));
+                                                nodeId = (byte)(nodeId + 1);
+                                                if ((maskByte & (1 << j)) > 0)
+                                                    lsb.Append(String.Format("{0} ", nodeId.ToString("000")));
                                             }
                                         }
                                         lsb.Append(String.Format("; "));
@@ -949,16 +949,16 @@ namespace Pridevex.ZWave.Logging
                             case CommandTypes.CmdZWaveGetVirtualNodes:
                                 if (!(isHostToZW))
                                 {
-                                    byte nodeBytes = 0;
+                                    byte nodeId = 0;
                                     lsb.Append(String.Format("Nodes="));
                                     for (int i = 0; i < payload.Length; i++)
                                     {
-                                        byte nodeByte = payload[i];
+                                        byte maskByte = payload[i];
                                         for (int j = 0; j < 8; j++)
                                         {
-                                            nodeBytes = (byte)(nodeBytes + 1);
-                                            if ((nodeByte & (1 << j)) > 0)
-                                                lsb.Append(String.Format("{0} ", nodeBytes.ToString("000")));
+                                            nodeId = (byte)(nodeId + 1);
+                                            if ((maskByte & (1 << j)) > 0)
+                                                lsb.Append(String.Format("{0} ", nodeId.ToString("000")));
                                         }
                                     }
                                     lsb.Append(String.Format("; "));
