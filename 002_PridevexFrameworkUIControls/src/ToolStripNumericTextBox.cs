@@ -35,7 +35,7 @@ namespace Pridevex.Framework.UI.Controls
         private decimal idec_NumericValue;
         private int ii_ScaleOnFocus = 0;
         private bool ib_NoChangeEvent = false;
-        private bool ib_ZeroNotValid = false;
+        private bool ib_ZeroIsValid = false;
 
         #endregion
 
@@ -45,8 +45,8 @@ namespace Pridevex.Framework.UI.Controls
         [Category("Numeric settings")]
         public bool ZeroIsValid
         {
-            set { ib_ZeroNotValid = value; }
-            get { return ib_ZeroNotValid; }
+            set { ib_ZeroIsValid = value; }
+            get { return ib_ZeroIsValid; }
         }
 
         [Category("Numeric settings")]

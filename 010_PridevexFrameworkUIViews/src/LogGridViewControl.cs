@@ -133,15 +133,15 @@ namespace Pridevex.Framework.UI.Views
 			// The old entries are cleared so re-registering does not list the same commands twice.
 			toolStripMenuItem.DropDownItems.Clear();
 
-			ToolStripItem toolStripItem = this.CreateAsToolStripButton(this.btnRemove);
-			toolStripItem.Click += new EventHandler(this.btnRemove_Click);
-			ToolStripItem toolStripItem2 = this.CreateAsToolStripButton(this.btnClear);
-			toolStripItem2.Click += new EventHandler(this.btnClear_Click);
+			ToolStripItem removeItem = this.CreateAsToolStripButton(this.btnRemove);
+			removeItem.Click += new EventHandler(this.btnRemove_Click);
+			ToolStripItem clearItem = this.CreateAsToolStripButton(this.btnClear);
+			clearItem.Click += new EventHandler(this.btnClear_Click);
 
 			toolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[]
 			{
-				toolStripItem,
-				toolStripItem2
+				removeItem,
+				clearItem
 			});
 		}
 
