@@ -50,10 +50,10 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             try
             {
                 IDeviceInfo dest = null;
-                foreach (IDeviceInfo i in controller.IncludedNodes)
-                    if (i.Id == deviceId)
+                foreach (IDeviceInfo node in controller.IncludedNodes)
+                    if (node.Id == deviceId)
                     {
-                        dest = i;
+                        dest = node;
                         break;
                     }
 

@@ -181,9 +181,9 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             if (box != null)
             {
                 byte[] buffer = Tools.GetBytes(box.Text);
-                byte[] buffer2 = new byte[16];
-                Array.Copy(buffer, 0, buffer2, 0, buffer.Length < buffer2.Length ? buffer.Length : buffer2.Length);
-                box.Text = Tools.GetHex(buffer2);
+                byte[] resized = new byte[16];
+                Array.Copy(buffer, 0, resized, 0, buffer.Length < resized.Length ? buffer.Length : resized.Length);
+                box.Text = Tools.GetHex(resized);
             }
         }
 
@@ -196,9 +196,9 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             if (box != null)
             {
                 byte[] buffer = Tools.GetBytes(box.Text);
-                byte[] buffer2 = new byte[8];
-                Array.Copy(buffer, 0, buffer2, 0, buffer.Length < buffer2.Length ? buffer.Length : buffer2.Length);
-                box.Text = Tools.GetHex(buffer2);
+                byte[] resized = new byte[8];
+                Array.Copy(buffer, 0, resized, 0, buffer.Length < resized.Length ? buffer.Length : resized.Length);
+                box.Text = Tools.GetHex(resized);
             }
         }
 

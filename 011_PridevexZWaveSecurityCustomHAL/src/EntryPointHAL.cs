@@ -202,12 +202,12 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
         byte[] CustomCommandClassesStore_GetExternalStorageBuffer(uint offset, byte length)
         {
-            byte[] temp = new byte[length];
+            byte[] buffer = new byte[length];
             for (uint i = offset; i < offset + length; i++)
             {
-                temp[i - offset] = ExternalSecuredCommandClassesStorage[i];
+                buffer[i - offset] = ExternalSecuredCommandClassesStorage[i];
             }
-            return temp;
+            return buffer;
         }
 
         public override void Close()

@@ -223,12 +223,12 @@ namespace Pridevex.ZWave.SecurityCustomHAL
         {
             TransmitStatuses sendStatus = TransmitStatuses.Fail;
             bool sendFrameWithoutEncapsulation = true;
-            foreach (IDeviceInfo x in selectedNodes)
+            foreach (IDeviceInfo node in selectedNodes)
             {
                 // Nodes get per-node secure sends only when every selected node qualifies:
                 // security enabled, id 1..254, and Basic listed as secure. If one node fails the
                 // test, the whole set goes through the base multi-send.
-                if (SecurityManager.IsDisabled || x.Id <= 0 || x.Id >= 255 || !CustomCommandClassesStore.IsSupported(x.Id, COMMAND_CLASS_BASIC.ID))
+                if (SecurityManager.IsDisabled || node.Id <= 0 || node.Id >= 255 || !CustomCommandClassesStore.IsSupported(node.Id, COMMAND_CLASS_BASIC.ID))
                 {
                     sendFrameWithoutEncapsulation = false;
                     break;
@@ -277,9 +277,9 @@ namespace Pridevex.ZWave.SecurityCustomHAL
         {
             if (cmdClasses != null)
             {
-                foreach (byte x in cmdClasses)
+                foreach (byte cmdClass in cmdClasses)
                 {
-                    if (x == COMMAND_CLASS_SECURITY.ID)
+                    if (cmdClass == COMMAND_CLASS_SECURITY.ID)
                     {
                         return true;
                     }

@@ -37,38 +37,38 @@ namespace Pridevex.ZWave.SecurityCustomHAL
         /// </summary>
         public byte[] RegisterInternal(byte nodeId, byte[] nonceData)
         {
-            byte[] noonceValue = null;
-            Nonce temp = new Nonce(nodeId, nonceData);
-            if (!Internal.ContainsKey(temp.Key))
+            byte[] nonceValue = null;
+            Nonce nonce = new Nonce(nodeId, nonceData);
+            if (!Internal.ContainsKey(nonce.Key))
             {
-                Tools._writeDebugDiagnosticMessage("+" + temp);
-                Internal.Add(temp.Key, temp);
-                noonceValue = temp.Value;
+                Tools._writeDebugDiagnosticMessage("+" + nonce);
+                Internal.Add(nonce.Key, nonce);
+                nonceValue = nonce.Value;
             }
             else
             {
-                TimeSpan diff = DateTime.Now - Internal[temp.Key].CreatedAt;
+                TimeSpan diff = DateTime.Now - Internal[nonce.Key].CreatedAt;
                 // The comparison is strict, so a nonce whose age exactly equals the timeout is
                 // kept here but is not returned by FindInternal.
                 if (diff > InternalNonceTimeout)
                 {
-                    Tools._writeDebugDiagnosticMessage("-" + Internal[temp.Key] + " +" + temp);
-                    Internal[temp.Key] = temp;
-                    noonceValue = temp.Value;
+                    Tools._writeDebugDiagnosticMessage("-" + Internal[nonce.Key] + " +" + nonce);
+                    Internal[nonce.Key] = nonce;
+                    nonceValue = nonce.Value;
                 }
                 else
                 {
-                    Tools._writeDebugDiagnosticMessage("?" + Internal[temp.Key]);
+                    Tools._writeDebugDiagnosticMessage("?" + Internal[nonce.Key]);
                 }
 
             }
-            return noonceValue;
+            return nonceValue;
         }
 
         // should be used only by the other methods or the main application.
         internal byte[] FindInternal(byte nodeId, byte nonceId)
         {
-            byte[] temp = null;
+            byte[] nonceValue = null;
             UInt16 key = Nonce.GetKey(nodeId, nonceId);
             if (Internal.ContainsKey(key))
             {
@@ -78,14 +78,14 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                 // expired one alike.
                 if (diff < InternalNonceTimeout)
                 {
-                    temp = Internal[key].Value;
+                    nonceValue = Internal[key].Value;
                 }
             }
             else
             {
                 Tools._writeDebugDiagnosticMessage("=none");
             }
-            return temp;
+            return nonceValue;
         }
         #endregion
     }

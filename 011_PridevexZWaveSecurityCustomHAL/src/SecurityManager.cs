@@ -716,19 +716,19 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
                     if (result.State == ActionStates.OK)
                     {
-                        COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT report1 = (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)result.ResponseData;
+                        COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT secondReport = (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)result.ResponseData;
                         // Each frame needs a new internal nonce and the peer's latest external
                         // nonce. Nonces are single use, so the first pair is not reused.
                         iNonce = GenerateNonceReport(deviceId);
-                        eNonce = report1.nonceByte.ToArray();
+                        eNonce = secondReport.nonceByte.ToArray();
                         properties = (byte)((sequenceNo & 0x0F) + 48);
 
                         internalMessage = Encrypt(dataToSendSecond, controller.Id, deviceId, iNonce, eNonce, properties);
-                        SendDataOperation request1 = new SendDataOperation(mLogManager, deviceId, internalMessage,
+                        SendDataOperation secondRequest = new SendDataOperation(mLogManager, deviceId, internalMessage,
                                                                                         TransmitOptions.ACK | TransmitOptions.AutoRoute | TransmitOptions.Explore);
 
-                        request1.TimeoutMs = 20000;
-                        result = CustomLoader.Instance.Execute(request1);
+                        secondRequest.TimeoutMs = 20000;
+                        result = CustomLoader.Instance.Execute(secondRequest);
                     }
                 }
                 else

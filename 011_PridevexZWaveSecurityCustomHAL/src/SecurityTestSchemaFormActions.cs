@@ -251,30 +251,30 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
         public void OnInvalidSchemeReportChanged(object sender, EventArgs e)
         {
-            int temp;
+            int parsed;
             // Unlike the hex fields, a value that does not parse is not skipped: it resets the
             // setting to 0. Empty or non-numeric text therefore stores 0, even though the box
             // still shows the typed text.
-            if(int.TryParse((sender as TextBox).Text, out temp))
-                Settings.Default.InvalidSchemeReportValue = temp;
+            if(int.TryParse((sender as TextBox).Text, out parsed))
+                Settings.Default.InvalidSchemeReportValue = parsed;
             else
                 Settings.Default.InvalidSchemeReportValue = 0;
         }
 
         public void OnInvalidSchemeGetTextChanged(object sender, EventArgs e)
         {
-            int temp;
-            if(int.TryParse((sender as TextBox).Text, out temp))
-                Settings.Default.InvalidSchemeGetValue = temp;
+            int parsed;
+            if(int.TryParse((sender as TextBox).Text, out parsed))
+                Settings.Default.InvalidSchemeGetValue = parsed;
             else
                 Settings.Default.InvalidSchemeGetValue = 0;
         }
 
         public void OnInvalidSchemeInheritTextChanged(object sender, EventArgs e)
         {
-            int temp;
-            if(int.TryParse((sender as TextBox).Text, out temp))
-                Settings.Default.InvalidSchemeInheritValue = temp;
+            int parsed;
+            if(int.TryParse((sender as TextBox).Text, out parsed))
+                Settings.Default.InvalidSchemeInheritValue = parsed;
             else
                 Settings.Default.InvalidSchemeInheritValue = 0;
         }
