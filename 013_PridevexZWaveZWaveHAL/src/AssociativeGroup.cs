@@ -67,8 +67,8 @@ namespace Pridevex.ZWave.ZWaveHAL
         /// </summary>
         public int CompareTo(object obj)
         {
-            AssociativeGroup greaterObject = (AssociativeGroup)obj;
-            return this.GroupId.CompareTo(greaterObject.GroupId);
+            AssociativeGroup other = (AssociativeGroup)obj;
+            return this.GroupId.CompareTo(other.GroupId);
         }
         #endregion
     }

@@ -51,11 +51,11 @@ namespace Pridevex.ZWave.ZWaveHAL
                 // rather than an error.
                 try
                 {
-                    string v = ((string)value).Replace(" ", "");
-                    byte[] v1 = Tools.FromHexString(v);
-                    if (v1 != null)
+                    string hex = ((string)value).Replace(" ", "");
+                    byte[] bytes = Tools.FromHexString(hex);
+                    if (bytes != null)
                     {
-                        convertedValue = new List<byte>(v1);
+                        convertedValue = new List<byte>(bytes);
                     }
                 }
                 catch

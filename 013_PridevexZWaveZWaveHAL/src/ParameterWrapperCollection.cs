@@ -237,9 +237,9 @@ namespace Pridevex.ZWave.ZWaveHAL
 					param.ParamValues = new List<ParamValue>();
 					pv = ParamValue.CreateParamValue(param.ParamDefinition);
 					pv.ParamValues = new List<ParamValue>();
-					foreach (Param  pwc in pv.ParamDefinition.Param1)
+					foreach (Param subParam in pv.ParamDefinition.Param1)
 					{
-						pv.ParamValues.Add(ParamValue.CreateParamValue(pwc));
+						pv.ParamValues.Add(ParamValue.CreateParamValue(subParam));
 					}
 					param.ParamValues.Add(pv);
 				}
@@ -305,20 +305,20 @@ namespace Pridevex.ZWave.ZWaveHAL
 			}
 			else
 			{
-				byte nv = 0;
-				List<byte> nvx = (List<byte>)value;
-				if (nvx != null && nvx.Count > 0)
-					nv = nvx[0];
+				byte newValue = 0;
+				List<byte> values = (List<byte>)value;
+				if (values != null && values.Count > 0)
+					newValue = values[0];
 				this.collection[index].ByteValueList.Clear();
 				// Sub-byte fields are clamped to their bit mask. For 3 bits, a value of 9 becomes
 				// the mask value.
 				if (param.ParamDefinition.Bits > 0 && param.ParamDefinition.Bits < 8)
 				{
 					byte mask = Pridevex.Framework.Tools.GetMaskFromBits(param.ParamDefinition.Bits, 0);
-					if (nv > mask)
-						nv = mask;
+					if (newValue > mask)
+						newValue = mask;
 				}
-				this.collection[index].ByteValueList.Add(nv);
+				this.collection[index].ByteValueList.Add(newValue);
 			}
 		}
 

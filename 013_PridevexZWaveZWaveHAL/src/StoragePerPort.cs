@@ -28,18 +28,18 @@ namespace Pridevex.ZWave.ZWaveHAL
 			// Parsing stops at the first entry that does not fit, so trailing bytes are ignored
 			// and earlier entries are kept. A duplicate key makes Add throw.
 			if (buffer.Length > index) {
-				byte l = (byte)buffer[index];
-				if (buffer.Length >= (index + 1 + l + 2)) {
-					string s = encoding.GetString(buffer, index+1, l);
-					Int16 l2 = BitConverter.ToInt16(buffer, index + 1 + l);
-					if (buffer.Length >= (index + 1 + l + 2 + l2)) {
-						byte[] dat = new byte[l2];
-						if (l2 > 0) {
-							System.Array.Copy(buffer, index + 1 + l + 2, dat, 0, l2);
+				byte keyLength = (byte)buffer[index];
+				if (buffer.Length >= (index + 1 + keyLength + 2)) {
+					string key = encoding.GetString(buffer, index+1, keyLength);
+					Int16 valueLength = BitConverter.ToInt16(buffer, index + 1 + keyLength);
+					if (buffer.Length >= (index + 1 + keyLength + 2 + valueLength)) {
+						byte[] value = new byte[valueLength];
+						if (valueLength > 0) {
+							System.Array.Copy(buffer, index + 1 + keyLength + 2, value, 0, valueLength);
 						}
-						List.Add(s, dat);
-						if (buffer.Length > (index + 1 + l + 2 + l2)) {
-							Parse(buffer, index + 1 + l + 2 + l2);
+						List.Add(key, value);
+						if (buffer.Length > (index + 1 + keyLength + 2 + valueLength)) {
+							Parse(buffer, index + 1 + keyLength + 2 + valueLength);
 						}
 					}
 				}
@@ -60,10 +60,10 @@ namespace Pridevex.ZWave.ZWaveHAL
 				bytes.AddRange(encoding.GetBytes(kvp.Key));
 				// Values of 32768 bytes or more overflow the 16-bit length, and keys over 255
 				// UTF-8 bytes overflow the length byte.
-				Int16 l = (Int16)kvp.Value.Length;
+				Int16 valueLength = (Int16)kvp.Value.Length;
 				// then a value
-				bytes.AddRange(BitConverter.GetBytes(l));
-				if (l > 0) {
+				bytes.AddRange(BitConverter.GetBytes(valueLength));
+				if (valueLength > 0) {
 					bytes.AddRange(kvp.Value);
 				}
 			}

@@ -97,17 +97,17 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         /// </summary>
         protected string GetCmdName(byte[] data)
         {
-            string CMD = "";
+            string cmdName = "";
             if ((data != null) && (data.Length >= 2))
             {
-                CMD = mXmlDataManager.ToString(data);
+                cmdName = mXmlDataManager.ToString(data);
             }
             else if ((data != null) && (data.Length == 1) && (data[0] == 0))
             {
-                CMD = "NOP";
+                cmdName = "NOP";
             }
 
-            return CMD;
+            return cmdName;
         }
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // falls through to the queue below.
                 if (substituteMode != SubstituteModes.ForceQueueWhenSleeping)
                 {
-                    TransmitStatuses Status = SendCommand(controller, device.Id, data, substituteMode);
+                    TransmitStatuses status = SendCommand(controller, device.Id, data, substituteMode);
                     
-                    result = Status == TransmitStatuses.CompleteOk ? true : false;
+                    result = status == TransmitStatuses.CompleteOk ? true : false;
                     return result;
                 }
             }
@@ -308,12 +308,12 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             pCmd.checksum = new byte[2];
             // The checksum is set to two placeholder bytes first so the serialised buffer already
             // has its final length. The CRC covers everything except those last two bytes.
-            byte[] Buffer = pCmd;
+            byte[] frame = pCmd;
             // The byte cast caps the covered length at 255; longer frames would wrap around and be
             // checksummed short.
-            ushort CRC_Code = ZW_CreateCrc16(null, 0, Buffer, (byte)(Buffer.Length - 2));
+            ushort crc = ZW_CreateCrc16(null, 0, frame, (byte)(frame.Length - 2));
             // The CRC is stored high byte first, so a result of 0x1234 goes out as 0x12, 0x34.
-            pCmd.checksum = new byte[] { (byte)(CRC_Code >> 8), (byte)(CRC_Code) };
+            pCmd.checksum = new byte[] { (byte)(crc >> 8), (byte)(crc) };
 
 
             return SendCommand(controller, device.Id, pCmd, SubstituteModes.Undefined);

@@ -71,9 +71,9 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             // cannot satisfy this one.
             ACHEvents.Clear();
             ACHReceived.Reset();
-            COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GROUPINGS_GET pCmd = new COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GROUPINGS_GET();
+            COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GROUPINGS_GET groupingsGet = new COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GROUPINGS_GET();
 
-            SendCommand(controller, device.Id, pCmd, SubstituteModes.Undefined);
+            SendCommand(controller, device.Id, groupingsGet, SubstituteModes.Undefined);
 
             // If the report already arrived while SendCommand was blocking, the wait is skipped.
             if (ACHEvents.Count == 0)
@@ -88,12 +88,12 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // 1, 2 and 3, and a count of 0 requests none.
                 for (int i = 1; i < ACHEvents[0].CommandBuffer[0] + 1; ++i)
                 {
-                    COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GET pCmd2 = new COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GET();
-                    pCmd2.groupingIdentifier = (byte)i;
+                    COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GET associationGet = new COMMAND_CLASS_ASSOCIATION.ASSOCIATION_GET();
+                    associationGet.groupingIdentifier = (byte)i;
 
                     // Group gets are addressed to the node that sent the report, not directly to
                     // device.Id.
-                    SendCommand(controller, ACHEvents[0].SourceNodeId, pCmd2, SubstituteModes.Undefined);
+                    SendCommand(controller, ACHEvents[0].SourceNodeId, associationGet, SubstituteModes.Undefined);
 
 
                 }

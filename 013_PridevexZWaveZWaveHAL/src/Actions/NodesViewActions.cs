@@ -649,25 +649,24 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         /// <param name="controller">Z-Wave controller</param>
         public byte RemoveNodeAction(IController controller)
         {
-            // Despite its name, this holds the removed device. The method returns its id, or 0
-            // when removal failed or threw.
-            IDeviceInfo nodeAdded = null;
+            // The method returns the removed device's id, or 0 when removal failed or threw.
+            IDeviceInfo nodeRemoved = null;
             try
             {
                 if (controller.ConnectionStatus == ConnectionStatuses.Failed)
                 {
                     controller.Open(controller.SerialPort);
                 }
-                nodeAdded = controller.RemoveNodeFromNetwork();
+                nodeRemoved = controller.RemoveNodeFromNetwork();
             }
             catch (Exception ex)
             {
                 mExceptionManager.RegisterException(ex);
             }
-            if (nodeAdded != null)
+            if (nodeRemoved != null)
             {
                 mLogManager.LogMessage("Node removed from the network...");
-                return nodeAdded.Id;
+                return nodeRemoved.Id;
             }
             mLogManager.LogMessage("Remove Node from the network failed...");
             return 0;

@@ -18,7 +18,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Operations {
 		private LogManager mLogManager;
 		
 		private AutoResetEvent mCallbackSignal = new AutoResetEvent(false);
-		private Object calbackSignalLocker = new Object();
+		private Object callbackSignalLocker = new Object();
 		private bool isCallbackSignalClosed;
 		
 		protected AutoResetEvent CallbackSignal
@@ -69,7 +69,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Operations {
 		{
 			// Taking the lock around the closed check keeps a late handler from calling Set on a
 			// handle that CloseCallbackSignal has already closed.
-			lock (calbackSignalLocker)
+			lock (callbackSignalLocker)
 			{
 				if(!isCallbackSignalClosed)
 					CallbackSignal.Set();
@@ -78,7 +78,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Operations {
 		
 		public void CloseCallbackSignal()
 		{
-			lock (calbackSignalLocker)
+			lock (callbackSignalLocker)
 			{
 				CallbackSignal.Close();
 				isCallbackSignalClosed = true;
