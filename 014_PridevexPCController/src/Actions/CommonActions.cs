@@ -261,7 +261,7 @@ namespace Pridevex.PCController.Actions
             // The out parameter stays empty unless opening the port throws.
             errorMessage = "";
 
-            bool IsErrorFound = false;
+            bool isErrorFound = false;
             IController controller = null;
 
             // Create ZWave controller to get Controller Version information
@@ -285,7 +285,7 @@ namespace Pridevex.PCController.Actions
             catch (Exception ex)
             {
                 errorMessage = ex.Message;
-                IsErrorFound = true;
+                isErrorFound = true;
             }
             finally
             {
@@ -296,26 +296,26 @@ namespace Pridevex.PCController.Actions
             }
 
             // Null means the device could not be opened and errorMessage holds the reason.
-            return IsErrorFound ? null : controller;
+            return isErrorFound ? null : controller;
         }
 
         public List<IDeviceInfo> GetSelectedDevices(bool excludeConnectedDevice)
         {
             List<IDeviceInfo> list = new List<IDeviceInfo>();
-            IDeviceInfo temp;
+            IDeviceInfo device;
 
             //Rows
             foreach (DataGridViewRow row in ControllerManager.NodeForm.nodeGridViewControl.nodesGridView.SelectedRows)
             {
                 // Rows whose bound item is not an IDeviceInfo are skipped.
-                temp = row.DataBoundItem as IDeviceInfo;
-                if (temp != null)
+                device = row.DataBoundItem as IDeviceInfo;
+                if (device != null)
                 {
                     // if excludeConnectedDevice is false we take all the found devices
                     // if excludeConnectedDevice is true we take all the found devices except the connected device
-                    if (excludeConnectedDevice == false || temp.Id != ControllerManager.DocumentModel.Controller.Id)
+                    if (excludeConnectedDevice == false || device.Id != ControllerManager.DocumentModel.Controller.Id)
                     {
-                        list.Add(temp);
+                        list.Add(device);
                     }
                 }
             }

@@ -212,11 +212,11 @@ namespace Pridevex.PCController.Actions
         /// <summary>
         /// Gets the Assembly Version as a string.
         /// </summary>
-        /// <param name="Object">Object to get Version from.</param>
-        private string GetAssemblyVersionString(object Object)
+        /// <param name="instance">Object to get Version from.</param>
+        private string GetAssemblyVersionString(object instance)
         {
-            // Throws if Object is null.
-            Type t = Object.GetType();
+            // Throws if instance is null.
+            Type t = instance.GetType();
             return string.Format("ver. {0}", t.Assembly.GetName().Version.ToString());
         }
 
@@ -318,25 +318,25 @@ namespace Pridevex.PCController.Actions
 
         public void OnAssignNetworkRoleOptionClick(object sender, EventArgs e)
         {
-            bool Enable = false;
-            byte Capabilities = 0;
+            bool enable = false;
+            byte capabilities = 0;
 
-            // Neither radio checked sends Enable false with capabilities 0, which removes the
+            // Neither radio checked sends enable false with capabilities 0, which removes the
             // role.
             if (controllerManager.ControllerForm.controllerViewControl.vcSucRadioButton.Checked)
             {
-                Capabilities = ZW_SUC_FUNC_BASIC_SUC;
-                Enable = true;
+                capabilities = ZW_SUC_FUNC_BASIC_SUC;
+                enable = true;
             }
             else if (controllerManager.ControllerForm.controllerViewControl.vcSisRadioButton.Checked)
             {
-                Capabilities = ZW_SUC_FUNC_NODEID_SERVER;
-                Enable = true;
+                capabilities = ZW_SUC_FUNC_NODEID_SERVER;
+                enable = true;
             }
 
             ControllerManager.DoAction(new ProcedureCaller<IController, bool, byte>
                 (CustomLoader.ControllerViewActions.AssignNetworkRoleOptionAction),
-                new Object[] { controllerManager.DocumentModel.Controller, Enable, Capabilities }, Resources.MsgAssignNetworkOption, true);
+                new Object[] { controllerManager.DocumentModel.Controller, enable, capabilities }, Resources.MsgAssignNetworkOption, true);
 
             ControllerManager.Actions.CommonActions.SetUpController();
         }

@@ -66,9 +66,9 @@ namespace Pridevex.PCController.Actions
 
         private void NodesHAL_ItemChanged(object sender, EventArgs e)
         {
-            // Index counts the loop's steps, so it ends at the match's position; if no device
+            // index counts the loop's steps, so it ends at the match's position; if no device
             // matches nothing is replaced.
-            int Index = -1;
+            int index = -1;
             bool found = false;
 
             if (sender != null && sender is IDeviceInfo)
@@ -88,7 +88,7 @@ namespace Pridevex.PCController.Actions
 
                 foreach (var device in ControllerManager.DocumentModel.Devices)
                 {
-                    Index++;
+                    index++;
 
                     if (device.Id == ((IDeviceInfo)sender).Id)
                     {
@@ -97,17 +97,17 @@ namespace Pridevex.PCController.Actions
                     }
                 }
 
-                if (found && Index > -1)
+                if (found && index > -1)
                 {
                     // Replacing in place, not editing the old item, makes the bound grid and tree
                     // show the new object, and restoring Position keeps the selection on it.
-                    ControllerManager.DocumentModel.Devices.RemoveAt(Index);
+                    ControllerManager.DocumentModel.Devices.RemoveAt(index);
 
-                    ControllerManager.DocumentModel.Devices.Insert(Index, newDevice);
+                    ControllerManager.DocumentModel.Devices.Insert(index, newDevice);
 
                     if (ControllerManager.DocumentModel.DevicesCurrencyManager != null)
                     {
-                        ControllerManager.DocumentModel.DevicesCurrencyManager.Position = Index;
+                        ControllerManager.DocumentModel.DevicesCurrencyManager.Position = index;
                     }
                 }
             }

@@ -339,17 +339,17 @@ namespace Pridevex.PCController.Models
 
                 // The matching poll entry is removed as well, so the poll list never keeps a
                 // device after it leaves Devices.
-                PollDeviceInfo removeItem1 = null;
+                PollDeviceInfo removePollItem = null;
                 foreach (PollDeviceInfo pdi in mPollDevices)
                 {
                     if (pdi.Id == deviceId)
                     {
-                        removeItem1 = pdi;
+                        removePollItem = pdi;
                     }
                 }
-                if (removeItem1 != null)
+                if (removePollItem != null)
                 {
-                    mPollDevices.Remove(removeItem1);
+                    mPollDevices.Remove(removePollItem);
                 }
             }
         }
