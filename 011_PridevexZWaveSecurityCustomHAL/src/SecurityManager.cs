@@ -746,7 +746,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             // still maps every state other than Successful to NoAck.
             if (result.State == ActionStates.ERROR)
             {
-                controller.raiesComFailed(deviceId, GetCmdName(data));
+                controller.raiseComFailed(deviceId, GetCmdName(data));
             }
 
             mLogManager.LogMessage(string.Format("[S]{0}: {1:000} - {2}", result.State, deviceId, GetCmdName(data)));

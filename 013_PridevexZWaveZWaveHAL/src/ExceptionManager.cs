@@ -4,20 +4,20 @@ namespace Pridevex.ZWave.ZWaveHAL
 {
     public class ExceptionManager
     {
-        public delegate void NotifyOnEceptionCallback(Exception exception);
-        private NotifyOnEceptionCallback mNotifyOnEceptionCallback;
+        public delegate void NotifyOnExceptionCallback(Exception exception);
+        private NotifyOnExceptionCallback mNotifyOnExceptionCallback;
 
-        public ExceptionManager(NotifyOnEceptionCallback notifyOnEceptionCallback)
+        public ExceptionManager(NotifyOnExceptionCallback notifyOnExceptionCallback)
         {
             // May be null. In that case RegisterException discards every exception it receives.
-            mNotifyOnEceptionCallback = notifyOnEceptionCallback;
+            mNotifyOnExceptionCallback = notifyOnExceptionCallback;
         }
 
         public void RegisterException(Exception ex)
         {
-            if (mNotifyOnEceptionCallback != null)
+            if (mNotifyOnExceptionCallback != null)
             {
-                mNotifyOnEceptionCallback(ex);
+                mNotifyOnExceptionCallback(ex);
             }
         }
     }

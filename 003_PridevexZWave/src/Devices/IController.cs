@@ -48,7 +48,7 @@ namespace Pridevex.ZWave.Devices
         void ExecuteActionAsync(ActionBase action);
         ByteIndex[] CreateACHandler(byte nodeId, byte cmdClass, byte cmd);
         byte[] GetACHandlerData(byte[] data);
-        void raiesComFailed(byte nodeId, string command);
+        void raiseComFailed(byte nodeId, string command);
 
         IDeviceInfo AddNodeToNetwork();
         IDeviceInfo AddNodeToNetworkWide();

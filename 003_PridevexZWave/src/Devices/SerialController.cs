@@ -684,7 +684,7 @@ namespace Pridevex.ZWave.Devices
             return command;
         }
 
-        public void raiesComFailed(byte nodeId, string command)
+        public void raiseComFailed(byte nodeId, string command)
         {
             if (communicationFailed != null)
                 communicationFailed(nodeId, command);

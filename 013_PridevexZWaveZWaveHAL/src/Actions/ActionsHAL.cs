@@ -192,7 +192,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                         Console.ForegroundColor = ConsoleColor.Gray;
                         // Only Aborted and Expired raise the com-failed notification; other non-OK
                         // states are just logged.
-                        controller.raiesComFailed(deviceId, GetCmdName(data));
+                        controller.raiseComFailed(deviceId, GetCmdName(data));
                         break;
                         
                     }
