@@ -31,8 +31,8 @@ namespace Pridevex.ZWave.SecurityCustomHAL.Tasks
             byte[] dataReport = mDataReport;
             if (IsSupported(device, COMMAND_CLASS_DOOR_LOCK_V2.ID) && !IsSupported(device, COMMAND_CLASS_BASIC.ID))
             {
-                dataGet = mDataGet2;
-                dataReport = mDataReport2;
+                dataGet = mDoorLockDataGet;
+                dataReport = mDoorLockDataReport;
             }
             ActionResult result = mSecurityManager.RequestData(mController, device.Id, dataGet, dataReport, TX_OPTIONS, 10000);
             return result.State == ActionStates.OK;

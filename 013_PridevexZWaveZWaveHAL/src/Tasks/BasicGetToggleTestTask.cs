@@ -37,8 +37,8 @@ namespace Pridevex.ZWave.ZWaveHAL.Tasks
         protected byte[] mDataGet = new COMMAND_CLASS_BASIC.BASIC_GET();
         protected byte[] mDataReport = new COMMAND_CLASS_BASIC.BASIC_REPORT();
 
-        protected byte[] mDataGet2 = new COMMAND_CLASS_DOOR_LOCK_V2.DOOR_LOCK_OPERATION_GET();
-        protected byte[] mDataReport2 = new COMMAND_CLASS_DOOR_LOCK_V2.DOOR_LOCK_OPERATION_REPORT();
+        protected byte[] mDoorLockDataGet = new COMMAND_CLASS_DOOR_LOCK_V2.DOOR_LOCK_OPERATION_GET();
+        protected byte[] mDoorLockDataReport = new COMMAND_CLASS_DOOR_LOCK_V2.DOOR_LOCK_OPERATION_REPORT();
         
         private bool mIsCancelled;
 
@@ -159,8 +159,8 @@ namespace Pridevex.ZWave.ZWaveHAL.Tasks
             // gets the Basic query.
             if (this.IsSupported(device, COMMAND_CLASS_DOOR_LOCK_V2.ID) && this.IsSupported(device, COMMAND_CLASS_BASIC.ID) == false)
             {
-                dataGet = this.mDataGet2;
-                dataReport = this.mDataReport2;
+                dataGet = this.mDoorLockDataGet;
+                dataReport = this.mDoorLockDataReport;
             }
 
             RequestDataOperation op = new RequestDataOperation(this.mLogManager, device.Id, dataGet, TX_OPTIONS, dataReport);
