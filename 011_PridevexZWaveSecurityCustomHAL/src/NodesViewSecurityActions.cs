@@ -145,7 +145,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             bool ret = true;
             // When the controller supports serial API command 0x95 and a main form exists, the
             // user must confirm. Otherwise inclusion continues with true.
-            if (controller.IsSupportedSerialApiCommand(0x95) && mEntryPointHAL.MainForm != null)
+            if (controller.IsSupportedSerialApiCommand((byte)CommandTypes.CmdSerialApiTest) && mEntryPointHAL.MainForm != null)
             {
                 Action warning = delegate
                 {
@@ -169,7 +169,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                 {
                     // Where command 0x95 is supported, the secure handshake is skipped. The result
                     // then depends only on whether an earlier failure was recorded.
-                    if (SecurityManager.IsInitialized && !SecurityManager.CurrentController.IsSupportedSerialApiCommand(0x95))
+                    if (SecurityManager.IsInitialized && !SecurityManager.CurrentController.IsSupportedSerialApiCommand((byte)CommandTypes.CmdSerialApiTest))
                     {
                         AddNodeToSecureNetwork(addedNode, includedNodes);
                     }

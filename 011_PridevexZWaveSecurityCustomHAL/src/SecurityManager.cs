@@ -797,7 +797,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                 // Command type 0x04 carries the source node id at FrameBuffer[5], the class at
                 // Data[3] and the command at Data[4]. Only security encapsulation frames are
                 // replaced, and anything else returns null.
-                if (args.CommandType == 0x04 && args.Data[3] == COMMAND_CLASS_SECURITY.ID)
+                if (args.CommandType == (byte)CommandTypes.CmdApplicationCommandHandler && args.Data[3] == COMMAND_CLASS_SECURITY.ID)
                 {
                     if (args.Data[4] == COMMAND_CLASS_SECURITY.SECURITY_MESSAGE_ENCAPSULATION.ID ||
                         args.Data[4] == COMMAND_CLASS_SECURITY.SECURITY_MESSAGE_ENCAPSULATION_NONCE_GET.ID)

@@ -196,8 +196,11 @@ namespace Pridevex.ZWave.ZWaveHAL
         private void ProcessACHInternal(DeviceAppCommandHandlerEventArgs args)
         {
             // Security nonce and encapsulation frames are not logged
-            if (args.CommandClassKey != 0x98 ||
-                (args.CommandKey != 0x40 && args.CommandKey != 0x80 && args.CommandKey != 0x81 && args.CommandKey != 0xC1))
+            if (args.CommandClassKey != COMMAND_CLASS_SECURITY.ID ||
+                (args.CommandKey != COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET.ID &&
+                 args.CommandKey != COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT.ID &&
+                 args.CommandKey != COMMAND_CLASS_SECURITY.SECURITY_MESSAGE_ENCAPSULATION.ID &&
+                 args.CommandKey != COMMAND_CLASS_SECURITY.SECURITY_MESSAGE_ENCAPSULATION_NONCE_GET.ID))
             {
                 // Substituted frames are logged with an "[S]" prefix. The node id is padded to
                 // three digits, so node 5 prints as "005".

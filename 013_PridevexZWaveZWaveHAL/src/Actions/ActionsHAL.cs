@@ -139,7 +139,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // The boxed arguments must match SendCommandDelegate's parameter order exactly,
                 // because the queue invokes the delegate dynamically later.
                 QueueAction action = new QueueAction(new SendCommandDelegate(this.SendCommand), new object[] { controller, device.Id, data, substituteMode },
-                                                        "Sending Command", false, 0x13,
+                                                        "Sending Command", false, (byte)CommandTypes.CmdZWaveSendData,
                     "Send Command: " + GetCmdName(data), 0);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);
@@ -240,7 +240,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             {
                 //Need to delay for 1 second
                 QueueAction action = new QueueAction(new SendMetaCommandDelegate(this.SendMetaCommand), new object[] { controller, device, data },
-                                                        "Sending Command (Meta)", false, 0x18,
+                                                        "Sending Command (Meta)", false, (byte)CommandTypes.CmdZWaveSendDataMeta,
                     "Send Meta Command: " + GetCmdName(data), 1000);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);
@@ -282,7 +282,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             {
                 //Need to delay for 1 second
                 QueueAction action = new QueueAction(new SendCRC16CommandDelegate(this.SendCRC16Command), new object[] { controller, device, data },
-                                                        "Sending Command (CRC16)", false, 0x13,
+                                                        "Sending Command (CRC16)", false, (byte)CommandTypes.CmdZWaveSendData,
                     "Send CRC16 Command: " + GetCmdName(data), 1000);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);

@@ -52,7 +52,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             if (AddQueueCommandCallback != null)
             {
                 QueueAction action = new QueueAction(new RequestAssociationGroupCountDelegate(this.RequestAssociationGroupCount), new object[] { controller, device },
-                                                        msgGetGroupingsFrame, false, 0x13,
+                                                        msgGetGroupingsFrame, false, (byte)CommandTypes.CmdZWaveSendData,
                     "Load Association", 2000);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);
@@ -116,7 +116,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             if (AddQueueCommandCallback != null)
             {
                 QueueAction action = new QueueAction(new CreateAssociationDelegate(this.CreateAssociation), new object[] { controller, device, associativeGroup.GroupId, new byte[] { deviceToAdd.Id }, isAssignChecked },
-                                                        msgCreateAssociation, false, 0x13,
+                                                        msgCreateAssociation, false, (byte)CommandTypes.CmdZWaveSendData,
                     "Create Association", 0);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);
@@ -125,7 +125,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // A reload of the groups is queued right behind the change, so the view shows the
                 // result once the device wakes.
                 action = new QueueAction(new RequestAssociationGroupCountDelegate(this.RequestAssociationGroupCount), new object[] { controller, device },
-                                                        msgGetGroupingsFrame, false, 0x13,
+                                                        msgGetGroupingsFrame, false, (byte)CommandTypes.CmdZWaveSendData,
                     "Load Association", 2000);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);
@@ -168,14 +168,14 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             if (AddQueueCommandCallback != null)
             {
                 QueueAction action = new QueueAction(new RemoveAssociationDelegate(this.RemoveAssociation), new object[] { controller, device, group.GroupId, new byte[] { group.CurrentDeviceId }, assignChecked },
-                                                        msgRemoveAssociation, false, 0x13,
+                                                        msgRemoveAssociation, false, (byte)CommandTypes.CmdZWaveSendData,
                     "Remove Association", 0);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);
                 mLogManager.LogMessage(String.Format("{0} added to command queue for Node {1}.", "Remove Association", device.Id));
 
                 action = new QueueAction(new RequestAssociationGroupCountDelegate(this.RequestAssociationGroupCount), new object[] { controller, device },
-                                                        msgGetGroupingsFrame, false, 0x13,
+                                                        msgGetGroupingsFrame, false, (byte)CommandTypes.CmdZWaveSendData,
                     "Load Association", 2000);
 
                 AddQueueCommandCallback.DynamicInvoke(device.Id, action);

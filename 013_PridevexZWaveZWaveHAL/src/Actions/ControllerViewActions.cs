@@ -103,7 +103,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 if (AddQueueCommandCallback != null)
                 {
                     QueueAction newQueueAction = new QueueAction(new FirmwareMetaDataGetActionDelegate(this.FirmwareMetaDataGetActionInner),
-                        new object[] { controller, device }, "", false, 19, "Get Firmware MD Update Command Class Version", 0);
+                        new object[] { controller, device }, "", false, (byte)CommandTypes.CmdZWaveSendData, "Get Firmware MD Update Command Class Version", 0);
                     AddQueueCommandCallback.DynamicInvoke(new object[] { device.Id, newQueueAction });
                     mLogManager.LogMessage(string.Format("{0} added to command queue for Node {1}.", "Get Firmware MD Update Command Class Version", device.Id));
                 }

@@ -215,7 +215,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // existing ones.
                 List<byte> previouslyIncludedNodeIds = controller.GetNodeIds();
                 nodeAdded = controller.ControllerChange(ControllerChangeMode.Stop);
-                controller.StopRequest(0x4C);
+                controller.StopRequest((byte)CommandTypes.CmdZWaveCreateNewPrimary);
                 if (nodeAdded != null)
                 {
                     // Only capability, security and reserved flags are taken from the controller's
@@ -232,7 +232,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                         }
                     }
                     // 0x4D is stopped on both branches, whether or not a device joined.
-                    controller.StopRequest(0x4D);
+                    controller.StopRequest((byte)CommandTypes.CmdZWaveControllerChange);
                     AddNodeCustomActionAfter(nodeAdded, previouslyIncludedNodeIds);
                     if (NodeAdded != null)
                     {
@@ -241,7 +241,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 }
                 else
                 {
-                    controller.StopRequest(0x4D);
+                    controller.StopRequest((byte)CommandTypes.CmdZWaveControllerChange);
                 }
             }
             catch (Exception ex)
@@ -444,7 +444,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 mLogManager.LogMessage("Create New Primary started...");
 
                 nodeAdded = controller.CreateNewPrimaryCtrl(CreateNewPrimaryControllerMode.Stop);
-                controller.StopRequest(0x4C);
+                controller.StopRequest((byte)CommandTypes.CmdZWaveCreateNewPrimary);
                 if (nodeAdded != null)
                 {
                     IDeviceInfo nodeInfo = controller.GetProtocolInfo(nodeAdded.Id, false);
@@ -458,7 +458,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                             controller.CommandClassesStore.Store(nodeAdded.Id, cmdClassKey);
                         }
                     }
-                    controller.StopRequest(0x4C);
+                    controller.StopRequest((byte)CommandTypes.CmdZWaveCreateNewPrimary);
                     // Unlike the add paths, no list of previously included nodes is passed to the
                     // after-hook.
                     AddNodeCustomActionAfter(nodeAdded, null);
@@ -470,7 +470,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 else
                 {
 
-                    controller.StopRequest(0x4C);
+                    controller.StopRequest((byte)CommandTypes.CmdZWaveCreateNewPrimary);
                 }
 
 
@@ -810,7 +810,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                         // order { wakeUpInterval, controller, selectedDevice } must match the
                         // SetWakeUpIntervalDelegate signature.
                         result = new QueueAction(new SetWakeUpIntervalDelegate(this.SetWakeUpInterval),
-                            new object[] { wakeUpInterval, controller, selectedDevice }, msgSetWakeUpInterval, true, 19, 
+                            new object[] { wakeUpInterval, controller, selectedDevice }, msgSetWakeUpInterval, true, (byte)CommandTypes.CmdZWaveSendData, 
                             "Set Wake Up Interval", 0);
                     }
                     else

@@ -454,7 +454,7 @@ namespace Pridevex.PCController.Actions
             // Only the Failed statuses from this inclusion should block adding a node.
             nodesAddedFailedList.Clear();
 
-            ControllerManager.DoAction(new FunctionCaller<IDeviceInfo, IController>(NodesHAL.AddNodeAction), new object[] { ControllerManager.DocumentModel.Controller }, Resources.MsgAddNode, true, 0x4A);
+            ControllerManager.DoAction(new FunctionCaller<IDeviceInfo, IController>(NodesHAL.AddNodeAction), new object[] { ControllerManager.DocumentModel.Controller }, Resources.MsgAddNode, true, (byte)CommandTypes.CmdZWaveAddNodeToNetwork);
         }
 
         ///<summary>
@@ -462,7 +462,7 @@ namespace Pridevex.PCController.Actions
         ///</summary>
         public void OnNetworkWideInclusionClick(object sender, EventArgs e)
         {
-            ControllerManager.DoAction(new Action<IController>(OnNetworkWideInclusionInner), new object[] { ControllerManager.DocumentModel.Controller }, Resources.MsgAddNodeNWI, true, 0x4A);
+            ControllerManager.DoAction(new Action<IController>(OnNetworkWideInclusionInner), new object[] { ControllerManager.DocumentModel.Controller }, Resources.MsgAddNodeNWI, true, (byte)CommandTypes.CmdZWaveAddNodeToNetwork);
         }
 
         public void OnNetworkWideInclusionInner(IController controller)
@@ -485,7 +485,7 @@ namespace Pridevex.PCController.Actions
         ///</summary>
         public void OnRemoveNodeClick(object sender, EventArgs e)
         {
-            byte excludedId = (byte)ControllerManager.DoAction(new FunctionCaller<byte, IController>(NodesHAL.RemoveNodeAction), new object[] { ControllerManager.DocumentModel.Controller }, Resources.MsgRemoveNode, true, 0x4B);
+            byte excludedId = (byte)ControllerManager.DoAction(new FunctionCaller<byte, IController>(NodesHAL.RemoveNodeAction), new object[] { ControllerManager.DocumentModel.Controller }, Resources.MsgRemoveNode, true, (byte)CommandTypes.CmdZWaveRemoveNodeFromNetwork);
             // Id 0 means no node was excluded, so the model is left untouched.
             if (excludedId > 0)
             {
@@ -500,7 +500,7 @@ namespace Pridevex.PCController.Actions
         {
             IDeviceInfo testDevice = ControllerManager.DocumentModel.CurrentDevice;
 
-            QueueAction action = new QueueAction(new FunctionCaller<IDeviceInfo, IController, byte, IDeviceInfo>(NodesHAL.NodeInfoAction), new object[] { ControllerManager.DocumentModel.Controller, testDevice.Id, testDevice }, Resources.MsgGetNodeReport, true, 0x60, "Request Node Information", 0);
+            QueueAction action = new QueueAction(new FunctionCaller<IDeviceInfo, IController, byte, IDeviceInfo>(NodesHAL.NodeInfoAction), new object[] { ControllerManager.DocumentModel.Controller, testDevice.Id, testDevice }, Resources.MsgGetNodeReport, true, (byte)CommandTypes.CmdZWaveRequestNodeInfo, "Request Node Information", 0);
 
             // A sleeping node only hears commands while awake, so the request runs at once only if
             // the node listens, its queue is overridden, or Security bit 0x20 or 0x40 is set;
@@ -599,7 +599,7 @@ namespace Pridevex.PCController.Actions
             {
                 byte failedNodeId = ((IDeviceInfo)ControllerManager.DocumentModel.DevicesCurrencyManager.Current).Id;
 
-                bool removed = (bool)ControllerManager.DoAction(new FunctionCaller<bool, IController, byte>(NodesHAL.RemoveFailedNodeAction), new object[] { ControllerManager.DocumentModel.Controller, failedNodeId }, Resources.MsgRemoveFailedNode, true, 0x4B);
+                bool removed = (bool)ControllerManager.DoAction(new FunctionCaller<bool, IController, byte>(NodesHAL.RemoveFailedNodeAction), new object[] { ControllerManager.DocumentModel.Controller, failedNodeId }, Resources.MsgRemoveFailedNode, true, (byte)CommandTypes.CmdZWaveRemoveNodeFromNetwork);
 
                 if (removed)
                 {
@@ -618,7 +618,7 @@ namespace Pridevex.PCController.Actions
             // ignored the same way.
             if (int.TryParse(ControllerManager.NodeForm.vcWakeUpIntervalToolStripTextBox.Text, out interval) && interval >= 0 && interval < 279620)
             {
-                QueueAction returnVal = (QueueAction)ControllerManager.DoAction(new FunctionCaller<QueueAction, IController, IDeviceInfo, string, int>(NodesHAL.SetWakeUpIntervalAction), new object[] { ControllerManager.DocumentModel.Controller, ControllerManager.DocumentModel.CurrentDevice, Resources.MsgSetWakeUpInterval, interval }, Resources.MsgSetWakeUpInterval, true, 0x13);
+                QueueAction returnVal = (QueueAction)ControllerManager.DoAction(new FunctionCaller<QueueAction, IController, IDeviceInfo, string, int>(NodesHAL.SetWakeUpIntervalAction), new object[] { ControllerManager.DocumentModel.Controller, ControllerManager.DocumentModel.CurrentDevice, Resources.MsgSetWakeUpInterval, interval }, Resources.MsgSetWakeUpInterval, true, (byte)CommandTypes.CmdZWaveSendData);
 
                 // The interval command is never sent directly: a returned action always goes into
                 // the node's queue, to be sent when the node wakes.
@@ -647,7 +647,7 @@ namespace Pridevex.PCController.Actions
         public void OnSetSucToolStripMenuItemClick(object sender, EventArgs e)
         {
             ControllerManager.DoAction(new ProcedureCaller<IController, IDeviceInfo, byte>(NodesHAL.SetSucNodeId), new object[] { ControllerManager.DocumentModel.Controller,
-                                        ControllerManager.DocumentModel.CurrentDevice, (byte)0 }, Resources.MsgEnableSucSis, true, 0x54);
+                                        ControllerManager.DocumentModel.CurrentDevice, (byte)0 }, Resources.MsgEnableSucSis, true, (byte)CommandTypes.CmdZWaveSetSucNodeId);
             // After SUC (0) or SIS (1) is set, the controller setup is re-read so the UI matches
             // the new role.
             ControllerManager.Actions.CommonActions.SetUpController();
@@ -659,7 +659,7 @@ namespace Pridevex.PCController.Actions
         public void OnSetSisToolStripMenuItemClick(object sender, EventArgs e)
         {
             ControllerManager.DoAction(new ProcedureCaller<IController, IDeviceInfo, byte>(NodesHAL.SetSucNodeId), new object[] { ControllerManager.DocumentModel.Controller,
-                                        ControllerManager.DocumentModel.CurrentDevice, (byte)1 }, Resources.MsgEnableSucSis, true, 0x54);
+                                        ControllerManager.DocumentModel.CurrentDevice, (byte)1 }, Resources.MsgEnableSucSis, true, (byte)CommandTypes.CmdZWaveSetSucNodeId);
             ControllerManager.Actions.CommonActions.SetUpController();
         }
 
@@ -696,7 +696,7 @@ namespace Pridevex.PCController.Actions
 
             if (nodeId > 0)
             {
-                QueueAction action = new QueueAction(new ProcedureCaller<IController, byte, string>(NodesHAL.NopAction), new object[] { ControllerManager.DocumentModel.Controller, nodeId, Resources.ErrNopSendFail }, Resources.MsgSendNop, true, 0x13, "NOP", 0);
+                QueueAction action = new QueueAction(new ProcedureCaller<IController, byte, string>(NodesHAL.NopAction), new object[] { ControllerManager.DocumentModel.Controller, nodeId, Resources.ErrNopSendFail }, Resources.MsgSendNop, true, (byte)CommandTypes.CmdZWaveSendData, "NOP", 0);
                 // The same gate as for node info, but a null testDevice also sends at once: an Id
                 // typed in the box that matches no listed device is sent without queueing, since
                 // there is no listening flag to consult.
@@ -824,12 +824,12 @@ namespace Pridevex.PCController.Actions
 
         private void SendSwitchOnOff(bool isOn)
         {
-            ControllerManager.DoAction(new ProcedureCaller<IController, IList<IDeviceInfo>, bool>(NodesHAL.SendSwitchOnOffAction), new object[] { ControllerManager.DocumentModel.Controller, ControllerManager.DocumentModel.Devices, isOn }, Resources.MsgSetOn, true, 0x13);
+            ControllerManager.DoAction(new ProcedureCaller<IController, IList<IDeviceInfo>, bool>(NodesHAL.SendSwitchOnOffAction), new object[] { ControllerManager.DocumentModel.Controller, ControllerManager.DocumentModel.Devices, isOn }, Resources.MsgSetOn, true, (byte)CommandTypes.CmdZWaveSendData);
         }
 
         private void SendBasicSetOnOff(bool isOn, List<IDeviceInfo> selectedNodes)
         {
-            ControllerManager.DoAction(new ProcedureCaller<IController, IList<IDeviceInfo>, bool>(NodesHAL.SendBasicSetOnOffAction), new object[] { ControllerManager.DocumentModel.Controller, selectedNodes, isOn }, Resources.MsgSetOn, true, 0x13);
+            ControllerManager.DoAction(new ProcedureCaller<IController, IList<IDeviceInfo>, bool>(NodesHAL.SendBasicSetOnOffAction), new object[] { ControllerManager.DocumentModel.Controller, selectedNodes, isOn }, Resources.MsgSetOn, true, (byte)CommandTypes.CmdZWaveSendData);
         }
 
         public void OnControllerNodeStatusChanged(NodeStatusChangedEventArgs args)
