@@ -44,8 +44,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
         private bool IsSecurityCommandSupported(byte deviceId, byte cmdClassId)
         {
-            bool rslt = CustomCommandClassesStore.IsSupported(deviceId, cmdClassId);
-            return rslt;
+            return CustomCommandClassesStore.IsSupported(deviceId, cmdClassId);
         }
 
         /// <summary>

@@ -188,8 +188,7 @@ namespace Pridevex.ZWave.ZWaveHAL
 			{
 				if (param.ByteValueList != null && param.ByteValueList.Count > 0)
 				{
-					byte[] ch2 = param.ByteValueList.ToArray();
-					return ascii.GetString(ch2);
+					return ascii.GetString(param.ByteValueList.ToArray());
 				}
 				return "";
 			}

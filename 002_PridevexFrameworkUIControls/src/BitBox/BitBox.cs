@@ -448,8 +448,7 @@ namespace Pridevex.Framework.UI.Controls.BitBox
             // slot n starts at x = 32n + 1 and is 78 high. The 7 pixels left over after integer
             // division stay empty on the right.
             int bitWidth = (fromRectangle.Width - 2 * (int)this.SeparatorWidth) / 8;
-            Rectangle r = new Rectangle(new Point(bitWidth * bitNo + (int)this.SeparatorWidth, this.ClientRectangle.Top + (int)this.SeparatorWidth), new Size(bitWidth, fromRectangle.Height - 2 * (int)this.SeparatorWidth));
-            return r;
+            return new Rectangle(new Point(bitWidth * bitNo + (int)this.SeparatorWidth, this.ClientRectangle.Top + (int)this.SeparatorWidth), new Size(bitWidth, fromRectangle.Height - 2 * (int)this.SeparatorWidth));
         }
         #endregion
 

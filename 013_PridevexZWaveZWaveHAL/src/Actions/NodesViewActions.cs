@@ -1277,8 +1277,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         {
             // Kept as a virtual so derived classes can replace the transmission while
             // SendDataMulti keeps the logging.
-            TransmitStatuses result = controller.SendDataMulti(nodeList, data, txOptions);
-            return result;
+            return controller.SendDataMulti(nodeList, data, txOptions);
 
         }
         #endregion

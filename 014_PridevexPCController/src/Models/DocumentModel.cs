@@ -385,8 +385,7 @@ namespace Pridevex.PCController.Models
         {
             // Passes the model's BindingContext, which is null when the model was built without
             // one.
-            AssociativeGroup ag = new AssociativeGroup(mContext);
-            return ag;
+            return new AssociativeGroup(mContext);
         }
 
         /// <summary>
