@@ -595,7 +595,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                         }
                         COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT response = new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT();
 
-                        response.nonceByte = new List<byte>(SecurityManager.GenerateNonceReport((byte)args.SourceNodeId));
+                        response.nonceByte = new List<byte>(SecurityManager.GenerateNonceReport(args.SourceNodeId));
 
                         SendCommand(SecurityManager.CurrentController, args.SourceNodeId, response, SubstituteModes.WithoutSecurity);
                     }

@@ -237,7 +237,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             // Bits 4 and 5 of properties select the command: 0x10 (sequenced first frame) asks for
             // a fresh nonce in the same frame, so the peer can answer with the nonce for the
             // second frame. 0x30 (second frame) and 0x00 (single frame) use plain encapsulation.
-            if ((((int)properties) & 0x30) == 0x10)
+            if ((properties & 0x30) == 0x10)
             {
                 command = COMMAND_CLASS_SECURITY.SECURITY_MESSAGE_ENCAPSULATION_NONCE_GET.ID;
             }
@@ -658,9 +658,9 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                 }
             }
 
-            RequestDataOperation getNonce = new RequestDataOperation(mLogManager, deviceId, (COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET)new COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET(),
+            RequestDataOperation getNonce = new RequestDataOperation(mLogManager, deviceId, new COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET(),
                                                                                      TransmitOptions.ACK | TransmitOptions.AutoRoute | TransmitOptions.Explore,
-                                                                                     (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT());
+                                                                                     new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT());
             getNonce.TimeoutMs = 20000;
             ActionResult result = CustomLoader.Instance.Execute(getNonce);
 
@@ -710,7 +710,7 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                     // needed for the second frame.
                     RequestDataOperation request = new RequestDataOperation(mLogManager, deviceId, internalMessage,
                                                                                      TransmitOptions.ACK | TransmitOptions.AutoRoute | TransmitOptions.Explore,
-                                                                                     (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT());
+                                                                                     new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT());
                     request.TimeoutMs = 20000;
                     result = CustomLoader.Instance.Execute(request);
 
@@ -756,9 +756,9 @@ namespace Pridevex.ZWave.SecurityCustomHAL
 
         internal ActionResult RequestData(IController controller, byte deviceId, byte[] data, byte[] expectData, TransmitOptions txOptions, int timeout)
         {
-            RequestDataOperation getNonce = new RequestDataOperation(mLogManager, deviceId, (COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET)new COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET(),
+            RequestDataOperation getNonce = new RequestDataOperation(mLogManager, deviceId, new COMMAND_CLASS_SECURITY.SECURITY_NONCE_GET(),
                                                                                      TransmitOptions.ACK | TransmitOptions.AutoRoute | TransmitOptions.Explore,
-                                                                                     (COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT)new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT());
+                                                                                     new COMMAND_CLASS_SECURITY.SECURITY_NONCE_REPORT());
             // This nonce request uses the 10 s inclusion timeout, not the 20 s that SendCommand
             // uses.
             getNonce.TimeoutMs = SecurityManager.INCLUSION_TIMEOUT;

@@ -28,7 +28,7 @@ namespace Pridevex.ZWave.ZWaveHAL
 			// Parsing stops at the first entry that does not fit, so trailing bytes are ignored
 			// and earlier entries are kept. A duplicate key makes Add throw.
 			if (buffer.Length > index) {
-				byte keyLength = (byte)buffer[index];
+				byte keyLength = buffer[index];
 				if (buffer.Length >= (index + 1 + keyLength + 2)) {
 					string key = encoding.GetString(buffer, index+1, keyLength);
 					Int16 valueLength = BitConverter.ToInt16(buffer, index + 1 + keyLength);

@@ -19,7 +19,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         #region Constants
         private const int ZW_SUC_FUNC_BASIC_SUC = 0;
         private const int ZW_SUC_FUNC_NODEID_SERVER = 1;
-        private const short POLY = (short)0x1021;
+        private const short POLY = 0x1021;
         #endregion
 
         #region Events
@@ -485,7 +485,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             short crc = 0x1D0F;
             foreach (byte b in data)
             {
-                for (byte i = (byte)0x80; i != 0; i >>= 1)
+                for (byte i = 0x80; i != 0; i >>= 1)
                 {
                     // The feedback bit is the data bit XOR the current top CRC bit. The polynomial
                     // is applied only when this bit is 1.
