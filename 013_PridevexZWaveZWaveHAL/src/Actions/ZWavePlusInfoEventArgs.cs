@@ -29,7 +29,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
         /// <summary>
         /// Holds the node type byte, which is the constructor's nodeType argument.
         /// </summary>
-        public byte MyProperty
+        public byte NodeType
         {
             get { return mNodeType; }
             set { mNodeType = value; }
@@ -48,7 +48,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
             NodeId = nodeId;
             Version = version;
             RoleType = roleType;
-            MyProperty = nodeType;
+            NodeType = nodeType;
         }
     }
 }
