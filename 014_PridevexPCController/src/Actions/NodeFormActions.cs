@@ -188,8 +188,8 @@ namespace Pridevex.PCController.Actions
             // Override queue
             if (e.ColumnIndex == 3 && !ControllerManager.DocumentModel.CurrentDevice.IsListening)
             {
-                bool temp = ControllerManager.DocumentModel.CurrentDevice.IsCommandQueueOverrided;
-                ControllerManager.DocumentModel.CurrentDevice.CommandQueueOverrided = !temp;
+                bool isOverrided = ControllerManager.DocumentModel.CurrentDevice.IsCommandQueueOverrided;
+                ControllerManager.DocumentModel.CurrentDevice.CommandQueueOverrided = !isOverrided;
             }
         }
 

@@ -109,8 +109,8 @@ namespace Pridevex.PCController.Actions
                             else
                             {
                                 IDeviceInfo destination = ControllerManager.DocumentModel.RoutesCollection.SelectedDestinationRoute.Device;
-                                QueueAction d = new QueueAction(new AssignReturnRouteDelegate(delegate(IController c) { AssignReturnRoute(c, node, destination); }), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Assign Return Route", 0);
-                                ControllerManager.AddQueueCommand(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, d);
+                                QueueAction action = new QueueAction(new AssignReturnRouteDelegate(delegate(IController c) { AssignReturnRoute(c, node, destination); }), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Assign Return Route", 0);
+                                ControllerManager.AddQueueCommand(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, action);
                                 ControllerManager.LogManager.LogMessage(String.Format("{0} added to command queue for Node {1}.", "Assign Return Route", ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id));
                             }
                         }
@@ -140,8 +140,8 @@ namespace Pridevex.PCController.Actions
                             else
                             {
                                 // The queued removal reuses MsgAssignReturnRoute as its message.
-                                QueueAction d = new QueueAction(new RemoveReturnRouteDelegate(delegate(IController c) { RemoveReturnRoute(c, node); }), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Remove Return Route", 0);
-                                ControllerManager.AddQueueCommand(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, d);
+                                QueueAction action = new QueueAction(new RemoveReturnRouteDelegate(delegate(IController c) { RemoveReturnRoute(c, node); }), new object[] { controller }, Resources.MsgAssignReturnRoute, false, 0, "Remove Return Route", 0);
+                                ControllerManager.AddQueueCommand(ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id, action);
                                 ControllerManager.LogManager.LogMessage(String.Format("{0} added to command queue for Node {1}.", "Remove Return Route", ControllerManager.DocumentModel.RoutesCollection.SelectedSourceRoute.Device.Id));
                             }
                         }
