@@ -17,17 +17,17 @@ namespace EnhancedSecurity
 
             PluginSubMenuItem subMenu = new PluginSubMenuItem();
             subMenu.menuName = "_Setup Multi-User Security";
-            subMenu.onMenuItemClicked += new PluginSubMenuItem.MenuItemClickedEvent(addFoscamAddDeviceClicked);
+            subMenu.onMenuItemClicked += new PluginSubMenuItem.MenuItemClickedEvent(setupMenuItemClicked);
             menuItems.Add(subMenu);            
 
             return menuItems;
         }
-        private void addFoscamAddDeviceClicked(Window windowOwner)
+        private void setupMenuItemClicked(Window windowOwner)
         {
-            EnhancedSecuritySetup addTab = new EnhancedSecuritySetup();
-            addTab.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            addTab.Owner = windowOwner;
-            addTab.ShowDialog();
+            EnhancedSecuritySetup setupWindow = new EnhancedSecuritySetup();
+            setupWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            setupWindow.Owner = windowOwner;
+            setupWindow.ShowDialog();
         }
     }
 }
