@@ -48,15 +48,15 @@ namespace SELNERIO.ZWave.BusinessObjects
                         {
 
                             Version scriptVersion = null;
-                            var process = script.Replace("SELNERIO.ZWave.BusinessObjects.DbScripts.sqlce.", "");
+                            var scriptFileName = script.Replace("SELNERIO.ZWave.BusinessObjects.DbScripts.sqlce.", "");
                             if (Settings.usingVistaDb)
                             {
-                                process = script.Replace("SELNERIO.ZWave.BusinessObjects.DbScripts.vistadb.", "");
+                                scriptFileName = script.Replace("SELNERIO.ZWave.BusinessObjects.DbScripts.vistadb.", "");
                             }
 
                             try
                             {
-                                scriptVersion = Version.Parse(process.Replace(".sql", ""));
+                                scriptVersion = Version.Parse(scriptFileName.Replace(".sql", ""));
                             }
                             catch (Exception)
                             {
@@ -143,11 +143,11 @@ namespace SELNERIO.ZWave.BusinessObjects
                         foreach (var script in resourceNames)
                         {
                             Version scriptVersion = null;
-                            var process = script.Replace("SELNERIO.ZWave.BusinessObjects.DbScripts.sqlce.", "");
+                            var scriptFileName = script.Replace("SELNERIO.ZWave.BusinessObjects.DbScripts.sqlce.", "");
 
                             try
                             {
-                                scriptVersion = Version.Parse(process.Replace(".sql", ""));
+                                scriptVersion = Version.Parse(scriptFileName.Replace(".sql", ""));
                             }
                             catch (Exception)
                             {
@@ -269,10 +269,10 @@ namespace SELNERIO.ZWave.BusinessObjects
             Version version = new Version(1, 0, 0, 0);
             using (var db = Context.getContext())
             {
-                var query = db.DbVersions.FirstOrDefault();
-                if (query != null)
+                var storedVersion = db.DbVersions.FirstOrDefault();
+                if (storedVersion != null)
                 {
-                    version = Version.Parse(query.version);
+                    version = Version.Parse(storedVersion.version);
                 }
             }
             return version;

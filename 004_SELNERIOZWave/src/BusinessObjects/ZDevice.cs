@@ -231,7 +231,7 @@ namespace SELNERIO.ZWave.BusinessObjects
             }
         }
 
-        public static void saveDevice(byte nodeId, string nodeName, string deviceType, DeviceProviderTypes deviceProvier)
+        public static void saveDevice(byte nodeId, string nodeName, string deviceType, DeviceProviderTypes deviceProvider)
         {
             using (zwaveEntities z = Context.getContext())
             {
@@ -242,7 +242,7 @@ namespace SELNERIO.ZWave.BusinessObjects
                     d.visible = true;
                     d.autoToggleOff = false;
                     d.autoToggleSeconds = 0;
-                    d.deviceProvider = (int)deviceProvier;
+                    d.deviceProvider = (int)deviceProvider;
                     d.deviceId = Guid.NewGuid();
                     d.deviceName = nodeName;
                     z.AddToZWaveDevices(d);
@@ -309,47 +309,47 @@ namespace SELNERIO.ZWave.BusinessObjects
             level = e.Level;
         }
 
-        public static void setHidden(byte deviceId, bool visible)
+        public static void setHidden(byte nodeId, bool visible)
         {
             using (zwaveEntities z = Context.getContext())
             {
-                ZWaveDevice z1 = z.ZWaveDevices.Where(d => d.nodeId == deviceId).FirstOrDefault();
-                if (z1 != null)
+                ZWaveDevice device = z.ZWaveDevices.Where(d => d.nodeId == nodeId).FirstOrDefault();
+                if (device != null)
                 {
-                    z1.visible = visible;
+                    device.visible = visible;
                     z.SaveChanges();
                 }
             }
         }
 
-        public static bool getDeviceHidden(byte deviceId)
+        public static bool getDeviceHidden(byte nodeId)
         {
             using (zwaveEntities z = Context.getContext())
             {
                 // Throws when no row has this nodeId, because FirstOrDefault yields null and
                 // .visible is then read from it. The setters nearby return quietly instead.
-                return !z.ZWaveDevices.Where(d => d.nodeId == deviceId).FirstOrDefault().visible;
+                return !z.ZWaveDevices.Where(d => d.nodeId == nodeId).FirstOrDefault().visible;
             }
         }
 
-        public static bool getDisabledPolling(byte deviceId)
+        public static bool getDisabledPolling(byte nodeId)
         {
             using (zwaveEntities z = Context.getContext())
             {
                 // Same as getDeviceHidden: an unknown nodeId makes FirstOrDefault return null, and
                 // reading disablePolling from it throws.
-                return z.ZWaveDevices.Where(d => d.nodeId == deviceId).FirstOrDefault().disablePolling;
+                return z.ZWaveDevices.Where(d => d.nodeId == nodeId).FirstOrDefault().disablePolling;
             }
         }
 
-        public static void setDisabledPolling(byte deviceId, bool disablePolling)
+        public static void setDisabledPolling(byte nodeId, bool disablePolling)
         {
             using (zwaveEntities z = Context.getContext())
             {
-                ZWaveDevice z1 = z.ZWaveDevices.Where(d => d.nodeId == deviceId).FirstOrDefault();
-                if (z1 != null)
+                ZWaveDevice device = z.ZWaveDevices.Where(d => d.nodeId == nodeId).FirstOrDefault();
+                if (device != null)
                 {
-                    z1.disablePolling = disablePolling;
+                    device.disablePolling = disablePolling;
                     z.SaveChanges();
                 }
             }
