@@ -222,8 +222,7 @@ namespace SELNERIO.ZWave.BusinessObjects
             }
             var stream = target.GetType().Assembly.GetManifestResourceStream(resourcePath);
             var streamReader = new StreamReader(stream);
-            var xmlContents = streamReader.ReadToEnd();
-            return xmlContents;
+            return streamReader.ReadToEnd();
         }
         private static void executeScript(string script)
         {

@@ -977,8 +977,7 @@ namespace SELNERIO.ZWave.BusinessObjects
             {
                 using (zwaveEntities data = Context.getContext())
                 {
-                    string settingStr = settingName;
-                    return data.Settings.Where(s => s.settingName == settingStr).Select(s => s.settingValue).FirstOrDefault();
+                    return data.Settings.Where(s => s.settingName == settingName).Select(s => s.settingValue).FirstOrDefault();
                 }
             }
             catch (Exception ex)
@@ -1049,8 +1048,7 @@ namespace SELNERIO.ZWave.BusinessObjects
             {
                 using (zwaveEntities data = Context.getContext())
                 {
-                    string settingStr = settingName;
-                    Setting s = (from sett in data.Settings where sett.settingName == settingStr select sett).FirstOrDefault();
+                    Setting s = (from sett in data.Settings where sett.settingName == settingName select sett).FirstOrDefault();
                     if (s == null)
                     {
                         s = new Setting();

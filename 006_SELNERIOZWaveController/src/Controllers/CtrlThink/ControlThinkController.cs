@@ -116,8 +116,7 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                             }
                             else
                             {
-                                String valuePort = "com" + comPort;
-                                _controller.Connect(valuePort);
+                                _controller.Connect("com" + comPort);
                             }
                         }
 
@@ -870,8 +869,7 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                 }
                 else
                 {
-                    String valuePort = "com" + comPort;
-                    testController.Connect(valuePort);
+                    testController.Connect("com" + comPort);
                 }
 
                 return true;
