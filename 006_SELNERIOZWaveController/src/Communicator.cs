@@ -96,10 +96,10 @@ namespace SELNERIO.ZWave.Controller
         /// Callback for the beginReceiveUpdate method.
         /// Gets called whenever the process is finished
         /// </summary>
-        /// <param name="ignored"></param>
-        public static void updateUsb(object ignored)
+        /// <param name="asyncResult"></param>
+        public static void updateUsb(object asyncResult)
         {
-            controller.EndReceiveConfiguration((IAsyncResult)ignored);
+            controller.EndReceiveConfiguration((IAsyncResult)asyncResult);
         }
 
         #endregion

@@ -231,19 +231,19 @@ namespace SELNERIO.ZWave.Controller.Controllers.CtrlThink
                 // retried until a recycle rebuilds the dictionary.
                 try
                 {
-                    bool youAlreadyInGroup = false;
+                    bool controllerAlreadyInGroup = false;
                     foreach (ZWaveDevice existingDevice in device.Groups[1])
                     {
                         if (existingDevice.NodeID == controller.NodeID)
                         {
-                            youAlreadyInGroup = true;
+                            controllerAlreadyInGroup = true;
                             break;
                         }
                     }
 
                     int groupCount = device.Groups[1].Count;
 
-                    if (!youAlreadyInGroup)
+                    if (!controllerAlreadyInGroup)
                     {
                         device.Groups[1].Add(me);
                     }
