@@ -18,8 +18,8 @@ namespace SELNERIO.ZWave.ServiceUpdater
 				string serviceExe = "SELNERIO.ZWave.Service.exe";
 				string serviceDirectory = Settings.applicationServiceDirectory;
 				string servicePath = Path.Combine(serviceDirectory, serviceExe);
-				string targetPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-				string updatePath = Path.Combine(targetPath, serviceExe);
+				string updateDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+				string updatePath = Path.Combine(updateDirectory, serviceExe);
 
 				if (Settings.serviceFound)
 				{
@@ -41,7 +41,7 @@ namespace SELNERIO.ZWave.ServiceUpdater
 				Console.WriteLine(string.Format("Copying {0} to {1}.", updatePath, servicePath));
 				// Copying happens only after the stop above, since the running service may hold
 				// its files open.
-				copyFiles(targetPath, serviceDirectory);
+				copyFiles(updateDirectory, serviceDirectory);
 
 				// The service is installed only when it was not found before the copy, so the
 				// installer runs from the freshly copied exe.
@@ -93,10 +93,10 @@ namespace SELNERIO.ZWave.ServiceUpdater
 		private static void copyFiles(string localPath, string targetPath)
 		{
 			DirectoryInfo localPathInfo = new DirectoryInfo(localPath);
-			foreach (var dirs in localPathInfo.GetDirectories())
+			foreach (var directory in localPathInfo.GetDirectories())
 			{
-				string targetFilePath = Path.Combine(targetPath, dirs.Name);
-				copyFiles(dirs.FullName, targetFilePath);
+				string targetDirectoryPath = Path.Combine(targetPath, directory.Name);
+				copyFiles(directory.FullName, targetDirectoryPath);
 			}
 
 			if (!Directory.Exists(targetPath)) Directory.CreateDirectory(targetPath);
