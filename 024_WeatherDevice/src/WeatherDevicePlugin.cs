@@ -103,11 +103,11 @@ namespace WeatherDevice
         public void pollWeather(){
             while (isRunning) {
                 try {
-                    foreach (var s in this.localDevices) {
+                    foreach (var device in this.localDevices) {
                         // A new device's lastPollTime starts at its default, so the first pass
                         // polls at once; after that each device is polled at most once an hour,
                         // even though the loop wakes every 10 seconds.
-                        if ((DateTime.Now - s.lastPollTime).TotalHours >= 1) {
+                        if ((DateTime.Now - device.lastPollTime).TotalHours >= 1) {
                             using (WebClient webClient = new WebClient ()) {
                                 try {
                                     // The URL template has no {apikey} placeholder, so this third
@@ -115,24 +115,24 @@ namespace WeatherDevice
                                     // locale-formatted coordinate such as "43,49" still fits the
                                     // query.
                                     var url = apiUrl.Replace ("{lat}", latitude.Replace(',','.')).Replace ("{long}", longitude.Replace(',','.')).Replace ("{apikey}", apiKey);
-                                    var results = webClient.DownloadString (new Uri(url));
+                                    var response = webClient.DownloadString (new Uri(url));
 
-                                    var result = JsonConvert.DeserializeObject<YahooWeatherResult>(results);
+                                    var result = JsonConvert.DeserializeObject<YahooWeatherResult>(response);
                                     if (result != null) {
                                         // The service may report in either unit; the reported unit
                                         // is stored as is, and the other is derived, so both the F
                                         // and C readings always exist after a successful poll.
                                         if (result.query.results.channel.units.temperature.ToUpper () == "F") {
                                             // set F first, then convert to C
-                                            setReading (s, WeatherDataTypes.CurrentF, (double)result.query.results.channel.item.condition.temp);
-                                            setReading (s, WeatherDataTypes.CurrentC, Temperature.toCelcius ((double)result.query.results.channel.item.condition.temp));
+                                            setReading (device, WeatherDataTypes.CurrentF, (double)result.query.results.channel.item.condition.temp);
+                                            setReading (device, WeatherDataTypes.CurrentC, Temperature.toCelcius ((double)result.query.results.channel.item.condition.temp));
                                         } else {
                                             // set C first, then convert to F
-                                            setReading (s, WeatherDataTypes.CurrentC, (double)result.query.results.channel.item.condition.temp);
-                                            setReading (s, WeatherDataTypes.CurrentF, Temperature.toFahrenheit ((double)result.query.results.channel.item.condition.temp));
+                                            setReading (device, WeatherDataTypes.CurrentC, (double)result.query.results.channel.item.condition.temp);
+                                            setReading (device, WeatherDataTypes.CurrentF, Temperature.toFahrenheit ((double)result.query.results.channel.item.condition.temp));
                                         }
-                                        setReading (s, WeatherDataTypes.WindDirDegree, (double)result.query.results.channel.wind.direction);
-                                        setReading (s, WeatherDataTypes.WindSpeedMiles, (double)result.query.results.channel.wind.speed);
+                                        setReading (device, WeatherDataTypes.WindDirDegree, (double)result.query.results.channel.wind.direction);
+                                        setReading (device, WeatherDataTypes.WindSpeedMiles, (double)result.query.results.channel.wind.speed);
                                     }
 
                                     // This block sits outside the null check above, so a null
@@ -141,19 +141,19 @@ namespace WeatherDevice
                                     if (result.query.results.channel.item.forecast != null && result.query.results.channel.item.forecast.Count >= 1) {
                                         if (result.query.results.channel.units.temperature.ToUpper () == "F") {
                                             // set F first, then convert to C
-                                            setReading (s, WeatherDataTypes.ForcastHighF, (double)result.query.results.channel.item.forecast [0].high);
-                                            setReading (s, WeatherDataTypes.ForcastLowF, (double)result.query.results.channel.item.forecast [0].low);
+                                            setReading (device, WeatherDataTypes.ForcastHighF, (double)result.query.results.channel.item.forecast [0].high);
+                                            setReading (device, WeatherDataTypes.ForcastLowF, (double)result.query.results.channel.item.forecast [0].low);
 
-                                            setReading (s, WeatherDataTypes.ForcastLowC, Temperature.toCelcius ((double)result.query.results.channel.item.forecast [0].low));
-                                            setReading (s, WeatherDataTypes.ForcastHighC, Temperature.toCelcius ((double)result.query.results.channel.item.forecast [0].high));
+                                            setReading (device, WeatherDataTypes.ForcastLowC, Temperature.toCelcius ((double)result.query.results.channel.item.forecast [0].low));
+                                            setReading (device, WeatherDataTypes.ForcastHighC, Temperature.toCelcius ((double)result.query.results.channel.item.forecast [0].high));
                                         } else {
                                             // set C first, then convert to F
 
-                                            setReading (s, WeatherDataTypes.ForcastHighC, result.query.results.channel.item.forecast [0].high);
-                                            setReading (s, WeatherDataTypes.ForcastLowC, result.query.results.channel.item.forecast [0].low);
+                                            setReading (device, WeatherDataTypes.ForcastHighC, result.query.results.channel.item.forecast [0].high);
+                                            setReading (device, WeatherDataTypes.ForcastLowC, result.query.results.channel.item.forecast [0].low);
 
-                                            setReading (s, WeatherDataTypes.ForcastLowF, Temperature.toFahrenheit ((double)result.query.results.channel.item.forecast [0].low));
-                                            setReading (s, WeatherDataTypes.ForcastHighF, Temperature.toFahrenheit ((double)result.query.results.channel.item.forecast [0].high));
+                                            setReading (device, WeatherDataTypes.ForcastLowF, Temperature.toFahrenheit ((double)result.query.results.channel.item.forecast [0].low));
+                                            setReading (device, WeatherDataTypes.ForcastHighF, Temperature.toFahrenheit ((double)result.query.results.channel.item.forecast [0].high));
                                         }
 
                                     }
@@ -165,7 +165,7 @@ namespace WeatherDevice
                             // The timestamp advances even when the request or parsing failed, so a
                             // failing service is retried only after another hour rather than on
                             // every 10-second pass.
-                            s.lastPollTime = DateTime.Now;
+                            device.lastPollTime = DateTime.Now;
                         }
                     }
                 }catch{ }
