@@ -124,15 +124,15 @@ namespace WeatherDevice
                                         // and C readings always exist after a successful poll.
                                         if (result.query.results.channel.units.temperature.ToUpper () == "F") {
                                             // set F first, then convert to C
-                                            setReading (device, WeatherDataTypes.CurrentF, (double)result.query.results.channel.item.condition.temp);
-                                            setReading (device, WeatherDataTypes.CurrentC, Temperature.toCelcius ((double)result.query.results.channel.item.condition.temp));
+                                            setReading (device, WeatherDataTypes.CurrentF, result.query.results.channel.item.condition.temp);
+                                            setReading (device, WeatherDataTypes.CurrentC, Temperature.toCelcius (result.query.results.channel.item.condition.temp));
                                         } else {
                                             // set C first, then convert to F
-                                            setReading (device, WeatherDataTypes.CurrentC, (double)result.query.results.channel.item.condition.temp);
-                                            setReading (device, WeatherDataTypes.CurrentF, Temperature.toFahrenheit ((double)result.query.results.channel.item.condition.temp));
+                                            setReading (device, WeatherDataTypes.CurrentC, result.query.results.channel.item.condition.temp);
+                                            setReading (device, WeatherDataTypes.CurrentF, Temperature.toFahrenheit (result.query.results.channel.item.condition.temp));
                                         }
-                                        setReading (device, WeatherDataTypes.WindDirDegree, (double)result.query.results.channel.wind.direction);
-                                        setReading (device, WeatherDataTypes.WindSpeedMiles, (double)result.query.results.channel.wind.speed);
+                                        setReading (device, WeatherDataTypes.WindDirDegree, result.query.results.channel.wind.direction);
+                                        setReading (device, WeatherDataTypes.WindSpeedMiles, result.query.results.channel.wind.speed);
                                     }
 
                                     // This block sits outside the null check above, so a null
@@ -141,19 +141,19 @@ namespace WeatherDevice
                                     if (result.query.results.channel.item.forecast != null && result.query.results.channel.item.forecast.Count >= 1) {
                                         if (result.query.results.channel.units.temperature.ToUpper () == "F") {
                                             // set F first, then convert to C
-                                            setReading (device, WeatherDataTypes.ForcastHighF, (double)result.query.results.channel.item.forecast [0].high);
-                                            setReading (device, WeatherDataTypes.ForcastLowF, (double)result.query.results.channel.item.forecast [0].low);
+                                            setReading (device, WeatherDataTypes.ForcastHighF, result.query.results.channel.item.forecast [0].high);
+                                            setReading (device, WeatherDataTypes.ForcastLowF, result.query.results.channel.item.forecast [0].low);
 
-                                            setReading (device, WeatherDataTypes.ForcastLowC, Temperature.toCelcius ((double)result.query.results.channel.item.forecast [0].low));
-                                            setReading (device, WeatherDataTypes.ForcastHighC, Temperature.toCelcius ((double)result.query.results.channel.item.forecast [0].high));
+                                            setReading (device, WeatherDataTypes.ForcastLowC, Temperature.toCelcius (result.query.results.channel.item.forecast [0].low));
+                                            setReading (device, WeatherDataTypes.ForcastHighC, Temperature.toCelcius (result.query.results.channel.item.forecast [0].high));
                                         } else {
                                             // set C first, then convert to F
 
                                             setReading (device, WeatherDataTypes.ForcastHighC, result.query.results.channel.item.forecast [0].high);
                                             setReading (device, WeatherDataTypes.ForcastLowC, result.query.results.channel.item.forecast [0].low);
 
-                                            setReading (device, WeatherDataTypes.ForcastLowF, Temperature.toFahrenheit ((double)result.query.results.channel.item.forecast [0].low));
-                                            setReading (device, WeatherDataTypes.ForcastHighF, Temperature.toFahrenheit ((double)result.query.results.channel.item.forecast [0].high));
+                                            setReading (device, WeatherDataTypes.ForcastLowF, Temperature.toFahrenheit (result.query.results.channel.item.forecast [0].low));
+                                            setReading (device, WeatherDataTypes.ForcastHighF, Temperature.toFahrenheit (result.query.results.channel.item.forecast [0].high));
                                         }
 
                                     }
