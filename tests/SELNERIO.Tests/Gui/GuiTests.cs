@@ -33,7 +33,7 @@ namespace SELNERIO.Tests.Gui
         {
             // MainWindow.processPlugins loads plugins/*.dll beside the GUI exe, 020's build output. Its
             // IPluginMenuItem is taken by name: Mono lacks the WPF base of the plugin's window.
-            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "020_SELNERIOInControlGui", "bin", "Debug", "plugins");
+            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "SELNERIO.InControl.Gui", "bin", "Debug", "plugins");
             var menuItem = Assembly.LoadFrom(Path.Combine(plugins, "EnhancedSecurity.dll")).GetType("EnhancedSecurity.MenuItem");
 
             Assert.Equal("Multi-User Security", ((IPluginMenuItem)Activator.CreateInstance(menuItem)).mainMenuName());
