@@ -479,8 +479,8 @@ namespace SELNERIO.ZWave.Service
                 plugins = new List<IServicePlugin>();
 
                 DirectoryInfo pluginDirectory = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "plugins"));
-                if (pluginDirectory.Exists)
-                foreach (FileInfo file in pluginDirectory.EnumerateFiles("*.dll"))
+                // With no plugins folder no service plugins are loaded.
+                foreach (FileInfo file in pluginDirectory.Exists ? pluginDirectory.EnumerateFiles("*.dll") : new FileInfo[0])
                 {
                     try
                     {
