@@ -73,7 +73,7 @@ namespace SELNERIO.ZWave.WCFService
 
         public List<HaDevice> devices(string password)
         {
-            string dCount = password;
+            string dCount = validAuth(password) ? password : null;
 
             if (dCount == "1")
             {
@@ -201,6 +201,10 @@ namespace SELNERIO.ZWave.WCFService
 
         public void setDevicePower(string password, Guid deviceId, bool powered)
         {
+            if (!validAuth(password))
+            {
+                return;
+            }
             try
             {
                 dm.setPower(deviceId, powered, new DeviceChangeType
@@ -2714,6 +2718,7 @@ namespace SELNERIO.ZWave.WCFService
             catch (Exception ex)
             {
                 Logger.writeLog("Error with processCommand", ex);
+                returnValue.success = false;
             }
             return returnValue;
         }

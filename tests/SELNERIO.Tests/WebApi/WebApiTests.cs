@@ -44,7 +44,23 @@ namespace SELNERIO.Tests.WebApi
             f.put("renameDevice", new { password = "wrong", deviceId = f.backDoor, deviceName = "Renamed" });
 
             Assert.Empty(f.get("devices?password=wrong"));
+            Assert.Empty(f.get("devices?password=1"));
             Assert.Equal("Back door", (string)f.get("device/" + f.backDoor + "?password=" + pw)["deviceName"]);
+        }
+
+        [Fact]
+        public void powerWithAWrongPasswordIsRefused()
+        {
+            f.put("setDevicePower", new { password = pw, deviceId = f.porch, powered = false });
+            f.put("setDevicePower", new { password = "wrong", deviceId = f.porch, powered = true });
+
+            Assert.Equal(0, f.host.nodeLevel(2));
+        }
+
+        [Fact]
+        public void commandsThatFailToRunAreNotReportedAsDone()
+        {
+            Assert.False((bool)f.put("processCommands", new { password = pw, jsonCommandData = (object)null })["success"]);
         }
 
         [Fact]
