@@ -113,9 +113,8 @@ namespace Pridevex.ZWave.SecurityCustomHAL
                                        ExceptionManager exceptionManager, XmlDataManager xmlDataManager, string networkKey)
         {
             base.Initialize(connectedDevice, portName, logManager, exceptionManager, xmlDataManager, networkKey);
-            // Key precedence, lowest first: stored per-port key, then the permanent key if it is
-            // exactly 16 bytes, then the networkKey argument. The argument or all zeros replaces
-            // both earlier values in every case.
+            // Key precedence, lowest first: stored per-port key (all zeros when none is stored),
+            // then the permanent key if it is exactly 16 bytes, then the networkKey argument.
             var nk = new byte[16];
             // Initialize storage
             if (!StoragePerPort.GetData(Settings.Default.StorageCustomHAL, mPortName, ref ExternalSecuredCommandClassesStorage))
@@ -135,10 +134,6 @@ namespace Pridevex.ZWave.SecurityCustomHAL
             if (networkKey != null)
             {
                 nk = Tools.FromHexString(networkKey.Replace(" ", ""));
-            }
-            else
-            {
-                nk = Tools.FromHexString("00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00".Replace(" ", ""));
             }
             //Initialize the Stores.
             CustomCommandClassesStore =

@@ -99,6 +99,16 @@ namespace SELNERIO.Tests.ZWaveHal
         }
 
         [Fact]
+        public void initializeWithoutAKeyKeepsTheKeyStoredForThePort()
+        {
+            // As SetUpController() without a network key does, after a start that stored one.
+            CustomLoader.Instance.Initialize(controller, controller.SerialPort, log, new ExceptionManager(ex => { }), new XmlDataManager(), null);
+
+            Assert.Equal(TransmitStatuses.CompleteOk, CustomLoader.NodesViewActions.SendCommand(controller, 5, new COMMAND_CLASS_DOOR_LOCK_V2.DOOR_LOCK_OPERATION_GET(), SubstituteModes.WithSecurity));
+            Assert.Equal(new byte[] { 0x62, 0x02 }, secureNode.Decrypted.Single());
+        }
+
+        [Fact]
         public void sendDataOperationAndRequestReportReachANode()
         {
             COMMAND_CLASS_BASIC.BASIC_SET set = new COMMAND_CLASS_BASIC.BASIC_SET();
