@@ -298,7 +298,10 @@ namespace InControlZWaveController
                         {
                             // Update the inControl Level!
                             ZNode node = getNode(sourceNodeId);
-                            ((CommandClassReports.MultiChannelEndpointReport)node.getCCReport(CommandClassReports.MultiChannelEndpointReport.getKey(targetEndpoint))).level = level;
+                            // An endpoint whose report is not made yet (by the endpoint report) has no level to keep.
+                            var endpointReport = (CommandClassReports.MultiChannelEndpointReport)node.getCCReport(CommandClassReports.MultiChannelEndpointReport.getKey(targetEndpoint));
+                            if (endpointReport != null)
+                                endpointReport.level = level;
                             if (onDeviceLevelChanged != null)
                                 onDeviceLevelChanged(node);
                             break;
@@ -307,7 +310,10 @@ namespace InControlZWaveController
                         {
                             // Update the inControl Level!
                             ZNode node = getNode(sourceNodeId);
-                            ((CommandClassReports.MultiChannelEndpointReport)node.getCCReport(CommandClassReports.MultiChannelEndpointReport.getKey(targetEndpoint))).level = level;
+                            // An endpoint whose report is not made yet (by the endpoint report) has no level to keep.
+                            var endpointReport = (CommandClassReports.MultiChannelEndpointReport)node.getCCReport(CommandClassReports.MultiChannelEndpointReport.getKey(targetEndpoint));
+                            if (endpointReport != null)
+                                endpointReport.level = level;
                             if (onDeviceLevelChanged != null)
                                 onDeviceLevelChanged(node);
                             break;
@@ -435,11 +441,12 @@ namespace InControlZWaveController
                         // Convert any normal thermostat into a thermostat node
                         ThermostatZNode thermostatNode = setpointSupportNode as ThermostatZNode;
                         // A node that is not already a thermostat is wrapped in a new
-                        // ThermostatZNode built from its device info. The setpoints below are
-                        // added to that new object.
+                        // ThermostatZNode built from its device info, which takes its place in the
+                        // device list. The setpoints below are added to that new object.
                         if (thermostatNode == null)
                         {
                             thermostatNode = new ThermostatZNode(setpointSupportNode.deviceInfo);
+                            devices[devices.IndexOf(setpointSupportNode)] = thermostatNode;
                             setpointSupportNode = thermostatNode;
                         }
 

@@ -134,6 +134,7 @@ namespace InControlZWaveController
                 CommandClassHAL = Pridevex.ZWave.ZWaveHAL.CustomLoader.CommandClassViewActions;
                 this.CommandClassHAL.Initialize(ControllerManager.LogManager, ControllerManager.ExceptionManager, ControllerManager.XmlDataManager);
                 CommandClassHAL.AddQueueCommandCallback = ControllerManager.AddQueueCommand;
+                CommandClassHAL.onCommandAborted -= CommandClassHAL_onCommandAborted;
                 CommandClassHAL.onCommandAborted += CommandClassHAL_onCommandAborted;
 
                 this.NodesHAL = Pridevex.ZWave.ZWaveHAL.CustomLoader.NodesViewActions;
@@ -142,11 +143,17 @@ namespace InControlZWaveController
                 NodesHAL.ExecuteQueueCommandCallback = ControllerManager.ExecuteQueueCommand;
 
                 this.controller.communicationFailed += Controller_communicationFailed;
+                // The HAL objects are process-wide: a handler left from an earlier connect is
+                // taken off first, so each message is handled once.
+                ControllerManager.Instance.Actions.ControllerFormActions.ControllerHAL.FirmwareMetaDataErrorReceived -= ControllerHAL_FirmwareMetaDataErrorReceived;
+                ControllerManager.Instance.Actions.ControllerFormActions.ControllerHAL.FirmwareMetaDataUpdateProgressChanged -= ControllerHAL_FirmwareMetaDataUpdateProgressChanged;
+                ControllerManager.Instance.Actions.ControllerFormActions.ControllerHAL.FirmwareMetaDataUpdateCompleted -= ControllerHAL_FirmwareMetaDataUpdateCompleted;
                 ControllerManager.Instance.Actions.ControllerFormActions.ControllerHAL.FirmwareMetaDataErrorReceived += ControllerHAL_FirmwareMetaDataErrorReceived;
                 ControllerManager.Instance.Actions.ControllerFormActions.ControllerHAL.FirmwareMetaDataUpdateProgressChanged += ControllerHAL_FirmwareMetaDataUpdateProgressChanged;
                 ControllerManager.Instance.Actions.ControllerFormActions.ControllerHAL.FirmwareMetaDataUpdateCompleted += ControllerHAL_FirmwareMetaDataUpdateCompleted;
                 // Incoming device messages arrive through this handler; they are parsed and passed
                 // on as device events.
+                CustomLoader.Instance.OnProcessApplicationCommandHandler -= Instance_OnProcessApplicationCommandHandler;
                 CustomLoader.Instance.OnProcessApplicationCommandHandler += Instance_OnProcessApplicationCommandHandler;
 
                 controllerConnectionStarted = DateTime.Now;

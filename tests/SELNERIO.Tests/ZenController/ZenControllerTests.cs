@@ -89,6 +89,19 @@ namespace SELNERIO.Tests.ZenController
         }
 
         [Fact]
+        public void aSecondConnectHandlesEachReportOnce()
+        {
+            controller.connect(false, null);
+            List<string> incoming = new List<string>();
+            controller.onDeviceLog += (device, isIncoming, message) => { if (isIncoming && device.nodeId == 3) lock (incoming) incoming.Add(message); };
+
+            controller.pollDevice(3);
+            Thread.Sleep(1000);
+
+            Assert.Equal(new[] { "Device sent command BASIC_REPORT" }, incoming);
+        }
+
+        [Fact]
         public void setsAThermostatSetpointThatItsReportThenShows()
         {
             controller.setThermostatSetpoint(4, (byte)ThermostatZNodeSetPointTypes.Heating1, 22.5m, true);
@@ -99,6 +112,21 @@ namespace SELNERIO.Tests.ZenController
             PrecisionScaleValue setpoint = ((ThermostatZNode)node(4)).setpoints[ThermostatZNodeSetPointTypes.Heating1].precisionScaleValue;
             Assert.Equal(225, setpoint.val);
             Assert.Equal(1, setpoint.precision);
+        }
+
+        [Fact]
+        public void aSetpointSupportedReportMakesAPlainNodeAThermostat()
+        {
+            // Node 10 is listed as a switch, and has thermostat setpoints too.
+            controller.disconnect();
+            stick.Include(new ZWaveStick.SimNode(10, 0xD3, 0x9C, 0x04, 0x10, 0x01, new byte[] { 0x25, 0x43, 0x86, 0x72 }));
+            controller.connect(false, null);
+            Assert.IsNotType<ThermostatZNode>(node(10));
+
+            controller.getThermostatSetpointSupported(10, null, QueuePriority.High);
+
+            waitFor(() => node(10) is ThermostatZNode);
+            Assert.Contains(ThermostatZNodeSetPointTypes.Cooling1, ((ThermostatZNode)node(10)).setpoints.Keys);
         }
 
         [Fact]
