@@ -597,7 +597,7 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                 // a routing slave can reach it.
                 CreateAssociation(controller, node, grp.GroupId, new byte[] { controller.Id }, true);
 
-                if (node.RoleType == RoleTypes.RoleTypeAlwaysOnSlave)
+                if (node.RoleType == RoleTypes.RoleTypeSleepingReportingSensor)
                 {
                     // ZWAVEPLUS_WAKE_UP_INTERVAL is in minutes, so 5 is sent as 300 seconds.
                     SetWakeUpInterval(ZWAVEPLUS_WAKE_UP_INTERVAL, controller, node);
@@ -942,7 +942,10 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                     result.Basic = nodeInfo.Basic;
                     result.Generic = nodeInfo.Generic;
                     result.Specific = nodeInfo.Specific;
-                    result.SupportedCommandClasses = requestedNode.SupportedCommandClasses;
+                    if (requestedNode != null)
+                    {
+                        result.SupportedCommandClasses = requestedNode.SupportedCommandClasses;
+                    }
                     if (result.SupportedCommandClasses != null)
                     {
                         foreach (byte cmdClassKey in result.SupportedCommandClasses)
@@ -1094,11 +1097,11 @@ namespace Pridevex.ZWave.ZWaveHAL.Actions
                     TransmitStatuses result = TransmitStatuses.Fail;
                     if (isOn)
                     {
-                        this.SendCommand(controller, 0xFF, cmdDataOn, SubstituteModes.NotRequired);
+                        result = this.SendCommand(controller, 0xFF, cmdDataOn, SubstituteModes.NotRequired);
                     }
                     else
                     {
-                        this.SendCommand(controller, 0xFF, cmdDataOff, SubstituteModes.NotRequired);
+                        result = this.SendCommand(controller, 0xFF, cmdDataOff, SubstituteModes.NotRequired);
                     }
 
                     // Check if broadcast is succesful, then set continueAfterBroadcast to true
