@@ -47,8 +47,8 @@ namespace Pridevex.PCController.Actions
 
         /// <summary>
         /// Merges one association report into the document model. An existing group with the same
-        /// id has its device list replaced; an unknown id clears every group and starts again with
-        /// just this one.
+        /// id has its device list replaced; an unknown id is added beside the groups collected
+        /// before it.
         /// </summary>
         private void AssociationsHAL_AssociationReport(object sender, AssociationReportEventArgs e)
         {
@@ -67,9 +67,6 @@ namespace Pridevex.PCController.Actions
 
             if (ag == null)
             {
-                // Any group collected earlier is discarded when a report arrives for a group id
-                // not yet held, so at that point the list holds one group.
-                ControllerManager.DocumentModel.AssociativeGroups.Clear();
                 ag = ControllerManager.DocumentModel.CreateAssociativeGroup();
                 ControllerManager.DocumentModel.AssociativeGroups.Add(ag);
             }

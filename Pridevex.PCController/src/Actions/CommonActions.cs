@@ -128,8 +128,8 @@ namespace Pridevex.PCController.Actions
             ControllerManager.DoAction(new EventHandler(
                 delegate
                 {
-                    // Any failure while connecting or querying is swallowed here, so the later
-                    // steps run on whatever state the controller was left in.
+                    // A failure while connecting or querying is registered, then leaves
+                    // SetUpController, so the later steps don't run on stale controller state.
                     try
                     {
                         // Connect to the controller
@@ -155,8 +155,11 @@ namespace Pridevex.PCController.Actions
                         // Request Update.
                         ControllerManager.DocumentModel.Controller.GetSUCNodeID();
                     }
-                    catch (Exception)
-                    {}
+                    catch (Exception ex)
+                    {
+                        ControllerManager.ExceptionManager.RegisterException(ex);
+                        throw;
+                    }
                 }
             ), null, Resources.MsgLoadingNodes);
             
