@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SELNERIO.ZWave.Service.Rules;
 
 public class DimToSceneDefinedLevels : ScriptBase, ScriptInterface
@@ -8,9 +9,13 @@ public class DimToSceneDefinedLevels : ScriptBase, ScriptInterface
     {
         try
         {
+            // A device's scene level is the end value of its first action, as the scene sets it.
+            Dictionary<Guid, int> sceneLevels = new Dictionary<Guid, int>();
             foreach (SELNERIO.Common.SceneDeviceDTO sd in sceneDevices)
             {
                 var x = getNode(sd.deviceId.Value);
+                if (sd.actions != null && sd.actions.Any())
+                    sceneLevels[sd.deviceId.Value] = sd.actions.First().endValue;
             }
 
             List<SELNERIO.HA.DeviceController.Common.Device.HaDevice> criticalNodes = getNodes(targetNodes);
@@ -20,12 +25,14 @@ public class DimToSceneDefinedLevels : ScriptBase, ScriptInterface
                 keepGoing = false;
                 foreach (SELNERIO.HA.DeviceController.Common.Device.HaDevice critNode in criticalNodes)
                 {
-                    if (critNode.level > 0)
+                    int sceneLevel;
+                    sceneLevels.TryGetValue(critNode.deviceId, out sceneLevel);
+                    if (critNode.level > sceneLevel)
                     {
                         keepGoing = true;
                         int newLevel = (int)critNode.level - 1;
-                        if (newLevel < 0)
-                            newLevel = 0;
+                        if (newLevel < sceneLevel)
+                            newLevel = sceneLevel;
                         critNode.level = (byte)newLevel;
                         setDeviceLevel(critNode.deviceId, (byte)critNode.level);
                     }

@@ -147,6 +147,20 @@ namespace SELNERIO.Tests.DeviceManager
         }
 
         [Fact]
+        public void dimToSceneDefinedLevelsStopsAtTheScenesLevel()
+        {
+            dm.setLevel(f.dimmer, 3, manual(3));
+            var node = new RuleTriggerUserDataDTO() { triggerTypeDataTemplateId = (int)RuleTriggerDataTemplateType.Node, triggerData = f.dimmer.ToString() };
+            var script = new DimToSceneDefinedLevels();
+            script.rule = new RulesDTO() { ruleName = "dim", userData = new List<RuleTriggerUserDataDTO>() { node } };
+            script.sceneDevices = new List<SceneDeviceDTO>() { new SceneDeviceDTO() { deviceId = f.dimmer, actions = new[] { new NodeActionDTO() { propertyName = "level", endValue = 2 } } } };
+
+            script.runScript();
+
+            Assert.Equal(2, dm.getDevice(f.dimmer).level);
+        }
+
+        [Fact]
         public void roomOccupancyGoesOnAndTimesOut()
         {
             var roomId = Room.saveRoom(null, "Hall");

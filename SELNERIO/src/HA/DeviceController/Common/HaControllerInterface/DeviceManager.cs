@@ -1605,9 +1605,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
         }
 
         /// <summary>
-        /// Sends a playlist as uri and metaData entries of a dictionary. Devices owned by
-        /// HaSonosController get nothing from this method. An unknown device throws, as there is no
-        /// catch.
+        /// Sends a playlist as uri and metaData entries of a dictionary; a device owned by
+        /// HaSonosController gets it through its setPlayList. An unknown device throws, as there is
+        /// no catch.
         /// </summary>
         public void setSonosPlaylist(Guid deviceId, string uri, string metaData)
         {
@@ -1627,6 +1627,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface
                     else
                         controllerv1.executeSpecialCommand(device.providerDeviceId, SpecialCommand.PlaySonosPlaylist, data);
                 }
+                else
+                    ((HaSonosController)controllerv1).setPlayList(device.providerDeviceId, uri, metaData);
             }
         }
 

@@ -383,6 +383,7 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
             }
             catch (Exception ex)
             {
+                Logger.writeLog("Error polling Z-Wave devices", ex);
             }
 
         }
@@ -492,9 +493,18 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                 {
                     thermHA.hasError = true;
                 }
-                // This read has no try of its own. A failure here propagates to the caller and
-                // skips the rest of the poll for this node.
-                ThermostatOperatingState opState = thermostat.ThermostatOperatingState;
+                // Like the reads above, a failed read marks the error and keeps the last state, so
+                // the poll goes on to the next node.
+                ThermostatOperatingState opState;
+                try
+                {
+                    opState = thermostat.ThermostatOperatingState;
+                }
+                catch
+                {
+                    thermHA.hasError = true;
+                    return;
+                }
                 if (opState == ThermostatOperatingState.Cooling)
                 {
                     thermHA.thermostatSystemState = ThermoSystemMode.Cool;
@@ -660,9 +670,10 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                     {
 
                         SELNERIO.HA.DeviceController.Common.Device.HaDevice haDev = getHaDevice(dev.NodeID);
-                        // An associated node that is not tracked gives a null haDev, which throws
-                        // here and turns the whole call into a failure.
-                        ids.Add(haDev.deviceId);
+                        // An associated node that is not tracked (the stick itself, for one) has
+                        // no HA device id and is left out.
+                        if (haDev != null)
+                            ids.Add(haDev.deviceId);
                     }
                 }
                 result.success = true;
@@ -1219,6 +1230,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                             result.success = false;
                             result.message = ex.Message;
                         }
+                        // Unpause Polling once the stick has left add mode
+                        pausePolling = false;
 
                     }), null);
                 // success here only means inclusion mode started. The callback overwrites it with
@@ -1231,9 +1244,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
             {
                 result.success = false;
                 result.message = ex.Message;
+                // Unpause Polling
+                pausePolling = false;
             }
-            // Unpause Polling
-            pausePolling = false;
             return result;
         }
 
@@ -1279,6 +1292,8 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
                         result.success = false;
                         result.message = ex.Message;
                     }
+                    // Unpause Polling once the stick has left remove mode
+                    pausePolling = false;
 
                 }), null);
                 result.success = true;
@@ -1289,9 +1304,9 @@ namespace SELNERIO.HA.DeviceController.Common.HaControllerInterface.Controllers
             {
                 result.success = false;
                 result.message = ex.Message;
+                // Unpause Polling
+                pausePolling = false;
             }
-            // Unpause Polling
-            pausePolling = false;
             return result;
 
         }
