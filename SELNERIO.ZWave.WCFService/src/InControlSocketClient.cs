@@ -98,6 +98,7 @@ namespace SELNERIO.ZWave.WCFService {
                         socketIo.SocketConnectionClosed -= socketIo_SocketConnectionClosed;
                         socketIo.Error -= socketIo_Error;
                         socketIo.Dispose();
+                        socketIo = null;
                     }
                 } catch ( Exception ex ) {
                     Logger.writeLog( "Error with Cloud Connection: " + ex.Message + " " + ex.StackTrace );
