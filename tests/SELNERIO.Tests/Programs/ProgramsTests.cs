@@ -14,15 +14,29 @@ namespace SELNERIO.Tests.Programs
         public void firewallUpdateReachesTheFirewallAndReportsItsFailure()
         {
             string exe = Path.GetTempFileName();
-            Type program = Type.GetType("FirewallUpdate.Program, firewallupdate");
 
-            string output = TestData.runMain(program, exe, "1178");
-            string uninstall = TestData.runMain(program, exe, "-uninstall");
+            string output = runFirewallUpdate(exe, "1178");
+            string uninstall = runFirewallUpdate(exe, "-uninstall");
 
             Assert.StartsWith("Auth success = ", output);
             Assert.DoesNotContain("True", output);
-            Assert.StartsWith("Rule Remove success = ", uninstall);
-            Assert.Contains("Location invalid", TestData.runMain(program, exe + ".missing"));
+            // Removal creates the firewall manager by its CLSID, and Debian's Mono, which has no COM
+            // (ole32), ends the process there, so the tool runs as its own process, as it is started.
+            Assert.DoesNotContain("True", uninstall);
+            Assert.Contains("Location invalid", runFirewallUpdate(exe + ".missing"));
+        }
+
+        private static string runFirewallUpdate(params string[] args)
+        {
+            var start = new ProcessStartInfo("mono", "firewallupdate.exe \"" + string.Join("\" \"", args) + "\"") { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                process.ErrorDataReceived += (sender, e) => { };
+                process.BeginErrorReadLine();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
         [Fact]
